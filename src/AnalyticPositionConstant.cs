@@ -1,0 +1,158 @@
+/// <summary>
+/// Codes are grouped by screen in blocks of a thousand; existing numbers must stay fixed because
+/// they identify positions in analytics data.
+/// </summary>
+public enum AnalyticPositionConstant
+{
+  /*
+   * START  11000
+   */
+  START = 11000,
+  /*
+   * STOP  1
+   */
+  STOP = 1,
+  /*
+   * TUTORIAL 10000~10060
+   */
+  TUTORIAL_1_CONVERSATION = 10000,
+  TUTORIAL_2_ESCAPE_START = 10010,
+  TUTORIAL_2_ESCAPE_END   = 10011,
+  TUTORIAL_3_CONVERSATION = 10020,
+  TUTORIAL_4_ELDER_BATTLE_START = 10030,
+  TUTORIAL_4_ELDER_BATTLE_END   = 10031,
+  TUTORIAL_5_CONVERSATION = 10040,
+  TUTORIAL_6_MONSTER_BATTLE_START   = 10050,
+  TUTORIAL_6_MONSTER_BATTLE_END     = 10051,
+  TUTORIAL_7_CONVERSATION = 10060,
+
+  /*
+   * ADVENTURE_MAP 13000 ~ 13033
+   */
+  REGION_MAP = 13000,
+  AREA_MAP = 13010,
+  /// <summary>
+  /// Listed out of numeric order; the value, not the position, identifies the code.
+  /// </summary>
+  AREA_MAP_BEFORE_RECOVER = 13012,
+  AREA_MAP_RECOVER = 13011,
+  MAZE_MAP_START = 13020,
+  MAZE_MAP_BEFORE_RECOVER = 13033,
+  MAZE_MAP_RECOVER = 13021,
+  MAZE_MAP_PUMPKIN = 13022,
+  MAZE_MAP_ESCAPE = 13023,
+  MAZE_MAP_END = 13024,
+  MAZE_BATTLE_START = 13030,
+  MAZE_BATTLE_REVIVE = 13031,
+  MAZE_BATTLE_END = 13032,
+  /*
+   * MAIN_MENU 12000
+   */
+  MAIN = 12000,
+  /*
+   * PUMPKIN_PATCH 14000 ~ 14003
+   */
+  PUMPKIN_PATCH = 14000,
+  PUMPKIN_PATCH_PLANT = 14001,
+  PUMPKIN_PATCH_DIARY = 14003,
+  PUMPKIN_PATCH_COLLECT = 14002,
+  /*
+   * FARMER_MARKET
+   */
+  FARMERS_MARKET = 15000,
+  /// <summary>
+  /// Six digits, outside the 15000 block of the other market codes.
+  /// </summary>
+  FARMERS_MARKET_POSTER = 150010,
+  FARMERS_MARKET_BUY = 15001,
+  FARMERS_BREAKING_NEWS = 15002,
+  /*
+   * FRIGHT_CLUB 16000 ~ 16031
+   */
+  FRIGHT_CLUB = 16000,
+  FRIGHT_CLUB_LEADER_BOARD = 16010,
+  FRIGHT_CLUB_REWARD = 16020,
+  FRIGHT_CLUB_RECOVER = 16030,
+  /// <summary>
+  /// Shares its number with FRIGHT_CLUB_RECOVER, so the two cannot be told apart by value.
+  /// </summary>
+  FRIGHT_CLUB_BATTLE_START = 16030,
+  FRIGHT_CLUB_BATTLE_END = 16031,
+  /*
+   * DOJO 17000 ~ 17011
+   */
+  DOJO = 17000,
+  DOJO_BATTLE_START = 17010,
+  DOJO_BATTLE_END = 17011,
+  /*
+   * CAFE 18000 ~ 18004
+   */
+  CAFE = 18000,
+  CAFE_SEARCH = 18001,
+  CAFE_INVITATION_SEND = 18002,
+  CAFE_INVITATION_CODE_INPUT = 18003,
+  CAFE_FRIEND_REQUEST = 18004,
+  /*
+   * MY_TEAM 19000 ~ 19002
+   */
+  MY_TEAM = 19000,
+  MY_TEAM_CHANGE = 19001,
+  MY_TEAM_RECOVER = 19002,
+  /*
+   * MONSTER_MIX 20000 ~ 20040
+   */
+  MONSTER_MIX = 20000,
+  MONSTER_MIX_ENHANCE = 20010,
+  MONSTER_MIX_INHERIT = 20020,
+  MONSTER_MIX_LIMIT_BREAK = 20030,
+  MONSTER_MIX_SELL = 20040,
+  /*
+   * PROFILE 21000 ~ 21002
+   */
+  PROFILE = 21000,
+  PROFILE_CHAT = 21001,
+  PROFILE_CHAT_POST = 21002,
+  /*
+   * COLLECTION 22000 ~ 22001
+   */
+  COLLECTION = 22000,
+  COLLECTION_SKILL = 22001,
+  /*
+   * GIFT 23000
+   */
+  GIFT = 23000,
+  /*
+   * NEWS 24000
+   */
+  NEWS = 24000,
+  /*
+   * BANK 25000 ~ 25001
+   */
+  BANK = 25000,
+  BANK_BUY = 25001,
+  /*
+   * HELP 26000
+   */
+  HELP = 26000,
+  /*
+   * SETTING 27000 ~ 27001
+   */
+  SETTING = 27000,
+  SETTING_CHANGE = 27001,
+  /*
+   * EVENT_ADVENTURE_MAP 28001 ~ 28009
+   */
+  EVENT_AREA_MAP = 28001,
+  EVENT_AREA_MAP_RECOVER = 28002,
+  EVENT_MAZE_MAP_START = 28003,
+  EVENT_MAZE_MAP_RECOVER = 28004,
+  EVENT_MAZE_MAP_PUMPKIN = 28005,
+  EVENT_MAZE_MAP_ESCAPE = 28006,
+  EVENT_MAZE_MAP_END = 28007,
+  EVENT_MAZE_BATTLE_START = 28008,
+  EVENT_MAZE_BATTLE_REVIVE = 28009,
+  /// <summary>
+  /// Shares its number with EVENT_AREA_MAP, so the two cannot be told apart by value.
+  /// </summary>
+  EVENT_MAZE_BATTLE_END = 28001,
+}

@@ -1,0 +1,10 @@
+public class ApiMonsterCollection : Model
+{
+	
+	public static string Api {
+    	get {
+      		// This path has no body fields.
+      		return "/collection/monsters";
+		}
+    }
+}

@@ -1,0 +1,22 @@
+/// <summary>
+/// LOCKED is the absence of the CLEARED bit.
+/// </summary>
+internal enum BoxStatus
+{
+  LOCKED  = 0x00,
+  CLEARED = 0x01, // 00000001
+}
+
+/// <summary>
+/// Values 7 and 8 are unused.
+/// </summary>
+internal enum BoxType
+{
+  Entrance          = 1,
+  Monster           = 2,
+  Pumpkin           = 3,
+  Boss              = 4,
+  RarePumpkin       = 5,
+  StrongerMonster   = 6,
+  Exit              = 9,
+}

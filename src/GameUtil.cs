@@ -1,0 +1,3 @@
+using UnityEngine;
+using LitJson;
+using P31RestKit;

@@ -1,0 +1,65 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using System;
+
+public class ImageSaver : MonoBehaviour {
+
+    public Texture2D test;
+    WWW www;
+
+	// Use this for initialization
+	void Start () {
+        StartCoroutine(SaveTexture("monster_1", "bar"));
+	}
+
+    /// <summary>
+    /// Loads the PNG from the project's Resources/Deck folder, then stores it as Base64 text under
+    /// saveAs with its size under saveAs_w and saveAs_h, so RetriveTexture can rebuild it from
+    /// preferences.
+    /// </summary>
+    public IEnumerator SaveTexture(string imageName, string saveAs) {
+        WWW www = new WWW("file://" + Application.dataPath + "//Resources//Deck//" + imageName + ".png");
+        yield return www;
+        if(www.texture != null) {
+            Debug.Log("success");
+        }
+        Texture2D tex = www.texture;
+        byte[] byteArray = tex.EncodeToPNG();
+        string temp = System.Convert.ToBase64String(byteArray);
+        PlayerPrefs.SetString(saveAs, temp);
+        PlayerPrefs.SetInt(saveAs + "_w", tex.width);
+        PlayerPrefs.SetInt(saveAs + "_h", tex.height);
+    }
+
+    /// <summary>
+    /// Reads the three keys written by SaveTexture; LoadImage replaces the given width and height
+    /// with the decoded image's own size.
+    /// </summary>
+    public Texture2D RetriveTexture(string savedImageName) {
+        string imageString = PlayerPrefs.GetString(savedImageName);
+        int width = PlayerPrefs.GetInt(savedImageName + "_w");
+        int height = PlayerPrefs.GetInt(savedImageName + "_h");
+        byte[] byteArray = System.Convert.FromBase64String(imageString);
+        Texture2D returnTexture = new Texture2D(width, height);
+        returnTexture.LoadImage(byteArray);
+        return returnTexture;
+    }
+
+    public void SaveTextureToFile(Texture2D texture, string filename){
+        byte[] bytes = texture.EncodeToPNG();
+		Debug.Log(Application.dataPath + "/" + filename);
+        // FileMode.Create truncates any existing file of the same name, so each call overwrites
+        // the previous output.
+        var file = System.IO.File.Open(Application.dataPath + "/" + filename, System.IO.FileMode.Create);
+        var binary = new System.IO.BinaryWriter(file);
+        binary.Write(bytes);
+        file.Close();
+    }
+    
+        void Update () {
+        // Runs every frame, so the preference is decoded and the file rewritten once per frame.
+        test = RetriveTexture("bar");
+        SaveTextureToFile(test, "fyq");
+        }
+}

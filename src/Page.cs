@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class Page : MonoBehaviour
+{
+	public int newsId;
+
+	public Page()
+	{
+	}
+
+	private void Start()
+	{
+	}
+
+	private void Update()
+	{
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class TestScrollGridsView : MonoBehaviour
+{
+	public ScrollGridsView scrollGridsView;
+
+	// Use this for initialization
+	void Start ()
+	{
+		// Fills the grid with 120 test items.
+		scrollGridsView.Show(120);
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+	}
+}

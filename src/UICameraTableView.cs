@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Type kept for use by name in scenes.
+/// </summary>
+public class UICameraTableView : UIDraggableCamera {}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Type kept for use by name in scenes.
+/// </summary>
+public class UICameraTableViewCell : UIDragCamera
+{
+}
