@@ -71,7 +71,7 @@ public class AnalyticAPI
                 url = "http://stage-tools.example/analytic/api/logEvents/";
                 break;
             case ServerApi.Mode.production:
-                url = "https://tools.example/analytic/api/logEvents/";
+                url = DevelopmentSettings.analyticRootUrl + "/analytic/api/logEvents/";
                 break;
         }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using P31RestKit;
 
 /// <summary>
 /// Client-side error wrapper for API calls. Codes below 500 are client or transport conditions; 500
@@ -63,6 +62,11 @@ public class ApiError
     {
 		return message.Contains("500") || message.Contains("502") || message.Contains("900");
     }
+
+	public bool IsClientError()
+	{
+		return code < (int)ErrorCode.INTERNAL_SERVER_ERROR;
+	}
 
 	/// <summary>
 	/// Checks current device reachability only; it ignores this error's own fields.

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ObjectExtensionHelper;
-using SupportClass;
 
 public class CollectionSelectMonserController : MonoBehaviour {
     private const int NUM_MONSTER_IN_ROW = 5;

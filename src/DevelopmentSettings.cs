@@ -1,7 +1,5 @@
 using UnityEngine;
-using CryptographyKit;
 
-using Sydaza.StaminaSystem;
 
 public class DevelopmentSettings
 {
@@ -52,6 +50,10 @@ public class DevelopmentSettings
 	
     //デバッグ時がtrue ios・androidされる時に変更必要？
     public static ServerApi.Mode mode;
+	// The release (production) mode under the names the callers use.
+	public static class Mode { public const ServerApi.Mode Release = ServerApi.Mode.production, PRODUCTION = ServerApi.Mode.production; }
+	public static class ServerType { public const ServerApi.Mode Release = ServerApi.Mode.production; }
+	public enum TutorialStep { PVP_TUTORIAL_PLACE = 4 }
     public static ServerApi.Version version;
 
     public static bool IsDebug = true;
@@ -83,6 +85,11 @@ public class DevelopmentSettings
 	public static bool ENABLE_API_CACHE = true;
 
     public static string rootUrl = string.Empty;
+	// GELF log server (GelfLog.GrayLog), chosen by mode like rootUrl.
+	public static string logServerAddress = string.Empty;
+	public static int logServerPort = GelfLog.GrayLogConfiguration._REMOTE_PORT;
+	// Analytics server of the production mode (AnalyticAPI).
+	public static string analyticRootUrl = "https://tools.example";
 
 	static DevelopmentSettings() 
 	{
@@ -96,6 +103,7 @@ public class DevelopmentSettings
 				EnableCheat = true;
 				
 				rootUrl = "http://dev-server.example";
+				logServerAddress = GelfLog.GrayLogConfiguration._REMOTE_ADDRESS_DEV;
 			}
 			//staging
 			else if( mode == ServerApi.Mode.stage )
@@ -106,6 +114,7 @@ public class DevelopmentSettings
 				EnableCheat = false;
 				
 				rootUrl = "http://staging-server.example";
+				logServerAddress = GelfLog.GrayLogConfiguration._REMOTE_ADDRESS_STAGE;
 			}
             //production
             else if (mode == ServerApi.Mode.production)
@@ -116,6 +125,7 @@ public class DevelopmentSettings
                 EnableCheat = false;
 
                 rootUrl = "https://production-server.example";
+                logServerAddress = GelfLog.GrayLogConfiguration._REMOTE_ADDRESS_PRODUCTION;
             }
 			//local
 			else if( mode == ServerApi.Mode.local )

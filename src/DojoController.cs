@@ -1,5 +1,3 @@
-using em.network.cmd;
-using FULLSERIALIZER;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,2 @@
 using UnityEngine;
 using LitJson;
-using P31RestKit;

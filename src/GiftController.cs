@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using P31RestKit;
 using UnityEngine;
 
 public class GiftController : GUIController

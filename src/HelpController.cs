@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Heroes.ICE.P31;
 using System.IO;
 using System;
 using System.Linq;

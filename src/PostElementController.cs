@@ -1,5 +1,4 @@
 using System;
-using rd;
 
 /// <summary>
 /// One wall row: fills the labels and avatar from a Feeds entry and switches between focused and

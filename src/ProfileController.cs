@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using rd;
 using System.Collections.Generic;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using Holoville.HOTween.Core;
 
 /// <summary>
 /// Lists the arena opponents, runs the season status countdown and the combo timer, and shows the

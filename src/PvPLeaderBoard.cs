@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Holoville.HOTween.Core;
 
 /// <summary>
 /// Shows one page of the arena leaderboard, with a page picker, a jump to the player's own row, and

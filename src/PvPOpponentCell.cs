@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using DarkTonic.MasterAudio;
 
 public class PvPOpponentCell : MonoBehaviour
 {

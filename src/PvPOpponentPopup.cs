@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using System;
-using DarkTonic.MasterAudio;
 
 public class PvPOpponentPopup : GUIController
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using DarkTonic.MasterAudio;
 
 public class PvPPageNumberRow : MonoBehaviour
 {

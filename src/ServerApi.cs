@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using P31RestKit;
 using JsonFx;
 using JsonFx.Json;
 
@@ -219,19 +218,12 @@ public class ServerApi
 			{
 					T data = JsonReader.Deserialize<T>((string)obj);
 					
-					if(SimpleApiCache.Instance.IsCacheable(api))
-					{
-						SimpleApiCache.Instance.PutCache(api, data.data, hashCode);
-					}
-					if(SimpleApiCache.Instance.IsClearGPS(api))
-					{
-						PlayerPrefs.SetInt("SHOULD_SKIP_GPS_UPDATE",0);
-					}
+					SimpleApiCache.Instance.SetCache(api, hashCode, data.data as Model);
 					// The server time refreshes on every successful response, so DiffTime is
 					// server seconds minus local seconds, e.g. 1000 minus 990 gives 10.
 					serverTime = data.extra.current_time;
 					
-					long appTime = (long) Utility.IndiaTime().TotalSeconds;
+					long appTime = (long) Utility.ConvertToUnixTimestamp(DateTime.Now);
 					diffTime =  (double) (serverTime - appTime);
 				
 					

@@ -167,6 +167,8 @@ public class SessionManager : MonoBehaviour {
         APP_ID     = "YOUR_ANDROID_APP_ID";
         CLIENT_KEY = "YOUR_CLIENT_KEY";
         CLIENT_SECRET = "YOUR_CLIENT_SECRET";
+        #else
+        ServerEnvironment environment = ServerEnvironment.Staging;
         #endif
     
         Mobage.Mobage.initializeMobageWithStandardParameters(environment, APP_ID, VERSION, CLIENT_KEY, CLIENT_SECRET);

@@ -1,4 +1,3 @@
-using DataResponse;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using SmartLocalization;
-using DataResponse;
 using System.Collections.Generic;
 
 /// <summary>

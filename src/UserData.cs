@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using P31RestKit;
 
 /// <summary>
 /// Process-wide singleton holding the player profile and the account flows. Cleanup drops the

@@ -77,21 +77,10 @@ namespace GelfLog
             bool success = true;
             try
             {
-                switch (DevelopmentSettings.mode)
-                {
-                    case ServerApi.Mode.dev:				                                               // DEV MODE
-                        // UdpClient(host, port) resolves the host and sets a default remote
-                        // endpoint, so Send needs no address; a resolution failure lands in the
-                        // catch.
-                        _udpClient = new UdpClient(GrayLogConfiguration._REMOTE_ADDRESS_DEV, GrayLogConfiguration._REMOTE_PORT);
-                        break;
-                    case ServerApi.Mode.stage:															  // STAGE MODE
-                        _udpClient = new UdpClient(GrayLogConfiguration._REMOTE_ADDRESS_STAGE, GrayLogConfiguration._REMOTE_PORT);
-                        break;
-                    case ServerApi.Mode.production:														  //PRODUCTION MODE
-                        _udpClient = new UdpClient(GrayLogConfiguration._REMOTE_ADDRESS_PRODUCTION, GrayLogConfiguration._REMOTE_PORT);
-                        break;
-                }
+                // UdpClient(host, port) resolves the host and sets a default remote
+                // endpoint, so Send needs no address; a resolution failure lands in the
+                // catch. The address is the mode's (DevelopmentSettings), local mode has none.
+                _udpClient = new UdpClient(DevelopmentSettings.logServerAddress, DevelopmentSettings.logServerPort);
                 _log = new GrayLogMessage();
                 _log.version = GrayLogConfiguration._GELF_VERSION;
                 _log.host = Environment.MachineName;

@@ -1,0 +1,58 @@
+using System;
+
+/// <summary>
+/// A battle. Keeps the monsters' status as a revive left it. Its screen is wired by the screen's own work; until then it shows none.
+/// </summary>
+public class BattleState : IState
+{
+	private static BattleState _instance;
+	public static BattleState instance {
+		get {
+			if (_instance == null) {
+				_instance = new BattleState();
+			}
+			return _instance;
+		}
+	}
+
+	private StateNode parentNode = new StateNode(NullState.instance);
+
+	public MonsterStats[] monsterStatus;
+
+	public void StoreMonsterStatus(MonsterStats[] monsters)
+	{
+		monsterStatus = monsters;
+	}
+
+	public StateNode getStateParentNode()
+	{
+		return parentNode;
+	}
+
+	public bool canEnter()
+	{
+		return true;
+	}
+
+	public void setup(Action<bool> onCompleted, object data = null)
+	{
+		ViewsManager.Instance.ChangeView(this);
+		ViewsManager.Instance.HideLoadingSpiner();
+		onCompleted(true);
+	}
+
+	public bool cleanup()
+	{
+		return true;
+	}
+
+	public object getData(IState nextStage)
+	{
+		return null;
+	}
+
+	public GUIController getController()
+	{
+		return null;
+	}
+}

@@ -1,0 +1,51 @@
+using System;
+
+/// <summary>
+/// The dojo: practice battles. Its screen is wired by the screen's own work; until then it shows none.
+/// </summary>
+public class DojoState : IState
+{
+	private static DojoState _instance;
+	public static DojoState Instance {
+		get {
+			if (_instance == null) {
+				_instance = new DojoState();
+			}
+			return _instance;
+		}
+	}
+
+	private StateNode parentNode = new StateNode(NullState.instance);
+
+	public StateNode getStateParentNode()
+	{
+		return parentNode;
+	}
+
+	public bool canEnter()
+	{
+		return true;
+	}
+
+	public void setup(Action<bool> onCompleted, object data = null)
+	{
+		ViewsManager.Instance.ChangeView(this);
+		ViewsManager.Instance.HideLoadingSpiner();
+		onCompleted(true);
+	}
+
+	public bool cleanup()
+	{
+		return true;
+	}
+
+	public object getData(IState nextStage)
+	{
+		return null;
+	}
+
+	public GUIController getController()
+	{
+		return null;
+	}
+}

@@ -1,0 +1,95 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// The first scene's boot behaviour. It holds the scene's managers, logs in, brings in the user
+/// and opens the start page; the start page and the home menu route on through it.
+/// </summary>
+public class GameFlowBehaviour : MonoBehaviour
+{
+	public SessionManager sessionManager;
+	public ViewsManager viewsManager;
+	public SoundManager soundManager;
+
+	void Awake()
+	{
+		// Screens are loaded from Resources; the scene lists no prefabs of its own.
+		if (viewsManager.prefabs == null) {
+			viewsManager.prefabs = new List<GameObject>();
+		}
+	}
+
+	void Start()
+	{
+		ViewsManager.Instance.ShowLoadingSpiner(true, true);
+		Login();
+	}
+
+	void Login()
+	{
+		SessionManager.Instance.StartLogin(delegate(bool success, string message) {
+			if (success) {
+				PrepareUser();
+			}
+			else {
+				ViewsManager.Instance.ShowNetworkError(Login, null, message);
+			}
+		});
+	}
+
+	/// <summary>
+	/// An unknown user is created as a guest, a guest is registered; then the announcements and the
+	/// user are fetched.
+	/// </summary>
+	void PrepareUser()
+	{
+		switch (UserData.Instance.CurrentUserStatus) {
+		case UserData.UserStatus.Unknown:
+			UserData.Instance.InitUserData(delegate(bool success) { PrepareUser(); });
+			break;
+		case UserData.UserStatus.Initizaled:
+			UserData.Instance.RegisterUser(delegate(bool success) { PrepareUser(); });
+			break;
+		default:
+			UserData.Instance.FetchAnnouncement(delegate(bool success) { FetchUser(); });
+			break;
+		}
+	}
+
+	void FetchUser()
+	{
+		UserData.Instance.FetchUserData(delegate(bool success) {
+			if (success) {
+				State.setState(StartState.instance);
+			}
+			else {
+				ViewsManager.Instance.ShowNetworkError(FetchUser);
+			}
+		});
+	}
+
+	public static void RouteDefaultFlow()
+	{
+		State.setState(MainMenuState.Instance);
+	}
+
+	/// <summary>
+	/// Goes to the screen of the tutorial's current place; the menu steps and places without a
+	/// screen of their own go to the home menu.
+	/// </summary>
+	public static void RouteTutorialFlow()
+	{
+		GUIController.Place place = UserData.Instance.TutorialPlace;
+		IState state = State.GetState(place);
+		if (place == GUIController.Place.STAGE_MAP) {
+			state = StageState.instance;
+		}
+		else if (place == GUIController.Place.DUNGEON) {
+			state = DungeonState.instance;
+		}
+		else if (state == NullState.instance) {
+			state = MainMenuState.Instance;
+		}
+		State.setState(state);
+	}
+}

@@ -1,0 +1,73 @@
+using System;
+
+/// <summary>
+/// The home village. Binds the menu's buttons, runs the menu tutorial when the user is in it,
+/// then shows the player's status and the PvP countdown.
+/// </summary>
+public class MainMenuState : IState
+{
+	private static MainMenuState _instance;
+	public static MainMenuState Instance {
+		get {
+			if (_instance == null) {
+				_instance = new MainMenuState();
+			}
+			return _instance;
+		}
+	}
+
+	private StateNode parentNode = new StateNode(NullState.instance);
+
+	public StateNode getStateParentNode()
+	{
+		return parentNode;
+	}
+
+	public bool canEnter()
+	{
+		return true;
+	}
+
+	public void setup(Action<bool> onCompleted, object data = null)
+	{
+		ViewsManager.Instance.ChangeView(this);
+		HomeMenu menu = (HomeMenu)getController();
+		menu.BindEventListener();
+		menu.curDeck = UserData.Instance.User.CurrentDeck;
+		menu.curMonsterIndex = 0;
+		menu.enableSwap = !UserData.Instance.IsTutorial;
+
+		HttpRequest.OnSuccess onReady = delegate(object response) {
+			menu.DisplayPlayerStatus();
+			if (menu.TutorialMode <= 0)
+			{
+				menu.StartPvPCountDown();
+			}
+			ViewsManager.Instance.HideLoadingSpiner();
+			onCompleted(true);
+		};
+		if (UserData.Instance.IsTutorial)
+		{
+			menu.CheckTutorial(onReady);
+		}
+		else
+		{
+			onReady(null);
+		}
+	}
+
+	public bool cleanup()
+	{
+		return true;
+	}
+
+	public object getData(IState nextStage)
+	{
+		return null;
+	}
+
+	public GUIController getController()
+	{
+		return ViewsManager.Instance.GetController<HomeMenu>();
+	}
+}

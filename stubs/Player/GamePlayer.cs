@@ -1,0 +1,221 @@
+// Stands in for the Unity player: loads the first scene with the game's boot behaviour, runs the frame loop and feeds it the user's input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// One running game. Boot starts it (with its own server stand-in unless a URL is given), Command
+/// runs one input line and returns what it prints, Dump lists the active UI.
+/// </summary>
+public class GamePlayer : IDisposable
+{
+	public const float BootSeconds = 3f, CommandSeconds = 1f;
+
+	/// <summary>The in-process server stand-in; null when the game talks to an outside one.</summary>
+	public GameServer.GameServer Server { get; private set; }
+	public string ServerUrl { get; private set; }
+	/// <summary>Receives the game's GELF log (API errors).</summary>
+	public GameServer.GelfReceiver LogReceiver { get; private set; }
+	public GameObject SceneRoot { get; private set; }
+
+	/// <summary>
+	/// Loads the first scene: a placeholder root carrying GameFlowBehaviour, or the component the
+	/// scene name names (a class of the game), then runs BootSeconds of frames.
+	/// </summary>
+	public static GamePlayer Boot(string serverUrl = null, string scene = null)
+	{
+		GamePlayer player = new GamePlayer();
+		if (string.IsNullOrEmpty(serverUrl))
+		{
+			player.Server = GameServer.GameServer.Start(0);
+			serverUrl = player.Server.Url;
+		}
+		player.ServerUrl = serverUrl.TrimEnd('/');
+		Engine.Reset();
+		ResetGameStatics();
+		DevelopmentSettings.rootUrl = player.ServerUrl;
+		player.LogReceiver = GameServer.GelfReceiver.Start(0);
+		DevelopmentSettings.logServerAddress = "127.0.0.1";
+		DevelopmentSettings.logServerPort = player.LogReceiver.Port;
+		Type boot = typeof(GameFlowBehaviour);
+		if (!string.IsNullOrEmpty(scene))
+		{
+			boot = boot.Assembly.GetType(scene);
+			if (boot == null || !typeof(Component).IsAssignableFrom(boot))
+			{
+				throw new ArgumentException("no scene component named " + scene);
+			}
+		}
+		// As a scene loads: everything is built first, then woken from the root down.
+		player.SceneRoot = Engine.NewPlaceholder(boot.Name);
+		player.SceneRoot.SetActive(false);
+		player.SceneRoot.AddComponent(boot);
+		player.SceneRoot.SetActive(true);
+		Engine.RunSeconds(BootSeconds);
+		return player;
+	}
+
+	/// <summary>
+	/// A fresh game as a new process would have it: the game's own statics (singletons, the current
+	/// state) go back to their first values. Types holding readonly statics (the states) keep theirs.
+	/// </summary>
+	static void ResetGameStatics()
+	{
+		const BindingFlags all = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		List<Type> reset = new List<Type>();
+		foreach (Type t in typeof(GameFlowBehaviour).Assembly.GetTypes())
+		{
+			if (t.ContainsGenericParameters) continue;
+			FieldInfo[] fields = t.GetFields(all);
+			if (Array.Exists(fields, f => f.IsInitOnly)) continue;
+			foreach (FieldInfo f in fields)
+			{
+				if (!f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			}
+			if (t.TypeInitializer != null) reset.Add(t);
+		}
+		// DevelopmentSettings sets up other singletons (the API cache rules), so it goes last.
+		reset.Sort((a, b) => (a == typeof(DevelopmentSettings) ? 1 : 0) - (b == typeof(DevelopmentSettings) ? 1 : 0));
+		foreach (Type t in reset) t.TypeInitializer.Invoke(null, null);
+	}
+
+	/// <summary>
+	/// Runs one command line and then a second of frames (wait: its own time). Returns what the
+	/// command prints: the dump, or a line saying what went wrong.
+	/// </summary>
+	public string Command(string line)
+	{
+		line = (line ?? string.Empty).Trim();
+		if (line.Length == 0) return string.Empty;
+		string[] parts = line.Split(new[] { ' ' }, 2);
+		string verb = parts[0], rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+		string output = string.Empty;
+		float seconds = CommandSeconds;
+		switch (verb)
+		{
+		case "dump":
+			return Dump();
+		case "quit":
+			return string.Empty;
+		case "wait":
+			seconds = float.Parse(rest, CultureInfo.InvariantCulture);
+			break;
+		case "click":
+			{
+				GameObject go = Find(rest);
+				if (go != null) UICamera.SimulateClick(go);
+				else Engine.ClickGUI(rest);
+			}
+			break;
+		case "type":
+		case "select":
+			{
+				int split = SplitPath(rest);
+				GameObject go = split < 0 ? null : Find(rest.Substring(0, split));
+				if (go == null) return "no object: " + rest + "\n";
+				string text = rest.Substring(split + 1);
+				if (verb == "type")
+				{
+					UIInput input = go.GetComponent<UIInput>();
+					input.text = text;
+					input.Submit();
+				}
+				else
+				{
+					go.GetComponent<UIPopupList>().selection = text;
+				}
+			}
+			break;
+		case "drag":
+			{
+				string[] a = rest.Split(' ');
+				GameObject go = a.Length < 3 ? null : Find(string.Join(" ", a, 0, a.Length - 2));
+				if (go == null) return "no object: " + rest + "\n";
+				UICamera.SimulateDrag(go, new Vector2(float.Parse(a[a.Length - 2], CultureInfo.InvariantCulture), float.Parse(a[a.Length - 1], CultureInfo.InvariantCulture)));
+			}
+			break;
+		default:
+			return "unknown command: " + line + "\n";
+		}
+		Engine.RunSeconds(seconds);
+		return output;
+	}
+
+	/// <summary>The end of the object path in "PATH ARG": the first space after which the path still names an object.</summary>
+	int SplitPath(string rest)
+	{
+		for (int i = rest.IndexOf(' '); i >= 0; i = rest.IndexOf(' ', i + 1))
+		{
+			if (Find(rest.Substring(0, i)) != null) return i;
+		}
+		return -1;
+	}
+
+	/// <summary>
+	/// The object a path names: a '/'-separated path from a root, or its end part (a unique name).
+	/// An active object wins over an inactive one.
+	/// </summary>
+	public GameObject Find(string path)
+	{
+		GameObject found = null;
+		foreach (KeyValuePair<string, GameObject> e in AllObjects())
+		{
+			if (e.Key == path || e.Key.EndsWith("/" + path, StringComparison.Ordinal))
+			{
+				if (e.Value.activeInHierarchy) return e.Value;
+				if (found == null) found = e.Value;
+			}
+		}
+		return found;
+	}
+
+	static IEnumerable<KeyValuePair<string, GameObject>> AllObjects()
+	{
+		foreach (GameObject root in new List<GameObject>(Engine.Roots))
+		{
+			foreach (KeyValuePair<string, GameObject> e in Walk(root.transform, root.name)) yield return e;
+		}
+	}
+
+	static IEnumerable<KeyValuePair<string, GameObject>> Walk(Transform t, string path)
+	{
+		yield return new KeyValuePair<string, GameObject>(path, t.gameObject);
+		for (int i = 0; i < t.childCount; i++)
+		{
+			Transform c = t.GetChild(i);
+			foreach (KeyValuePair<string, GameObject> e in Walk(c, path + "/" + c.name)) yield return e;
+		}
+	}
+
+	/// <summary>Each active object's path, with its label text, sprite name or texture name, one a line.</summary>
+	public string Dump()
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (KeyValuePair<string, GameObject> e in AllObjects())
+		{
+			GameObject go = e.Value;
+			if (!go.activeInHierarchy) continue;
+			sb.Append(e.Key);
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				if (c is UILabel) sb.Append(" label=\"").Append((((UILabel)c).text ?? string.Empty).Replace("\n", "\\n")).Append('"');
+				else if (c is UISprite) sb.Append(" sprite=").Append(((UISprite)c).spriteName);
+				else if (c is UITexture && ((UITexture)c).mainTexture != null) sb.Append(" texture=").Append(((UITexture)c).mainTexture.name);
+			}
+			sb.Append('\n');
+		}
+		return sb.ToString();
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		if (Server != null) Server.Dispose();
+		if (LogReceiver != null) LogReceiver.Dispose();
+		LogReceiver = null;
+		Server = null;
+	}
+}

@@ -1,0 +1,63 @@
+// Stand-in for Unity's Component and Behaviour: what is attached to a GameObject, with the GameObject shortcuts.
+using System;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject go;
+		public Component() { go = Engine.constructing; }
+		public GameObject gameObject { get { return go; } }
+		public Transform transform { get { return go == null ? null : go.transform; } }
+		public override string name { get { return go == null ? base.name : go.name; } set { if (go != null) go.name = value; else base.name = value; } }
+		public string tag { get { return go.tag; } set { go.tag = value; } }
+		public bool CompareTag(string t) { return go.tag == t; }
+
+		public Component GetComponent(Type type) { return go.GetComponent(type); }
+		public T GetComponent<T>() { return go.GetComponent<T>(); }
+		public Component GetComponent(string type) { return go.GetComponent(type); }
+		public Component[] GetComponents(Type type) { return go.GetComponents(type); }
+		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
+		public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
+		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
+		public Component[] GetComponentsInChildren(Type type) { return go.GetComponentsInChildren(type); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return go.GetComponentsInChildren(type, includeInactive); }
+		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
+		public Component GetComponentInParent(Type type) { return go.GetComponentInParent(type); }
+		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
+
+		public void SendMessage(string methodName) { go.SendMessage(methodName); }
+		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
+		public void SendMessageUpwards(string methodName) { go.SendMessageUpwards(methodName); }
+		public void SendMessageUpwards(string methodName, object value) { go.SendMessageUpwards(methodName, value); }
+		public void SendMessageUpwards(string methodName, SendMessageOptions options) { go.SendMessageUpwards(methodName, options); }
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { go.SendMessageUpwards(methodName, value, options); }
+		public void BroadcastMessage(string methodName) { go.BroadcastMessage(methodName); }
+		public void BroadcastMessage(string methodName, object parameter) { go.BroadcastMessage(methodName, parameter); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, options); }
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { go.BroadcastMessage(methodName, parameter, options); }
+
+		public Renderer renderer { get { return go.renderer; } }
+		public Collider collider { get { return go.collider; } }
+		public Camera camera { get { return go.camera; } }
+		public AudioSource audio { get { return go.audio; } }
+		public Rigidbody rigidbody { get { return go.rigidbody; } }
+		public Animation animation { get { return go.animation; } }
+		public ParticleSystem particleSystem { get { return go.particleSystem; } }
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool enabledFlag = true;
+		public bool enabled
+		{
+			get { return enabledFlag; }
+			set { if (enabledFlag == value) return; enabledFlag = value; if (go != null) Engine.Refresh(go); }
+		}
+		public bool isActiveAndEnabled { get { return enabledFlag && go != null && go.activeInHierarchy; } }
+	}
+}

@@ -1,0 +1,148 @@
+// Stand-in for Unity's GameObject: components, activation, messages, Find; placeholders stand for missing prefabs.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> components = new List<Component>();
+		internal bool selfActive = true;
+		internal bool placeholder;   // stands for a prefab: GetComponent adds what is missing, AddComponent fills null fields
+		internal bool asset;         // a loaded prefab, not in the scene: no lifecycle
+		Transform tr;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name, params Type[] components)
+		{
+			this.name = name;
+			asset = Engine.creatingAsset;
+			tr = (Transform)AddRaw(typeof(Transform));
+			Engine.Register(this);
+			foreach (var t in components) AddComponent(t);
+		}
+
+		public Transform transform { get { return tr; } }
+		public GameObject gameObject { get { return this; } }
+		public int layer { get; set; }
+		public string tag { get; set; } = "Untagged";
+		public bool isStatic { get; set; }
+		public bool CompareTag(string t) { return tag == t; }
+		public bool activeSelf { get { return selfActive; } }
+		public bool activeInHierarchy { get { return selfActive && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); } }
+		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+		internal bool IsPlaceholder { get { return placeholder || (tr.parent != null && tr.parent.gameObject.IsPlaceholder); } }
+		internal bool Live { get { return !destroyed && !asset && activeInHierarchy; } }
+
+		public void SetActive(bool value)
+		{
+			if (selfActive == value) return;
+			selfActive = value;
+			Engine.Refresh(this);
+		}
+		public void SetActiveRecursively(bool value) { foreach (var t in tr.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(value); }
+
+		internal Component AddRaw(Type t)
+		{
+			var prev = Engine.constructing;
+			Engine.constructing = this;
+			try { var c = (Component)Activator.CreateInstance(t, true); c.go = this; components.Add(c); return c; }
+			finally { Engine.constructing = prev; }
+		}
+		public Component AddComponent(Type componentType)
+		{
+			var c = AddRaw(componentType);
+			if (IsPlaceholder) Engine.Fill(c);
+			Engine.Refresh(this);
+			return c;
+		}
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(string className) { var t = Engine.FindType(className); return t == null ? null : AddComponent(t); }
+
+		public Component GetComponent(Type type)
+		{
+			foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+			if (IsPlaceholder && !destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour))
+				return AddComponent(type);
+			return null;
+		}
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public Component GetComponent(string type) { var t = Engine.FindType(type); return t == null ? null : GetComponent(t); }
+		public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
+		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
+		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+		public Component GetComponentInChildren(Type type, bool includeInactive)
+		{
+			var found = GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+			return found ?? (IsPlaceholder && (includeInactive || activeInHierarchy) ? GetComponent(type) : null);
+		}
+		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			var list = new List<Component>();
+			Collect(type, includeInactive, list);
+			return list.ToArray();
+		}
+		void Collect(Type type, bool includeInactive, List<Component> list)
+		{
+			if (destroyed || !includeInactive && !activeInHierarchy) return;
+			foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) list.Add(c);
+			foreach (var ch in tr.children.ToArray()) ch.gameObject.Collect(type, includeInactive, list);
+		}
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
+		public Component GetComponentInParent(Type type)
+		{
+			for (var t = tr; t != null; t = t.parent) { var c = t.gameObject.components.FirstOrDefault(x => !x.destroyed && type.IsInstanceOfType(x)); if (c != null) return c; }
+			return null;
+		}
+		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			if (!Engine.Send(this, methodName, value, value != null) && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+		{
+			bool any = false;
+			for (var t = tr; t != null; t = t.parent) any |= Engine.Send(t.gameObject, methodName, value, value != null);
+			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			bool any = false;
+			foreach (var t in tr.GetComponentsInChildren<Transform>(false)) any |= Engine.Send(t.gameObject, methodName, parameter, parameter != null);
+			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+		}
+
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+		public Animation animation { get { return GetComponent<Animation>(); } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+
+		public static GameObject Find(string name) { return Engine.Find(name); }
+		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
+		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
+		public static GameObject CreatePrimitive(PrimitiveType type) { var g = new GameObject(type.ToString()); g.AddComponent<MeshRenderer>(); g.AddComponent<BoxCollider>(); return g; }
+	}
+
+	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+}
