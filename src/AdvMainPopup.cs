@@ -680,7 +680,7 @@ public class AdvMainPopup : GUIController
     /// <summary>
     /// Sends the recover analytics event for the current map. The popup itself does not change.
     /// </summary>
-    public void LogRecover(bool isBeforeRecover, RecoverModel recoverModel)
+    public void LogRecover(bool isBeforeRecover = true, RecoverModel recoverModel = null)
     {
         Dictionary<string, object> properties = new Dictionary<string, object>();
         if (State.currentState == StageState.instance)

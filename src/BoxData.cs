@@ -5,6 +5,7 @@ internal enum BoxStatus
 {
   LOCKED  = 0x00,
   CLEARED = 0x01, // 00000001
+  MONSTER_DEAD = CLEARED,
 }
 
 /// <summary>
@@ -19,4 +20,5 @@ internal enum BoxType
   RarePumpkin       = 5,
   StrongerMonster   = 6,
   Exit              = 9,
+  monster = Monster, boss = Boss, evolve = StrongerMonster, pumpkin = Pumpkin, legendary_pumpkin = RarePumpkin, box_door = Entrance, win = Exit,
 }

@@ -675,7 +675,7 @@ public class DungeonController : GUIController
     public void MarkTutorial(int step, UserData.OnFinishFetch finishHandler)
     {
         ViewsManager.Instance.ShowLoadingSpiner(true, true);
-        UserData.Instance.MarkTutorialStep((int)TutorialPlace.ADVENTURE, step, delegate(bool success)
+        UserData.Instance.MarkTutorialStep((int)Place.ADVENTURE, step, delegate(bool success)
         {
             ViewsManager.Instance.HideLoadingSpiner();
             // A failed mark shows a network error whose retry calls this again with the same step.
@@ -766,7 +766,7 @@ public class DungeonController : GUIController
         // The recover step is set to 16 locally before the server replies, and the reply is
         // ignored. Setup then continues from step 16.
         UserData.Instance.User.tutorial_data.current_step_id = 16;
-        UserData.Instance.MarkTutorialStep((int)TutorialPlace.ADVENTURE, 16, delegate(bool success)
+        UserData.Instance.MarkTutorialStep((int)Place.ADVENTURE, 16, delegate(bool success)
         {
 
         });
@@ -938,7 +938,7 @@ public class DungeonController : GUIController
                     // tutorial.
                     if (result.boxType == (int)BoxType.pumpkin ||
                         result.boxType == (int)BoxType.legendary_pumpkin ||
-                        result.result == (int)DungeonResult.WIN)
+                        result.result == (int)BattleResult.WIN)
                     {
                         GlobalStory story = null;
                         if (!isTutorial)

@@ -373,7 +373,7 @@ public class FarmerMarketController : GUIController
         StoryDialogController storyController = ViewsManager.Instance
             .GetController<StoryDialogController>(GUIType.POPUP);
         storyController.delegateFinishStory = OnFinishStory;
-        storyController.ShowStory(globalStories, 0.5f, 0.5f, delayStartStory: true, touchBackgroundSkip: false);
+        storyController.ShowStory(globalStories, 0.5f, 0.5f, true, false);
     }
 
     #region Action/Callback

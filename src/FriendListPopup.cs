@@ -39,7 +39,7 @@ public class FriendListPopup : Popup
     /// <summary>
     /// The background tap is disabled, so the close button is the only way out.
     /// </summary>
-    public static void Show(Friend[] friends, System.Action onClose)
+    public static void Show(Friend[] friends, System.Action onClose = null)
     {
         FriendListPopup popup = FriendListPopup.Create();
         popup.gameObject.SetActive(true);

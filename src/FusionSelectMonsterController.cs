@@ -182,7 +182,7 @@ public class FusionSelectMonsterController : MonoBehaviour
 			// The hold-to-open-detail handler is attached only after the mix tutorial is done, so
 			// holding during the tutorial opens nothing. A reused cell keeps whatever handler it
 			// was given earlier.
-			if(UserData.Instance.IsCompleteTutorial((int)DialogTutorialEnum.mixTutorial))
+			if(UserData.Instance.IsCompleteTutorial((int)GUIController.Place.MIX))
 			{
 				monsterCell.holdCellAtIndex = HoldCellAtIndex;
 			}
@@ -565,14 +565,14 @@ public class FusionSelectMonsterController : MonoBehaviour
 			} else 
 			{
 				if (fusionController.gameObject.GetComponent<Fusion>().fusionType == FusionType.home &&
-				    UserData.Instance.IsCompleteTutorial((int)DialogTutorialEnum.mixTutorial)) 
+				    UserData.Instance.IsCompleteTutorial((int)GUIController.Place.MIX)) 
 				{
 					fusionController.GetComponent<Fusion>().scroller.EnableScroll = true;
 				}
 			}
 		} else {
 			if (fusionController.gameObject.GetComponent<Fusion>().fusionType == FusionType.home &&
-			    UserData.Instance.IsCompleteTutorial((int)DialogTutorialEnum.mixTutorial)) 
+			    UserData.Instance.IsCompleteTutorial((int)GUIController.Place.MIX)) 
 			{
 				fusionController.GetComponent<Fusion>().scroller.EnableScroll = true;
 			}
@@ -924,7 +924,7 @@ public class FusionSelectMonsterController : MonoBehaviour
 		currentSortValue	= SortValue.NEWEST;
 		nextSortValue       = SortValue.STRONGEST;
 		
-		if (!UserData.Instance.IsCompleteTutorial((int)DialogTutorialEnum.mixTutorial))
+		if (!UserData.Instance.IsCompleteTutorial((int)GUIController.Place.MIX))
 		{
 			// Before the mix tutorial is done, monsters are ordered by update time instead of add
 			// time.

@@ -65,7 +65,7 @@ public static class GUIHelper {
 	/// </summary>
 	public static void SetUITexture(GameObject go, string path, Vector3 scale, bool inChildren = false, bool greyScale = false) {
 		UITexture texture = inChildren ? go.GetComponentInChildren<UITexture>() : go.GetComponent<UITexture>();
-		texture.mainTexture = string.IsNullOrEmpty(path) ? null : Resources.Load(path) as Texture;
+		texture.mainTexture = string.IsNullOrEmpty(path) ? null : Resources.Load(path, typeof(Texture)) as Texture;
 		texture.shader = greyScale ? GetGreyScaleShader() : GetTransparentColorShader();
 		if (scale == Vector3.zero) {
 			texture.MakePixelPerfect();

@@ -63,8 +63,8 @@ public class MessageBox : Popup {
 	}
 	
 	// FACTORY METHOD	
-	public static MessageBox Show(string title, string message, string button1Text, string button2Text, 
-	                              bool showExitButton, OnButtonClick btn1Delegate, OnButtonClick btn2Delegate,
+	public static MessageBox Show(string title, string message, string button1Text = "OK", string button2Text = null, 
+	                              bool showExitButton = false, OnButtonClick btn1Delegate = null, OnButtonClick btn2Delegate = null,
 	                              OnButtonClick btnCloseDelegate = null, string spriteIconName = null, bool showOnTopMost = false) {
 		
 		MessageBox messageBox = Create();

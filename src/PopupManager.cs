@@ -48,12 +48,10 @@ public class PopupManager : MonoBehaviour {
 		_instance = this;
 		// The bottom container is made first, so what it holds stays under the popups.
 		if (bottomContainer == null) {
-			bottomContainer = NGUITools.AddChild(gameObject);
-			bottomContainer.name = "BottomContainer";
+			bottomContainer = AddChild(gameObject, "BottomContainer");
 		}
 		if (popupContainer == null) {
-			popupContainer = NGUITools.AddChild(gameObject);
-			popupContainer.name = "PopupContainer";
+			popupContainer = AddChild(gameObject, "PopupContainer");
 		}
 		messageBoxPrefab = LoadPrefab(messageBoxPrefab, "MessageBox");
 		candyRewardPrefab = LoadPrefab(candyRewardPrefab, "CandyRewardPopup");
@@ -62,6 +60,15 @@ public class PopupManager : MonoBehaviour {
 		fusionSkillPrefab = LoadPrefab(fusionSkillPrefab, "FusionSkillPopup");
 		awakenSkilPrefab = LoadPrefab(awakenSkilPrefab, "AwakenSkillPopup");
 		awakenSkillNoticePrefab = LoadPrefab(awakenSkillNoticePrefab, "AwakenSkillNoticePopup");
+	}
+
+	private static GameObject AddChild(GameObject parent, string name) {
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		go.transform.localScale = Vector3.one;
+		go.layer = parent.layer;
+		return go;
 	}
 
 	private T LoadPrefab<T>(T current, string name) where T : Popup {
@@ -123,8 +130,7 @@ public class PopupManager : MonoBehaviour {
 
 	private void AddBackground(Popup popup) {
 		Transform parent = popup.transform.parent != null ? popup.transform.parent : popupContainer.transform;
-		GameObject background = NGUITools.AddChild(parent.gameObject);
-		background.name = popup.name + "Background";
+		GameObject background = AddChild(parent.gameObject, popup.name + "Background");
 		background.transform.localPosition = new Vector3(0f, 0f, popup.transform.localPosition.z + kDepthStep / 2f);
 		BoxCollider collider = background.AddComponent<BoxCollider>();
 		collider.size = new Vector3(kBackgroundSize, kBackgroundSize, 1f);

@@ -134,7 +134,7 @@ public class PostController : GUIController, IListViewDataBinding {
 				profileModel.feeds.Insert(0, response as Feeds);
 				//OnDataSourceChanged listview
 				listPost.OnDataSourceChanged();
-				TrackEvent.Intance.LogEvent ("profile_chat_post", AnalyticPositionConstant.POST_COMMENT,
+				TrackEvent.Intance.LogEvent ("profile_chat_post", AnalyticPositionConstant.PROFILE_CHAT_POST,
 					new Dictionary<string, object> () {
 					{"target_uid", profileModel.uid}
 				}

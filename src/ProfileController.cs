@@ -95,7 +95,7 @@ public class ProfileController : GUIController
 		else {
 			GUIHelper.SetUserAvatar(textureUserAvatar, profileData.avatar_type, profileData.avatar);	
 		}
-		TrackEvent.Intance.LogEvent ("profile", AnalyticPositionConstant.PROFILE_MAIN, new Dictionary<string, object>() {{"target_uid", profileData.uid}});
+		TrackEvent.Intance.LogEvent ("profile", AnalyticPositionConstant.PROFILE, new Dictionary<string, object>() {{"target_uid", profileData.uid}});
 		ShowDeck ();
     }
     
@@ -119,7 +119,7 @@ public class ProfileController : GUIController
     {
     	ViewsManager.Instance.ShowLoadingSpiner(true, true);
 		// Back returns to whichever state opened this profile.
-		this.State.setState(ProfileState.Instance.lastState);
+		State.setState(ProfileState.Instance.lastState);
     }
 
 	private void OnButtonHelpClick(GameObject go)
@@ -141,7 +141,7 @@ public class ProfileController : GUIController
 		ViewsManager.Instance.ShowLoadingSpiner(true, true);
 		ViewsManager.Instance.ShowOverlayBackground(false, true);
 		//go postlist
-		this.State.setState(PostState.Instance);
+		State.setState(PostState.Instance);
 		//listpost
 		PostState.Instance.profileData = profileData;
 	}
@@ -280,7 +280,7 @@ public class ProfileController : GUIController
 
 	public void OnDidLoseFocusEllipseItem(UIEllipseScroll e, int index)
 	{
-		if ( _mSelectMonsterState != MyDeckController.SelectingMonsterState.NONE ) {
+		if ( _mSelectMonsterState != MyDeckController.SelectingMonsterState.SelectingNone ) {
 			scrollerMonsters.RemoveAccessoriesAtIndex(index);
 		}
 	}

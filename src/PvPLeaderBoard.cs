@@ -97,7 +97,7 @@ public class PvPLeaderBoard : GUIController {
 
 		Dictionary<string, object> parameters = new Dictionary<string, object>();
 		parameters.Add("arena_id", mArenaId);
-		TrackEvent.Intance.LogEvent("fright_club_leader_board", AnalyticPositionConstant.FrightClubLeaderBoard, parameters, null);
+		TrackEvent.Intance.LogEvent("fright_club_leader_board", AnalyticPositionConstant.FRIGHT_CLUB_LEADER_BOARD, parameters, null);
 	}
 	
 	/// <summary>

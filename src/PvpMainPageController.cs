@@ -51,7 +51,7 @@ public class PvpMainPageController : GUIController
 	void Start()
 	{
 		// Tutorial functionality
-		if (!UserData.Instance.IsCompleteTutorial(TutorialStepType.PVP_PAGE))
+		if (!UserData.Instance.IsCompleteTutorial((int)Place.PVP))
 		{
 			// The help button stays disabled until the PvP page tutorial is complete.
 			GUIHelper.EnableWidgetButton( buttonHelp, false );
@@ -148,7 +148,7 @@ public class PvpMainPageController : GUIController
 		CheckPlayPvPTutorial();
 
 		// case play already choose deck, play global story
-		if (UserData.Instance.IsCompleteTutorial(TutorialStepType.PVP_PAGE))
+		if (UserData.Instance.IsCompleteTutorial((int)Place.PVP))
 		{
 			// Buttons other than help are only wired after the tutorial; during it only the
 			// tutorial story flow is offered.
@@ -177,7 +177,7 @@ public class PvpMainPageController : GUIController
 	private void CheckPlayPvPTutorial()
 	{
 		// during tutorial, Player Only Interact with Locker room button
-		if (!UserData.Instance.IsCompleteTutorial(TutorialStepType.PVP_PAGE))
+		if (!UserData.Instance.IsCompleteTutorial((int)Place.PVP))
 		{
 			ViewsManager.Instance.ShowLoadingSpiner(true, true);
 			Dictionary<string,int> data = new Dictionary<string, int>();
@@ -432,7 +432,7 @@ public class PvpMainPageController : GUIController
 					mLeaderBoad.gameObject.SetActive(bShow);
 					if (bShow)
 					{
-						mLeaderBoad.LoadPage(PvPState.Instance.pvpData.arena.arena_id);
+						mLeaderBoad.LoadPage(PvPState.Instance.pvpData.arena.arena_id, 1);
 					}
 					else
 					{
@@ -527,7 +527,7 @@ public class PvpMainPageController : GUIController
 							{
 								// Production shows only the message; other modes also show the
 								// error code.
-								if(DevelopmentSettings.mode == mode.PRODUCTION)
+								if(DevelopmentSettings.mode == DevelopmentSettings.Mode.PRODUCTION)
 								{
 									MessageBox.Show("Oops!", error.message, "OK");
 								}
@@ -572,7 +572,7 @@ public class PvpMainPageController : GUIController
 		popup.hideOnTapBackground = false;
 		popup.Show();
 
-		TrackEvent.Intance.LogEvent("fright_club_reward",AnalyticPositionConstant.HOME_PAGE, new Dictionary<string, object>{
+		TrackEvent.Intance.LogEvent("fright_club_reward",AnalyticPositionConstant.FRIGHT_CLUB_REWARD, new Dictionary<string, object>{
 				{"arena_id", PvPState.Instance.arena_id}
 		});
 	}

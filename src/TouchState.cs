@@ -7,6 +7,7 @@ public enum TouchState
     /// nothing is 0, so a default TouchState holds no touch phase.
     /// </summary>
     nothing,
+    None = nothing,
     begin,      // 押し始めた瞬間
     move,       // 活動中
     stationary, // ただ押しているだけ(current.x/current.y は変化無し)

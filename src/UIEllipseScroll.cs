@@ -305,7 +305,7 @@ public class UIEllipseScroll : IgnoreTimeScale
 		}
 	}
 	
-	public void UpdateEllipseItem(int index,  bool bRefreshItem)
+	public void UpdateEllipseItem(int index,  bool bRefreshItem = true)
 	{
 		Transform itemBg = transform.GetChild(index);
 		// Degrees to radians. Sin drives both depth and height, so items higher on the ellipse sit

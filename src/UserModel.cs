@@ -177,7 +177,7 @@ public class UserModel : Model
     /// Assume that deck is valid in application layer
     /// </summary>
     /// <returns>Monsters of deck in correct order. Can be empty monster.</returns>
-    public MonsterStats[] GetDeckMonsters(Deck deck)
+    public MonsterStats[] GetDeckMonsters(Deck deck = null)
     {
         if (deck == null)
         {

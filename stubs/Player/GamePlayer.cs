@@ -23,9 +23,9 @@ public class GamePlayer : IDisposable
 
 	/// <summary>
 	/// Loads the first scene: a placeholder root carrying GameFlowBehaviour, or the component the
-	/// scene name names (a class of the game), then runs BootSeconds of frames.
+	/// scene name names (a class of the game), then runs bootSeconds of frames.
 	/// </summary>
-	public static GamePlayer Boot(string serverUrl = null, string scene = null)
+	public static GamePlayer Boot(string serverUrl = null, string scene = null, float bootSeconds = BootSeconds)
 	{
 		GamePlayer player = new GamePlayer();
 		if (string.IsNullOrEmpty(serverUrl))
@@ -54,32 +54,21 @@ public class GamePlayer : IDisposable
 		player.SceneRoot.SetActive(false);
 		player.SceneRoot.AddComponent(boot);
 		player.SceneRoot.SetActive(true);
-		Engine.RunSeconds(BootSeconds);
+		Engine.RunSeconds(bootSeconds);
 		return player;
 	}
 
 	/// <summary>
-	/// A fresh game as a new process would have it: the game's own statics (singletons, the current
-	/// state) go back to their first values. Types holding readonly statics (the states) keep theirs.
+	/// A fresh game as a new process would start it: the game's statics that outlive the scene
+	/// (the API client bound to the last server URL, the user, the current state, cached replies)
+	/// go back to their first values.
 	/// </summary>
 	static void ResetGameStatics()
 	{
-		const BindingFlags all = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-		List<Type> reset = new List<Type>();
-		foreach (Type t in typeof(GameFlowBehaviour).Assembly.GetTypes())
-		{
-			if (t.ContainsGenericParameters) continue;
-			FieldInfo[] fields = t.GetFields(all);
-			if (Array.Exists(fields, f => f.IsInitOnly)) continue;
-			foreach (FieldInfo f in fields)
-			{
-				if (!f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-			}
-			if (t.TypeInitializer != null) reset.Add(t);
-		}
-		// DevelopmentSettings sets up other singletons (the API cache rules), so it goes last.
-		reset.Sort((a, b) => (a == typeof(DevelopmentSettings) ? 1 : 0) - (b == typeof(DevelopmentSettings) ? 1 : 0));
-		foreach (Type t in reset) t.TypeInitializer.Invoke(null, null);
+		typeof(ServerApi).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		UserData.Instance.Cleanup();
+		State.currentState = State.lastState = NullState.instance;
+		SimpleApiCache.Instance.ClearMemCache();
 	}
 
 	/// <summary>
@@ -92,7 +81,6 @@ public class GamePlayer : IDisposable
 		if (line.Length == 0) return string.Empty;
 		string[] parts = line.Split(new[] { ' ' }, 2);
 		string verb = parts[0], rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
-		string output = string.Empty;
 		float seconds = CommandSeconds;
 		switch (verb)
 		{
@@ -107,7 +95,12 @@ public class GamePlayer : IDisposable
 			{
 				GameObject go = Find(rest);
 				if (go != null) UICamera.SimulateClick(go);
-				else Engine.ClickGUI(rest);
+				else
+				{
+					// No such object: an immediate-mode GUI button of that caption, next frame.
+					Debug.Log("click: no object " + rest + ", clicking the GUI button of that caption");
+					Engine.ClickGUI(rest);
+				}
 			}
 			break;
 		case "type":
@@ -141,7 +134,7 @@ public class GamePlayer : IDisposable
 			return "unknown command: " + line + "\n";
 		}
 		Engine.RunSeconds(seconds);
-		return output;
+		return string.Empty;
 	}
 
 	/// <summary>The end of the object path in "PATH ARG": the first space after which the path still names an object.</summary>

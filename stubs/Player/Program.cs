@@ -16,7 +16,14 @@ public static class Program
 			string line;
 			while ((line = Console.In.ReadLine()) != null && line.Trim() != "quit")
 			{
-				Console.Out.Write(player.Command(line));
+				try
+				{
+					Console.Out.Write(player.Command(line));
+				}
+				catch (Exception e)
+				{
+					Console.Error.WriteLine("command failed: " + line + ": " + e.Message);
+				}
 				Console.Out.Flush();
 			}
 		}

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Coroutine and the yield instructions (YieldInstruction, WaitForSeconds, WaitForEndOfFrame ...).
+// Stand-in for Unity's Coroutine and the yield instructions (YieldInstruction, WaitForSeconds, WaitForEndOfFrame).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -25,12 +25,4 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
-		public bool allowSceneActivation { get; set; } = true;
-	}
 }

@@ -21,13 +21,12 @@ namespace UnityEngine
 		static readonly List<Object> toDestroy = new List<Object>();
 		static readonly List<KeyValuePair<Object, double>> delayed = new List<KeyValuePair<Object, double>>();
 		internal static int frame;
-		internal static double time, unscaledTime;
+		internal static double time;
 		internal static string guiClickNext, guiClick;
 		internal static bool inGUI;
 
-		public const float FrameTime = 1f / 30f;
+		internal const float FrameTime = 1f / 30f;
 		public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
-		public static bool QuitRequested { get; internal set; }
 
 		/// The root GameObjects of the scene in creation order (active or not).
 		public static IList<GameObject> Roots { get { return all.Where(g => !g.destroyed && !g.asset && g.transform.parentT == null).ToList(); } }
@@ -50,10 +49,10 @@ namespace UnityEngine
 			all.Clear(); coroutines.Clear(); invokes.Clear(); toDestroy.Clear(); delayed.Clear();
 			WWW.pending.Clear();
 			Resources.cache.Clear();
-			frame = 0; time = unscaledTime = 0; Time.timeScale = 1f;
-			guiClick = guiClickNext = null; QuitRequested = false;
+			frame = 0; time = 0;
+			guiClick = guiClickNext = null;
 			Input.Set(Vector2.zero, false);
-			Random.seed = 0;
+			Random.Reset();
 			PlayerPrefs.Reload();
 		}
 
@@ -86,8 +85,7 @@ namespace UnityEngine
 				foreach (var o in list) DestroyNow(o);
 			}
 			frame++;
-			time += FrameTime * Time.timeScale;
-			unscaledTime += FrameTime;
+			time += FrameTime;
 		}
 
 		static List<MonoBehaviour> Behaviours()
@@ -432,15 +430,9 @@ namespace UnityEngine
 			return map[original];
 		}
 
-		internal static void ParentCopy(Object o, Transform parent)
-		{
-			var g = o as GameObject ?? (o as Component)?.go;
-			if (g != null && parent != null) g.transform.SetParent(parent, false);
-		}
-
 		static GameObject CopyTree(GameObject src, GameObject parent, Dictionary<Object, Object> map)
 		{
-			var g = new GameObject(src.name) { layer = src.layer, tag = src.tag, isStatic = src.isStatic };
+			var g = new GameObject(src.name) { layer = src.layer, tag = src.tag };
 			g.selfActive = src.selfActive; g.placeholder = src.placeholder;
 			map[src] = g; map[src.transform] = g.transform;
 			var t = g.transform;

@@ -27,11 +27,8 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
-		public bool isStatic { get; set; }
-		public bool CompareTag(string t) { return tag == t; }
 		public bool activeSelf { get { return selfActive; } }
 		public bool activeInHierarchy { get { return selfActive && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); } }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		internal bool IsPlaceholder { get { return placeholder || (tr.parent != null && tr.parent.gameObject.IsPlaceholder); } }
 		internal bool Live { get { return !destroyed && !asset && activeInHierarchy; } }
 
@@ -41,14 +38,13 @@ namespace UnityEngine
 			selfActive = value;
 			Engine.Refresh(this);
 		}
-		public void SetActiveRecursively(bool value) { foreach (var t in tr.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(value); }
 
 		internal Component AddRaw(Type t)
 		{
-			var prev = Engine.constructing;
-			Engine.constructing = this;
+			var prev = Engine.constructing; var prevAsset = Engine.creatingAsset;
+			Engine.constructing = this; Engine.creatingAsset = false;
 			try { var c = (Component)Activator.CreateInstance(t, true); c.go = this; components.Add(c); return c; }
-			finally { Engine.constructing = prev; }
+			finally { Engine.constructing = prev; Engine.creatingAsset = prevAsset; }
 		}
 		public Component AddComponent(Type componentType)
 		{
@@ -94,12 +90,6 @@ namespace UnityEngine
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-		public Component GetComponentInParent(Type type)
-		{
-			for (var t = tr; t != null; t = t.parent) { var c = t.gameObject.components.FirstOrDefault(x => !x.destroyed && type.IsInstanceOfType(x)); if (c != null) return c; }
-			return null;
-		}
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -130,19 +120,10 @@ namespace UnityEngine
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		public static GameObject Find(string name) { return Engine.Find(name); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
-		public static GameObject CreatePrimitive(PrimitiveType type) { var g = new GameObject(type.ToString()); g.AddComponent<MeshRenderer>(); g.AddComponent<BoxCollider>(); return g; }
 	}
 
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+	public enum HideFlags { None = 0, HideInHierarchy = 1 }
 
 	public class Object
 	{
@@ -16,7 +16,6 @@ namespace UnityEngine
 		public virtual string name { get { return objName; } set { objName = value ?? ""; } }
 		public HideFlags hideFlags { get; set; }
 		internal virtual Object Clone() { var o = (Object)MemberwiseClone(); o.id = ++nextId; o.destroyed = false; return o; }
-		public int GetInstanceID() { return id; }
 		public override int GetHashCode() { return id; }
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
 		public override string ToString() { return destroyed ? "null" : name + " (" + GetType().FullName + ")"; }
@@ -33,10 +32,8 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) { return Engine.Instantiate(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Instantiate(original, position, rotation); }
-		public static Object Instantiate(Object original, Transform parent) { var o = Engine.Instantiate(original, null, null); Engine.ParentCopy(o, parent); return o; }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original, null, null); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Instantiate(original, position, rotation); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Engine.Destroy(obj, t); }

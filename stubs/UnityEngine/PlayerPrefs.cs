@@ -38,14 +38,10 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { prefs[key] = new[] { "int", value.ToString(CultureInfo.InvariantCulture) }; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { var s = Get(key, "int"); return s == null ? defaultValue : int.Parse(s, CultureInfo.InvariantCulture); }
-		public static void SetFloat(string key, float value) { prefs[key] = new[] { "float", value.ToString("R", CultureInfo.InvariantCulture) }; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { var s = Get(key, "float"); return s == null ? defaultValue : float.Parse(s, CultureInfo.InvariantCulture); }
 		public static void SetString(string key, string value) { prefs[key] = new[] { "string", value ?? "" }; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, "string") ?? defaultValue; }
 		public static bool HasKey(string key) { return prefs.ContainsKey(key); }
 		public static void DeleteKey(string key) { prefs.Remove(key); }
-		public static void DeleteAll() { prefs.Clear(); }
 	}
 }
