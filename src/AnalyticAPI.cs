@@ -76,13 +76,14 @@ public class AnalyticAPI
         }
 
         HttpRequest http = new HttpRequest();
-        // On success this calls itself again with the same arguments, and onSuccess is never
-        // invoked, so each successful response starts another request.
         http.AsyncRequest(url, ((success, jsonResponse) =>
         {
             if (success)
             {
-                ReadObject<T, V>(api, onFailure, onSuccess, paramters, requestType);
+                if (onSuccess != null)
+                {
+                    onSuccess.Invoke(jsonResponse);
+                }
             }
             else
             {

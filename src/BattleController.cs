@@ -1,18 +1,263 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Empty placeholder; the battle screen adds no behaviour of its own.
+/// The battle screen's turn keeper. Monsters and enemies fill their gauges on their own (Monster,
+/// Enemy) and queue here when full. One monster at a time is the active one, waiting for the
+/// player's command; one enemy at a time attacks, and while it does (lockedMonsterAttackTurn) no
+/// queued monster is made active and no other enemy starts. The battle is won when every enemy is
+/// dead and lost when every monster is; battleResult then holds the outcome and the loops stop.
 /// </summary>
 public class BattleController : GUIController
 {
+	/// <summary>
+	/// Seconds the active monster waits for the player's command before its turn is suspended.
+	/// </summary>
+	private const float k_SuspendTime = 10f;
 
-	// Use this for initialization
-	void Start ()
+	public Monster[] monsterComponents;
+	public Enemy[] enemyComponents;
+	public Battle.Modes battleMode;
+	public Battle.BattleTrigger battleTrigger;
+	public GameObject EffectsHolder;
+	public UILabel globalMessage;
+	public UILabel cutInLabel;
+	public GestureRecognitonClass gestureAlias = new GestureRecognitonClass();
+
+	/// <summary>
+	/// True from the moment the active monster leaves Active until its attack is over: no gesture
+	/// is recognized meanwhile.
+	/// </summary>
+	public bool deactiveRecognizeSkill;
+	/// <summary>
+	/// True while an enemy attacks.
+	/// </summary>
+	public bool lockedMonsterAttackTurn;
+	/// <summary>
+	/// 0 while the battle runs, then WIN or LOSE.
+	/// </summary>
+	public BattleResult battleResult;
+
+	private Queue<Monster> monsterQueue = new Queue<Monster>();
+	private Queue<Enemy> enemyQueue = new Queue<Enemy>();
+	private Skill currentActiveSkill;
+	private int comboCounter;
+	private int correctGestures;
+
+	/// <summary>
+	/// The active monster's object; null while no monster is active.
+	/// </summary>
+	public GameObject currentActiveMonster { get; private set; }
+
+	public int MonstersNumber { get { return monsterComponents.Count (m => m != null); } }
+	public int EnemiesNumber { get { return enemyComponents.Count (e => e != null); } }
+
+	/// <summary>
+	/// Monsters still standing (MonstersNumber when none is dead); CurrentEnemyNumber alike.
+	/// </summary>
+	public int CurrentMonsterNumber ()
 	{
+		return monsterComponents.Count (m => m != null && !m.monsterComponent.IsDead);
 	}
-	
-	// Update is called once per frame
-	void Update ()
+
+	public int CurrentEnemyNumber ()
 	{
+		return enemyComponents.Count (e => e != null && !e.enemyComponent.IsDead);
 	}
+
+	public void waitSomeTimeThenCallback (Action callback, float seconds)
+	{
+		SimpleWaitAFrameThenCallback.instance.waitSomeTimeThenCallback (callback, seconds);
+	}
+
+	/// <summary>
+	/// A monster whose gauge is full waits here for its turn.
+	/// </summary>
+	public void EnqueueMonster (Monster monster)
+	{
+		monsterQueue.Enqueue (monster);
+		ActivateNextMonster ();
+	}
+
+	/// <summary>
+	/// Ends the active monster's turn: it goes back to waiting (a dead one stays dead) and the next
+	/// queued monster becomes active.
+	/// </summary>
+	public void SetDeactiveMonster ()
+	{
+		if (currentActiveMonster == null)
+			return;
+		Monster monster = currentActiveMonster.GetComponent<Monster> ();
+		currentActiveMonster = null;
+		if (!monster.monsterComponent.IsDead)
+			monster.ChangeState (Monster.States.Wait);
+		ActivateNextMonster ();
+	}
+
+	/// <summary>
+	/// The skill the player chose for the active monster (the battle screen's command sets it);
+	/// null for a physical attack.
+	/// </summary>
+	public Skill GetCurrentActiveSkill ()
+	{
+		return currentActiveSkill;
+	}
+
+	public void DeactiveSuspendedCountDown ()
+	{
+		CancelInvoke ("SetDeactiveMonster");
+	}
+
+	private void ActivateNextMonster ()
+	{
+		while (battleResult == 0 && currentActiveMonster == null && !lockedMonsterAttackTurn && monsterQueue.Count > 0) {
+			Monster monster = monsterQueue.Dequeue ();
+			if (monster.monsterComponent.IsDead)
+				continue;
+			currentActiveMonster = monster.gameObject;
+			currentActiveSkill = null;
+			if (battleMode == Battle.Modes.Tutorial && battleTrigger == Battle.BattleTrigger.ThreeTimesCorrectGesture)
+				SetGlobalMessage (true, LocalizationText.GetText ("BATTLE_TUTORIAL_INPUT_GESTURE"));
+			Invoke ("SetDeactiveMonster", k_SuspendTime);
+			monster.ChangeState (Monster.States.Active);
+		}
+	}
+
+	/// <summary>
+	/// An enemy whose gauge is full attacks as soon as no other enemy is attacking.
+	/// </summary>
+	public void EnqueueEnemy (Enemy enemy)
+	{
+		enemyQueue.Enqueue (enemy);
+		StartNextEnemyAttack ();
+	}
+
+	/// <summary>
+	/// The attacking enemy is done: the next queued enemy attacks, or a queued monster becomes
+	/// active.
+	/// </summary>
+	public void CurrentEnemyAttackFinished ()
+	{
+		lockedMonsterAttackTurn = false;
+		StartNextEnemyAttack ();
+		ActivateNextMonster ();
+	}
+
+	private void StartNextEnemyAttack ()
+	{
+		while (battleResult == 0 && !lockedMonsterAttackTurn && enemyQueue.Count > 0) {
+			Enemy enemy = enemyQueue.Dequeue ();
+			if (enemy.enemyComponent.IsDead)
+				continue;
+			lockedMonsterAttackTurn = true;
+			enemy.ChangeState (Enemy.States.Attack);
+		}
+	}
+
+	/// <summary>
+	/// Counts an attack into the combo and returns the hits before it, so a first attack has no
+	/// combo bonus.
+	/// </summary>
+	public int SetComboCounter ()
+	{
+		return comboCounter++;
+	}
+
+	public void ResetComboCounter ()
+	{
+		comboCounter = 0;
+	}
+
+	/// <summary>
+	/// skillId is the skill used, 0 for a physical attack, -1 for an attack the player did not
+	/// choose. In the tutorial's gesture step, three skill attacks move the tutorial on.
+	/// </summary>
+	public void MonsterDidAttack (int skillId)
+	{
+		if (battleMode == Battle.Modes.Tutorial && battleTrigger == Battle.BattleTrigger.ThreeTimesCorrectGesture
+			&& skillId > 0 && ++correctGestures == 3)
+			EnterNextTutorialStep ();
+	}
+
+	/// <summary>
+	/// The tutorial's steps come in the order of Battle.BattleTrigger; after the last one the battle
+	/// plays on freely.
+	/// </summary>
+	public void EnterNextTutorialStep ()
+	{
+		battleTrigger = battleTrigger == Battle.BattleTrigger.EnemyAttack ? Battle.BattleTrigger.None : battleTrigger + 1;
+	}
+
+	public void SetGlobalMessage (bool show, string message)
+	{
+		globalMessage.text = message;
+		NGUITools.SetActive (globalMessage.gameObject, show);
+	}
+
+	/// <summary>
+	/// The active monster's cut-in: the chosen skill's name, or the monster's, for a second.
+	/// </summary>
+	public void DisplayCutInAnimation ()
+	{
+		ShowCutIn (currentActiveMonster.GetComponent<Monster> ().monsterComponent, currentActiveSkill);
+	}
+
+	public void DisplayCutInAnimationEnemy (Enemy enemy, Skill skill)
+	{
+		ShowCutIn (enemy.enemyComponent, skill);
+	}
+
+	private void ShowCutIn (MonsterStats actor, Skill skill)
+	{
+		cutInLabel.text = skill != null ? skill.name : actor.name;
+		NGUITools.SetActive (cutInLabel.gameObject, true);
+		CancelInvoke ("HideCutIn");
+		Invoke ("HideCutIn", 1f);
+	}
+
+	void HideCutIn ()
+	{
+		NGUITools.SetActive (cutInLabel.gameObject, false);
+	}
+
+	/// <summary>
+	/// With no monster left standing the battle is lost; with no enemy (EnemyDie) it is won.
+	/// </summary>
+	public void MonsterDie ()
+	{
+		if (CurrentMonsterNumber () == 0)
+			FinishBattle (BattleResult.LOSE);
+	}
+
+	public void EnemyDie ()
+	{
+		if (CurrentEnemyNumber () == 0)
+			FinishBattle (BattleResult.WIN);
+	}
+
+	/// <summary>
+	/// Sets the result and stops every character's loop; no turn starts after this.
+	/// </summary>
+	private void FinishBattle (BattleResult result)
+	{
+		battleResult = result;
+		DeactiveSuspendedCountDown ();
+		foreach (Monster monster in monsterComponents.Where (m => m != null))
+			monster.stopGameLoop = true;
+		foreach (Enemy enemy in enemyComponents.Where (e => e != null))
+			enemy.ChangeState (Enemy.States.Idle);
+	}
+
+	/// <summary>
+	/// Battle sounds: the named clips under Sounds/SE/, or SoundManager's own where it has one.
+	/// </summary>
+	public void PlaySkillSound (int attribute) { SoundManager.Instance.Play ("skill" + attribute); }
+	public void PlayStatusUp () { SoundManager.Instance.Play ("statusup"); }
+	public void PlayReviveSound () { SoundManager.Instance.Play (SoundManager.Instance.Revive); }
+	public void PlayRecoverSound () { SoundManager.Instance.Play (SoundManager.Instance.Recover); }
+	public void PlayDeadSound () { SoundManager.Instance.Play ("dead"); }
+	public void PlayReceiveDamageSound () { SoundManager.Instance.Play ("damage"); }
+	public void PlayGaugeFullSound () { SoundManager.Instance.Play ("gaugefull"); }
 }

@@ -308,7 +308,7 @@ public class CharacterAttack
         return false;
     }
 
-    public static Enemy MonsterSelectEnemyToAttack(MonsterStats monster, Enemy[] _AvailableTargetObject, Skill skillComponent, int combo)
+    public static Enemy MonsterSelectEnemyToAttack(MonsterStats monster, Enemy[] _AvailableTargetObject, Skill skillComponent, int combo = 0)
     {       
         int enemyNumber = _AvailableTargetObject.Length;
         if (enemyNumber == 0)
@@ -588,7 +588,7 @@ public class CharacterAttack
         return false;
     }
 
-    public static int Cure(MonsterStats actor, MonsterStats receiver, Skill skill, int combo)
+    public static int Cure(MonsterStats actor, MonsterStats receiver, Skill skill, int combo = 0)
     {
         int tolerance = GetTolerance(receiver, skill.attribute);
         // Heal scales like skill damage but is multiplied by tolerance percent, so resistance to
@@ -606,7 +606,7 @@ public class CharacterAttack
         return (int)cureValue;
     }
 
-    public static bool SetStatusEffect(MonsterStats receiver, Skill skill, Common tools, bool isAvatar, bool isDisplayAnimation = true)
+    public static bool SetStatusEffect(MonsterStats receiver, Skill skill, Common tools, bool isAvatar = false, bool isDisplayAnimation = true)
     {
         bool mod = false;
         // Reapplying an active effect first clears the old one, so duration and animation restart.

@@ -196,4 +196,11 @@ public static class GUIHelper {
 		int cut = text.LastIndexOf(' ', maxLength);
 		return text.Substring(0, cut > 0 ? cut : maxLength) + "...";
 	}
+
+	/// <summary>
+	/// Opens the help screen at the category the code names; the callback runs when it is closed.
+	/// </summary>
+	public static void ShowHelp(string categoryCode, System.Action callback = null) {
+		ViewsManager.Instance.GetController<HelpController>().ShowHelp(categoryCode, true, callback);
+	}
 }

@@ -17,8 +17,6 @@ public class GameFlowBehaviour : MonoBehaviour
 		if (viewsManager.prefabs == null) {
 			viewsManager.prefabs = new List<GameObject>();
 		}
-		// The popup camera sits under the popup UI root, which ViewsManager looks up as it wakes.
-		viewsManager.popupCamera.transform.parent.gameObject.AddComponent<UIRoot>();
 	}
 
 	void Start()

@@ -4,4 +4,10 @@
 /// </summary>
 public class GestureRecognitonClass
 {
+	/// <summary>
+	/// Drops a stroke in progress; a reference gesture holds none, so there is nothing to drop.
+	/// </summary>
+	public void ResetGesture()
+	{
+	}
 }

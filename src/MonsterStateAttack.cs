@@ -157,7 +157,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 								// replaces it instead of stacking.
 								if((entity.monsterComponent.StatusEffectFlag & 134217728) != 0) {
 									Common.DestroyStatusEffect(entity.monsterComponent, 27);
-									if(entity.monsterComponent.status_effect.Contains(27)) {
+									if(entity.monsterComponent.status_effect.ContainsKey(27)) {
 										entity.monsterComponent.status_effect.Remove(27);
 									}
 
@@ -460,7 +460,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 		if(!isChargeEffectAdded && (entity.monsterComponent.StatusEffectFlag & 134217728) != 0) {
 			Common.DestroyStatusEffect(entity.monsterComponent, 27);
 
-			if(entity.monsterComponent.status_effect.Contains(27)) {
+			if(entity.monsterComponent.status_effect.ContainsKey(27)) {
 				entity.monsterComponent.status_effect.Remove(27);
 			}
 			

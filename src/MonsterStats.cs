@@ -209,7 +209,7 @@ public class MonsterStats : MonsterBase
 
             eft.timerCounter += deltaTime;
             // Berserk, Charge and Reflect still accumulate time but never expire here.
-            if (eft.skill.status_effect.status_effect_id == (int)CharacterState.StatusEffectID.Berserk || eft.skill.status_effect.status_effect_id == (int)CharacterState.StatusEffectID.Charge || eft.skill.status_effect.status_effect_id == (int)CharacterState.StatusEffectID.Reflect)
+            if (eft.skill.status_effect.status_effect_id == CharacterAttack.STATUS_EFFECT_BERSERK || eft.skill.status_effect.status_effect_id == CharacterAttack.STATUS_EFFECT_CHARGE || eft.skill.status_effect.status_effect_id == CharacterAttack.STATUS_EFFECT_REVERSE)
                 continue;
 
             // se_duration is in milliseconds and divided as an int, so 2500 gives 2 seconds and
@@ -220,7 +220,7 @@ public class MonsterStats : MonsterBase
                 status_effect.Remove(eft.statusID);
                 status_effect_timer.Remove(eft.status_id);
                 RemoveStatusEffect(eft.skill.status_effect, eft.skill.attribute);
-                if (eft.skill.status_effect.status_effect_id == (int)CharacterState.StatusEffectID.Poison)
+                if (eft.skill.status_effect.status_effect_id == CharacterAttack.STATUS_EFFECT_POISION)
                 {
                     CharacterAttack.RemovePoisonRate(this);
                 }

@@ -4,15 +4,14 @@ using System.Linq;
 
 using UnityEngine;
 
-using Monster = MonsterStats;
 
 /// <summary>
 /// Lists a player's monsters in a table view, filtered by skill element and sorted by strength or
 /// add time; a tap selects, a hold opens a detail popup.
 /// </summary>
 public class SelectMonsterController : MonoBehaviour {
-	public delegate void DidSelectMonster(Monster monster, GameObject sender);
-	public delegate bool MonsterCanShow(Monster monster);
+	public delegate void DidSelectMonster(MonsterStats monster, GameObject sender);
+	public delegate bool MonsterCanShow(MonsterStats monster);
 
 	public DidSelectMonster didSelectMonster;
 	public MonsterCanShow monsterCanShow;
@@ -69,8 +68,8 @@ public class SelectMonsterController : MonoBehaviour {
     const int CELL_HEIGHT_NORMAL = 185;
     
     // Monster
-	private List<Monster> mMonsters;
-	private List<Monster> mFilteredMonsters = new List<Monster>();
+	private List<MonsterStats> mMonsters;
+	private List<MonsterStats> mFilteredMonsters = new List<MonsterStats>();
 	private string mCurrentFilter = string.Empty;
 	
     private bool inScroll = false;
@@ -105,7 +104,7 @@ public class SelectMonsterController : MonoBehaviour {
 		UIEventListener.Get(buttonSort).onClick = _Sort;
     }
     
-    public void ShowMonsters(List<Monster> _monsters)
+    public void ShowMonsters(List<MonsterStats> _monsters)
 	{
 		// Work is deferred one frame; mMonsters stays null until then, and OnSelectFilter returns
 		// early meanwhile.
@@ -188,7 +187,7 @@ public class SelectMonsterController : MonoBehaviour {
             return reusableCell;
         }
         
-        Monster monsterModel = mFilteredMonsters[index];
+        MonsterStats monsterModel = mFilteredMonsters[index];
         
         SelectMonsterCell monsterCell = reusableCell.GetComponent<SelectMonsterCell>();
         monsterCell.ShowMonsterDetail(monsterModel, texSkillDefault);
@@ -240,7 +239,7 @@ public class SelectMonsterController : MonoBehaviour {
 		
 		int flag = mDictFilterFlags[filter];
 		
-		foreach (Monster monster in mMonsters)
+		foreach (MonsterStats monster in mMonsters)
 		{
 			// A monster is added at most once, on its first skill matching the filter, which the
 			// break enforces.
@@ -271,7 +270,7 @@ public class SelectMonsterController : MonoBehaviour {
 	
 	private void DisplayDetailPopup(int index)
 	{	
-		Monster monsterData = mFilteredMonsters[index];
+		MonsterStats monsterData = mFilteredMonsters[index];
 		SkillPopup popupManager = ViewsManager.Instance.GetController<SkillPopup>(GUIController.GUIType.NONE);
 		
 		if (monsterData != null)

@@ -7,7 +7,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 public class StageMapController : GUIController {
 	public float dotAppearDelay = 0.05f;

@@ -29,9 +29,9 @@ public class StartPageController : GUIController {
 			// Refreshes event status each time the screen reappears.
 			EventManager.Instance.UpdateEventStatus(UserData.Instance.User.event_data);
 		}
-		startGameButton.gameObject.SetActive(show);
+		startGameButton.gameObject.transform.parent.gameObject.SetActive(show);
 		// Settings is reachable only for users who have logged in before.
-		settingButton.gameObject.SetActive(show && SessionManager.Instance.HasLoggedInBefore);
+		settingButton.gameObject.transform.parent.gameObject.SetActive(show && SessionManager.Instance.HasLoggedInBefore);
 	}
 
 	// Event Handler

@@ -36,6 +36,8 @@ namespace GameServer
 		public int Port { get; private set; }
 		/// <summary>Every request handled: "path status", newest last.</summary>
 		public List<string> Log = new List<string>();
+		/// <summary>Paths a test's own call makes fail, with the HTTP status to answer.</summary>
+		public readonly Dictionary<string, int> Failing = new Dictionary<string, int>();
 
 		HttpListener listener;
 		readonly Dictionary<string, Func<Request, JToken>> routes = new Dictionary<string, Func<Request, JToken>>();
@@ -135,6 +137,8 @@ namespace GameServer
 			Func<Request, JToken> handler;
 			if (!routes.TryGetValue(path, out handler))
 				throw new ApiException(404, "Not found: " + path);
+			int failing;
+			lock (Failing) if (Failing.TryGetValue(path, out failing)) throw new ApiException(failing, "Refused: " + path);
 			lock (State)
 			{
 				int appStatus = State.AppStatus(r.Header("ZERO-APP-VERSION"));

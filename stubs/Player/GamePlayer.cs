@@ -37,6 +37,7 @@ public class GamePlayer : IDisposable
 		Engine.Reset();
 		ResetGameStatics();
 		DevelopmentSettings.rootUrl = player.ServerUrl;
+		DevelopmentSettings.analyticRootUrl = player.ServerUrl;
 		player.LogReceiver = GameServer.GelfReceiver.Start(0);
 		DevelopmentSettings.logServerAddress = "127.0.0.1";
 		DevelopmentSettings.logServerPort = player.LogReceiver.Port;

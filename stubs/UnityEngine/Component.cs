@@ -40,6 +40,7 @@ namespace UnityEngine
 
 		public Renderer renderer { get { return go.renderer; } }
 		public Collider collider { get { return go.collider; } }
+		public Camera camera { get { return go.GetComponent<Camera>(); } }
 	}
 
 	public class Behaviour : Component

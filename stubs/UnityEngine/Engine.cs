@@ -153,22 +153,25 @@ namespace UnityEngine
 		{
 			if (g.destroyed) return;
 			foreach (var o in Subtree(g))
-				foreach (var c in o.components.ToArray())
-				{
-					if (!(c is MonoBehaviour mb) || mb.destroyed) continue;
-					if (o.Live)
-					{
-						if (!mb.awoken) { mb.awoken = true; Message(mb, "Awake"); }
-						if (mb.destroyed || !o.Live) continue;
-						if (mb.enabledFlag && !mb.onEnabled) { mb.onEnabled = true; Message(mb, "OnEnable"); }
-						else if (!mb.enabledFlag && mb.onEnabled) { mb.onEnabled = false; Message(mb, "OnDisable"); }
-					}
-					else if (mb.onEnabled)
-					{
-						mb.onEnabled = false; Message(mb, "OnDisable");
-						StopCoroutines(x => x.owner == mb);
-					}
-				}
+				foreach (var c in o.components.ToArray()) Refresh(o, c);
+		}
+
+		/// The lifecycle of one component: what AddComponent runs for the added component alone.
+		internal static void Refresh(GameObject o, Component c)
+		{
+			if (!(c is MonoBehaviour mb) || mb.destroyed) return;
+			if (o.Live)
+			{
+				if (!mb.awoken) { mb.awoken = true; Message(mb, "Awake"); }
+				if (mb.destroyed || !o.Live) return;
+				if (mb.enabledFlag && !mb.onEnabled) { mb.onEnabled = true; Message(mb, "OnEnable"); }
+				else if (!mb.enabledFlag && mb.onEnabled) { mb.onEnabled = false; Message(mb, "OnDisable"); }
+			}
+			else if (mb.onEnabled)
+			{
+				mb.onEnabled = false; Message(mb, "OnDisable");
+				StopCoroutines(x => x.owner == mb);
+			}
 		}
 
 		// ---- coroutines ----
@@ -318,7 +321,7 @@ namespace UnityEngine
 				foreach (var g in starts)
 				{
 					if (g.name != parts[0] || !g.activeInHierarchy) continue;
-					var t = parts.Length > 1 ? g.transform.Find(parts[1]) : g.transform;
+					var t = parts.Length > 1 ? g.transform.Find(parts[1], false) : g.transform;
 					if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 				}
 				return null;
@@ -369,11 +372,13 @@ namespace UnityEngine
 		static readonly List<Type> fillChain = new List<Type>();
 		static readonly List<GameObject> filled = new List<GameObject>();
 		/// Fills the null GameObject/Transform/Component fields of a component on a placeholder with new placeholder children.
+		/// Each sits in a holder of its own, as a prefab's parts sit in their containers, and the holders are returned.
 		/// As with a prefab, every field is set before any of the new objects wakes (the caller's Refresh does that).
-		internal static void Fill(Component c)
+		internal static List<GameObject> Fill(Component c)
 		{
+			var holders = new List<GameObject>();
 			var t = c.GetType();
-			if (t.Assembly == typeof(Engine).Assembly) return;
+			if (t.Assembly == typeof(Engine).Assembly) return holders;
 			fillChain.Add(t);
 			var prevAsset = creatingAsset;
 			creatingAsset = true;
@@ -385,9 +390,11 @@ namespace UnityEngine
 					if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
 					if (ft.IsAbstract || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour) || fillChain.Contains(ft)) continue;
 					if (f.GetValue(c) is Object cur && !cur.destroyed) continue;
-					var child = new GameObject(f.Name); child.placeholder = true;
-					filled.Add(child);
-					child.transform.SetParentRaw(c.transform);
+					var holder = new GameObject(f.Name + "Holder"); holder.placeholder = true;
+					var child = new GameObject(f.Name);
+					filled.Add(holder); filled.Add(child); holders.Add(holder);
+					holder.transform.SetParentRaw(c.transform);
+					child.transform.SetParentRaw(holder.transform);
 					f.SetValue(c, ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft));
 				}
 			}
@@ -397,6 +404,7 @@ namespace UnityEngine
 				fillChain.RemoveAt(fillChain.Count - 1);
 				if (fillChain.Count == 0) { foreach (var g in filled) g.asset = c.go.asset; filled.Clear(); }
 			}
+			return holders;
 		}
 
 		internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)

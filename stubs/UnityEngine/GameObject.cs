@@ -49,8 +49,9 @@ namespace UnityEngine
 		public Component AddComponent(Type componentType)
 		{
 			var c = AddRaw(componentType);
-			if (IsPlaceholder) Engine.Fill(c);
-			Engine.Refresh(this);
+			var holders = IsPlaceholder ? Engine.Fill(c) : null;
+			Engine.Refresh(this, c);
+			if (holders != null) foreach (var h in holders) Engine.Refresh(h);
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }

@@ -63,9 +63,16 @@ namespace UnityEngine
 			if (p != null) p.children.Add(this);
 		}
 		public int GetChildCount() { return children.Count; }
-		public Transform GetChild(int index) { return children[index]; }
+		/// On a placeholder a child past the last one is a part of the prefab that the caller counts on: it is made.
+		public Transform GetChild(int index)
+		{
+			while (index >= children.Count && go.IsPlaceholder) Find("Child" + children.Count);
+			return children[index];
+		}
 		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
-		public Transform Find(string name)
+		/// On a placeholder a missing child is the prefab's part that the caller names: it is made.
+		public Transform Find(string name) { return Find(name, true); }
+		internal Transform Find(string name, bool makeOnPlaceholder)
 		{
 			var t = this;
 			foreach (var part in name.Split('/'))
@@ -73,6 +80,13 @@ namespace UnityEngine
 				if (part.Length == 0) continue;
 				Transform next = null;
 				foreach (var c in t.children) if (!c.destroyed && c.name == part) { next = c; break; }
+				if (next == null && makeOnPlaceholder && t.gameObject.IsPlaceholder)
+				{
+					var g = new GameObject(part) { asset = t.gameObject.asset };
+					g.transform.SetParentRaw(t);
+					Engine.Refresh(g);
+					next = g.transform;
+				}
 				if (next == null) return null;
 				t = next;
 			}
