@@ -138,10 +138,13 @@ namespace GameServer
 			if (!routes.TryGetValue(path, out handler))
 				throw new ApiException(404, "Not found: " + path);
 			int failing;
-			lock (Failing) if (Failing.TryGetValue(path, out failing)) throw new ApiException(failing, "Refused: " + path);
+			lock (Failing) if (Failing.TryGetValue(path, out failing)) throw new ApiException(failing, failing + " Refused: " + path);
 			lock (State)
 			{
 				int appStatus = State.AppStatus(r.Header("ZERO-APP-VERSION"));
+				// A bearer token this server never gave is an invalid access token.
+				string auth = r.Header("AUTHORIZATION");
+				if (appStatus == 1 && !string.IsNullOrEmpty(auth) && !State.AccessTokens.ContainsKey(auth.Replace("Bearer ", "").Trim())) appStatus = 490;
 				JToken data = appStatus == 1 ? handler(r) : JValue.CreateNull();
 				return new JObject
 				{

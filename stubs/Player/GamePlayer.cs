@@ -61,7 +61,8 @@ public class GamePlayer : IDisposable
 
 	/// <summary>
 	/// A fresh game as a new process would start it: the game's statics that outlive the scene
-	/// (the API client bound to the last server URL, the user, the current state, cached replies)
+	/// (the API client bound to the last server URL, the user, the current state, cached replies,
+	/// the request headers)
 	/// go back to their first values.
 	/// </summary>
 	static void ResetGameStatics()
@@ -70,6 +71,7 @@ public class GamePlayer : IDisposable
 		UserData.Instance.Cleanup();
 		State.currentState = State.lastState = NullState.instance;
 		SimpleApiCache.Instance.ClearMemCache();
+		HttpRequest.SetHeader(new Dictionary<string, string>());
 	}
 
 	/// <summary>

@@ -22,7 +22,7 @@ namespace UnityEngine
 		public static string temporaryCachePath { get { return Dir("cache"); } }
 		public static string dataPath { get { return Dir("data"); } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		public static NetworkReachability internetReachability { get { return Engine.InternetReachability; } }
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 		public static void Quit() { Debug.Log("Application.Quit"); }
 	}

@@ -39,6 +39,9 @@ namespace UnityEngine
 		/// The next frame's GUI.Button/GUI.Toolbar whose caption matches answers true.
 		public static void ClickGUI(string caption) { guiClickNext = caption; }
 
+		/// The device's network as Application.internetReachability reports it (a test may take it offline).
+		public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
 		/// Sets the mouse as Input reports it from the next frame on.
 		public static void SetMouse(Vector2 position, bool down) { Input.Set(position, down); }
 
@@ -52,6 +55,7 @@ namespace UnityEngine
 			frame = 0; time = 0;
 			guiClick = guiClickNext = null;
 			Input.Set(Vector2.zero, false);
+			InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Random.Reset();
 			PlayerPrefs.Reload();
 		}

@@ -11,9 +11,6 @@ namespace UnityEngine
 		public virtual int height { get { return 0; } }
 	}
 
-	/// A sprite asset (declared by the game, never drawn here).
-	public class Sprite : Object { }
-
 	public class Texture2D : Texture
 	{
 		int w, h;
