@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// The adventure: the area map, entered from the home menu. Its screen is wired by the screen's own work; until then it shows none.
 /// </summary>
-public class AdventureState : IState
+public class AdventureState : BaseState
 {
 	private static AdventureState _instance;
 	public static AdventureState instance {
@@ -15,36 +15,14 @@ public class AdventureState : IState
 		}
 	}
 
-	private StateNode parentNode = new StateNode(NullState.instance);
-
-	public StateNode getStateParentNode()
-	{
-		return parentNode;
-	}
-
-	public bool canEnter()
-	{
-		return true;
-	}
-
-	public void setup(Action<bool> onCompleted, object data = null)
+	public override void setup(Action<bool> onCompleted, object data = null)
 	{
 		ViewsManager.Instance.ChangeView(this);
 		ViewsManager.Instance.HideLoadingSpiner();
 		onCompleted(true);
 	}
 
-	public bool cleanup()
-	{
-		return true;
-	}
-
-	public object getData(IState nextStage)
-	{
-		return null;
-	}
-
-	public GUIController getController()
+	public override GUIController getController()
 	{
 		return null;
 	}

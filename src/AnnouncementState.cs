@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// The announcement list, entered from the home menu with the announcements to show. Its screen is wired by the screen's own work; until then it shows none.
 /// </summary>
-public class AnnouncementState : IState
+public class AnnouncementState : BaseState
 {
 	private static AnnouncementState _instance;
 	public static AnnouncementState Instance {
@@ -15,8 +15,6 @@ public class AnnouncementState : IState
 		}
 	}
 
-	private StateNode parentNode = new StateNode(NullState.instance);
-
 	public Announcement announcement;
 
 	public void SetData(Announcement data)
@@ -24,34 +22,14 @@ public class AnnouncementState : IState
 		announcement = data;
 	}
 
-	public StateNode getStateParentNode()
-	{
-		return parentNode;
-	}
-
-	public bool canEnter()
-	{
-		return true;
-	}
-
-	public void setup(Action<bool> onCompleted, object data = null)
+	public override void setup(Action<bool> onCompleted, object data = null)
 	{
 		ViewsManager.Instance.ChangeView(this);
 		ViewsManager.Instance.HideLoadingSpiner();
 		onCompleted(true);
 	}
 
-	public bool cleanup()
-	{
-		return true;
-	}
-
-	public object getData(IState nextStage)
-	{
-		return null;
-	}
-
-	public GUIController getController()
+	public override GUIController getController()
 	{
 		return null;
 	}

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// A battle. Keeps the monsters' status as a revive left it. Its screen is wired by the screen's own work; until then it shows none.
 /// </summary>
-public class BattleState : IState
+public class BattleState : BaseState
 {
 	private static BattleState _instance;
 	public static BattleState instance {
@@ -15,8 +15,6 @@ public class BattleState : IState
 		}
 	}
 
-	private StateNode parentNode = new StateNode(NullState.instance);
-
 	public MonsterStats[] monsterStatus;
 
 	public void StoreMonsterStatus(MonsterStats[] monsters)
@@ -24,34 +22,14 @@ public class BattleState : IState
 		monsterStatus = monsters;
 	}
 
-	public StateNode getStateParentNode()
-	{
-		return parentNode;
-	}
-
-	public bool canEnter()
-	{
-		return true;
-	}
-
-	public void setup(Action<bool> onCompleted, object data = null)
+	public override void setup(Action<bool> onCompleted, object data = null)
 	{
 		ViewsManager.Instance.ChangeView(this);
 		ViewsManager.Instance.HideLoadingSpiner();
 		onCompleted(true);
 	}
 
-	public bool cleanup()
-	{
-		return true;
-	}
-
-	public object getData(IState nextStage)
-	{
-		return null;
-	}
-
-	public GUIController getController()
+	public override GUIController getController()
 	{
 		return null;
 	}

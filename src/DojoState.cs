@@ -1,9 +1,10 @@
 using System;
 
 /// <summary>
-/// The dojo: practice battles. Its screen is wired by the screen's own work; until then it shows none.
+/// The dojo: practice battles. Shows the dojo screen, which reads the player's monsters itself, and
+/// starts the practice battle it asks for.
 /// </summary>
-public class DojoState : IState
+public class DojoState : BaseState
 {
 	private static DojoState _instance;
 	public static DojoState Instance {
@@ -15,37 +16,34 @@ public class DojoState : IState
 		}
 	}
 
-	private StateNode parentNode = new StateNode(NullState.instance);
+	/// <summary>
+	/// The practice battle being started, handed to the battle on the switch.
+	/// </summary>
+	private BattleData battleData;
 
-	public StateNode getStateParentNode()
+	/// <summary>
+	/// Starts a practice battle with the chosen monsters against the dojo's enemies.
+	/// </summary>
+	public void GotoBattle(BattleData data)
 	{
-		return parentNode;
+		battleData = data;
+		State.setState(BattleState.instance);
 	}
 
-	public bool canEnter()
-	{
-		return true;
-	}
-
-	public void setup(Action<bool> onCompleted, object data = null)
+	public override void setup(Action<bool> onCompleted, object data = null)
 	{
 		ViewsManager.Instance.ChangeView(this);
 		ViewsManager.Instance.HideLoadingSpiner();
 		onCompleted(true);
 	}
 
-	public bool cleanup()
+	public override object getData(IState nextStage)
 	{
-		return true;
+		return nextStage == BattleState.instance ? battleData : null;
 	}
 
-	public object getData(IState nextStage)
+	public override GUIController getController()
 	{
-		return null;
-	}
-
-	public GUIController getController()
-	{
-		return null;
+		return ViewsManager.Instance.GetController<DojoController>();
 	}
 }

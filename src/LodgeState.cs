@@ -1,9 +1,10 @@
 using System;
 
 /// <summary>
-/// The lodge: team, news, gifts, mixing, profile and collection. Its screen is wired by the screen's own work; until then it shows none.
+/// The lodge: team, news, gifts, mixing, profile and collection. Its screen wires its own buttons,
+/// badges and tutorial when it starts.
 /// </summary>
-public class LodgeState : IState
+public class LodgeState : BaseState
 {
 	private static LodgeState _instance;
 	public static LodgeState Instance {
@@ -15,37 +16,15 @@ public class LodgeState : IState
 		}
 	}
 
-	private StateNode parentNode = new StateNode(NullState.instance);
-
-	public StateNode getStateParentNode()
-	{
-		return parentNode;
-	}
-
-	public bool canEnter()
-	{
-		return true;
-	}
-
-	public void setup(Action<bool> onCompleted, object data = null)
+	public override void setup(Action<bool> onCompleted, object data = null)
 	{
 		ViewsManager.Instance.ChangeView(this);
 		ViewsManager.Instance.HideLoadingSpiner();
 		onCompleted(true);
 	}
 
-	public bool cleanup()
+	public override GUIController getController()
 	{
-		return true;
-	}
-
-	public object getData(IState nextStage)
-	{
-		return null;
-	}
-
-	public GUIController getController()
-	{
-		return null;
+		return ViewsManager.Instance.GetController<LodgeController>();
 	}
 }

@@ -4,7 +4,7 @@ using System;
 /// The home village. Binds the menu's buttons, runs the menu tutorial when the user is in it,
 /// then shows the player's status and the PvP countdown.
 /// </summary>
-public class MainMenuState : IState
+public class MainMenuState : BaseState
 {
 	private static MainMenuState _instance;
 	public static MainMenuState Instance {
@@ -16,19 +16,7 @@ public class MainMenuState : IState
 		}
 	}
 
-	private StateNode parentNode = new StateNode(NullState.instance);
-
-	public StateNode getStateParentNode()
-	{
-		return parentNode;
-	}
-
-	public bool canEnter()
-	{
-		return true;
-	}
-
-	public void setup(Action<bool> onCompleted, object data = null)
+	public override void setup(Action<bool> onCompleted, object data = null)
 	{
 		ViewsManager.Instance.ChangeView(this);
 		HomeMenu menu = (HomeMenu)getController();
@@ -56,17 +44,7 @@ public class MainMenuState : IState
 		}
 	}
 
-	public bool cleanup()
-	{
-		return true;
-	}
-
-	public object getData(IState nextStage)
-	{
-		return null;
-	}
-
-	public GUIController getController()
+	public override GUIController getController()
 	{
 		return ViewsManager.Instance.GetController<HomeMenu>();
 	}

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// The pumpkin patch. Its screen is wired by the screen's own work; until then it shows none.
 /// </summary>
-public class PumpkinState : IState
+public class PumpkinState : BaseState
 {
 	private static PumpkinState _instance;
 	public static PumpkinState Instance {
@@ -15,36 +15,14 @@ public class PumpkinState : IState
 		}
 	}
 
-	private StateNode parentNode = new StateNode(NullState.instance);
-
-	public StateNode getStateParentNode()
-	{
-		return parentNode;
-	}
-
-	public bool canEnter()
-	{
-		return true;
-	}
-
-	public void setup(Action<bool> onCompleted, object data = null)
+	public override void setup(Action<bool> onCompleted, object data = null)
 	{
 		ViewsManager.Instance.ChangeView(this);
 		ViewsManager.Instance.HideLoadingSpiner();
 		onCompleted(true);
 	}
 
-	public bool cleanup()
-	{
-		return true;
-	}
-
-	public object getData(IState nextStage)
-	{
-		return null;
-	}
-
-	public GUIController getController()
+	public override GUIController getController()
 	{
 		return null;
 	}

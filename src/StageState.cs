@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// The stage map of an area. Its screen is wired by the screen's own work; until then it shows none.
 /// </summary>
-public class StageState : IState
+public class StageState : BaseState
 {
 	private static StageState _instance;
 	public static StageState instance {
@@ -15,36 +15,20 @@ public class StageState : IState
 		}
 	}
 
-	private StateNode parentNode = new StateNode(NullState.instance);
+	/// <summary>
+	/// The level (difficulty) chosen on the stage map for the dungeon about to be entered, as
+	/// DungeonStatus numbers it: 1 easy, 2 normal, 3 difficult.
+	/// </summary>
+	public int dungeonLevel;
 
-	public StateNode getStateParentNode()
-	{
-		return parentNode;
-	}
-
-	public bool canEnter()
-	{
-		return true;
-	}
-
-	public void setup(Action<bool> onCompleted, object data = null)
+	public override void setup(Action<bool> onCompleted, object data = null)
 	{
 		ViewsManager.Instance.ChangeView(this);
 		ViewsManager.Instance.HideLoadingSpiner();
 		onCompleted(true);
 	}
 
-	public bool cleanup()
-	{
-		return true;
-	}
-
-	public object getData(IState nextStage)
-	{
-		return null;
-	}
-
-	public GUIController getController()
+	public override GUIController getController()
 	{
 		return null;
 	}

@@ -4,7 +4,7 @@ using System;
 /// The start page, entered once the user is logged in and fetched: Start, and Settings for users
 /// who logged in before.
 /// </summary>
-public class StartState : IState
+public class StartState : BaseState
 {
 	private static StartState _instance;
 	public static StartState instance {
@@ -16,19 +16,7 @@ public class StartState : IState
 		}
 	}
 
-	private StateNode parentNode = new StateNode(NullState.instance);
-
-	public StateNode getStateParentNode()
-	{
-		return parentNode;
-	}
-
-	public bool canEnter()
-	{
-		return true;
-	}
-
-	public void setup(Action<bool> onCompleted, object data = null)
+	public override void setup(Action<bool> onCompleted, object data = null)
 	{
 		ViewsManager.Instance.ChangeView(this);
 		ViewsManager.Instance.HideLoadingSpiner();
@@ -36,17 +24,7 @@ public class StartState : IState
 		onCompleted(true);
 	}
 
-	public bool cleanup()
-	{
-		return true;
-	}
-
-	public object getData(IState nextStage)
-	{
-		return null;
-	}
-
-	public GUIController getController()
+	public override GUIController getController()
 	{
 		return ViewsManager.Instance.GetController<StartPageController>();
 	}

@@ -35,7 +35,7 @@ namespace Mobage
 		}
 	}
 
-	public static class SocialService
+	public static partial class SocialService
 	{
 		public delegate void executeLogin_onCompleteCallback(CancelableAPIStatus status, Error error);
 		public delegate void executeLogout_onCompleteCallback(SimpleAPIStatus status, Error error);

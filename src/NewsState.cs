@@ -1,0 +1,29 @@
+using System;
+
+/// <summary>
+/// The lodge's news pages. The screen loads its pages and read flags itself when it starts.
+/// </summary>
+public class NewsState : BaseState
+{
+	private static NewsState _instance;
+	public static NewsState Instance {
+		get {
+			if (_instance == null) {
+				_instance = new NewsState();
+			}
+			return _instance;
+		}
+	}
+
+	public override void setup(Action<bool> onCompleted, object data = null)
+	{
+		ViewsManager.Instance.ChangeView(this);
+		ViewsManager.Instance.HideLoadingSpiner();
+		onCompleted(true);
+	}
+
+	public override GUIController getController()
+	{
+		return ViewsManager.Instance.GetController<NewsController>();
+	}
+}
