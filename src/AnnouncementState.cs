@@ -1,7 +1,8 @@
 using System;
 
 /// <summary>
-/// The announcement list, entered from the home menu with the announcements to show. Its screen is wired by the screen's own work; until then it shows none.
+/// The announcement list, entered from the home menu with the announcements to show; its Back posts the
+/// read ones and returns to the home menu.
 /// </summary>
 public class AnnouncementState : BaseState
 {
@@ -25,12 +26,15 @@ public class AnnouncementState : BaseState
 	public override void setup(Action<bool> onCompleted, object data = null)
 	{
 		ViewsManager.Instance.ChangeView(this);
+		AnnouncementController controller = (AnnouncementController)getController();
+		controller.anouncementModel = announcement ?? UserData.Instance.announcement;
+		controller.Init();
 		ViewsManager.Instance.HideLoadingSpiner();
 		onCompleted(true);
 	}
 
 	public override GUIController getController()
 	{
-		return null;
+		return ViewsManager.Instance.GetController<AnnouncementController>();
 	}
 }

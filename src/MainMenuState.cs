@@ -1,8 +1,8 @@
 using System;
 
 /// <summary>
-/// The home village. Binds the menu's buttons, runs the menu tutorial when the user is in it,
-/// then shows the player's status and the PvP countdown.
+/// The home village. Binds the menu's buttons, fetches the notices, runs the menu tutorial when the user
+/// is in it, then shows the player's status (badges, notice popups, login bonus) and the PvP countdown.
 /// </summary>
 public class MainMenuState : BaseState
 {
@@ -34,14 +34,18 @@ public class MainMenuState : BaseState
 			ViewsManager.Instance.HideLoadingSpiner();
 			onCompleted(true);
 		};
-		if (UserData.Instance.IsTutorial)
-		{
-			menu.CheckTutorial(onReady);
-		}
-		else
-		{
-			onReady(null);
-		}
+		// The notices are fetched again (served from the cache unless a popup or a read list made it
+		// stale) so the badge and the popups show what the server holds.
+		UserData.Instance.FetchAnnouncement(delegate(bool success) {
+			if (UserData.Instance.IsTutorial)
+			{
+				menu.CheckTutorial(onReady);
+			}
+			else
+			{
+				onReady(null);
+			}
+		});
 	}
 
 	public override GUIController getController()

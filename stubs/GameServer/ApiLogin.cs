@@ -70,6 +70,7 @@ namespace GameServer
 		[Api("/user")]
 		JToken User(Request r)
 		{
+			GrantLoginBonus(r.Player);
 			return r.Player.ToUserModel();
 		}
 	}
