@@ -1,7 +1,8 @@
 using System;
 
 /// <summary>
-/// The bank, where crystals are bought. Its screen is wired by the screen's own work; until then it shows none.
+/// The bank, where crystals are bought, from the home screen and the market's "Get more". The
+/// screen's purchase panel loads the packages itself when it starts.
 /// </summary>
 public class BankState : BaseState
 {
@@ -18,12 +19,11 @@ public class BankState : BaseState
 	public override void setup(Action<bool> onCompleted, object data = null)
 	{
 		ViewsManager.Instance.ChangeView(this);
-		ViewsManager.Instance.HideLoadingSpiner();
 		onCompleted(true);
 	}
 
 	public override GUIController getController()
 	{
-		return null;
+		return ViewsManager.Instance.GetController<BankController>();
 	}
 }

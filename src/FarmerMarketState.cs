@@ -1,7 +1,8 @@
 using System;
 
 /// <summary>
-/// The farmer's market. Its screen is wired by the screen's own work; until then it shows none.
+/// The farmer's market, from the home screen's market button. The screen loads its offers itself
+/// when it starts.
 /// </summary>
 public class FarmerMarketState : BaseState
 {
@@ -18,12 +19,11 @@ public class FarmerMarketState : BaseState
 	public override void setup(Action<bool> onCompleted, object data = null)
 	{
 		ViewsManager.Instance.ChangeView(this);
-		ViewsManager.Instance.HideLoadingSpiner();
 		onCompleted(true);
 	}
 
 	public override GUIController getController()
 	{
-		return null;
+		return ViewsManager.Instance.GetController<FarmerMarketController>();
 	}
 }

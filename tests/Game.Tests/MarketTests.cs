@@ -1,0 +1,35 @@
+using System.Linq;
+using Xunit;
+
+/// <summary>The farmer's market: its offers, and a draw paid in crystals.</summary>
+public class MarketTests
+{
+	[Fact]
+	public void BuyingAnEggSpendsCrystalsAndAddsTheDrawnMonster()
+	{
+		using (GamePlayer player = GamePlayer.Boot())
+		{
+			player.Command("click startGameButton");
+			player.Command("wait 2");
+			GameServer.PlayerState me = player.Server.State.PlayerByUid(UserData.Instance.User.uid);
+			int monsters = me.Monsters.Count;
+
+			player.Command("click wgtFarmerMarket");
+			player.Command("wait 2");
+			Assert.Same(FarmerMarketState.Instance, State.currentState);
+			Assert.Contains("txtUserCrystal label=\"10\"", player.Dump());
+			Assert.Contains("description label=\"Hatches one monster, rare ones included.\"", player.Dump());
+
+			player.Command("click Farmer(Clone)/swipePageHolder/swipePage/marketPage(Clone)/marketItem(Clone)/imageHolder/image");
+			Assert.Contains("txtCost label=", player.Dump());
+			player.Command("click popupConfirm(Clone)/btnGachaHolder/btnGacha");
+			player.Command("wait 10");
+
+			// The egg costs 5 crystals and hatches one monster drawn from its gacha.
+			Assert.Equal(5, me.Crystal);
+			Assert.Equal(monsters + 1, me.Monsters.Count);
+			Assert.Contains(player.Server.Log, l => l == "/v1/market/gacha 200");
+			Assert.Contains((int)me.Monsters.Last()["monster_id"], new[] { 5, 6, 7, 8, 9 });
+		}
+	}
+}
