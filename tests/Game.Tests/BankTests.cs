@@ -14,7 +14,7 @@ public class BankTests
 			player.Command("wait 2");
 
 			Assert.Same(BankState.Instance, State.currentState);
-			Assert.Contains("purchaseComponent/crystalLabelHolder/crystalLabel label=\"10\"", player.Dump());
+			Assert.Contains("purchaseComponent/crystalLabelHolder/crystalLabel label=\"" + player.Server.State.PlayerByUid(1000001).Crystal + "\"", player.Dump());
 			Assert.Contains(player.Server.Log, l => l == "/v1/payment/crystals 200");
 		}
 	}
@@ -31,6 +31,7 @@ public class BankTests
 			player.Command("click startGameButton");
 			player.Command("wait 2");
 			GameServer.PlayerState me = player.Server.State.PlayerByUid(UserData.Instance.User.uid);
+			int crystals = me.Crystal;
 			IAPurchase.IAPStatus? result = null;
 			object failure = null;
 
@@ -38,7 +39,7 @@ public class BankTests
 			player.Command("wait 1");
 			Assert.Equal(IAPurchase.IAPStatus.Error, result);
 			Assert.Equal((int)IAPurchase.IAPErrors.UNSUFFICIENT_FUNDS, ((ApiError)failure).code);
-			Assert.Equal(10, me.Crystal);
+			Assert.Equal(crystals, me.Crystal);
 			Assert.DoesNotContain(player.Server.Log, l => l.StartsWith("/v1/payment/purchase_item"));
 
 			try
@@ -52,7 +53,7 @@ public class BankTests
 				Mobage.BankDebit.approvePurchases = false;
 			}
 			Assert.Equal(IAPurchase.IAPStatus.Success, result);
-			Assert.Equal(20, me.Crystal);
+			Assert.Equal(crystals + 10, me.Crystal);
 		}
 	}
 }

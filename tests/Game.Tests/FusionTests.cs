@@ -21,7 +21,7 @@ public class FusionTests
 			player.Command("wait 2");
 
 			string screen = player.Dump();
-			Assert.Contains("FusionNew(Clone)/numberOfSeedsHolder/numberOfSeeds label=\"1000\"", screen);
+			Assert.Contains("FusionNew(Clone)/numberOfSeedsHolder/numberOfSeeds label=\"" + player.Server.State.PlayerByUid(1000001).Seed + "\"", screen);
 			Assert.Contains(player.Server.Log, l => l == "/v1/mix 200");
 		}
 	}

@@ -12,12 +12,12 @@ public class MarketTests
 			player.Command("click startGameButton");
 			player.Command("wait 2");
 			GameServer.PlayerState me = player.Server.State.PlayerByUid(UserData.Instance.User.uid);
-			int monsters = me.Monsters.Count;
+			int monsters = me.Monsters.Count, crystals = me.Crystal;
 
 			player.Command("click wgtFarmerMarket");
 			player.Command("wait 2");
 			Assert.Same(FarmerMarketState.Instance, State.currentState);
-			Assert.Contains("txtUserCrystal label=\"10\"", player.Dump());
+			Assert.Contains("txtUserCrystal label=\"" + crystals + "\"", player.Dump());
 			Assert.Contains("description label=\"Hatches one monster, rare ones included.\"", player.Dump());
 
 			player.Command("click Farmer(Clone)/swipePageHolder/swipePage/marketPage(Clone)/marketItem(Clone)/imageHolder/image");
@@ -26,7 +26,7 @@ public class MarketTests
 			player.Command("wait 10");
 
 			// The egg costs 5 crystals and hatches one monster drawn from its gacha.
-			Assert.Equal(5, me.Crystal);
+			Assert.Equal(crystals - 5, me.Crystal);
 			Assert.Equal(monsters + 1, me.Monsters.Count);
 			Assert.Contains(player.Server.Log, l => l == "/v1/market/gacha 200");
 			Assert.Contains((int)me.Monsters.Last()["monster_id"], new[] { 5, 6, 7, 8, 9 });
