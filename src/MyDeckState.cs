@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// The team editor. Its screen is wired by the screen's own work; until then it shows none.
+/// The team editor. Its screen reads the user's decks as it starts.
 /// </summary>
 public class MyDeckState : BaseState
 {
@@ -22,8 +22,14 @@ public class MyDeckState : BaseState
 		onCompleted(true);
 	}
 
+	public override bool cleanup()
+	{
+		((MyDeckController)getController()).CleanUp();
+		return true;
+	}
+
 	public override GUIController getController()
 	{
-		return null;
+		return ViewsManager.Instance.GetController<MyDeckController>();
 	}
 }

@@ -43,6 +43,7 @@ namespace GameServer
 			Data["tutorial"] = np["tutorial"].DeepClone();
 			Data["notices"] = new JObject();
 			Data["missions_seen"] = new JArray();
+			Data["gifts"] = state.Data["gifts"].DeepClone();
 		}
 
 		public JArray Monsters { get { return (JArray)User["monsters"]; } }

@@ -1,0 +1,167 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+/// <summary>The lodge and its screens: team, gift box, news, profile and wall, collection book and settings.</summary>
+public class LodgeTests
+{
+	/// <summary>Boots, starts the game and walks from the home screen into the lodge.</summary>
+	static GamePlayer BootIntoLodge(System.Action<GameServer.PlayerState> seed = null)
+	{
+		GamePlayer player = GamePlayer.Boot();
+		if (seed != null) seed(Held(player));
+		player.Command("click startGameButton");
+		player.Command("wait 2");
+		player.Command("click wgtLodge");
+		player.Command("wait 2");
+		Assert.Same(LodgeState.Instance, State.currentState);
+		return player;
+	}
+
+	static GameServer.PlayerState Held(GamePlayer player)
+	{
+		return player.Server.State.PlayerByUid(UserData.Instance.User.uid);
+	}
+
+	[Fact]
+	public void TheLodgeButtonsReachTheirScreensAndComeBack()
+	{
+		using (GamePlayer player = BootIntoLodge())
+		{
+			player.Command("click wgtNews");
+			Assert.Same(NewsState.Instance, State.currentState);
+			Assert.Contains("/News(Clone)/", player.Dump());
+			player.Command("click News(Clone)/backToHomeHolder/backToHome");
+			Assert.Same(LodgeState.Instance, State.currentState);
+
+			player.Command("click wgtCollection");
+			Assert.Same(CollectionState.Instance, State.currentState);
+			player.Command("click Collection(Clone)/buttonBackHolder/buttonBack");
+			Assert.Same(LodgeState.Instance, State.currentState);
+
+			player.Command("click wgtProfile");
+			Assert.Same(ProfileState.Instance, State.currentState);
+			player.Command("click Profile(Clone)/buttonBackHolder/buttonBack");
+			Assert.Same(LodgeState.Instance, State.currentState);
+
+			player.Command("click buttonSetting");
+			Assert.Contains("/Settings(Clone)/monsterButtonHolder/monsterButton/sprImageHolder/sprImage sprite=check_on", player.Dump());
+			player.Command("click backButton");
+			Assert.DoesNotContain("/Settings(Clone)/", player.Dump());
+
+			player.Command("click Lodge(Clone)/backToHomeHolder/backToHome");
+			player.Command("wait 1");
+			Assert.Same(MainMenuState.Instance, State.currentState);
+		}
+	}
+
+	[Fact]
+	public void TheTeamScreenShowsTheCurrentTeamAndBackGoesToTheLodge()
+	{
+		using (GamePlayer player = BootIntoLodge())
+		{
+			player.Command("click wgtDeck");
+			Assert.Same(MyDeckState.Instance, State.currentState);
+			Assert.Contains("popupDecks/textLabelHolder/textLabel label=\"Team 1\"", player.Dump());
+
+			player.Command("click MyDeckController(Clone)/buttonBackHolder/buttonBack");
+			player.Command("wait 1");
+			Assert.Same(LodgeState.Instance, State.currentState);
+		}
+	}
+
+	[Fact]
+	public void AcceptingAllGiftsMovesThemToThePlayerAndEmptiesTheBox()
+	{
+		using (GamePlayer player = BootIntoLodge())
+		{
+			GameServer.PlayerState held = Held(player);
+			int seed = held.Seed, crystal = held.Crystal, points = held.BonusPoint, monsters = held.Monsters.Count;
+
+			player.Command("click wgtGift");
+			Assert.Same(GiftState.Instance, State.currentState);
+			Assert.Contains("giftName label=\"Welcome seeds\"", player.Dump());
+			Assert.Contains("totalGift label=\"5/100\"", player.Dump());
+
+			player.Command("click btnAcceptAll");
+			Assert.Contains("totalGift label=\"0/100\"", player.Dump());
+			Assert.Empty((JArray)held.Data["gifts"]);
+			Assert.Equal(seed + 400, held.Seed);
+			Assert.Equal(crystal + 5, held.Crystal);
+			Assert.Equal(points + 10, held.BonusPoint);
+			Assert.Equal(monsters + 1, held.Monsters.Count);
+
+			player.Command("click Gifts(Clone)/backToHomeHolder/backToHome");
+			player.Command("wait 1");
+			Assert.Same(LodgeState.Instance, State.currentState);
+			Assert.Equal(0u, UserData.Instance.User.post_box.gifts);
+			Assert.DoesNotContain("/Lodge(Clone)/wgtGiftHolder/wgtGift\n", player.Dump());
+		}
+	}
+
+	[Fact]
+	public void EditingTheStatusShowsItAndKeepsIt()
+	{
+		using (GamePlayer player = BootIntoLodge())
+		{
+			player.Command("click wgtProfile");
+			Assert.Contains("labelUserName label=\"" + UserData.Instance.User.nickname + "\"", player.Dump());
+
+			player.Command("click buttonEditStatus");
+			player.Command("type prefabProfileInputStatusPopup(Clone)/statusTextHolder/statusText Out hunting");
+			player.Command("click prefabProfileInputStatusPopup(Clone)/buttonEnterTextHolder/buttonEnterText");
+
+			Assert.Contains("labelUserStatus label=\"Out hunting\"", player.Dump());
+			Assert.Equal("Out hunting", (string)Held(player).Data["comment"]);
+		}
+	}
+
+	[Fact]
+	public void APostOnTheWallShowsAtTheTopAndCountsOnTheProfile()
+	{
+		using (GamePlayer player = BootIntoLodge())
+		{
+			player.Command("click wgtProfile");
+			player.Command("click buttonPost");
+			Assert.Same(PostState.Instance, State.currentState);
+
+			player.Command("click buttonComment");
+			player.Command("type prefabProfileInputStatusPopup(Clone)/statusTextHolder/statusText Hello wall");
+			player.Command("click prefabProfileInputStatusPopup(Clone)/buttonEnterTextHolder/buttonEnterText");
+			JToken post = ((JArray)Held(player).Data["wall"]).Single();
+			Assert.Equal(UserData.Instance.User.uid, (int)post["comment_uid"]);
+
+			player.Command("click Post(Clone)/buttonBackHolder/buttonBack");
+			player.Command("wait 1");
+			Assert.Same(ProfileState.Instance, State.currentState);
+			Assert.Contains("labelPost label=\"1\"", player.Dump());
+		}
+	}
+
+	[Fact]
+	public void TheCollectionCountsTheMonstersThePlayerHas()
+	{
+		using (GamePlayer player = BootIntoLodge())
+		{
+			player.Command("click wgtCollection");
+			int all = ((JArray)player.Server.State.Data["monsters"]).Count;
+			int had = Held(player).Monsters.Select(m => (int)m["monster_id"]).Distinct().Count();
+			Assert.Contains("bottomTextObject label=\"" + had + "/" + all + "\"", player.Dump());
+		}
+	}
+
+	[Fact]
+	public void ChoosingTheMonsterAvatarInTheSettingsIsKept()
+	{
+		// The Facebook picture was chosen earlier, on this device and on the server.
+		using (GamePlayer player = BootIntoLodge(p => { p.User["avatar_type"] = 1; UserData.Instance.User.avatar_type = 1; }))
+		{
+			player.Command("click buttonSetting");
+			Assert.Contains("monsterButton/sprImageHolder/sprImage sprite=check_off", player.Dump());
+
+			player.Command("click monsterButton");
+			Assert.Contains("monsterButton/sprImageHolder/sprImage sprite=check_on", player.Dump());
+			Assert.Equal(0, (int)Held(player).User["avatar_type"]);
+		}
+	}
+}
