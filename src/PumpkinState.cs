@@ -1,7 +1,8 @@
 using System;
 
 /// <summary>
-/// The pumpkin patch. Its screen is wired by the screen's own work; until then it shows none.
+/// The pumpkin patch, from the home screen's Pumpkin button: shows its screen on the garden page,
+/// which reads the garden from the server and hides the spinner when it has it.
 /// </summary>
 public class PumpkinState : BaseState
 {
@@ -18,12 +19,12 @@ public class PumpkinState : BaseState
 	public override void setup(Action<bool> onCompleted, object data = null)
 	{
 		ViewsManager.Instance.ChangeView(this);
-		ViewsManager.Instance.HideLoadingSpiner();
+		ViewsManager.Instance.GetController<PumpkinController>().ShowGarden();
 		onCompleted(true);
 	}
 
 	public override GUIController getController()
 	{
-		return null;
+		return ViewsManager.Instance.GetController<PumpkinController>();
 	}
 }
