@@ -208,6 +208,7 @@ public class PvPLockerRoomController:GUIController
 		UIEventListener.Get (buttonBack.gameObject).onClick += OnBack;
 		UIEventListener.Get (buttonDeckMode.gameObject).onClick += OnChangeDeckMode;
 		UIEventListener.Get (buttonHelp.gameObject).onClick += OnHelp;
+		popupDecks.onSelectionChange = OnSelectDeckChange;
 
 		deckEllipseMode.monsterModelByIndex += _MonsterModelByIndex;
 		deckGridMode.monsterModelByIndex += _MonsterModelByIndex;

@@ -181,13 +181,17 @@ public class PvPState : BaseState
 	}
 
 	/// <summary>
-	/// Posts a fright club call whose reply is the page, and keeps it as pvpData.
+	/// Posts a fright club call whose reply is the page, and keeps it as pvpData; its arena becomes
+	/// the one later calls name (entering from home names the user's arena, 0 before registering).
 	/// </summary>
 	private void Request(string api, Dictionary<string, int> param, Action onSuccess, HttpRequest.OnFailure onFailure)
 	{
 		ServerApi.Instance.ReadObject<ServerApiResponse<PvPMainPageModel>, PvPMainPageModel>(api,
 			JsonFx.Json.JsonWriter.Serialize(param), onFailure, (response) => {
 				pvpData = response as PvPMainPageModel;
+				if (pvpData.arena != null) {
+					arena_id = pvpData.arena.arena_id;
+				}
 				onSuccess();
 			}, RequestType.POST);
 	}

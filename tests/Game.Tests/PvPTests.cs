@@ -1,0 +1,163 @@
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The fright club: registering in the arena on the team page, choosing the PvP team, and in the battle phase
+/// the opponents and a fight.</summary>
+public class PvPTests
+{
+	/// <summary>Moves the server's season schedule so that now lies in a phase (1 team page, 2 pre-battle, 3 battle) with
+	/// secondsLeft to go.</summary>
+	static void SetPhase(GameServer.GameServer server, int phase, long secondsLeft)
+	{
+		JObject season = (JObject)server.State.Data["pvp"]["season"];
+		long end = season["phases"].Take(phase).Sum(p => (long)p["seconds"]);
+		season["start"] = server.State.Now() - (end - secondsLeft);
+	}
+
+	/// <summary>A placeholder prefab leaves its lists empty: this gives it count parts named name0.., each carrying a T
+	/// (under a holder when the screen shows or hides the part's parent).</summary>
+	static List<T> Parts<T>(GameObject prefab, string name, int count, bool holder = false) where T : Component
+	{
+		return Enumerable.Range(0, count).Select(i => {
+			Transform part = prefab.transform.FindChild(name + i);
+			return (holder ? part.FindChild("Icon") : part).GetComponent<T>();
+		}).ToList();
+	}
+
+	/// <summary>The parts the battle page, its opponent cell and the opponent popup hold in their prefabs.</summary>
+	static void FillPrefabs()
+	{
+		PvPBattlePage page = Resources.Load<PvPBattlePage>("prefabs/PvP/BattlePage");
+		page.myTeam = Parts<UITexture>(page.gameObject, "myTeam", 6);
+		PvPOpponentCell cell = page.prefabOpponentCell.GetComponent<PvPOpponentCell>();
+		cell.monsters = Parts<UITexture>(cell.gameObject, "monster", 6, true);
+		cell.stars = Parts<UISprite>(cell.gameObject, "star", 3);
+		GameObject popup = Resources.Load<GameObject>("prefabs/PvP/PvPOpponentPopup");
+		PvPOpponentPopup opponent = popup.GetComponent<PvPOpponentPopup>();
+		opponent.myTeam = Parts<Transform>(popup, "myTeam", 6).Select(t => t.gameObject).ToList();
+		opponent.wgtStars = Parts<UISprite>(popup, "wgtStar", 3);
+		opponent.stars = Parts<UISprite>(popup, "star", 4).ToArray();
+	}
+
+	/// <summary>
+	/// The team page of the week: the arena, its countdown, registering (YES in the box) and the PvP team chosen in the
+	/// locker room; the board. Then the battle phase: the opponents, one tapped and fought, which hands over to the battle.
+	/// </summary>
+	[Fact]
+	public void RegisteringOnTheTeamPageThenFightingAnOpponentInTheBattle()
+	{
+		using (GamePlayer player = GamePlayer.Boot())
+		{
+			FillPrefabs();
+			SetPhase(player.Server, 1, 2 * 86400 + 3 * 3600 + 600);
+			player.Command("click startGameButton");
+			player.Command("wait 3");
+			player.Command("click button1");
+			player.Command("click wgtFrightClub");
+			player.Command("wait 2");
+			Assert.Same(PvPState.Instance, State.currentState);
+			string page = player.Dump();
+			Assert.Contains("arenaName label=\"Hollow Pit\"", page);
+			Assert.Contains("countdownDays label=\"2\"", page);
+			Assert.Contains("countdownHours label=\"3\"", page);
+
+			player.Command("click buttonUnRegister");
+			player.Command("click button2");
+			player.Command("wait 1");
+			GameServer.PlayerState me = player.Server.State.PlayerByUid(UserData.Instance.User.uid);
+			Assert.True((bool)me.Data["pvp"]["registered"]);
+			Assert.Contains("buttonRegisterHolder/buttonRegister", player.Dump());
+
+			player.Command("click buttonLockerRoom");
+			player.Command("select popupDecks Team 2");
+			player.Command("click buttonBack");
+			player.Command("wait 1");
+			Assert.Equal(1, (int)me.Data["pvp"]["deck_id"]);
+
+			player.Command("click buttonLeaderBoad");
+			player.Command("wait 1");
+			Assert.Contains("CellContentDefault/lblNameHolder/lblName label=\"Scarecrow Sid\"", player.Dump());
+			player.Command("click btnBack");
+			player.Command("wait 1");
+
+			SetPhase(player.Server, 3, 20 * 3600);
+			player.Command("click buttonBack");
+			player.Command("wait 1");
+			Assert.Same(MainMenuState.Instance, State.currentState);
+			player.Command("click wgtFrightClub");
+			player.Command("wait 1");
+			player.Command("click buttonLockerRoom");
+			player.Command("wait 1");
+			JToken first = player.Server.State.Data["pvp"]["opponents"].First(o => (int)o["uid"] == (int)me.Data["pvp"]["opponents"][0]);
+			Assert.Contains("CellRoot0/CellContentRoot/CellContentDefault/opponentNameHolder/opponentName label=\"" + first["name"] + "\"", player.Dump());
+
+			player.Command("click tableOpponents/RootTransform/CellRoot0/CellContentRoot/CellContentDefault");
+			player.Command("wait 1");
+			Assert.Contains("wgtBarOpponentName label=\"" + first["name"] + "\"", player.Dump());
+			player.Command("click wgtBtnFight");
+			player.Command("wait 1");
+			Assert.Same(BattleState.instance, State.currentState);
+			Assert.Equal((int)first["uid"], (int)me.Data["pvp"]["fight"]["uid"]);
+			BattleData battle = (BattleData)PvPState.Instance.getData(BattleState.instance);
+			Assert.Equal(new[] { "Breezel", "Glowmoth" }, battle.monsters.Select(m => m.name));
+			Assert.Equal(first["monsters"].Count(), battle.enemies.Length);
+		}
+	}
+
+	/// <summary>Posts a body as the client does (form field data, the player's ZERO-UID); the reply's data, or the error's message.</summary>
+	static JToken Post(GameServer.GameServer server, GameServer.PlayerState me, string path, JObject body)
+	{
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			System.Net.Http.HttpRequestMessage m = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, server.Url + "/v1" + path);
+			m.Headers.Add("ZERO-UID", me.Key);
+			m.Content = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string> { { "data", body.ToString() } });
+			System.Net.Http.HttpResponseMessage r = http.SendAsync(m).Result;
+			JObject reply = JObject.Parse(r.Content.ReadAsStringAsync().Result);
+			return r.IsSuccessStatusCode ? reply["data"] : reply["message"];
+		}
+	}
+
+	/// <summary>Registration only on the team page; a fight only against a listed opponent; a win earns the opponent's
+	/// reward (its stars) times the combo rate, a run away ends the combo; the board finds the player's page.</summary>
+	[Fact]
+	public void WinsEarnTheRewardTimesTheComboAndOnlyListedOpponentsCanBeFought()
+	{
+		using (GameServer.GameServer server = GameServer.GameServer.Start())
+		{
+			GameServer.PlayerState me = server.State.DefaultPlayer;
+			JObject arena = new JObject { ["arena_id"] = 1 };
+			SetPhase(server, 2, 600);
+			Assert.Equal("Registration is over for this week.", (string)Post(server, me, "/pvp/change_arena", arena));
+			SetPhase(server, 1, 600);
+			Assert.True((bool)Post(server, me, "/pvp/change_arena", arena)["is_registration_arena"]);
+
+			SetPhase(server, 3, 30000);
+			JToken page = Post(server, me, "/pvp/top", arena);
+			Assert.Equal(new[] { 10, 10, 20, 20, 30, 30 }, page["opponents"].Select(o => (int)o["vp"]));
+			Assert.Equal("This opponent is not on your list.", (string)Post(server, me, "/pvp/register_battle", new JObject { ["arena_id"] = 1, ["uid"] = 12345 }));
+
+			JObject fightThird = new JObject { ["arena_id"] = 1, ["uid"] = page["opponents"][4]["uid"] };
+			JObject fightFirst = new JObject { ["arena_id"] = 1, ["uid"] = page["opponents"][0]["uid"] };
+			Assert.Equal(3, Post(server, me, "/pvp/register_battle", fightThird)["deck"].Count());
+			Post(server, me, "/pvp/save", new JObject { ["arena_id"] = 1, ["is_win"] = true });
+			Post(server, me, "/pvp/register_battle", fightFirst);
+			page = Post(server, me, "/pvp/save", new JObject { ["arena_id"] = 1, ["is_win"] = true });
+			Assert.Equal(30 + 11, (int)page["vp"]);
+			Assert.Equal(2, (int)page["combo_count"]);
+
+			Post(server, me, "/pvp/register_battle", fightFirst);
+			page = Post(server, me, "/pvp/escape", arena);
+			Assert.Equal(41, (int)page["vp"]);
+			Assert.Equal(1, (int)page["lose_num"]);
+			Assert.Equal(0, (int)page["combo_count"]);
+
+			JToken board = Post(server, me, "/pvp/leaderboard", new JObject { ["arena_id"] = 1, ["page"] = -1 });
+			Assert.Equal(7, (int)board["ranking"]);
+			Assert.True((bool)board["rows"][6]["is_me"]);
+		}
+	}
+}
