@@ -57,6 +57,7 @@ public class MyDeckController : GUIController {
 		UIEventListener.Get(buttonBack.gameObject).onClick += OnBack;
 		UIEventListener.Get(buttonDeckMode.gameObject).onClick += OnChangeDeckMode;
 		UIEventListener.Get(buttonEditDeckName.gameObject).onClick += OnEditDeckName;
+		popupDecks.onSelectionChange = OnSelectDeckChange;
 
 		mComboBoxDepth = comboBox.transform.localPosition.z;
 		comboBox.SetActive(false);

@@ -56,7 +56,7 @@ public class LodgeTests
 	}
 
 	[Fact]
-	public void TheTeamScreenShowsTheCurrentTeamAndBackGoesToTheLodge()
+	public void TheTeamChosenOnTheTeamScreenBecomesTheCurrentTeamOnBack()
 	{
 		using (GamePlayer player = BootIntoLodge())
 		{
@@ -64,9 +64,12 @@ public class LodgeTests
 			Assert.Same(MyDeckState.Instance, State.currentState);
 			Assert.Contains("popupDecks/textLabelHolder/textLabel label=\"Team 1\"", player.Dump());
 
+			player.Command("select popupDecks Team 2");
 			player.Command("click MyDeckController(Clone)/buttonBackHolder/buttonBack");
 			player.Command("wait 1");
 			Assert.Same(LodgeState.Instance, State.currentState);
+			Assert.True((bool)Held(player).Decks[1]["is_current"]);
+			Assert.False((bool)Held(player).Decks[0]["is_current"]);
 		}
 	}
 
