@@ -1,7 +1,8 @@
 using System;
 
 /// <summary>
-/// The adventure: the area map, entered from the home menu. Its screen is wired by the screen's own work; until then it shows none.
+/// The adventure, entered from the home menu: reads the adventure (`/adventure`, its areas) and
+/// hands it on to the area map.
 /// </summary>
 public class AdventureState : BaseState
 {
@@ -15,11 +16,26 @@ public class AdventureState : BaseState
 		}
 	}
 
+	private AdventureModel adventure;
+
+	/// <summary>
+	/// Reads the adventure, then goes on to the area map with it; an error offers a retry.
+	/// </summary>
 	public override void setup(Action<bool> onCompleted, object data = null)
 	{
-		ViewsManager.Instance.ChangeView(this);
-		ViewsManager.Instance.HideLoadingSpiner();
-		onCompleted(true);
+		ServerApi.Instance.ReadObject<ServerApiResponse<AdventureModel>, AdventureModel>(ServerApi.GetApiUrl(ServerApiType.Adventure), (Model)null, (error) => {
+			ViewsManager.Instance.ShowApiError(error as ApiError, () => setup(onCompleted, data));
+		}, (response) => {
+			adventure = response as AdventureModel;
+			ViewsManager.Instance.ChangeView(this);
+			onCompleted(true);
+			State.setState(AreaState.instance);
+		});
+	}
+
+	public override object getData(IState nextStage)
+	{
+		return nextStage == AreaState.instance ? adventure : null;
 	}
 
 	public override GUIController getController()

@@ -1,7 +1,8 @@
 using System;
 
 /// <summary>
-/// The area map, where an area is chosen; the stage map goes back to it. Its screen (AreaController) is wired by the screen's own work; until then it shows none.
+/// The area map, where an area is chosen. Shows the areas handed on by the adventure, or reads them
+/// (`/adventure/area`) when entered from elsewhere (back from a stage map).
 /// </summary>
 public class AreaState : BaseState
 {
@@ -17,13 +18,28 @@ public class AreaState : BaseState
 
 	public override void setup(Action<bool> onCompleted, object data = null)
 	{
+		AreaResponse areas = data as AreaResponse;
+		if (areas != null) {
+			Show(areas, onCompleted);
+			return;
+		}
+		ServerApi.Instance.ReadObject<ServerApiResponse<AreaResponse>, AreaResponse>(ServerApi.GetApiUrl(ServerApiType.AdventureArea), (Model)null, (error) => {
+			ViewsManager.Instance.ShowApiError(error as ApiError, () => setup(onCompleted, data));
+		}, (response) => {
+			Show(response as AreaResponse, onCompleted);
+		});
+	}
+
+	private void Show(AreaResponse areas, Action<bool> onCompleted)
+	{
 		ViewsManager.Instance.ChangeView(this);
+		((AreaController)getController()).Display(areas);
 		ViewsManager.Instance.HideLoadingSpiner();
 		onCompleted(true);
 	}
 
 	public override GUIController getController()
 	{
-		return null;
+		return ViewsManager.Instance.GetController<AreaController>();
 	}
 }

@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// A dungeon run. Its screen is wired by the screen's own work; until then it shows none.
+/// A dungeon run: reads the dungeon (`/adventure/dungeon`), the one chosen on the stage map or the
+/// run in progress, shows its map and reports what is done in it: a box opened
+/// (`/adventure/dungeon/explore`), the exit reached (`/adventure/dungeon/clear`, then the result),
+/// the door taken (`/adventure/dungeon/escape`); a fight goes to the battle.
 /// </summary>
 public class DungeonState : BaseState
 {
@@ -28,6 +31,11 @@ public class DungeonState : BaseState
 	public DungeonBoxResult BoxResult { get; set; }
 
 	/// <summary>
+	/// The fight being started, handed to the battle on the switch.
+	/// </summary>
+	private BattleData battleData;
+
+	/// <summary>
 	/// Logs a maze event under its position, named as the position is (MAZE_MAP_PUMPKIN is
 	/// "maze_map_pumpkin"), with the dungeon being run.
 	/// </summary>
@@ -47,13 +55,117 @@ public class DungeonState : BaseState
 
 	public override void setup(Action<bool> onCompleted, object data = null)
 	{
-		ViewsManager.Instance.ChangeView(this);
-		ViewsManager.Instance.HideLoadingSpiner();
-		onCompleted(true);
+		ApiDungeonData request = new ApiDungeonData();
+		Dungeon chosen = data as Dungeon;
+		if (chosen != null) {
+			request.dungeon_id = chosen.dungeon_id;
+			request.level = StageState.instance.dungeonLevel;
+		} else if (UserData.Instance.User.current_dungeon != null) {
+			request.dungeon_id = UserData.Instance.User.current_dungeon.dungeon_id;
+			request.level = UserData.Instance.User.current_dungeon.level;
+		}
+		ServerApi.Instance.ReadObject<ServerApiResponse<Dungeon>, Dungeon>(ServerApi.GetApiUrl(ServerApiType.AdventureDungeon), request, (error) => {
+			ViewsManager.Instance.ShowApiError(error as ApiError, () => setup(onCompleted, data), () => State.setState(MainMenuState.Instance));
+		}, (response) => {
+			CurrentDungeon = response as Dungeon;
+			UserData.Instance.User.current_dungeon = CurrentDungeon;
+			ViewsManager.Instance.ChangeView(this);
+			DungeonController controller = (DungeonController)getController();
+			controller.finishedBoxCallback = OnFinishedBox;
+			controller.fightCallback = OnFight;
+			controller.finishedDungeonCallback = OnFinishedDungeon;
+			controller.exitCallback = OnExit;
+			controller.completeCallback = OnComplete;
+			controller.SetupMap(CurrentDungeon);
+			controller.CheckTutorial((success) => {
+				controller.OnEvent(DungeonController.DungeonEvent.DUNGEON_LOAD);
+				ViewsManager.Instance.HideLoadingSpiner();
+				onCompleted(true);
+			});
+		});
+	}
+
+	/// <summary>
+	/// Reports a finished box (a pumpkin taken, a fight over); an error offers a retry.
+	/// </summary>
+	public void OnFinishedBox(DungeonBoxResult result)
+	{
+		BoxResult = result;
+		ServerApi.Instance.ReadObject<ServerApiResponse<Dungeon>, Dungeon>(ServerApi.GetApiUrl(ServerApiType.DungeonExplore), result, (error) => {
+			ViewsManager.Instance.ShowApiError(error as ApiError, () => OnFinishedBox(result));
+		}, null);
+	}
+
+	/// <summary>
+	/// The deck's monsters in the dungeon fight the box's monsters.
+	/// </summary>
+	private void OnFight(DungeonBox box)
+	{
+		battleData = new BattleData();
+		battleData.monsters = CurrentDungeon.my_monsters;
+		battleData.enemies = box.monsters;
+		ViewsManager.Instance.ShowLoadingSpiner(true, true);
+		State.setState(BattleState.instance);
+	}
+
+	/// <summary>
+	/// The exit is reached: the dungeon is cleared and its result shown.
+	/// </summary>
+	private void OnFinishedDungeon(Dungeon dungeon)
+	{
+		ApiDungeonFinished request = new ApiDungeonFinished();
+		request.dungeon_id = dungeon.dungeon_id;
+		request.level = dungeon.level;
+		ViewsManager.Instance.ShowLoadingSpiner(true, true);
+		ServerApi.Instance.ReadObject<ServerApiResponse<DungeonResult>, DungeonResult>(ServerApi.GetApiUrl(ServerApiType.DungeonClear), request, (error) => {
+			ViewsManager.Instance.ShowApiError(error as ApiError, () => OnFinishedDungeon(dungeon));
+		}, (response) => {
+			ViewsManager.Instance.HideLoadingSpiner();
+			UserData.Instance.User.current_dungeon = null;
+			((DungeonController)getController()).ShowComplete(response as DungeonResult);
+		});
+	}
+
+	/// <summary>
+	/// The door is taken: the run ends and the stage map shows again.
+	/// </summary>
+	private void OnExit(Dungeon dungeon)
+	{
+		ApiDungeonEscape request = new ApiDungeonEscape();
+		request.dungeon_id = dungeon.dungeon_id;
+		request.level = dungeon.level;
+		ViewsManager.Instance.ShowLoadingSpiner(true, true);
+		ServerApi.Instance.ReadObject<ServerApiResponse<object>, object>(ServerApi.GetApiUrl(ServerApiType.DungeonEscape), request, (error) => {
+			ViewsManager.Instance.ShowApiError(error as ApiError, () => OnExit(dungeon));
+		}, (response) => {
+			UserData.Instance.User.current_dungeon = null;
+			BackToStage(dungeon);
+		});
+	}
+
+	/// <summary>
+	/// The result has been shown: back to the stage map.
+	/// </summary>
+	private void OnComplete(Dungeon dungeon)
+	{
+		ViewsManager.Instance.ShowLoadingSpiner(true, true);
+		BackToStage(dungeon);
+	}
+
+	private void BackToStage(Dungeon dungeon)
+	{
+		CurrentDungeon = null;
+		StageState.instance.areaId = dungeon.area_id;
+		State.setState(StageState.instance);
+	}
+
+	public override object getData(IState nextStage)
+	{
+		return nextStage == BattleState.instance ? battleData : null;
 	}
 
 	public override GUIController getController()
 	{
-		return null;
+		return ViewsManager.Instance.GetController<DungeonController>();
 	}
 }

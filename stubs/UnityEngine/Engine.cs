@@ -391,6 +391,9 @@ namespace UnityEngine
 				foreach (var f in SerializedFields(t))
 				{
 					var ft = f.FieldType;
+					// Unity deserializes a serialized array or list as empty, never null.
+					if (ft.IsArray && ft.GetArrayRank() == 1 && f.GetValue(c) == null) { f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
+					if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && f.GetValue(c) == null) { f.SetValue(c, Activator.CreateInstance(ft)); continue; }
 					if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
 					if (ft.IsAbstract || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour) || fillChain.Contains(ft)) continue;
 					if (f.GetValue(c) is Object cur && !cur.destroyed) continue;

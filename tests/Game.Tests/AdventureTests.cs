@@ -1,0 +1,121 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The adventure: the area map, an area's stage map and a dungeon run.</summary>
+public class AdventureTests
+{
+	/// <summary>Boots against a server with no notices (so no notice box stands over the screens), goes home and taps the adventure building.</summary>
+	static GamePlayer ToAreaMap(GameServer.GameServer server)
+	{
+		server.State.Data["news"] = new JArray();
+		GamePlayer player = GamePlayer.Boot(server.Url);
+		// The stage map's prefab holds no popup of its own: LoadMap wires the shared one.
+		((GameObject)Resources.Load("prefabs/AdvStage")).GetComponent<StageMapController>().popupController = null;
+		player.Command("click startGameButton");
+		player.Command("wait 2");
+		player.Command("click wgtAdventure");
+		player.Command("wait 2");
+		return player;
+	}
+
+	/// <summary>Taps the stage node, then the popup's first dungeon icon. The placeholder popup's icons are made after its Awake
+	/// wired the prefab's icons, so the wiring the prefab would have is done here first.</summary>
+	static void EnterFirstDungeon(GamePlayer player, string stageId)
+	{
+		player.Command("click _container/" + stageId + "/state");
+		player.Command("wait 1");
+		AdvMainPopup popup = ViewsManager.Instance.GetController<AdvMainPopup>();
+		foreach (Transform icon in popup.containerDungeon.transform)
+			UIEventListener.Get(icon.gameObject).onClick = popup._OnItemSelected;
+		player.Command("click containerDungeon/0");
+		player.Command("wait 3");
+	}
+
+	[Fact]
+	public void AnAreaLeadsToItsStageMapAndADungeonWhosePumpkinTheServerKeeps()
+	{
+		using (GameServer.GameServer server = GameServer.GameServer.Start())
+		using (GamePlayer player = ToAreaMap(server))
+		{
+			string areas = player.Dump();
+			Assert.Same(AreaState.instance, State.currentState);
+			Assert.Contains("Area1/nameLabelHolder/nameLabel label=\"PUMPKIN HOLLOW\"", areas);
+			// The second area is locked until the first one is cleared.
+			Assert.Contains("Area2/lockSpriteHolder/lockSprite", areas);
+
+			player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area1/Button");
+			player.Command("wait 3");
+			Assert.Same(StageState.instance, State.currentState);
+			Assert.Contains("_container/101/stagenumb label=\"1\"", player.Dump());
+
+			EnterFirstDungeon(player, "101");
+			Assert.Same(DungeonState.instance, State.currentState);
+			Assert.Equal(1011, DungeonState.instance.CurrentDungeon.dungeon_id);
+			GameServer.PlayerState me = server.State.PlayerByUid(1000001);
+			Assert.Equal(1011, (int)me.User["current_dungeon"]["dungeon_id"]);
+
+			// Box 2, next to the entrance, holds a pumpkin.
+			player.Command("click boxContainer/2");
+			player.Command("wait 2");
+			Assert.Contains(2, me.User["current_dungeon"]["cleared_boxes"].Select(b => (int)b));
+			Assert.Equal(1, (int)me.User["current_dungeon"]["collect_pumpkin"]);
+		}
+	}
+
+	[Fact]
+	public void TheDoorEndsTheRunAndLeadsBackToTheStageMap()
+	{
+		using (GameServer.GameServer server = GameServer.GameServer.Start())
+		using (GamePlayer player = ToAreaMap(server))
+		{
+			player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area1/Button");
+			player.Command("wait 3");
+			EnterFirstDungeon(player, "101");
+			GameServer.PlayerState me = server.State.PlayerByUid(1000001);
+			Assert.NotNull(me.User["current_dungeon"] as JObject);
+
+			// Box 1 is the entrance door: leaving asks first.
+			player.Command("click boxContainer/1");
+			player.Command("wait 1");
+			Assert.Contains("button2/textLabelHolder/textLabel label=\"YES\"", player.Dump());
+			player.Command("click button2");
+			player.Command("wait 3");
+
+			Assert.Same(StageState.instance, State.currentState);
+			Assert.Null(me.User["current_dungeon"] as JObject);
+		}
+	}
+
+	[Fact]
+	public void RecoverOnTheStageMapPaysSeedsAndRestoresTheMonster()
+	{
+		using (GameServer.GameServer server = GameServer.GameServer.Start())
+		{
+			// The player, made before the login, has a hurt leader: 20 HP and 5 SP short, 50 seeds at 2 a point.
+			GameServer.PlayerState me = server.State.GetPlayer("1000001", null, null);
+			JObject leader = me.Monster((string)me.CurrentDeck["monsters"][0]);
+			leader["current_hp"] = (double)leader["hp"] - 20;
+			leader["current_sp"] = (double)leader["sp"] - 5;
+			leader["recover_time"] = 0;	// no auto-recovery running
+			int seeds = me.Seed;
+			using (GamePlayer player = ToAreaMap(server))
+			{
+				player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area1/Button");
+				player.Command("wait 3");
+				player.Command("click _container/101/state");
+				player.Command("wait 1");
+				player.Command("click AdvMainPopup(Clone)/wgtBtnRecoverHolder/wgtBtnRecover");
+				player.Command("wait 1");
+				Assert.Contains("label=\"50 SEEDS\"", player.Dump());
+
+				player.Command("click RecoverPopup(Clone)/button1Holder/button1");
+				player.Command("wait 2");
+				Assert.Equal(seeds - 50, me.Seed);
+				Assert.Equal((double)leader["hp"], (double)leader["current_hp"]);
+				Assert.Equal((double)leader["sp"], (double)leader["current_sp"]);
+			}
+		}
+	}
+}
