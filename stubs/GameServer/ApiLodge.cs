@@ -169,14 +169,14 @@ namespace GameServer
 			return p;
 		}
 
-		/// <summary>ProfileModel of data.friend_uid: the user, the status comment, the wall newest first; friend_status -1 for oneself.</summary>
+		/// <summary>ProfileModel of data.friend_uid: the user, the status comment, the wall newest first; friend_status as the cafe keeps it.</summary>
 		[Api("/profile")]
 		JToken Profile(Request r)
 		{
 			PlayerState p = Owner((int?)r.Data["friend_uid"] ?? r.Player.Uid);
 			JObject u = p.ToUserModel();
 			u["comment"] = p.Data["comment"] ?? "";
-			u["friend_status"] = p == r.Player ? -1 : 0;
+			u["friend_status"] = FriendStatus(r.Player, p);
 			u["feeds"] = Wall(p).DeepClone();
 			u["num_posts"] = Wall(p).Count;
 			return u;

@@ -99,9 +99,9 @@ public class AdventureTests
 			leader["current_hp"] = (double)leader["hp"] - 20;
 			leader["current_sp"] = (double)leader["sp"] - 5;
 			leader["recover_time"] = 0;	// no auto-recovery running
-			int seeds = me.Seed;
 			using (GamePlayer player = ToAreaMap(server))
 			{
+				int seeds = me.Seed;
 				player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area1/Button");
 				player.Command("wait 3");
 				player.Command("click _container/101/state");

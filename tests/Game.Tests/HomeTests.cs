@@ -28,7 +28,7 @@ public class HomeTests
 
 				var routes = new (string button, IState state)[]
 				{
-					("wgtAdventure", AdventureState.instance), ("wgtFrightClub", PvPState.Instance), ("wgtPumpkin", PumpkinState.Instance),
+					("wgtAdventure", AreaState.instance), ("wgtFrightClub", PvPState.Instance), ("wgtPumpkin", PumpkinState.Instance),
 					("wgtLodge", LodgeState.Instance), ("wgtFarmerMarket", FarmerMarketState.Instance), ("wgtCafe", CafeState.Instance),
 					("wgtDojo", DojoState.Instance), ("wgtBank", BankState.Instance)
 				};
