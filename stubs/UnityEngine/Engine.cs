@@ -397,6 +397,11 @@ namespace UnityEngine
 					if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
 					if (ft.IsAbstract || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour) || fillChain.Contains(ft)) continue;
 					if (f.GetValue(c) is Object cur && !cur.destroyed) continue;
+					// A part of a prefab points at the component of that type that it sits in (a cell at its table).
+					Component up = null;
+					if (typeof(Component).IsAssignableFrom(ft) && ft != typeof(Transform))
+						for (var p = c.transform.parentT; p != null && up == null; p = p.parentT) up = p.go.components.FirstOrDefault(x => !x.destroyed && ft.IsInstanceOfType(x));
+					if (up != null) { f.SetValue(c, up); continue; }
 					var holder = new GameObject(f.Name + "Holder"); holder.placeholder = true;
 					var child = new GameObject(f.Name);
 					filled.Add(holder); filled.Add(child); holders.Add(holder);
