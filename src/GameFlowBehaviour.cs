@@ -75,9 +75,29 @@ public class GameFlowBehaviour : MonoBehaviour
 
 	/// <summary>
 	/// Goes to the screen of the tutorial's current place; the menu steps and places without a
-	/// screen of their own go to the home menu.
+	/// screen of their own go to the home menu. The screens read the steps' stories from the user's
+	/// tutorial data, so the current place is loaded into it first when it does not hold it yet.
 	/// </summary>
 	public static void RouteTutorialFlow()
+	{
+		TutorialModel tutorial = UserData.Instance.User.tutorial_data;
+		if (tutorial.place != null && tutorial.place.place_id == tutorial.current_place_id) {
+			RouteTutorialPlace();
+			return;
+		}
+		ApiTutorialMark placeParam = new ApiTutorialMark();
+		placeParam.place_id = tutorial.current_place_id;
+		ServerApi.Instance.ReadObject<ServerApiResponse<TutorialModel>, TutorialModel>(ApiTutorial.Place, placeParam,
+		delegate(object error) {
+			ViewsManager.Instance.ShowApiError(error as ApiError, RouteTutorialFlow, null);
+		},
+		delegate(object response) {
+			tutorial.place = (response as TutorialModel).place;
+			RouteTutorialPlace();
+		}, RequestType.POST);
+	}
+
+	static void RouteTutorialPlace()
 	{
 		GUIController.Place place = UserData.Instance.TutorialPlace;
 		IState state = State.GetState(place);

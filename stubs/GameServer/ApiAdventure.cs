@@ -48,7 +48,7 @@ namespace GameServer
 		/// <summary>AreaResponse {areas, global_stories}: the areas with the caller's status.</summary>
 		JObject Areas(PlayerState pl)
 		{
-			return new JObject { ["areas"] = new JArray(State.Data["areas"].Select(a => AreaModel(pl, a))), ["global_stories"] = new JArray() };
+			return new JObject { ["areas"] = new JArray(State.Data["areas"].Select(a => AreaModel(pl, a)).Concat(EventAreas())), ["global_stories"] = new JArray() };
 		}
 
 		/// <summary>AdventureModel: the adventure's areas.</summary>

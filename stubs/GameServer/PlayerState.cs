@@ -37,7 +37,8 @@ namespace GameServer
 				["current_dungeon"] = null, ["latest_dungeon"] = null, ["num_requested_friend"] = 0, ["friend_num"] = 0,
 				["monster_recover_hp_num"] = 1, ["monster_recover_sp_num"] = 1, ["monster_recover_time"] = state.Config["recover_time"],
 				["pvp"] = np["pvp"].DeepClone(), ["login_bonus"] = null, ["global_stories"] = new JArray(),
-				["addtime"] = state.Now(), ["use_crystal_num"] = 0, ["event_data"] = null
+				["addtime"] = state.Now(), ["use_crystal_num"] = 0,
+				["event_data"] = GameServer.EventOn(state) ? new JObject { ["event_id"] = state.Data["event"]["event_id"], ["event_status"] = 0 } : null
 			};
 			Data["registered"] = false;
 			Data["tutorial"] = np["tutorial"].DeepClone();

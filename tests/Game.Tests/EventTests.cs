@@ -1,0 +1,80 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+/// <summary>The candy-hunting event: on while the server's schedule says so, its area on the area map, its points and rewards.</summary>
+public class EventTests
+{
+	/// <summary>A server whose event runs now (event.json's schedule moved around the server's clock).</summary>
+	static GameServer.GameServer EventServer()
+	{
+		GameServer.GameServer server = GameServer.GameServer.Start();
+		JObject e = (JObject)server.State.Data["event"];
+		e["start"] = server.State.Now() - 60;
+		e["end"] = server.State.Now() + 3600;
+		return server;
+	}
+
+	[Fact]
+	public void WhileTheEventRunsTheAreaMapPointsAtTheEventAreaAndHoldsTheOthers()
+	{
+		using (GameServer.GameServer server = EventServer())
+		using (GamePlayer player = GamePlayer.Boot(server.Url))
+		{
+			Assert.Equal(GameEventType.CandyHunting, EventManager.Instance.GetCurrentEventType());
+			player.Command("click startGameButton");
+			player.Command("wait 2");
+			player.Command("click wgtAdventure");
+			player.Command("wait 2");
+			Assert.Same(AreaState.instance, State.currentState);
+			string areas = player.Dump();
+			Assert.Contains("Area1000/nameLabelHolder/nameLabel label=\"CANDY HUNT\"", areas);
+			Assert.Contains("Area1000/Finger", areas);
+			Assert.DoesNotContain("Area1/nameLabelHolder/nameLabel", areas);
+			Assert.False(player.Find("AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area1/Button").GetComponent<UnityEngine.BoxCollider>().enabled);
+		}
+	}
+
+	[Fact]
+	public void WithoutTheEventTheAreaMapHasNoEventArea()
+	{
+		using (GamePlayer player = GamePlayer.Boot())
+		{
+			Assert.False(EventManager.Instance.HasEvent);
+			player.Command("click startGameButton");
+			player.Command("wait 2");
+			player.Command("click wgtAdventure");
+			player.Command("wait 2");
+			string areas = player.Dump();
+			Assert.Contains("Area1/nameLabelHolder/nameLabel label=\"PUMPKIN HOLLOW\"", areas);
+			Assert.DoesNotContain("Area1000/nameLabel", areas);
+		}
+	}
+
+	[Fact]
+	public void TheEventInfoJoinsTheEventAndTheRewardGivesWhatThePointsReached()
+	{
+		using (GameServer.GameServer server = EventServer())
+		using (GamePlayer player = GamePlayer.Boot(server.Url))
+		{
+			GameServer.PlayerState held = server.State.PlayerByUid(UserData.Instance.User.uid);
+			held.Data["event"] = new JObject { ["point"] = 150, ["received"] = new JArray() };
+			int seed = held.Seed;
+			EventInfo info = null, reward = null;
+			ServerApi.Instance.ReadObject<ServerApiResponse<EventInfo>, EventInfo>(ServerApi.GetApiUrl(ServerApiType.EventInfo), (Model)null,
+				(error) => { }, (response) => { info = response as EventInfo; });
+			player.Command("wait 1");
+			Assert.Equal(150, info.event_point);
+			Assert.Equal(150, info.event_remain_point);
+			Assert.Equal(2, info.event_page_num);
+			Assert.Single(info.event_rewards);
+			Assert.Equal(1, (int)held.User["event_data"]["event_status"]);
+
+			ServerApi.Instance.ReadObject<ServerApiResponse<EventInfo>, EventInfo>(ServerApi.GetApiUrl(ServerApiType.EventReward), (Model)null,
+				(error) => { }, (response) => { reward = response as EventInfo; });
+			player.Command("wait 1");
+			Assert.Equal(500, reward.event_rewards[0].seed);
+			Assert.Equal(seed + 500, held.Seed);
+		}
+	}
+}
