@@ -16,6 +16,10 @@ public class BattleController : GUIController
 	/// Seconds the active monster waits for the player's command before its turn is suspended.
 	/// </summary>
 	private const float k_SuspendTime = 10f;
+	/// <summary>
+	/// Seconds before an active monster uses its skill by itself (the Settings' auto skill).
+	/// </summary>
+	private const float k_AutoCommandTime = 0.5f;
 
 	public Monster[] monsterComponents;
 	public Enemy[] enemyComponents;
@@ -25,6 +29,19 @@ public class BattleController : GUIController
 	public UILabel globalMessage;
 	public UILabel cutInLabel;
 	public GestureRecognitonClass gestureAlias = new GestureRecognitonClass();
+	/// <summary>
+	/// The player's monsters and the enemies are put under these.
+	/// </summary>
+	public GameObject monstersHolder;
+	public GameObject enemiesHolder;
+	/// <summary>
+	/// The battle field: a tap on it commands the active monster's physical attack.
+	/// </summary>
+	public OnHoldDetection tapArea;
+	/// <summary>
+	/// Called once when the battle is won or lost.
+	/// </summary>
+	public Action<BattleResult> onBattleFinished;
 
 	/// <summary>
 	/// True from the moment the active monster leaves Active until its attack is over: no gesture
@@ -65,6 +82,104 @@ public class BattleController : GUIController
 	public int CurrentEnemyNumber ()
 	{
 		return enemyComponents.Count (e => e != null && !e.enemyComponent.IsDead);
+	}
+
+	/// <summary>
+	/// Puts a Monster for each of the player's monsters and an Enemy for each enemy on the screen
+	/// (those of an earlier battle go); their state machines start on the next frame.
+	/// </summary>
+	public void StartBattle (MonsterStats[] monsters, MonsterStats[] enemies)
+	{
+		foreach (GameObject holder in new GameObject[] { monstersHolder, enemiesHolder }) {
+			foreach (Transform child in holder.transform.Cast<Transform> ().ToArray ())
+				Destroy (child.gameObject);
+		}
+		CancelInvoke ();
+		monsterQueue.Clear ();
+		enemyQueue.Clear ();
+		currentActiveMonster = null;
+		currentActiveSkill = null;
+		battleResult = 0;
+		lockedMonsterAttackTurn = false;
+		deactiveRecognizeSkill = false;
+		comboCounter = 0;
+		correctGestures = 0;
+		NGUITools.SetActive (globalMessage.gameObject, false);
+		tapArea.onClick = (go) => CommandActiveMonster (null);
+
+		monsterComponents = monsters.Where (m => m != null).Select ((m, i) => {
+			Monster monster = AddCharacter<Monster> (monstersHolder, "Monster" + i, m);
+			monster.monsterComponent = m;
+			monster.BattleController = this;
+			return monster;
+		}).ToArray ();
+		enemyComponents = enemies.Where (e => e != null).Select ((e, i) => {
+			Enemy enemy = AddCharacter<Enemy> (enemiesHolder, "Enemy" + i, e);
+			enemy.enemyComponent = e;
+			enemy.monstersComponent = monsterComponents;
+			enemy.BattleController = this;
+			return enemy;
+		}).ToArray ();
+	}
+
+	private T AddCharacter<T> (GameObject holder, string name, MonsterStats stats) where T : Component
+	{
+		GameObject go = new GameObject (name);
+		go.transform.parent = holder.transform;
+		go.transform.localScale = Vector3.one;
+		stats.parent = go;
+		return go.AddComponent<T> ();
+	}
+
+	/// <summary>
+	/// The player's command for the active monster: the skill its gesture chose, or null for a
+	/// physical attack. Ignored while no monster waits for a command.
+	/// </summary>
+	public void CommandActiveMonster (Skill skill)
+	{
+		if (currentActiveMonster == null || deactiveRecognizeSkill)
+			return;
+		Monster monster = currentActiveMonster.GetComponent<Monster> ();
+		if (monster.CurrentState != Monster.States.Active)
+			return;
+		currentActiveSkill = skill;
+		monster.ChangeState (Monster.States.Attack);
+	}
+
+	/// <summary>
+	/// With the Settings' auto skill the active monster uses the first skill its SP affords, or
+	/// attacks physically.
+	/// </summary>
+	void AutoCommand ()
+	{
+		if (currentActiveMonster == null)
+			return;
+		MonsterStats stats = currentActiveMonster.GetComponent<Monster> ().monsterComponent;
+		CommandActiveMonster (stats.skills.FirstOrDefault (s => s != null && s.sp <= stats.current_sp));
+	}
+
+	/// <summary>
+	/// After a revive the monsters take the revived status (by user_monster_id); the dead ones
+	/// that got hp back rise, and the battle goes on.
+	/// </summary>
+	public void ReviveAll (MonsterStats[] status)
+	{
+		foreach (Monster monster in monsterComponents) {
+			MonsterStats s = status == null ? null : status.FirstOrDefault (x => x != null && x.user_monster_id == monster.monsterComponent.user_monster_id);
+			if (s == null)
+				continue;
+			bool wasDead = monster.monsterComponent.IsDead;
+			monster.monsterComponent.current_hp = s.current_hp;
+			monster.monsterComponent.current_sp = s.current_sp;
+			if (wasDead && !monster.monsterComponent.IsDead)
+				monster.Revive ();
+		}
+		battleResult = 0;
+		lockedMonsterAttackTurn = false;
+		enemyQueue.Clear ();
+		NGUITools.SetActive (globalMessage.gameObject, false);
+		foreach (Enemy enemy in enemyComponents.Where (e => !e.enemyComponent.IsDead))
+			enemy.ChangeState (Enemy.States.Wait);
 	}
 
 	public void waitSomeTimeThenCallback (Action callback, float seconds)
@@ -118,10 +233,13 @@ public class BattleController : GUIController
 				continue;
 			currentActiveMonster = monster.gameObject;
 			currentActiveSkill = null;
+			deactiveRecognizeSkill = false;
 			if (battleMode == Battle.Modes.Tutorial && battleTrigger == Battle.BattleTrigger.ThreeTimesCorrectGesture)
 				SetGlobalMessage (true, LocalizationText.GetText ("BATTLE_TUTORIAL_INPUT_GESTURE"));
 			Invoke ("SetDeactiveMonster", k_SuspendTime);
 			monster.ChangeState (Monster.States.Active);
+			if (Setting.Instance.ChooseSkillAuto)
+				Invoke ("AutoCommand", k_AutoCommandTime);
 		}
 	}
 
@@ -248,6 +366,9 @@ public class BattleController : GUIController
 			monster.stopGameLoop = true;
 		foreach (Enemy enemy in enemyComponents.Where (e => e != null))
 			enemy.ChangeState (Enemy.States.Idle);
+		SetGlobalMessage (true, result.ToString ());
+		if (onBattleFinished != null)
+			onBattleFinished (result);
 	}
 
 	/// <summary>

@@ -34,6 +34,14 @@ public class DungeonState : BaseState
 	/// The fight being started, handed to the battle on the switch.
 	/// </summary>
 	private BattleData battleData;
+	/// <summary>
+	/// The box whose monsters are being fought.
+	/// </summary>
+	private DungeonBox fightBox;
+	/// <summary>
+	/// Set when the dungeon is shown again after a fight: the map then finishes that box.
+	/// </summary>
+	private bool isBackFromFight;
 
 	/// <summary>
 	/// Logs a maze event under its position, named as the position is (MAZE_MAP_PUMPKIN is
@@ -79,6 +87,10 @@ public class DungeonState : BaseState
 			controller.SetupMap(CurrentDungeon);
 			controller.CheckTutorial((success) => {
 				controller.OnEvent(DungeonController.DungeonEvent.DUNGEON_LOAD);
+				if (isBackFromFight) {
+					isBackFromFight = false;
+					controller.OnEvent(DungeonController.DungeonEvent.BOX_FINISHING);
+				}
 				ViewsManager.Instance.HideLoadingSpiner();
 				onCompleted(true);
 			});
@@ -101,11 +113,42 @@ public class DungeonState : BaseState
 	/// </summary>
 	private void OnFight(DungeonBox box)
 	{
+		fightBox = box;
 		battleData = new BattleData();
 		battleData.monsters = CurrentDungeon.my_monsters;
 		battleData.enemies = box.monsters;
 		ViewsManager.Instance.ShowLoadingSpiner(true, true);
 		State.setState(BattleState.instance);
+	}
+
+	/// <summary>
+	/// The battle is over: the fight's box is reported with the result and the monsters' hp and sp
+	/// changes (a won fight clears it), and the dungeon shows again.
+	/// </summary>
+	public void OnFightFinished(BattleResult result, MonsterDiff[] monsters)
+	{
+		DungeonBoxResult boxResult = new DungeonBoxResult();
+		boxResult.dungeon_id = CurrentDungeon.dungeon_id;
+		boxResult.level = CurrentDungeon.level;
+		boxResult.box_id = fightBox.box_id;
+		boxResult.boxType = fightBox.type;
+		boxResult.result = (int)result;
+		boxResult.monsters = monsters;
+		BoxResult = boxResult;
+		ViewsManager.Instance.ShowLoadingSpiner(true, true);
+		ServerApi.Instance.ReadObject<ServerApiResponse<Dungeon>, Dungeon>(ServerApi.GetApiUrl(ServerApiType.DungeonExplore), boxResult, (error) => {
+			ViewsManager.Instance.ShowApiError(error as ApiError, () => OnFightFinished(result, monsters));
+		}, (response) => {
+			foreach (MonsterStats m in CurrentDungeon.my_monsters) {
+				MonsterStats mine = m == null ? null : UserData.Instance.User.getMonsterByID(m.user_monster_id);
+				if (mine != null) {
+					mine.current_hp = m.current_hp;
+					mine.current_sp = m.current_sp;
+				}
+			}
+			isBackFromFight = true;
+			State.setState(this);
+		});
 	}
 
 	/// <summary>

@@ -41,6 +41,11 @@ public class Monster : MonoBehaviour
 	private Dictionary<States, FSMState<Monster, States>> states = new Dictionary<States, FSMState<Monster, States>>();
 	private FSMState<Monster, States> currentState;
 
+	/// <summary>
+	/// The state the monster is in.
+	/// </summary>
+	public States CurrentState { get { return currentState.StateID; } }
+
 	void Awake ()
 	{
 		FSMState<Monster, States>[] all = { new MonsterStateInit (), new MonsterStateWait (), new MonsterStateHold (),

@@ -151,6 +151,37 @@ public class PvPState : BaseState
 	}
 
 	/// <summary>
+	/// The battle is over: saves the fight (`/pvp/save`) with the monsters' hp and sp and shows the
+	/// club again; an error offers a retry.
+	/// </summary>
+	public void SaveFight(bool isWin, MonsterStats[] monsters)
+	{
+		List<Dictionary<string, object>> status = new List<Dictionary<string, object>>();
+		foreach (MonsterStats m in monsters) {
+			if (m == null)
+				continue;
+			Dictionary<string, object> s = new Dictionary<string, object>();
+			s.Add("user_monster_id", m.user_monster_id);
+			s.Add("current_hp", m.current_hp);
+			s.Add("current_sp", m.current_sp);
+			status.Add(s);
+		}
+		Dictionary<string, object> param = new Dictionary<string, object>();
+		param.Add("arena_id", arena_id);
+		param.Add("is_win", isWin);
+		param.Add("monsters", status);
+		ViewsManager.Instance.ShowLoadingSpiner(true, true);
+		ServerApi.Instance.ReadObject<ServerApiResponse<PvPMainPageModel>, PvPMainPageModel>(ApiPVP.SAVE_RESULT,
+			JsonFx.Json.JsonWriter.Serialize(param), (error) => {
+				ViewsManager.Instance.ShowApiError(error as ApiError, () => SaveFight(isWin, monsters));
+			}, (response) => {
+				pvpData = response as PvPMainPageModel;
+				fightData = null;
+				State.setState(this);
+			}, RequestType.POST);
+	}
+
+	/// <summary>
 	/// Leaves the club for the stage map it was entered from, or for the home village.
 	/// </summary>
 	public void ExitPvP()
