@@ -6,6 +6,8 @@ using UnityEngine;
 public class TestListView : MonoBehaviour , IListViewDataBinding {
     public GameObject friendPrefab;
     public ListView listView;
+    // The scene's views manager: the scroller reads ViewsManager.Instance's scale.
+    public ViewsManager viewsManager;
     #region IListViewDataBinding implementation
     public void OnSelectedItem (int position) {
     }

@@ -3,6 +3,8 @@ using UnityEngine;
 public class TestScrollGridsView : MonoBehaviour
 {
 	public ScrollGridsView scrollGridsView;
+	// The scene's views manager: the scroller reads ViewsManager.Instance's scale.
+	public ViewsManager viewsManager;
 
 	// Use this for initialization
 	void Start ()

@@ -49,6 +49,9 @@ public class TestServerProtocolHandler:MonoBehaviour
 
 	#region gui
 
+	// The scene's session manager: ServerApi's headers read SessionManager.Instance.
+	public SessionManager sessionManager;
+
 	private string _message = string.Empty;
     private int toolbarInt;
     /// <summary>
@@ -287,7 +290,7 @@ public class TestServerProtocolHandler:MonoBehaviour
 	public IEnumerator TestArea()
 	{
 		yield return null;
-		ServerApi.Instance.ReadObject<ServerApiResponse<List<Area>>, List<Area>>(ApiAdventure.ApiArea,
+		ServerApi.Instance.ReadObject<ServerApiResponse<AreaResponse>, AreaResponse>(ApiAdventure.ApiArea,
 			OnFailure, OnSuccess, null);
 	}
 

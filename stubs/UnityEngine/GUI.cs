@@ -1,5 +1,5 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUIStyle ...): nothing is drawn; Engine.ClickGUI(caption) makes the
-// matching Button or Toolbar tab answer true on the next frame.
+// matching Button or Toolbar tab (one not already selected) answer true on the next frame.
 namespace UnityEngine
 {
 	public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
@@ -38,7 +38,7 @@ namespace UnityEngine
 		public static void Label(Rect position, string text, GUIStyle style) { }
 		public static bool Button(Rect position, string text) { return Clicked(text); }
 		public static bool Button(Rect position, string text, GUIStyle style) { return Clicked(text); }
-		public static int Toolbar(Rect position, int selected, string[] texts) { for (int i = 0; i < texts.Length; i++) if (Clicked(texts[i])) return i; return selected; }
+		public static int Toolbar(Rect position, int selected, string[] texts) { for (int i = 0; i < texts.Length; i++) if (i != selected && Clicked(texts[i])) return i; return selected; }
 		public static string TextArea(Rect position, string text) { return text; }
 		public static void DrawTexture(Rect position, Texture image) { }
 	}
