@@ -126,7 +126,8 @@ namespace GameServer
 		}
 
 		/// <summary>DungeonResult: the exit must be reachable. Grants the dungeon's exp to the living deck monsters and its seed with the pumpkins found,
-		/// records the level cleared (which opens the next level and, for a stage's last dungeon, the next stage) and ends the run.</summary>
+		/// teaches them the dungeon's learn_skills for their kind, offers the awakening of a skill they hold that the dungeon's awaken_skills name
+		/// (kept as the caller's awaken_offers until /adventure/dungeon/awaken_skill), records the level cleared (which opens the next level and, for a stage's last dungeon, the next stage) and ends the run.</summary>
 		[Api("/adventure/dungeon/clear")]
 		JToken AdventureDungeonClear(Request r)
 		{
@@ -145,9 +146,28 @@ namespace GameServer
 				gachas.Add(new JObject { ["pumpkin_type"] = p["pumpkin_type"], ["seed"] = p["seed"] ?? 0, ["crystal"] = p["crystal"] ?? 0, ["event_point"] = 0 });
 			}
 			pl.Seed += (int)d["seed"] * level;
-			JArray monsters = new JArray();
+			JArray monsters = new JArray(), offers = new JArray();
 			foreach (JObject m in DeckMonsters(pl).Select(x => pl.Monster((string)x["user_monster_id"])).Where(m => (double)m["current_hp"] > 0))
 			{
+				JArray skills = (JArray)m["skills"];
+				JArray learned = new JArray();
+				foreach (JToken l in (d["learn_skills"] ?? new JArray()).Where(l => (int)l["monster_id"] == (int)m["monster_id"] && skills.Count < 5 && !skills.Any(s => (int)s["skill_id"] == (int)l["skill_id"])))
+				{
+					JObject skill = State.NewSkill((int)l["skill_id"], (string)m["user_monster_id"]);
+					skills.Add(skill);
+					learned.Add(skill.DeepClone());
+				}
+				JToken awaken = (d["awaken_skills"] ?? new JArray()).FirstOrDefault(a => skills.Any(s => (int)s["skill_id"] == (int)a["skill_id"]));
+				JObject awakenSkill = null;
+				if (awaken != null)
+				{
+					awakenSkill = new JObject
+					{
+						["current_skill"] = skills.First(s => (int)s["skill_id"] == (int)awaken["skill_id"]).DeepClone(),
+						["awaken_skill"] = State.NewSkill((int)awaken["awaken_skill_id"], (string)m["user_monster_id"])
+					};
+					offers.Add(new JObject { ["user_monster_id"] = m["user_monster_id"], ["current_skill_id"] = awaken["skill_id"], ["awaken_skill_id"] = awaken["awaken_skill_id"] });
+				}
 				JObject previous = State.LevelInfo(m);
 				int gained = (int)d["exp"] * level;
 				m["total_exp"] = (int)m["total_exp"] + gained;
@@ -157,9 +177,10 @@ namespace GameServer
 				monsters.Add(new JObject
 				{
 					["user_monster_id"] = m["user_monster_id"], ["monster_id"] = m["monster_id"], ["name"] = m["name"], ["gained_exp"] = gained,
-					["previous_level"] = previous, ["current_level"] = State.LevelInfo(m), ["learn_skills"] = new JArray(), ["skills"] = m["skills"]
+					["previous_level"] = previous, ["current_level"] = State.LevelInfo(m), ["learn_skills"] = learned, ["awaken_skill"] = awakenSkill, ["skills"] = skills.DeepClone()
 				});
 			}
+			pl.Data["awaken_offers"] = offers;
 			Adventure(pl)["cleared"][id.ToString()] = Math.Max(before, level);
 			pl.User["current_dungeon"] = null;
 			pl.User["latest_dungeon"] = new JObject { ["dungeon_id"] = id, ["stage_id"] = d["stage_id"], ["area_id"] = d["area_id"], ["level"] = level };
