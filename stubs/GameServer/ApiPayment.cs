@@ -6,6 +6,9 @@ namespace GameServer
 {
 	public partial class GameServer
 	{
+		/// <summary>The platform's word that a transaction was charged: never, unless a test's own call sets it.</summary>
+		public bool PaymentsApproved;
+
 		/// <summary>The player's transactions by id (Data["transactions"], made on first use): {sku_id, state open|closed}.</summary>
 		static JObject Transactions(PlayerState pl)
 		{
@@ -43,7 +46,7 @@ namespace GameServer
 			PlayerState pl = r.Player;
 			string id = (string)r.Data["transaction_id"] ?? "";
 			JObject t = Transactions(pl)[id] as JObject;
-			if (t == null || (string)t["state"] != "open") return Transaction(id, (string)r.Data["sku_id"], false, 402, "Not purchased");
+			if (t == null || (string)t["state"] != "open" || !PaymentsApproved) return Transaction(id, (string)r.Data["sku_id"], false, 402, "Not purchased");
 			t["state"] = "closed";
 			JToken item = State.Data["payment"]["crystals"].First(c => (string)c["sku_id"] == (string)t["sku_id"]);
 			pl.Crystal += (int)item["crystal_amount"];

@@ -45,6 +45,7 @@ public class BankTests
 			try
 			{
 				Mobage.BankDebit.approvePurchases = true;
+				player.Server.PaymentsApproved = true;
 				IAPurchase.Instance.PurchaseItem("crystal_10", (response, status, error) => { result = status; });
 				player.Command("wait 1");
 			}
