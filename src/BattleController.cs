@@ -253,14 +253,14 @@ public class BattleController : GUIController
 	}
 
 	/// <summary>
-	/// The attacking enemy is done: the next queued enemy attacks, or a queued monster becomes
-	/// active.
+	/// The attacking enemy is done: a queued monster becomes active first (an enemy whose gauge
+	/// refilled during its own turn must not lock the monsters out), then the next queued enemy attacks.
 	/// </summary>
 	public void CurrentEnemyAttackFinished ()
 	{
 		lockedMonsterAttackTurn = false;
-		StartNextEnemyAttack ();
 		ActivateNextMonster ();
+		StartNextEnemyAttack ();
 	}
 
 	private void StartNextEnemyAttack ()
