@@ -53,7 +53,7 @@ public class DevelopmentSettings
 	// The release (production) mode under the names the callers use.
 	public static class Mode { public const ServerApi.Mode Release = ServerApi.Mode.production, PRODUCTION = ServerApi.Mode.production; }
 	public static class ServerType { public const ServerApi.Mode Release = ServerApi.Mode.production; }
-	public enum TutorialStep { PVP_TUTORIAL_PLACE = 4 }
+	public enum TutorialStep { PVP_TUTORIAL_PLACE = (int)GUIController.Place.PVP }
     public static ServerApi.Version version;
 
     public static bool IsDebug = true;

@@ -8,7 +8,7 @@ using JsonFx.Json;
 /// </summary>
 public class FusionState : BaseState
 {
-	private const int PLACE_ID = 3;
+	private const int PLACE_ID = (int)GUIController.Place.MIX;
 
 	private static FusionState _instance;
 	public static FusionState Instance {

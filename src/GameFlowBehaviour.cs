@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// The first scene's boot behaviour. It holds the scene's managers, logs in, brings in the user
@@ -10,14 +9,6 @@ public class GameFlowBehaviour : MonoBehaviour
 	public SessionManager sessionManager;
 	public ViewsManager viewsManager;
 	public SoundManager soundManager;
-
-	void Awake()
-	{
-		// Screens are loaded from Resources; the scene lists no prefabs of its own.
-		if (viewsManager.prefabs == null) {
-			viewsManager.prefabs = new List<GameObject>();
-		}
-	}
 
 	void Start()
 	{

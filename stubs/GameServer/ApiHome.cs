@@ -125,14 +125,12 @@ namespace GameServer
 			return new JObject { ["global_stories"] = new JArray(found.Select(m => m["global_story"].DeepClone())) };
 		}
 
-		/// <summary>Analytics (AnalyticAPI posts here, outside /v1): records the event; the same event again is refused (409), which ends
-		/// the client's re-send of a success.</summary>
+		/// <summary>Analytics (AnalyticAPI posts here, outside /v1): records the event.</summary>
 		[Api("/analytic/api/logEvents")]
 		JToken AnalyticEvents(Request r)
 		{
 			JObject e = r.Data;
 			if (string.IsNullOrEmpty((string)e["eventName"])) throw new ApiException(400, "eventName is required");
-			if (State.AnalyticEvents.Any(x => JToken.DeepEquals(x, e))) throw new ApiException(409, "Duplicate event");
 			State.AnalyticEvents.Add(e);
 			return new JObject { ["received"] = State.AnalyticEvents.Count };
 		}

@@ -1,4 +1,4 @@
-// Stands in for the GrayLog server: receives the GELF JSON datagrams GelfLog.GrayLog sends over UDP and keeps them.
+// Stands in for the GELF log server: receives the GELF JSON datagrams GelfLog.GrayLog sends over UDP and keeps them.
 using System;
 using System.Collections.Generic;
 using System.Net;
