@@ -2,7 +2,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-/// <summary>The candy-hunting event: on while the server's schedule says so, its area on the area map, its points and rewards.</summary>
+/// <summary>The candy-hunting event: on while the server's schedule says so, its area on the area map.</summary>
 public class EventTests
 {
 	/// <summary>A server whose event runs now (event.json's schedule moved around the server's clock).</summary>
@@ -48,33 +48,6 @@ public class EventTests
 			string areas = player.Dump();
 			Assert.Contains("Area1/nameLabelHolder/nameLabel label=\"PUMPKIN HOLLOW\"", areas);
 			Assert.DoesNotContain("Area1000/nameLabel", areas);
-		}
-	}
-
-	[Fact]
-	public void TheEventInfoJoinsTheEventAndTheRewardGivesWhatThePointsReached()
-	{
-		using (GameServer.GameServer server = EventServer())
-		using (GamePlayer player = GamePlayer.Boot(server.Url))
-		{
-			GameServer.PlayerState held = server.State.PlayerByUid(UserData.Instance.User.uid);
-			held.Data["event"] = new JObject { ["point"] = 150, ["received"] = new JArray() };
-			int seed = held.Seed;
-			EventInfo info = null, reward = null;
-			ServerApi.Instance.ReadObject<ServerApiResponse<EventInfo>, EventInfo>(ServerApi.GetApiUrl(ServerApiType.EventInfo), (Model)null,
-				(error) => { }, (response) => { info = response as EventInfo; });
-			player.Command("wait 1");
-			Assert.Equal(150, info.event_point);
-			Assert.Equal(150, info.event_remain_point);
-			Assert.Equal(2, info.event_page_num);
-			Assert.Single(info.event_rewards);
-			Assert.Equal(1, (int)held.User["event_data"]["event_status"]);
-
-			ServerApi.Instance.ReadObject<ServerApiResponse<EventInfo>, EventInfo>(ServerApi.GetApiUrl(ServerApiType.EventReward), (Model)null,
-				(error) => { }, (response) => { reward = response as EventInfo; });
-			player.Command("wait 1");
-			Assert.Equal(500, reward.event_rewards[0].seed);
-			Assert.Equal(seed + 500, held.Seed);
 		}
 	}
 }

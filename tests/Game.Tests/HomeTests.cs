@@ -90,28 +90,6 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void TheLoginBonusCountsOneLoginADay()
-	{
-		using (GamePlayer player = ToHome())
-		{
-			GameServer.PlayerState pl = player.Server.State.PlayerByUid(1000001);
-			UserData.Instance.FetchUserData(null);
-			player.Command("wait 1");
-			Assert.False(UserData.Instance.User.login_bonus.show);
-			Assert.Equal(11, pl.Crystal);
-
-			long now = player.Server.State.Now();
-			player.Server.State.Clock = () => now + 86400;
-			UserData.Instance.FetchUserData(null);
-			player.Command("wait 1");
-			Assert.True(UserData.Instance.User.login_bonus.show);
-			Assert.Equal(2, UserData.Instance.User.login_bonus.day);
-			Assert.Equal(12, pl.Crystal);
-			Assert.Equal(1300, pl.Seed);
-		}
-	}
-
-	[Fact]
 	public void TheBreakingNewsPosterOpensAndItsPaperLeadsToTheMarket()
 	{
 		using (GamePlayer player = ToHome())

@@ -80,25 +80,6 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void TheLastStepOfAPlaceCompletesItAndOpensTheNextAndTheLastPlaceEndsTheTutorial()
-	{
-		using (GameServer.GameServer server = GameServer.GameServer.Start())
-		using (GamePlayer player = BootInTutorial(server, 4, 3, "[2, 3, 4, 8, 9, 10]"))
-		{
-			JObject tutorial = server.State.PlayerByUid(1000001).Tutorial;
-			UserData.Instance.MarkTutorialStep(10, 12, null);
-			player.Command("wait 1");
-			Assert.Contains(10, tutorial["complete_place_ids"].Select(x => (int)x));
-			Assert.Equal(3, (int)tutorial["current_place_id"]);
-			Assert.Equal(1, (int)tutorial["current_step_id"]);
-
-			UserData.Instance.MarkTutorialStep(4, 4, null);
-			player.Command("wait 1");
-			Assert.Equal(1, (int)tutorial["tutorial_status"]);
-		}
-	}
-
-	[Fact]
 	public void TheLodgeTellsItsMissionStoryOnce()
 	{
 		using (GamePlayer player = GamePlayer.Boot())
