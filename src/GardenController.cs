@@ -29,16 +29,6 @@ public class GardenController : MonoBehaviour
 	/// </summary>
 	private float remaining;
 
-	private void Awake()
-	{
-		// The patch is 4 by 4: the grid takes input on its first 16 cells only.
-		if (gridOfPumpkin.numberOfColumn == 0)
-		{
-			gridOfPumpkin.numberOfColumn = 4;
-			gridOfPumpkin.numberOfRow = 4;
-		}
-	}
-
 	private void Start()
 	{
 		UIEventListener.Get(btnGrow).onClick = OnClickGrow;
