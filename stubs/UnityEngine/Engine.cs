@@ -34,7 +34,7 @@ namespace UnityEngine
 		internal static void Register(GameObject g) { all.Add(g); }
 
 		/// A new root placeholder GameObject (GetComponent<T> on it or under it adds a T when missing).
-		public static GameObject NewPlaceholder(string name) { var g = new GameObject(name); g.placeholder = true; return g; }
+		public static GameObject NewPlaceholder(string name) { var g = new GameObject(name); g.placeholder = true; g.built = false; return g; }
 
 		/// The next frame's GUI.Button/GUI.Toolbar whose caption matches answers true.
 		public static void ClickGUI(string caption) { guiClickNext = caption; }
@@ -453,7 +453,7 @@ namespace UnityEngine
 		static GameObject CopyTree(GameObject src, GameObject parent, Dictionary<Object, Object> map)
 		{
 			var g = new GameObject(src.name) { layer = src.layer, tag = src.tag };
-			g.selfActive = src.selfActive; g.placeholder = parent == null ? src.IsPlaceholder : src.placeholder;   // a copied part of a placeholder stays one
+			g.selfActive = src.selfActive; g.built = src.built; g.placeholder = parent == null ? src.IsPlaceholder : src.placeholder;   // a copied part of a placeholder stays one
 			map[src] = g; map[src.transform] = g.transform;
 			var t = g.transform;
 			t.localPosition = src.transform.localPosition; t.localRotation = src.transform.localRotation; t.localScale = src.transform.localScale;

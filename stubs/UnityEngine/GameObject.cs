@@ -11,6 +11,7 @@ namespace UnityEngine
 		internal bool selfActive = true;
 		internal bool placeholder;   // stands for a prefab: GetComponent adds what is missing, AddComponent fills null fields
 		internal bool asset;         // a loaded prefab, not in the scene: no lifecycle
+		internal bool built;         // made at run time by the game's code, not a part of a prefab: Find makes no missing child on it
 		Transform tr;
 
 		public GameObject() : this("New Game Object") { }
@@ -18,6 +19,7 @@ namespace UnityEngine
 		{
 			this.name = name;
 			asset = Engine.creatingAsset;
+			built = !Engine.creatingAsset;
 			tr = (Transform)AddRaw(typeof(Transform));
 			Engine.Register(this);
 			foreach (var t in components) AddComponent(t);

@@ -66,7 +66,7 @@ namespace UnityEngine
 		/// On a placeholder a child past the last one is a part of the prefab that the caller counts on: it is made.
 		public Transform GetChild(int index)
 		{
-			while (index >= children.Count && go.IsPlaceholder) Find("Child" + children.Count);
+			while (index >= children.Count && go.IsPlaceholder && !go.built) Find("Child" + children.Count);
 			return children[index];
 		}
 		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
@@ -80,9 +80,9 @@ namespace UnityEngine
 				if (part.Length == 0) continue;
 				Transform next = null;
 				foreach (var c in t.children) if (!c.destroyed && c.name == part) { next = c; break; }
-				if (next == null && makeOnPlaceholder && t.gameObject.IsPlaceholder)
+				if (next == null && makeOnPlaceholder && t.gameObject.IsPlaceholder && !t.gameObject.built)
 				{
-					var g = new GameObject(part) { asset = t.gameObject.asset };
+					var g = new GameObject(part) { asset = t.gameObject.asset, built = false };
 					g.transform.SetParentRaw(t);
 					Engine.Refresh(g);
 					next = g.transform;
