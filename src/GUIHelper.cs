@@ -201,6 +201,9 @@ public static class GUIHelper {
 	/// Opens the help screen at the category the code names; the callback runs when it is closed.
 	/// </summary>
 	public static void ShowHelp(string categoryCode, System.Action callback = null) {
-		ViewsManager.Instance.GetController<HelpController>().ShowHelp(categoryCode, true, callback);
+		// GetController makes the screen inactive; it shows over the screen that asked until its back button.
+		HelpController help = ViewsManager.Instance.GetController<HelpController>();
+		help.gameObject.SetActive(true);
+		help.ShowHelp(categoryCode, true, callback);
 	}
 }

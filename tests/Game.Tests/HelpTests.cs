@@ -1,0 +1,97 @@
+using System.IO;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The help screen a Help button opens, and the monster detail popup a long press opens.</summary>
+public class HelpTests
+{
+	/// <summary>Boots with no announcements in the way and walks from the home screen into My team.</summary>
+	static GamePlayer BootIntoMyTeam(GameServer.GameServer server, System.Action prefabs = null)
+	{
+		server.State.Data["news"] = new JArray();
+		GamePlayer player = GamePlayer.Boot(server.Url);
+		if (prefabs != null) prefabs();
+		player.Command("click startGameButton");
+		player.Command("wait 2");
+		player.Command("click wgtLodge");
+		player.Command("wait 2");
+		player.Command("click wgtDeck");
+		player.Command("wait 1");
+		Assert.Same(MyDeckState.Instance, State.currentState);
+		return player;
+	}
+
+	[Fact]
+	public void MyTeamsHelpButtonOpensItsArticleUnderTheLodgeAndBackClosesIt()
+	{
+		File.Delete(Application.temporaryCachePath + "/help.json");
+		using (GameServer.GameServer server = GameServer.GameServer.Start())
+		using (GamePlayer player = BootIntoMyTeam(server))
+		{
+			player.Command("click buttonHelp");
+			string dump = player.Dump();
+			Assert.Contains("/Help(Clone)/categoryNameHolder/categoryName label=\"The Lodge\"", dump);
+			Assert.Contains("CategoryList/categoryNamePrefab(Clone)/Label label=\"Gift Box\"", dump);
+			Assert.Contains("helpPopup(Clone)/categoryNameHolder/categoryName label=\"My Team\"", dump);
+			Assert.Contains("helpPopup(Clone)/TxtContent label=\"Choose up to six monsters", dump);
+
+			player.Command("click helpPopup(Clone)/btnCloseHolder/btnClose");
+			player.Command("click Help(Clone)/btnBackHolder/btnBack");
+			dump = player.Dump();
+			Assert.DoesNotContain("Help(Clone)", dump);
+			Assert.DoesNotContain("helpPopup(Clone)", dump);
+			Assert.Same(MyDeckState.Instance, State.currentState);
+
+			// Opened again, the screen comes from the saved copy merged with what changed since (nothing).
+			player.Command("click buttonHelp");
+			Assert.Contains("/Help(Clone)/categoryNameHolder/categoryName label=\"The Lodge\"", player.Dump());
+		}
+	}
+
+	/// <summary>The count parts named name0.. of a placeholder prefab, each with its T (the prefab's arrays are not written).</summary>
+	static T[] Parts<T>(Transform prefab, string name, int count) where T : Component
+	{
+		T[] parts = new T[count];
+		for (int i = 0; i < count; i++) parts[i] = prefab.FindChild(name + i).GetComponent<T>();
+		return parts;
+	}
+
+	/// <summary>The team row and detail popup prefabs hold five skill icons, the popup four rarity stars.</summary>
+	static void FillPrefabs()
+	{
+		MonsterRowDetail row = ((GameObject)Resources.Load("prefabs/MyDeckController")).GetComponent<MyDeckController>().deckGridMode.prefabMonsterRow;
+		row.uiTexSkills = Parts<UITexture>(row.transform, "skill", 5);
+		row.stars = Parts<UISprite>(row.transform.FindChild("stars"), "star", 4);
+		SkillPopup popup = ((GameObject)Resources.Load("prefabs/popup/SkillPopup")).GetComponent<SkillPopup>();
+		popup.skillTextures = Parts<UITexture>(popup.transform, "skill", 5);
+		popup.stars = Parts<UISprite>(popup.transform.FindChild("stars"), "star", 4);
+	}
+
+	[Fact]
+	public void HoldingAMonsterInMyTeamShowsItsStatsAndSkillsAndSwipingUpClosesIt()
+	{
+		using (GameServer.GameServer server = GameServer.GameServer.Start())
+		using (GamePlayer player = BootIntoMyTeam(server, FillPrefabs))
+		{
+			GameServer.PlayerState me = server.State.PlayerByUid(UserData.Instance.User.uid);
+			JObject held = me.Monster((string)me.CurrentDeck["monsters"][0]);
+			player.Command("click buttonDeckMode");
+			GameObject first = player.Find("gridMonsters/prefabMonsterRow(Clone)");
+			// The Player has no hold command: the press is held over game time as NGUI sends it.
+			first.SendMessage("OnPress", true);
+			player.Command("wait 0.5");
+			first.SendMessage("OnPress", false);
+			player.Command("wait 1");
+			string dump = player.Dump();
+			Assert.Contains("lblMonsterNameHolder/lblMonsterName label=\"[402b12]" + (string)held["name"] + "[-]\"", dump);
+			Assert.Contains("lblHPHolder/lblHP label=\"" + (int)held["hp"] + "\"", dump);
+			Assert.Contains("lblAttackHolder/lblAttack label=\"" + (int)held["attack"] + "\"", dump);
+			foreach (JToken skill in held["skills"])
+				Assert.Contains("skillNameHolder/skillName label=\"" + (string)skill["skill_name"] + "\"", dump);
+
+			player.Command("drag SkillPopup(Clone)/touchComponentHolder/touchComponent 0 120");
+			Assert.DoesNotContain("SkillPopup(Clone)", player.Dump());
+		}
+	}
+}
