@@ -74,18 +74,30 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void TheFirstUserFetchOfADayGrantsTheLoginBonusAndTheClientOpensIt()
+	public void TheFirstUserFetchOfADayGrantsTheLoginBonusAndThePopupShowsItsRewards()
 	{
-		using (GamePlayer player = ToHome())
+		using (GamePlayer player = GamePlayer.Boot(null, null, 0.5f))
 		{
+			// The popup prefab is its own popup and holds a slot for each of the five rewards (set before the first fetch shows it).
+			UnityEngine.GameObject prefab = (UnityEngine.GameObject)UnityEngine.Resources.Load("prefabs/LoginBonus");
+			LoginBonusController bonus = prefab.GetComponent<LoginBonusController>();
+			bonus.popup = prefab.GetComponent<Popup>();
+			bonus.rewards = Enumerable.Range(0, 5).Select(i => prefab.transform.Find("reward" + i).GetComponent<LoginBonusReward>()).ToArray();
+			player.Command("wait 3");
+			player.Command("click startGameButton");
+			player.Command("wait 3");
 			GameServer.PlayerState pl = player.Server.State.PlayerByUid(1000001);
 			Assert.Equal(11, pl.Crystal);
 			Assert.Equal(1100, pl.Seed);
 			Assert.Equal(6, pl.Monsters.Count);
 			Assert.Equal(1, UserData.Instance.User.login_bonus.day);
-			Assert.True(UserData.Instance.User.login_bonus.show);
-			// The popup is made; its reward slots are the prefab's array, which the placeholder leaves null (see the report).
-			Assert.NotNull(player.Find("LoginBonus(Clone)"));
+
+			// The bonus comes after the notice's popup.
+			player.Command("click button1");
+			player.Command("wait 2");
+			string screen = player.Dump();
+			Assert.Contains("LoginBonus(Clone)/reward0/dayRequiredHolder/dayRequired label=\"Day 1\"", screen);
+			Assert.Contains("LoginBonus(Clone)/reward4/dayRequiredHolder/dayRequired label=\"Day 7\"", screen);
 		}
 	}
 
