@@ -1,23 +1,67 @@
+using System.Linq;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
-/// <summary>The dojo, reached from the home village.</summary>
+/// <summary>The dojo, reached from the home village: a team picked from the list and a practice fought.</summary>
 public class DojoTests
 {
+	/// <summary>What the dojo prefab holds that a placeholder leaves out: its six team slots, each list cell's five skill
+	/// icons, and a list tall enough to show six monsters.</summary>
+	static void FillPrefab()
+	{
+		DojoController dojo = Resources.Load<GameObject>("prefabs/dojo/Dojo").GetComponent<DojoController>();
+		dojo.avatarImage = Enumerable.Range(0, 6).Select(i => dojo.transform.Find("avatar" + i).GetComponent<DojoMonsterAvatarControl>()).ToArray();
+		DojoMonsterCellControl cell = dojo.monsterPrefab.GetComponent<DojoMonsterCellControl>();
+		cell.skills = Enumerable.Range(0, 5).Select(i => cell.transform.Find("skill" + i).GetComponent<UITexture>()).ToArray();
+		dojo.tableView.GetComponent<UIPanel>().clipRange = new Vector4(0, 0, 570, 750);
+	}
+
+	/// <summary>
+	/// Each tapped monster of the list takes the next team slot with its picture; Practice asks /dojo for the enemies and
+	/// fights them with the team in slot order; the won practice goes back to the dojo, and Back goes home.
+	/// </summary>
 	[Fact]
-	public void TheDojoOpensFromHomeAndBackReturnsHome()
+	public void TappedMonstersFillTheSlotsAndTheirPracticeIsWonBackInTheDojo()
 	{
 		using (GameServer.GameServer server = GameServer.GameServer.Start())
 		{
 			server.State.Data["news"] = new JArray();
 			using (GamePlayer player = GamePlayer.Boot(server.Url))
 			{
+				FillPrefab();
 				player.Command("click startGameButton");
 				player.Command("wait 2");
 				player.Command("click wgtDojo");
 				player.Command("wait 2");
 				Assert.Same(DojoState.Instance, State.currentState);
-				Assert.Contains("/Dojo(Clone)/btnPractiseHolder/btnPractise", player.Dump());
+				string list = player.Dump();
+				Assert.Contains("Dojo(Clone)/lblMonsterNumHolder/lblMonsterNum label=\"6/100\"", list);
+
+				for (int i = 0; i < 6; i++)
+				{
+					string cell = "CellRoot" + i + "/CellContentRoot/CellContentDefault";
+					string picture = list.Split('\n').Single(l => l.Contains(cell + "/avatarHolder/avatar texture=")).Split('=').Last();
+					player.Command("click " + cell);
+					string screen = player.Dump();
+					Assert.Contains(cell + "/iconCheckOnHolder/iconCheckOn", screen);
+					Assert.Contains("Dojo(Clone)/avatar" + i + "/monsterImageHolder/monsterImage texture=" + picture + "\n", screen);
+				}
+
+				player.Command("click btnPractise");
+				player.Command("wait 1");
+				Assert.Same(BattleState.instance, State.currentState);
+				BattleController battle = ViewsManager.Instance.GetController<BattleController>();
+				string[] team = UserData.Instance.User.monsters.OrderByDescending(m => m.strength).Select(m => m.user_monster_id).ToArray();
+				Assert.Equal(team, battle.monsterComponents.Select(m => m.monsterComponent.user_monster_id));
+				Assert.Equal(server.State.Data["dojo"]["enemies"].Select(id => (int)id), battle.enemyComponents.Where(e => e != null).Select(e => e.enemyComponent.monster_id));
+
+				for (int i = 0; i < 60 && battle.battleResult == 0; i++)
+					player.Command("wait 1");
+				player.Command("wait 3");
+				Assert.Equal(BattleResult.WIN, battle.battleResult);
+				Assert.Same(DojoState.Instance, State.currentState);
+				Assert.Contains("Dojo(Clone)/btnPractiseHolder/btnPractise", player.Dump());
 
 				player.Command("click btnBack");
 				player.Command("wait 2");
