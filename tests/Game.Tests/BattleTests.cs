@@ -6,8 +6,8 @@ using Xunit;
 /// <summary>The battle: a dojo practice won and lost, and a dungeon box fought.</summary>
 public class BattleTests
 {
-	/// <summary>Boots against a server with no notices, goes home and opens the dojo. Its placeholder list cannot select
-	/// monsters, so the practice is started as the dojo's Practice button does: the deck against the given enemy.</summary>
+	/// <summary>Goes home and opens the dojo, then starts a practice as the dojo's Practice button does, with the deck
+	/// against one enemy of the given level (DojoTests picks the monsters through the screen).</summary>
 	static BattleController PracticeAgainst(GamePlayer player, GameServer.GameServer server, int enemyLevel)
 	{
 		player.Command("click startGameButton");
