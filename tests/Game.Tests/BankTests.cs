@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 /// <summary>The bank: its packages, and buying crystals through the platform's bank.</summary>
@@ -20,41 +21,66 @@ public class BankTests
 	}
 
 	/// <summary>
-	/// PurchaseItemButton's call, made directly: the Bank placeholder prefab has no PurchasePackage
-	/// buttons to click.
+	/// A package tapped on the bank screen is paid through the platform's bank: unpaid, the game
+	/// says the funds are short and credits nothing; paid, and closed by the server, the crystals
+	/// are credited and shown.
 	/// </summary>
 	[Fact]
-	public void CrystalsAreCreditedOnlyForAPaidTransaction()
+	public void APackageTappedOnTheBankIsCreditedOnlyWhenPaid()
 	{
 		using (GamePlayer player = GamePlayer.Boot())
 		{
+			// The bank prefab's purchase panel holds a button for each package on sale, with a price
+			// label and a crystal label.
+			UnityEngine.Transform panel = ((UnityEngine.GameObject)UnityEngine.Resources.Load("prefabs/bank/Bank")).GetComponent<BankController>().purchaseComponent.transform;
+			JArray packages = (JArray)player.Server.State.Data["payment"]["crystals"];
+			for (int i = 1; i <= packages.Count; i++)
+			{
+				UnityEngine.Transform package = panel.Find(BuyItemsPopup.PACKAGE_NAME_PREFIX + i);
+				package.GetComponent<PurchaseItemButton>();
+				package.Find("price").GetComponent<UILabel>();
+				package.Find("crystals").GetComponent<UILabel>();
+			}
 			player.Command("click startGameButton");
 			player.Command("wait 2");
+			// Home's notice box closes first, so the only box later on is the bank's.
+			player.Command("click button1");
+			player.Command("wait 1");
 			GameServer.PlayerState me = player.Server.State.PlayerByUid(UserData.Instance.User.uid);
 			int crystals = me.Crystal;
-			IAPurchase.IAPStatus? result = null;
-			object failure = null;
+			player.Command("click wgtBank");
+			player.Command("wait 2");
+			string screen = player.Dump();
+			Assert.Contains("PurchasePackage1/price label=\"" + packages[0]["coin_amount"] + "\"", screen);
+			Assert.Contains("PurchasePackage1/crystals label=\"" + packages[0]["crystal_amount"] + "\"", screen);
+			Assert.Contains("PurchasePackage3/crystals label=\"" + packages[2]["crystal_amount"] + "\"", screen);
 
-			IAPurchase.Instance.PurchaseItem("crystal_10", (response, status, error) => { result = status; failure = error; });
+			player.Command("click PurchasePackage1");
 			player.Command("wait 1");
-			Assert.Equal(IAPurchase.IAPStatus.Error, result);
-			Assert.Equal((int)IAPurchase.IAPErrors.UNSUFFICIENT_FUNDS, ((ApiError)failure).code);
+			Assert.Contains("MessageBox(Clone)/messageLabelHolder/messageLabel label=\"You do not have enough funds for this purchase.\"", player.Dump());
 			Assert.Equal(crystals, me.Crystal);
 			Assert.DoesNotContain(player.Server.Log, l => l.StartsWith("/v1/payment/purchase_item"));
+			// The box's OK opens the platform's bank to top up, which closes at once here.
+			player.Command("click MessageBox(Clone)/button2Holder/button2");
+			player.Command("wait 1");
+			Assert.DoesNotContain("MessageBox(Clone)", player.Dump());
 
 			try
 			{
 				Mobage.BankDebit.approvePurchases = true;
 				player.Server.PaymentsApproved = true;
-				IAPurchase.Instance.PurchaseItem("crystal_10", (response, status, error) => { result = status; });
-				player.Command("wait 1");
+				player.Command("click PurchasePackage1");
+				player.Command("wait 2");
 			}
 			finally
 			{
 				Mobage.BankDebit.approvePurchases = false;
 			}
-			Assert.Equal(IAPurchase.IAPStatus.Success, result);
-			Assert.Equal(crystals + 10, me.Crystal);
+			int paid = crystals + (int)packages[0]["crystal_amount"];
+			Assert.Equal(paid, me.Crystal);
+			screen = player.Dump();
+			Assert.Contains("MessageBox(Clone)/messageLabelHolder/messageLabel label=\"Thank you for your purchase!\"", screen);
+			Assert.Contains("purchaseComponent/crystalLabelHolder/crystalLabel label=\"" + paid + "\"", screen);
 		}
 	}
 }
