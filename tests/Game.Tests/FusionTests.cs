@@ -1,24 +1,135 @@
+using System.Linq;
+using UnityEngine;
 using Xunit;
 
-/// <summary>The mixing screen, reached from the Lodge.</summary>
+/// <summary>The mixing screen, reached from the Lodge: enhancing a monster and selling one for seeds.</summary>
 public class FusionTests
 {
+	/// <summary>A placeholder prefab leaves its lists empty: this gives it count parts named name0.., each carrying a T.</summary>
+	static T[] Parts<T>(GameObject prefab, string name, int count) where T : Component
+	{
+		return Enumerable.Range(0, count).Select(i => prefab.transform.FindChild(name + i).GetComponent<T>()).ToArray();
+	}
+
+	/// <summary>The five skill slots a monster cell holds.</summary>
+	static FusionMonsterCell Cell(GameObject prefab)
+	{
+		FusionMonsterCell cell = prefab.GetComponent<FusionMonsterCell>();
+		cell.skills = Parts<UITexture>(prefab, "skill", 5).ToList();
+		cell.level_skills = Parts<UILabel>(prefab, "levelSkill", 5);
+		cell.level_progress_texture = Parts<UISprite>(prefab, "levelProgress", 5);
+		return cell;
+	}
+
+	/// <summary>
+	/// What the mixing screen's prefab holds: both lists wired to the screen, the cells' and the base panel's skill slots,
+	/// the sell popup's avatars, the two page dots, a swiping page scroller, the popup templates kept inactive; the sell
+	/// cells and the tables' last selected cell are set at run time, not in the prefab.
+	/// </summary>
+	static void FillPrefabs()
+	{
+		GameObject prefab = Resources.Load<GameObject>("prefabs/FusionNew");
+		Fusion fusion = prefab.GetComponent<Fusion>();
+		fusion.selectMC.fusionController = prefab;
+		fusion.sellMC.fusionController = prefab;
+		fusion.selectMC.tableView.lastBehaviorSelectedCell = null;
+		fusion.sellMC.tableView.lastBehaviorSelectedCell = null;
+		Cell(fusion.selectMC.prefabCell);
+		Cell(fusion.sellMC.prefabCell).fusionController = null;
+		fusion.componentBaseMonster.skills = Parts<UITexture>(fusion.componentBaseMonster.gameObject, "skill", 5);
+		fusion.sellMC.sellPopup.monsterAvatar = Parts<UITexture>(fusion.sellMC.sellPopup.gameObject, "monsterAvatar", 20).Select(t => t.gameObject).ToList();
+		fusion.sellMC.sellPopup.gameObject.SetActive(false);
+		fusion.resultPopup.gameObject.SetActive(false);
+		Parts<UISprite>(fusion._pageIndicatorGroup, "page", 2);
+		fusion.scroller.useGesture = true;
+	}
+
+	static void OpenFusion(GamePlayer player)
+	{
+		player.Command("click startGameButton");
+		player.Command("wait 2");
+		player.Command("click wgtLodge");
+		player.Command("wait 1");
+		player.Command("click wgtFusion");
+		player.Command("wait 2");
+	}
+
 	[Fact]
 	public void TheMixScreenShowsTheSeedsAndTheMonsters()
 	{
 		using (GamePlayer player = GamePlayer.Boot())
 		{
-			player.Command("click startGameButton");
-			player.Command("wait 2");
-			player.Command("click wgtLodge");
-			player.Command("wait 1");
-			player.Command("click wgtFusion");
-			player.Command("wait 2");
+			OpenFusion(player);
 			Assert.Same(FusionState.Instance, State.currentState);
 
 			string screen = player.Dump();
 			Assert.Contains("FusionNew(Clone)/numberOfSeedsHolder/numberOfSeeds label=\"" + player.Server.State.PlayerByUid(1000001).Seed + "\"", screen);
 			Assert.Contains(player.Server.Log, l => l == "/v1/mix 200");
+		}
+	}
+
+	/// <summary>
+	/// Enhance: the first monster is the base, the first material offered is picked, Start asks for the seeds, Yes mixes;
+	/// after the animation the result shows and the server has spent the seeds, removed the material and given each of
+	/// the base's fire skills the exp of the material's two fire skills.
+	/// </summary>
+	[Fact]
+	public void EnhancingSpendsTheSeedsAndTheMaterialAndRaisesTheBaseSkills()
+	{
+		using (GamePlayer player = GamePlayer.Boot())
+		{
+			FillPrefabs();
+			OpenFusion(player);
+			GameServer.PlayerState me = player.Server.State.PlayerByUid(1000001);
+			int seeds = me.Seed;
+
+			player.Command("click btnEnhance");
+			player.Command("click selectMC/tableViewHolder/tableView/RootTransform/CellRoot0/CellContentRoot/CellContentTypeMonster");
+			Fusion fusion = (Fusion)FusionState.Instance.getController();
+			string baseId = fusion.baseMonster.user_monster_id, materialId = fusion.selectedMonster.Single().user_monster_id;
+			player.Command("click btnStart");
+			Assert.Contains("confirmMessage label=\"You will use [9ac429]100 Seeds[-]...\"", player.Dump());
+			player.Command("click buttonConfirmYes");
+			player.Command("wait 10");
+
+			Assert.Contains("resultPopup(Clone)/txtMonsterNameHolder/txtMonsterName label=\"[402b12]Emberpup[-]\"", player.Dump());
+			Assert.Equal(seeds - 100, me.Seed);
+			Assert.Null(me.Monster(materialId));
+			Assert.All(me.Monster(baseId)["skills"], s => Assert.Equal((2, 20), ((int)s["skill_level"], (int)s["exp"])));
+		}
+	}
+
+	/// <summary>
+	/// Selling: a swipe to the sell page, the one monster outside a deck chosen, Sell quotes the seeds, Yes sells it; the
+	/// server has removed it and added its seeds, and the screen reloads on the sell page with the new balance.
+	/// </summary>
+	[Fact]
+	public void SellingAFreeMonsterTurnsItIntoSeeds()
+	{
+		using (GamePlayer player = GamePlayer.Boot())
+		{
+			FillPrefabs();
+			OpenFusion(player);
+			GameServer.PlayerState me = player.Server.State.PlayerByUid(1000001);
+			int seeds = me.Seed;
+
+			player.Command("drag scroller -300 0");
+			string page = player.Dump();
+			Assert.Contains("titleHolder/title label=\"MONSTERS\"", page);
+			Assert.Contains("numberOfMonsters label=\"1/1\"", page);
+
+			player.Command("click sellMC/tableViewHolder/tableView/RootTransform/CellRoot0/CellContentRoot/CellContentTypeSell");
+			string sold = ((Fusion)FusionState.Instance.getController()).sellMC.selectedMonster.Single().user_monster_id;
+			player.Command("click buttonConfirmSellMonster");
+			Assert.Contains("txtConfirm label=\"Reverse morph monsters into [9ac528] 60 seeds?[-]\"", player.Dump());
+			player.Command("click sellPopup(Clone)/btnYesHolder/btnYes");
+			player.Command("wait 2");
+
+			Assert.Null(me.Monster(sold));
+			Assert.Equal(seeds + 60, me.Seed);
+			page = player.Dump();
+			Assert.Contains("numberOfSeeds label=\"" + me.Seed + "\"", page);
+			Assert.Contains("numberOfMonsters label=\"0/0\"", page);
 		}
 	}
 }
