@@ -18,7 +18,6 @@ namespace UnityEngine
 		static string Dir(string name) { var d = Path.Combine(Path.GetTempPath(), "unity-standin", name); Directory.CreateDirectory(d); return d; }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static bool isPlaying { get { return true; } }
-		public static string persistentDataPath { get { return Dir("persistent"); } }
 		public static string temporaryCachePath { get { return Dir("cache"); } }
 		public static string dataPath { get { return Dir("data"); } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }

@@ -42,8 +42,6 @@ namespace UnityEngine
 		/// The device's network as Application.internetReachability reports it (a test may take it offline).
 		public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
-		/// Sets the mouse as Input reports it from the next frame on.
-		public static void SetMouse(Vector2 position, bool down) { Input.Set(position, down); }
 
 		public static void Reset()
 		{
@@ -54,7 +52,6 @@ namespace UnityEngine
 			Resources.cache.Clear();
 			frame = 0; time = 0;
 			guiClick = guiClickNext = null;
-			Input.Set(Vector2.zero, false);
 			InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Random.Reset();
 			PlayerPrefs.Reload();
@@ -65,7 +62,6 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
-			Input.BeginFrame();
 			for (int pass = 0; pass < 50; pass++)
 			{
 				var list = Behaviours().Where(b => !b.started && b.onEnabled).ToList();

@@ -19,9 +19,7 @@ namespace UnityEngine
 		public override int width { get { return w; } }
 		public override int height { get { return h; } }
 
-		public Color GetPixel(int x, int y) { if (w == 0 || h == 0) return new Color(0f, 0f, 0f, 0f); return pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)]; }
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = color; }
-		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
 		public void Apply() { }
 
 		/// Reads the size of a PNG or JPEG; the pixels stay blank. An image it cannot read leaves an 8x8 texture, as Unity's.

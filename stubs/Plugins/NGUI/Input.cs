@@ -18,7 +18,6 @@ public class UICamera : MonoBehaviour
 	const float touchClickThreshold = 40f;
 
 	public static MouseOrTouch currentTouch = new MouseOrTouch();
-	public static GameObject hoveredObject;
 	static GameObject mSelected;
 
 	/// <summary>The object that last received OnSelect(true); setting it sends OnSelect(false) to the old one and OnSelect(true) to the new.</summary>
@@ -43,7 +42,6 @@ public class UICamera : MonoBehaviour
 	static void Press(GameObject go)
 	{
 		currentTouch = new MouseOrTouch();
-		hoveredObject = go;
 		Send(go, "OnPress", true);
 		selectedObject = go;
 	}

@@ -7,8 +7,6 @@ public class IgnoreTimeScale : MonoBehaviour
 	float mRealTime, mRealDelta;
 	bool mStarted;
 
-	public float realTimeDelta { get { return mRealDelta; } }
-
 	protected void OnEnable()
 	{
 		mStarted = false;

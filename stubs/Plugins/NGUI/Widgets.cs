@@ -110,9 +110,7 @@ public class UISlicedSprite : UISprite
 
 public class UIFilledSprite : UISprite
 {
-	float mFill = 1f;
 	public bool invert;
-	public float fillAmount { get { return mFill; } set { mFill = Mathf.Clamp01(value); } }
 }
 
 public class UITexture : UIWidget
