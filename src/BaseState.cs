@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// What most states share: a child of NullState that can always be entered, needs no cleanup and
-/// hands the next state no data. Each state sets up its own screen and names its controller.
+/// hands the next state no data, and shows its screen. Each state names its controller.
 /// </summary>
 public abstract class BaseState : IState
 {
@@ -18,7 +18,15 @@ public abstract class BaseState : IState
 		return true;
 	}
 
-	public abstract void setup(Action<bool> onCompleted, object data = null);
+	/// <summary>
+	/// Shows the state's screen, which loads what it needs itself.
+	/// </summary>
+	public virtual void setup(Action<bool> onCompleted, object data = null)
+	{
+		ViewsManager.Instance.ChangeView(this);
+		ViewsManager.Instance.HideLoadingSpiner();
+		onCompleted(true);
+	}
 
 	public virtual bool cleanup()
 	{

@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// The dojo: practice battles. Shows the dojo screen, which reads the player's monsters itself, and
 /// starts the practice battle it asks for.
@@ -28,13 +26,6 @@ public class DojoState : BaseState
 	{
 		battleData = data;
 		State.setState(BattleState.instance);
-	}
-
-	public override void setup(Action<bool> onCompleted, object data = null)
-	{
-		ViewsManager.Instance.ChangeView(this);
-		ViewsManager.Instance.HideLoadingSpiner();
-		onCompleted(true);
 	}
 
 	public override object getData(IState nextStage)

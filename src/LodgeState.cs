@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// The lodge: team, news, gifts, mixing, profile and collection. Its screen wires its own buttons,
 /// badges and tutorial when it starts.
@@ -14,13 +12,6 @@ public class LodgeState : BaseState
 			}
 			return _instance;
 		}
-	}
-
-	public override void setup(Action<bool> onCompleted, object data = null)
-	{
-		ViewsManager.Instance.ChangeView(this);
-		ViewsManager.Instance.HideLoadingSpiner();
-		onCompleted(true);
 	}
 
 	public override GUIController getController()

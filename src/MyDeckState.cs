@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// The team editor. Its screen reads the user's decks as it starts.
 /// </summary>
@@ -13,13 +11,6 @@ public class MyDeckState : BaseState
 			}
 			return _instance;
 		}
-	}
-
-	public override void setup(Action<bool> onCompleted, object data = null)
-	{
-		ViewsManager.Instance.ChangeView(this);
-		ViewsManager.Instance.HideLoadingSpiner();
-		onCompleted(true);
 	}
 
 	public override bool cleanup()

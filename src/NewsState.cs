@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// The lodge's news pages. The screen loads its pages and read flags itself when it starts.
 /// </summary>
@@ -13,13 +11,6 @@ public class NewsState : BaseState
 			}
 			return _instance;
 		}
-	}
-
-	public override void setup(Action<bool> onCompleted, object data = null)
-	{
-		ViewsManager.Instance.ChangeView(this);
-		ViewsManager.Instance.HideLoadingSpiner();
-		onCompleted(true);
 	}
 
 	public override GUIController getController()
