@@ -62,7 +62,7 @@ public class GamePlayer : IDisposable
 	/// <summary>
 	/// A fresh game as a new process would start it: the game's statics that outlive the scene
 	/// (the API client bound to the last server URL and signed-in user, the user, the current state,
-	/// cached replies, the request headers)
+	/// cached replies, the request headers, the bonus popup's flag)
 	/// go back to their first values.
 	/// </summary>
 	static void ResetGameStatics()
@@ -73,6 +73,7 @@ public class GamePlayer : IDisposable
 		State.currentState = State.lastState = NullState.instance;
 		SimpleApiCache.Instance.ClearMemCache();
 		HttpRequest.SetHeader(new Dictionary<string, string>());
+		LoginBonusController.IsShowing = false;
 	}
 
 	/// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Resources: text assets from Engine.ResourcesPath, placeholders for art and prefabs.
+// Stand-in for Unity's Resources: text assets from Engine.ResourcesPath, placeholders for art and prefabs (with their prefab files, PrefabFile.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +10,7 @@ namespace UnityEngine
 	{
 		internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 		static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml", ".text", ".md" };
+		static readonly string[] prefabExtension = { ".prefab" };
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
@@ -18,10 +19,10 @@ namespace UnityEngine
 			if (path == null) return null;
 			var type = systemTypeInstance ?? typeof(Object);
 			path = path.Replace('\\', '/').Trim('/');
-			string file = TextFile(path);
+			string file = FindFile(path, textExtensions);
 			Type kind;
 			if (type == typeof(TextAsset) || type == typeof(Object) && file != null) kind = typeof(TextAsset);
-			else if (type == typeof(Object)) kind = Guess(path);
+			else if (type == typeof(Object)) kind = FindFile(path, prefabExtension) != null ? typeof(GameObject) : Guess(path);
 			else if (typeof(Component).IsAssignableFrom(type)) kind = typeof(GameObject);
 			else kind = type;
 			if (kind == typeof(TextAsset) && file == null) return null;
@@ -34,7 +35,7 @@ namespace UnityEngine
 				{
 					var prev = Engine.creatingAsset;
 					Engine.creatingAsset = true;
-					try { var g = new GameObject(last); g.placeholder = true; o = g; }
+					try { var g = new GameObject(last); g.placeholder = true; o = g; PrefabFile.Apply(g, FindFile(path, prefabExtension)); }
 					finally { Engine.creatingAsset = prev; }
 				}
 				else if (kind == typeof(Texture) || kind == typeof(Texture2D)) o = new Texture2D(2, 2);
@@ -60,8 +61,8 @@ namespace UnityEngine
 			return typeof(Texture2D);
 		}
 
-		// The text file for path (without extension), matched case-insensitively, or null.
-		static string TextFile(string path)
+		// The file for path (without extension) with one of the extensions, matched case-insensitively, or null.
+		static string FindFile(string path, string[] extensions)
 		{
 			string dir = Engine.ResourcesPath;
 			var parts = path.Split('/');
@@ -75,7 +76,7 @@ namespace UnityEngine
 			if (!Directory.Exists(dir)) return null;
 			var last = parts[parts.Length - 1];
 			return Directory.GetFiles(dir).Where(f => string.Equals(Path.GetFileNameWithoutExtension(f), last, StringComparison.OrdinalIgnoreCase)
-				&& textExtensions.Contains(Path.GetExtension(f).ToLowerInvariant())).OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault();
+				&& extensions.Contains(Path.GetExtension(f).ToLowerInvariant())).OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault();
 		}
 	}
 }

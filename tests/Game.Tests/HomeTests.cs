@@ -78,11 +78,6 @@ public class HomeTests
 	{
 		using (GamePlayer player = GamePlayer.Boot(null, null, 0.5f))
 		{
-			// The popup prefab is its own popup and holds a slot for each of the five rewards (set before the first fetch shows it).
-			UnityEngine.GameObject prefab = (UnityEngine.GameObject)UnityEngine.Resources.Load("prefabs/LoginBonus");
-			LoginBonusController bonus = prefab.GetComponent<LoginBonusController>();
-			bonus.popup = prefab.GetComponent<Popup>();
-			bonus.rewards = Enumerable.Range(0, 5).Select(i => prefab.transform.Find("reward" + i).GetComponent<LoginBonusReward>()).ToArray();
 			player.Command("wait 3");
 			player.Command("click startGameButton");
 			player.Command("wait 3");
