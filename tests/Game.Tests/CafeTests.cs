@@ -24,12 +24,12 @@ public class CafeTests
 		return player;
 	}
 
-	/// <summary>What the player types in the invitation popup (its input's label).</summary>
+	/// <summary>What the player types in the invitation popup.</summary>
 	static void TypeCode(GamePlayer player, string code)
 	{
 		player.Command("click buttonInvite");
 		player.Command("wait 1");
-		player.Find("friendInput").GetComponent<UILabel>().text = code;
+		player.Command("type friendInput " + code);
 		player.Command("click OKButton");
 		player.Command("wait 2");
 	}
