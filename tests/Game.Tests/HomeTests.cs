@@ -61,15 +61,23 @@ public class HomeTests
 			player.Command("wait 2");
 			Assert.Same(AnnouncementState.Instance, State.currentState);
 			Assert.Contains("title label=\"The servers rest every Tuesday", player.Dump());
-			player.Command("click CellRoot0/CellContentRoot/CellContentDefault");
-			player.Command("wait 1");
-			Assert.Contains("lblDescription label=\"The servers rest every Tuesday from 02:00 to 03:00.\"", player.Dump());
+			// Each notice of the list opens in its popup, which a swipe up closes.
+			foreach (var notice in new[] { ("CellRoot0", "The servers rest every Tuesday"), ("CellRoot1", "Welcome to the pumpkin patch.") })
+			{
+				player.Command("click " + notice.Item1 + "/CellContentRoot/CellContentDefault");
+				player.Command("wait 1");
+				Assert.Contains("lblDescription label=\"" + notice.Item2, player.Dump());
+				player.Command("drag announcementPopup(Clone) 0 100");
+				player.Command("wait 1");
+				Assert.Null(player.Find("announcementPopup(Clone)"));
+			}
 
 			player.Command("click backToHome");
 			player.Command("wait 3");
+			Assert.Equal(1, (int)notices["1"]["if_read"]);
 			Assert.Equal(1, (int)notices["2"]["if_read"]);
 			Assert.Same(MainMenuState.Instance, State.currentState);
-			Assert.Contains("wgtAnnouncement/Idicator/Label label=\"1\"", player.Dump());
+			Assert.DoesNotContain("wgtAnnouncement/Idicator", player.Dump());
 		}
 	}
 
@@ -93,17 +101,37 @@ public class HomeTests
 			string screen = player.Dump();
 			Assert.Contains("LoginBonus(Clone)/reward0/dayRequiredHolder/dayRequired label=\"Day 1\"", screen);
 			Assert.Contains("LoginBonus(Clone)/reward4/dayRequiredHolder/dayRequired label=\"Day 7\"", screen);
+
+			// OK on a reward day asks to share; not sharing closes the popup.
+			player.Command("click btnOK");
+			player.Command("wait 1");
+			player.Command("click button1");
+			player.Command("wait 2");
+			Assert.False(LoginBonusController.IsShowing);
+			Assert.DoesNotContain("LoginBonus(Clone)", player.Dump());
 		}
 	}
 
 	[Fact]
-	public void TheBreakingNewsPosterOpensAndItsPaperLeadsToTheMarket()
+	public void TheBreakingNewsPosterShowsTheNewestWinnersAndItsPaperLeadsToTheMarket()
 	{
 		using (GamePlayer player = ToHome())
 		{
+			// Alice and then Bob hatch an egg of the market.
+			GameServer.ServerState state = player.Server.State;
+			foreach (var winner in new[] { ("2000001", "Alice", 6, 60), ("2000002", "Bob", 8, 120) })
+			{
+				JObject m = state.NewMonster(winner.Item3, 1);
+				m["addtime"] = state.Now() + winner.Item4;
+				state.GetPlayer(winner.Item1, winner.Item2, null).Monsters.Add(m);
+			}
 			player.Command("click wgtBreakingNews");
 			player.Command("wait 2");
-			Assert.Contains("breakingNewsPopup(Clone)", player.Dump());
+			string poster = player.Dump();
+			Assert.Contains("breakingNewsPopup(Clone)/1/playerName label=\"Bob\\njust got ...\"", poster);
+			Assert.Contains("breakingNewsPopup(Clone)/1/monster texture=0008", poster);
+			Assert.Contains("breakingNewsPopup(Clone)/2/playerName label=\"Alice\\njust got ...\"", poster);
+			Assert.Contains("breakingNewsPopup(Clone)/2/monsterName label=\"Gloomcat\"", poster);
 
 			player.Command("click Paper");
 			player.Command("wait 2");
