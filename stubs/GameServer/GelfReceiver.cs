@@ -1,4 +1,5 @@
-// Stands in for the GELF log server: receives the GELF JSON datagrams GelfLog.GrayLog sends over UDP and keeps them.
+// Stands in for the GELF log server: receives the GELF JSON datagrams GelfLog.GrayLog sends over UDP, keeps them and prints each to
+// standard error (`gelf: ` and its full message, else its short one).
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -40,6 +41,7 @@ namespace GameServer
 				try { m = JObject.Parse(text); }
 				catch (Exception) { m = new JObject { ["invalid"] = text }; }
 				lock (messages) messages.Add(m);
+				Console.Error.WriteLine("gelf: " + ((string)m["full_message"] ?? (string)m["short_message"] ?? text).Replace("\n", "\\n"));
 			}
 		}
 

@@ -96,15 +96,29 @@ public class GamePlayer : IDisposable
 			seconds = float.Parse(rest, CultureInfo.InvariantCulture);
 			break;
 		case "click":
+		case "hold":
 			{
-				GameObject go = Find(rest);
-				if (go != null) UICamera.SimulateClick(go);
-				else
+				string path = rest;
+				int frames = 1;
+				if (verb == "hold")
+				{
+					int split = rest.LastIndexOf(' ');
+					if (split < 0) return "hold needs PATH SECONDS: " + line + "\n";
+					path = rest.Substring(0, split);
+					frames = Math.Max(1, (int)Math.Round(float.Parse(rest.Substring(split + 1), CultureInfo.InvariantCulture) * 30f));
+				}
+				GameObject go = Find(path);
+				if (go != null)
+				{
+					if (!UICamera.SimulateHold(go, frames)) return Untouchable(path, go);
+				}
+				else if (verb == "click")
 				{
 					// No such object: an immediate-mode GUI button of that caption, next frame.
 					Debug.Log("click: no object " + rest + ", clicking the GUI button of that caption");
 					Engine.ClickGUI(rest);
 				}
+				else return "no object: " + path + "\n";
 			}
 			break;
 		case "type":
@@ -113,7 +127,7 @@ public class GamePlayer : IDisposable
 				int split = SplitPath(rest);
 				GameObject go = split < 0 ? null : Find(rest.Substring(0, split));
 				if (go == null) return "no object: " + rest + "\n";
-				string text = rest.Substring(split + 1);
+				string text = split < rest.Length ? rest.Substring(split + 1) : string.Empty;
 				if (verb == "type")
 				{
 					UIInput input = go.GetComponent<UIInput>();
@@ -129,9 +143,11 @@ public class GamePlayer : IDisposable
 		case "drag":
 			{
 				string[] a = rest.Split(' ');
-				GameObject go = a.Length < 3 ? null : Find(string.Join(" ", a, 0, a.Length - 2));
+				string path = a.Length < 3 ? null : string.Join(" ", a, 0, a.Length - 2);
+				GameObject go = path == null ? null : Find(path);
 				if (go == null) return "no object: " + rest + "\n";
-				UICamera.SimulateDrag(go, new Vector2(float.Parse(a[a.Length - 2], CultureInfo.InvariantCulture), float.Parse(a[a.Length - 1], CultureInfo.InvariantCulture)));
+				if (!UICamera.SimulateDrag(go, new Vector2(float.Parse(a[a.Length - 2], CultureInfo.InvariantCulture), float.Parse(a[a.Length - 1], CultureInfo.InvariantCulture))))
+					return Untouchable(path, go);
 			}
 			break;
 		default:
@@ -141,32 +157,63 @@ public class GamePlayer : IDisposable
 		return string.Empty;
 	}
 
-	/// <summary>The end of the object path in "PATH ARG": the first space after which the path still names an object.</summary>
+	/// <summary>What a touch command says when the touch cannot reach the object: a screen never lets it be touched.</summary>
+	static string Untouchable(string path, GameObject go)
+	{
+		return "cannot touch " + path + ": " + (go.activeInHierarchy ? "its collider is disabled" : "it is not active") + "\n";
+	}
+
+	/// <summary>
+	/// The end of the object path in "PATH ARG": the first space before which the path names an object; the whole line when
+	/// only all of it names one (no ARG: a blank text).
+	/// </summary>
 	int SplitPath(string rest)
 	{
 		for (int i = rest.IndexOf(' '); i >= 0; i = rest.IndexOf(' ', i + 1))
 		{
 			if (Find(rest.Substring(0, i)) != null) return i;
 		}
-		return -1;
+		return Find(rest) != null ? rest.Length : -1;
 	}
 
 	/// <summary>
-	/// The object a path names: a '/'-separated path from a root, or its end part (a unique name).
-	/// An active object wins over an inactive one.
+	/// The object a path names: a '/'-separated path from a root, or its end part (a unique name). A part NAME#N names the N-th
+	/// (from 1) of the active same-named siblings, as dump lists them. An active object wins over an inactive one.
 	/// </summary>
 	public GameObject Find(string path)
 	{
+		string[] parts = path.Split('/');
 		GameObject found = null;
 		foreach (KeyValuePair<string, GameObject> e in AllObjects())
 		{
-			if (e.Key == path || e.Key.EndsWith("/" + path, StringComparison.Ordinal))
-			{
-				if (e.Value.activeInHierarchy) return e.Value;
-				if (found == null) found = e.Value;
-			}
+			if (!EndsWith(e.Value.transform, parts)) continue;
+			if (e.Value.activeInHierarchy) return e.Value;
+			if (found == null) found = e.Value;
 		}
 		return found;
+	}
+
+	/// <summary>Whether the names from a root down to t end with parts.</summary>
+	static bool EndsWith(Transform t, string[] parts)
+	{
+		for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+		{
+			if (t == null || !Names(t, parts[i])) return false;
+		}
+		return true;
+	}
+
+	/// <summary>Whether part names t: its name, or NAME#N when t is the N-th of its active siblings of that name.</summary>
+	static bool Names(Transform t, string part)
+	{
+		if (t.name == part) return true;
+		int hash = part.LastIndexOf('#'), n;
+		if (hash < 0 || part.Substring(0, hash) != t.name || !int.TryParse(part.Substring(hash + 1), out n) || !t.gameObject.activeInHierarchy) return false;
+		List<GameObject> same = new List<GameObject>();
+		if (t.parent == null) same.AddRange(Engine.Roots);
+		else foreach (Transform c in t.parent) same.Add(c.gameObject);
+		same.RemoveAll(s => s.name != t.name || !s.activeInHierarchy);
+		return n >= 1 && n <= same.Count && same[n - 1] == t.gameObject;
 	}
 
 	static IEnumerable<KeyValuePair<string, GameObject>> AllObjects()
@@ -187,7 +234,8 @@ public class GamePlayer : IDisposable
 		}
 	}
 
-	/// <summary>Each active object's path, with its label text, sprite name or texture name, one a line.</summary>
+	/// <summary>Each active object's path, with its label text, sprite name or texture name, one a line; then what the
+	/// immediate-mode GUI drew in the last frame ("GUI.TextArea text=...").</summary>
 	public string Dump()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -204,6 +252,7 @@ public class GamePlayer : IDisposable
 			}
 			sb.Append('\n');
 		}
+		foreach (string drawn in Engine.GUIDrawn) sb.Append("GUI.").Append(drawn).Append('\n');
 		return sb.ToString();
 	}
 

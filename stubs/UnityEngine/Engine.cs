@@ -24,6 +24,7 @@ namespace UnityEngine
 		internal static double time;
 		internal static string guiClickNext, guiClick;
 		internal static bool inGUI;
+		internal static readonly List<string> guiDrawn = new List<string>();
 
 		internal const float FrameTime = 1f / 30f;
 		public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
@@ -39,6 +40,12 @@ namespace UnityEngine
 		/// The next frame's GUI.Button/GUI.Toolbar whose caption matches answers true.
 		public static void ClickGUI(string caption) { guiClickNext = caption; }
 
+		/// What the immediate-mode GUI drew in the last frame ("TextArea text=..."), in drawing order.
+		public static IList<string> GUIDrawn { get { return guiDrawn.ToList(); } }
+
+		/// The Player's pointer (Input.mousePosition, GetMouseButton*) from the next frame on.
+		public static void Pointer(Vector3 position, bool down) { Input.Pointer(position, down); }
+
 		/// The device's network as Application.internetReachability reports it (a test may take it offline).
 		public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
@@ -52,6 +59,8 @@ namespace UnityEngine
 			Resources.cache.Clear();
 			frame = 0; time = 0;
 			guiClick = guiClickNext = null;
+			guiDrawn.Clear();
+			Input.Reset();
 			InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Random.Reset();
 			PlayerPrefs.Reload();
@@ -74,7 +83,7 @@ namespace UnityEngine
 			RunCoroutines(false);
 			RunInvokes();
 			foreach (var b in Behaviours()) if (b.started && b.onEnabled && !b.destroyed) Message(b, "LateUpdate");
-			guiClick = guiClickNext; guiClickNext = null; inGUI = true;
+			guiClick = guiClickNext; guiClickNext = null; inGUI = true; guiDrawn.Clear();
 			try { foreach (var b in Behaviours()) if (b.onEnabled && !b.destroyed) Message(b, "OnGUI"); }
 			finally { inGUI = false; guiClick = null; }
 			RunCoroutines(true);

@@ -77,12 +77,7 @@ public class HelpTests
 			GameServer.PlayerState me = server.State.PlayerByUid(UserData.Instance.User.uid);
 			JObject held = me.Monster((string)me.CurrentDeck["monsters"][0]);
 			player.Command("click buttonDeckMode");
-			GameObject first = player.Find("gridMonsters/prefabMonsterRow(Clone)");
-			// The Player has no hold command: the press is held over game time as NGUI sends it.
-			first.SendMessage("OnPress", true);
-			player.Command("wait 0.5");
-			first.SendMessage("OnPress", false);
-			player.Command("wait 1");
+			player.Command("hold gridMonsters/prefabMonsterRow(Clone) 0.5");
 			string dump = player.Dump();
 			Assert.Contains("lblMonsterNameHolder/lblMonsterName label=\"[402b12]" + (string)held["name"] + "[-]\"", dump);
 			Assert.Contains("lblHPHolder/lblHP label=\"" + (int)held["hp"] + "\"", dump);

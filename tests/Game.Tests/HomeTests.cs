@@ -115,4 +115,16 @@ public class HomeTests
 			Assert.Same(FarmerMarketState.Instance, State.currentState);
 		}
 	}
+
+	[Fact]
+	public void SwipingTheHomeScreenLeftTurnsToItsSecondPage()
+	{
+		using (GamePlayer player = ToHome())
+		{
+			player.Command("drag Menu(Clone) -400 0");
+			string dump = player.Dump();
+			Assert.Contains("_pageIndicatorGroup/Child0 sprite=page_other", dump);
+			Assert.Contains("_pageIndicatorGroup/Child1 sprite=page_current", dump);
+		}
+	}
 }

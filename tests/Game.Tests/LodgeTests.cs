@@ -204,6 +204,7 @@ public class LodgeTests
 		}
 	}
 
+	/// <summary>A post shows cut at 60 characters at the top of the wall; holding it shows all of it.</summary>
 	[Fact]
 	public void APostOnTheWallShowsAtTheTopAndCountsOnTheProfile()
 	{
@@ -213,11 +214,17 @@ public class LodgeTests
 			player.Command("click buttonPost");
 			Assert.Same(PostState.Instance, State.currentState);
 
+			const string text = "Hello wall, the pumpkins are ripe and the crows are back in the barn";
 			player.Command("click buttonComment");
-			player.Command("type prefabProfileInputStatusPopup(Clone)/statusTextHolder/statusText Hello wall");
+			player.Command("type prefabProfileInputStatusPopup(Clone)/statusTextHolder/statusText " + text);
 			player.Command("click prefabProfileInputStatusPopup(Clone)/buttonEnterTextHolder/buttonEnterText");
 			JToken post = ((JArray)Held(player).Data["wall"]).Single();
 			Assert.Equal(UserData.Instance.User.uid, (int)post["comment_uid"]);
+			Assert.Contains("postElementPrefab(Clone)/labelMessageHolder/labelMessage label=\"" + text.Substring(0, 60) + "...\"", player.Dump());
+
+			player.Command("hold postElementPrefab(Clone) 1");
+			Assert.Contains("prefabProfileInputStatusPopup(Clone)/statusTextHolder/statusText/labelHolder/label label=\"" + text + "\"", player.Dump());
+			player.Command("click prefabProfileInputStatusPopup(Clone)/buttonOkHolder/buttonOk");
 
 			player.Command("click Post(Clone)/buttonBackHolder/buttonBack");
 			player.Command("wait 1");

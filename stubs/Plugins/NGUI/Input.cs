@@ -1,8 +1,10 @@
 // Stand-in for NGUI's input side: UICamera (event dispatch), UIEventListener, UIButton, UIButtonScale, UIInput, UIPopupList, UISlider.
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
-/// <summary>Sends NGUI's touch messages to objects. Here the Player names the object instead of a ray cast.</summary>
+/// <summary>Sends NGUI's touch messages to objects. Here the Player names the object instead of a ray cast: the touch lands at its
+/// place on the screen (the Input pointer follows it over the frames) and reaches what NGUI's ray would.</summary>
 public class UICamera : MonoBehaviour
 {
 	public enum ClickNotification { None, Always, BasedOnDelta }
@@ -16,6 +18,8 @@ public class UICamera : MonoBehaviour
 
 	/// <summary>Movement (in pixels) past which a BasedOnDelta touch is a drag, not a click.</summary>
 	const float touchClickThreshold = 40f;
+	const int dragSteps = 4;
+	static readonly string[] touchMessages = { "OnPress", "OnClick", "OnDrag", "OnSelect" };
 
 	public static MouseOrTouch currentTouch = new MouseOrTouch();
 	static GameObject mSelected;
@@ -39,36 +43,101 @@ public class UICamera : MonoBehaviour
 		if (go != null) go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 	}
 
-	static void Press(GameObject go)
+	/// <summary>
+	/// What a touch at go's place reaches, or null when it reaches nothing (go inactive, or the collider met disabled: NGUI's ray
+	/// skips those). An object with a collider takes the touch while the collider is enabled; one without (a placeholder) takes it
+	/// when it hears a touch message, else the touch falls through to the first ancestor that takes it (a list under its row).
+	/// </summary>
+	public static GameObject TouchTarget(GameObject go)
 	{
+		if (go == null || !go.activeInHierarchy) return null;
+		for (Transform t = go.transform; t != null; t = t.parent)
+		{
+			Collider c = NGUITools.Find<Collider>(t.gameObject);
+			if (c != null) return c.enabled ? t.gameObject : null;
+			if (Hears(t.gameObject)) return t.gameObject;
+		}
+		return go;
+	}
+
+	/// <summary>Whether a behaviour of go has a method for one of NGUI's touch messages.</summary>
+	static bool Hears(GameObject go)
+	{
+		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+			for (System.Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (string m in touchMessages)
+					if (t.GetMethod(m, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null) return true;
+		return false;
+	}
+
+	/// <summary>Where go shows on the screen, in pixels: its position through the first camera (orthographic over the whole screen).</summary>
+	static Vector3 ScreenPoint(GameObject go)
+	{
+		Camera[] cameras = Camera.allCameras;
+		if (cameras.Length == 0) return new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
+		Camera cam = cameras[0];
+		Vector3 v = Quaternion.Inverse(cam.transform.rotation) * (go.transform.position - cam.transform.position);
+		float aspect = (float)Screen.width / Screen.height;
+		return new Vector3((v.x / (cam.orthographicSize * aspect) + 1f) * 0.5f * Screen.width, (v.y / cam.orthographicSize + 1f) * 0.5f * Screen.height, 0f);
+	}
+
+	static void Press(GameObject go, Vector3 at)
+	{
+		Engine.Pointer(at, true);
 		currentTouch = new MouseOrTouch();
 		Send(go, "OnPress", true);
 		selectedObject = go;
+		Engine.Frame();
 	}
 
-	/// <summary>A tap on go: OnPress(true), OnSelect, OnPress(false), then OnClick unless the press handler turned clicks off.</summary>
-	public static void SimulateClick(GameObject go)
+	/// <summary>The pointer goes up (seen by the next frame) and go hears OnPress(false), then OnClick when click.</summary>
+	static void Release(GameObject go, Vector3 at, bool click)
 	{
-		Press(go);
+		Engine.Pointer(at, false);
 		Send(go, "OnPress", false);
-		if (currentTouch.clickNotification != ClickNotification.None) Send(go, "OnClick", null);
+		if (click) Send(go, "OnClick", null);
 	}
 
-	/// <summary>A drag on go by delta (pixels) in four steps: OnPress(true), OnDrag(step) x4, OnPress(false). A drag is no click:
-	/// OnClick follows only when the press handler asked for BasedOnDelta and the drag stayed under touchClickThreshold.</summary>
-	public static void SimulateDrag(GameObject go, Vector2 delta)
+	/// <summary>A tap on go: a press held for one frame. False when the touch cannot reach go.</summary>
+	public static bool SimulateClick(GameObject go)
 	{
-		Press(go);
-		Vector2 step = delta * 0.25f;
-		for (int i = 0; i < 4; i++)
+		return SimulateHold(go, 1);
+	}
+
+	/// <summary>A press at go's place held for the given frames (at least one): OnPress(true), OnSelect, the frames, OnPress(false),
+	/// then OnClick unless the press handler turned clicks off. False when the touch cannot reach go.</summary>
+	public static bool SimulateHold(GameObject go, int frames)
+	{
+		GameObject target = TouchTarget(go);
+		if (target == null) return false;
+		Vector3 at = ScreenPoint(go);
+		Press(target, at);
+		if (frames > 1) Engine.RunFrames(frames - 1);
+		Release(target, at, currentTouch.clickNotification != ClickNotification.None);
+		return true;
+	}
+
+	/// <summary>A drag from go's place by delta (pixels), a step a frame: OnPress(true), OnDrag(step) x4, OnPress(false). A drag is no
+	/// click: OnClick follows only when the press handler asked for BasedOnDelta and the drag stayed under touchClickThreshold.
+	/// False when the touch cannot reach go.</summary>
+	public static bool SimulateDrag(GameObject go, Vector2 delta)
+	{
+		GameObject target = TouchTarget(go);
+		if (target == null) return false;
+		Vector3 at = ScreenPoint(go);
+		Press(target, at);
+		Vector2 step = delta * (1f / dragSteps);
+		for (int i = 0; i < dragSteps; i++)
 		{
+			at += new Vector3(step.x, step.y, 0f);
+			Engine.Pointer(at, true);
 			currentTouch.delta = step;
 			currentTouch.totalDelta += step;
-			Send(go, "OnDrag", step);
+			Send(target, "OnDrag", step);
+			Engine.Frame();
 		}
-		Send(go, "OnPress", false);
-		if (currentTouch.clickNotification == ClickNotification.BasedOnDelta && currentTouch.totalDelta.magnitude < touchClickThreshold)
-			Send(go, "OnClick", null);
+		Release(target, at, currentTouch.clickNotification == ClickNotification.BasedOnDelta && currentTouch.totalDelta.magnitude < touchClickThreshold);
+		return true;
 	}
 }
 

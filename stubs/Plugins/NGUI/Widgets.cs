@@ -170,6 +170,13 @@ public class UIRoot : MonoBehaviour
 
 	/// <summary>Virtual pixels per screen pixel.</summary>
 	public float pixelSizeAdjustment { get { return Screen.height > 0 ? (float)activeHeight / Screen.height : 1f; } }
+
+	/// <summary>As NGUI's: the UI's pixels fit the orthographic camera's two world units of height.</summary>
+	void Update()
+	{
+		float size = 2f / activeHeight;
+		transform.localScale = new Vector3(size, size, size);
+	}
 }
 
 public class UIAnchor : MonoBehaviour
