@@ -138,4 +138,18 @@ public class HomeTests
 			Assert.Same(FarmerMarketState.Instance, State.currentState);
 		}
 	}
+
+	[Fact]
+	public void SwipingTheHomeScreenLeftTurnsToItsSecondPage()
+	{
+		using (GamePlayer player = ToHome())
+		{
+			// The notice and the day's bonus popup (which holds the scroll while shown) are closed first.
+			foreach (string line in new[] { "click button1", "wait 2", "click btnOK", "click button1", "wait 1" }) player.Command(line);
+			player.Command("drag Menu(Clone) -400 0");
+			string dump = player.Dump();
+			Assert.Contains("_pageIndicatorGroup/Child0 sprite=page_other", dump);
+			Assert.Contains("_pageIndicatorGroup/Child1 sprite=page_current", dump);
+		}
+	}
 }
