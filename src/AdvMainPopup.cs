@@ -72,6 +72,7 @@ public class AdvMainPopup : GUIController
             UIEventListener.Get(dungeonIcon.gameObject).onClick += _OnItemSelected;
         }
         UIEventListener.Get(wgtBtnRecover).onClick += OnRecoverClick;
+        deckPopupList.onSelectionChange = OnSelectionDeckChange;
     }
 
     void Start()

@@ -3,7 +3,8 @@
 //
 // The file is a JSON object. Each key names a component reached from the prefab's root: a component type, then a chain of
 // fields (`PumpkinController.garden.gridOfPumpkin`), where `:Type` takes another component on the object reached
-// (`CollectionController.tableView:UIPanel`). Each value is an object whose keys set that component's fields or properties:
+// (`CollectionController.tableView:UIPanel`) and a number takes that slot of an array or list (`Popup.slots.0`).
+// Each value is an object whose keys set that component's fields or properties:
 // - numbers, booleans, strings (an enum by name or number), an array of numbers for a vector, colour or rect, `null` to leave
 //   a field empty as the prefab does;
 // - for a GameObject, Transform or Component field: the path of a part below that component's object (`.` is the object
@@ -47,7 +48,7 @@ namespace UnityEngine
 			{
 				var parts = seg.Split(':');
 				if (cur == null) cur = ComponentOf(root, parts[0]);
-				else if (parts[0].Length > 0) cur = Get(cur, parts[0]);
+				else if (parts[0].Length > 0) cur = cur is IList list && int.TryParse(parts[0], out var n) ? list[n] : Get(cur, parts[0]);
 				for (int i = 1; i < parts.Length; i++) cur = ComponentOf(GameObjectOf(cur), parts[i]);
 				if (cur == null) throw new InvalidDataException(key + ": " + seg + " is empty");
 			}

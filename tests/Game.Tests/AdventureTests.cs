@@ -1,6 +1,5 @@
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using UnityEngine;
 using Xunit;
 
 /// <summary>The adventure: the area map, an area's stage map and a dungeon run.</summary>
@@ -11,8 +10,6 @@ public class AdventureTests
 	{
 		server.State.Data["news"] = new JArray();
 		GamePlayer player = GamePlayer.Boot(server.Url);
-		// The stage map's prefab holds no popup of its own: LoadMap wires the shared one.
-		((GameObject)Resources.Load("prefabs/AdvStage")).GetComponent<StageMapController>().popupController = null;
 		player.Command("click startGameButton");
 		player.Command("wait 2");
 		player.Command("click wgtAdventure");
@@ -20,15 +17,11 @@ public class AdventureTests
 		return player;
 	}
 
-	/// <summary>Taps the stage node, then the popup's first dungeon icon. The placeholder popup's icons are made after its Awake
-	/// wired the prefab's icons, so the wiring the prefab would have is done here first.</summary>
+	/// <summary>Taps the stage node, then the popup's first dungeon icon.</summary>
 	static void EnterFirstDungeon(GamePlayer player, string stageId)
 	{
 		player.Command("click _container/" + stageId + "/state");
 		player.Command("wait 1");
-		AdvMainPopup popup = ViewsManager.Instance.GetController<AdvMainPopup>();
-		foreach (Transform icon in popup.containerDungeon.transform)
-			UIEventListener.Get(icon.gameObject).onClick = popup._OnItemSelected;
 		player.Command("click containerDungeon/0");
 		player.Command("wait 3");
 	}
@@ -85,6 +78,13 @@ public class AdventureTests
 
 			Assert.Same(StageState.instance, State.currentState);
 			Assert.Null(me.User["current_dungeon"] as JObject);
+
+			// Back on the stage map, the popup's team choice reaches the server.
+			player.Command("click _container/101/state");
+			player.Command("wait 1");
+			player.Command("select deckPopupList Team 2");
+			player.Command("wait 1");
+			Assert.Equal("Team 2", (string)me.CurrentDeck["name"]);
 		}
 	}
 

@@ -93,7 +93,6 @@ public class BattleTests
 			server.State.Data["news"] = new JArray();
 			using (GamePlayer player = GamePlayer.Boot(server.Url))
 			{
-				((GameObject)Resources.Load("prefabs/AdvStage")).GetComponent<StageMapController>().popupController = null;
 				player.Command("click startGameButton");
 				player.Command("wait 2");
 				player.Command("click wgtAdventure");
@@ -102,9 +101,6 @@ public class BattleTests
 				player.Command("wait 3");
 				player.Command("click _container/101/state");
 				player.Command("wait 1");
-				AdvMainPopup popup = ViewsManager.Instance.GetController<AdvMainPopup>();
-				foreach (Transform icon in popup.containerDungeon.transform)
-					UIEventListener.Get(icon.gameObject).onClick = popup._OnItemSelected;
 				player.Command("click containerDungeon/0");
 				player.Command("wait 3");
 				player.Command("click boxContainer/2");

@@ -1,26 +1,10 @@
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using UnityEngine;
 using Xunit;
 
 /// <summary>The dungeon's exit: the clear, its result, the skills learned and the awakening offered after it.</summary>
 public class DungeonResultTests
 {
-	/// <summary>A placeholder prefab leaves its arrays empty: the result popup gets the stars, the won-monster slots and the
-	/// team slots its prefab holds, each a part named name0.. (found by name, so made on the placeholder). The awakening's
-	/// animation prefab is set to the awakening kind, as its prefab is.</summary>
-	static void FillPrefabs()
-	{
-		DungeonController dungeon = Resources.Load<GameObject>("prefabs/AdvDungeon").GetComponent<DungeonController>();
-		dungeon.resultController.awakenSkillPrefab.GetComponent<DungeonSkillAnimation>().animationType = 1;
-		DungeonResultPopup popup = Resources.Load<GameObject>("prefabs/popup/DungeonResultPopup").GetComponent<DungeonResultPopup>();
-		popup.starIcons = Enumerable.Range(0, 3).Select(i => popup.transform.FindChild("star" + i).GetComponent<UISprite>()).ToArray();
-		popup.accquiredMonsters = Enumerable.Range(0, 3).Select(i => popup.transform.FindChild("accquiredMonster" + i).gameObject).ToArray();
-		popup.myMonsters = Enumerable.Range(0, 6).Select(i => popup.myMonstersContainer.transform.FindChild("myMonster" + i).gameObject).ToArray();
-		foreach (GameObject slot in popup.accquiredMonsters.Concat(popup.myMonsters))
-			slot.SetActive(false);
-	}
-
 	/// <summary>Boots against a server whose player, made before the login, is in the Barn with its two fights won and
 	/// the pumpkin by the entrance left.</summary>
 	static GamePlayer BootInTheBarn(GameServer.GameServer server)
@@ -39,7 +23,6 @@ public class DungeonResultTests
 	static JObject RunToTheAwakening(GameServer.GameServer server, GamePlayer player)
 	{
 		GameServer.PlayerState me = server.State.PlayerByUid(1000001);
-		FillPrefabs();
 		player.Command("click startGameButton");
 		player.Command("wait 2");
 		player.Command("click wgtAdventure");
