@@ -32,6 +32,7 @@ public class AreaController : GUIController
 		AreaDisplay display = go.transform.parent.GetComponent<AreaDisplay>();
 		ViewsManager.Instance.ShowLoadingSpiner(true, true);
 		StageState.instance.areaId = display.areaInfo.area_id;
+		EventManager.Instance.UpdateCurrentAreaId(display.areaInfo.area_id);
 		State.setState(StageState.instance);
 	}
 

@@ -237,6 +237,18 @@ public class DungeonResultController : MonoBehaviour
 
     void OnResultPopupClosed()
     {
+        // Candies gained in the event's area may reach the event's rewards: they are received and shown first.
+        if (EventManager.Instance.IsInEventArea && result.Point > 0)
+        {
+            ServerApi.Instance.ReadObject<ServerApiResponse<EventInfo>, EventInfo>(ServerApi.GetApiUrl(ServerApiType.EventReward), (Model)null, (error) => ShowAwakenSkill(), (response) => {
+                EventInfo info = response as EventInfo;
+                if (info.event_rewards.Length + info.event_complete_rewards.Length > 0)
+                    CandyRewardPopup.Show(info, ShowAwakenSkill);
+                else
+                    ShowAwakenSkill();
+            });
+            return;
+        }
         ShowAwakenSkill();
     }
 

@@ -1089,6 +1089,7 @@ public class StageMapController : GUIController {
             candyBonusRateButton.textLabel.text = "x " + stageMap.event_info.event_friend_bonus_rate;
             candyBonusRateButton.Clicked += OnCandyHuntingClicked;
 			candyPointLabel.text = stageMap.event_info.event_point.ToString();
+            EventManager.Instance.NumberOfNewsPage = stageMap.event_info.event_page_num;
         }
         else
         {

@@ -45,6 +45,7 @@ public class StageState : BaseState
 			ViewsManager.Instance.ChangeView(this);
 			((StageMapController)getController()).LoadMap(stageMap, (success) => {
 				ViewsManager.Instance.HideLoadingSpiner();
+				((StageMapController)getController()).CheckAndDisplayCandyNewsFirstTime();
 				onCompleted(success);
 			});
 		});

@@ -28,10 +28,10 @@ namespace GameServer
 			return DungeonsOf((int)stage["stage_id"]).All(d => ClearLevel(pl, (int)d["dungeon_id"]) > 0);
 		}
 
-		/// <summary>Stages open in order: the first of all, then each one after a cleared one.</summary>
+		/// <summary>Stages open in order: the first of all (the event's stages: the first of the event's area), then each one after a cleared one.</summary>
 		bool StageOpen(PlayerState pl, JToken stage)
 		{
-			JToken[] all = State.Data["stages"].ToArray();
+			JToken[] all = State.Data["stages"].Where(s => IsEventArea((int)s["area_id"]) == IsEventArea((int)stage["area_id"])).ToArray();
 			int i = System.Array.FindIndex(all, s => (int)s["stage_id"] == (int)stage["stage_id"]);
 			return i == 0 || StageCleared(pl, all[i - 1]);
 		}
@@ -78,7 +78,7 @@ namespace GameServer
 			JObject adv = Adventure(pl);
 			int areaId = (int?)r.Data["area_id"] ?? 0;
 			if (areaId == 0) areaId = (int)adv["area_id"];
-			JToken area = State.Get("areas", "area_id", areaId);
+			JToken area = IsEventArea(areaId) && EventOn(State) ? Event["area"] : State.Get("areas", "area_id", areaId);
 			if (((int)AreaModel(pl, area)["status"] & 0x04) == 0) throw new ApiException(400, "AREA_MAP_DATA_FAIL");
 			adv["area_id"] = areaId;
 			JToken[] stages = StagesOf(areaId);
@@ -99,7 +99,7 @@ namespace GameServer
 					};
 				})),
 				["monsters"] = DeckMonsters(pl), ["global_story"] = new JArray(), ["global_stories"] = new JArray(),
-				["recover_monsters"] = new JArray(), ["pvp_arena"] = null, ["event_info"] = null
+				["recover_monsters"] = new JArray(), ["pvp_arena"] = null, ["event_info"] = IsEventArea(areaId) ? EventInfo(pl) : null
 			};
 		}
 

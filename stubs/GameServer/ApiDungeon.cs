@@ -125,7 +125,8 @@ namespace GameServer
 			return new JObject();
 		}
 
-		/// <summary>DungeonResult: the exit must be reachable. Grants the dungeon's exp to the living deck monsters and its seed with the pumpkins found,
+		/// <summary>DungeonResult: the exit must be reachable. Grants the dungeon's exp to the living deck monsters and its seed with the pumpkins found
+		/// (their candies to the caller's event points in the event's area),
 		/// teaches them the dungeon's learn_skills for their kind, offers the awakening of a skill they hold that the dungeon's awaken_skills name
 		/// (kept as the caller's awaken_offers until /adventure/dungeon/awaken_skill), records the level cleared (which opens the next level and, for a stage's last dungeon, the next stage) and ends the run.</summary>
 		[Api("/adventure/dungeon/clear")]
@@ -138,12 +139,15 @@ namespace GameServer
 			if (!Reachable(run, d, exit)) throw new ApiException(400, "Exit not reachable");
 			int level = (int)run["level"], id = (int)d["dungeon_id"], before = ClearLevel(pl, id);
 			int seed0 = pl.Seed, crystal0 = pl.Crystal;
+			JObject rec = IsEventArea((int)d["area_id"]) ? EventRecord(pl) : null;
+			int point0 = rec == null ? 0 : (int)rec["point"];
 			JArray gachas = new JArray();
 			foreach (JToken p in (JArray)run["pumpkins"])
 			{
 				pl.Seed += (int?)p["seed"] ?? 0;
 				pl.Crystal += (int?)p["crystal"] ?? 0;
-				gachas.Add(new JObject { ["pumpkin_type"] = p["pumpkin_type"], ["seed"] = p["seed"] ?? 0, ["crystal"] = p["crystal"] ?? 0, ["event_point"] = 0 });
+				if (rec != null) rec["point"] = (int)rec["point"] + ((int?)p["event_point"] ?? 0);
+				gachas.Add(new JObject { ["pumpkin_type"] = p["pumpkin_type"], ["seed"] = p["seed"] ?? 0, ["crystal"] = p["crystal"] ?? 0, ["event_point"] = p["event_point"] ?? 0 });
 			}
 			pl.Seed += (int)d["seed"] * level;
 			JArray monsters = new JArray(), offers = new JArray();
@@ -190,7 +194,7 @@ namespace GameServer
 				["dungeon_id"] = id, ["level"] = level, ["monsters"] = monsters, ["pumpkins"] = new JArray(), ["pumpkin_gachas"] = gachas,
 				["clear_level"] = 1 + Math.Max(before, level), ["open_level"] = 1 + Math.Max(before, level),
 				["previous_seed"] = seed0, ["current_seed"] = pl.Seed, ["previous_crystal"] = crystal0, ["current_crystal"] = pl.Crystal,
-				["previous_point"] = 0, ["current_point"] = 0, ["is_last_dungeon"] = all.Last() == d ? 1 : 0
+				["previous_point"] = point0, ["current_point"] = rec == null ? 0 : (int)rec["point"], ["is_last_dungeon"] = all.Last() == d ? 1 : 0
 			};
 		}
 	}

@@ -8,6 +8,9 @@ namespace GameServer
 	{
 		JObject Event { get { return (JObject)State.Data["event"]; } }
 
+		/// <summary>Whether an area is the event's (its stages and dungeons are the event's).</summary>
+		bool IsEventArea(int areaId) { return Event != null && (int)Event["area"]["area_id"] == areaId; }
+
 		/// <summary>The event is on while start &lt;= now &lt; end (unix seconds).</summary>
 		public static bool EventOn(ServerState state)
 		{

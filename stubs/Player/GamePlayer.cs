@@ -62,7 +62,7 @@ public class GamePlayer : IDisposable
 	/// <summary>
 	/// A fresh game as a new process would start it: the game's statics that outlive the scene
 	/// (the API client bound to the last server URL and signed-in user, the user, the current state,
-	/// cached replies, the request headers, the bonus popup's flag)
+	/// cached replies, the request headers, the bonus popup's flag, the event's area entered)
 	/// go back to their first values.
 	/// </summary>
 	static void ResetGameStatics()
@@ -74,6 +74,7 @@ public class GamePlayer : IDisposable
 		SimpleApiCache.Instance.ClearMemCache();
 		HttpRequest.SetHeader(new Dictionary<string, string>());
 		LoginBonusController.IsShowing = false;
+		typeof(EventManager).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Activator.CreateInstance(typeof(EventManager), true));
 	}
 
 	/// <summary>
