@@ -6,17 +6,6 @@ using Xunit;
 /// <summary>The dojo, reached from the home village: a team picked from the list and a practice fought.</summary>
 public class DojoTests
 {
-	/// <summary>What the dojo prefab holds that a placeholder leaves out: its six team slots, each list cell's five skill
-	/// icons, and a list tall enough to show six monsters.</summary>
-	static void FillPrefab()
-	{
-		DojoController dojo = Resources.Load<GameObject>("prefabs/dojo/Dojo").GetComponent<DojoController>();
-		dojo.avatarImage = Enumerable.Range(0, 6).Select(i => dojo.transform.Find("avatar" + i).GetComponent<DojoMonsterAvatarControl>()).ToArray();
-		DojoMonsterCellControl cell = dojo.monsterPrefab.GetComponent<DojoMonsterCellControl>();
-		cell.skills = Enumerable.Range(0, 5).Select(i => cell.transform.Find("skill" + i).GetComponent<UITexture>()).ToArray();
-		dojo.tableView.GetComponent<UIPanel>().clipRange = new Vector4(0, 0, 570, 750);
-	}
-
 	/// <summary>
 	/// Each tapped monster of the list takes the next team slot with its picture; Practice asks /dojo for the enemies and
 	/// fights them with the team in slot order; the won practice goes back to the dojo, and Back goes home.
@@ -29,7 +18,6 @@ public class DojoTests
 			server.State.Data["news"] = new JArray();
 			using (GamePlayer player = GamePlayer.Boot(server.Url))
 			{
-				FillPrefab();
 				player.Command("click startGameButton");
 				player.Command("wait 2");
 				player.Command("click wgtDojo");
