@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -17,31 +16,6 @@ public class PvPTests
 		season["start"] = server.State.Now() - (end - secondsLeft);
 	}
 
-	/// <summary>A placeholder prefab leaves its lists empty: this gives it count parts named name0.., each carrying a T
-	/// (under a holder when the screen shows or hides the part's parent).</summary>
-	static List<T> Parts<T>(GameObject prefab, string name, int count, bool holder = false) where T : Component
-	{
-		return Enumerable.Range(0, count).Select(i => {
-			Transform part = prefab.transform.FindChild(name + i);
-			return (holder ? part.FindChild("Icon") : part).GetComponent<T>();
-		}).ToList();
-	}
-
-	/// <summary>The parts the battle page, its opponent cell and the opponent popup hold in their prefabs.</summary>
-	static void FillPrefabs()
-	{
-		PvPBattlePage page = Resources.Load<PvPBattlePage>("prefabs/PvP/BattlePage");
-		page.myTeam = Parts<UITexture>(page.gameObject, "myTeam", 6);
-		PvPOpponentCell cell = page.prefabOpponentCell.GetComponent<PvPOpponentCell>();
-		cell.monsters = Parts<UITexture>(cell.gameObject, "monster", 6, true);
-		cell.stars = Parts<UISprite>(cell.gameObject, "star", 3);
-		GameObject popup = Resources.Load<GameObject>("prefabs/PvP/PvPOpponentPopup");
-		PvPOpponentPopup opponent = popup.GetComponent<PvPOpponentPopup>();
-		opponent.myTeam = Parts<Transform>(popup, "myTeam", 6).Select(t => t.gameObject).ToList();
-		opponent.wgtStars = Parts<UISprite>(popup, "wgtStar", 3);
-		opponent.stars = Parts<UISprite>(popup, "star", 4).ToArray();
-	}
-
 	/// <summary>
 	/// The team page of the week: the arena, its countdown, registering (YES in the box) and the PvP team chosen in the
 	/// locker room; the board. Then the battle phase: the opponents, one tapped and fought, which hands over to the battle.
@@ -51,7 +25,6 @@ public class PvPTests
 	{
 		using (GamePlayer player = GamePlayer.Boot())
 		{
-			FillPrefabs();
 			SetPhase(player.Server, 1, 2 * 86400 + 3 * 3600 + 600);
 			player.Command("click startGameButton");
 			player.Command("wait 3");
