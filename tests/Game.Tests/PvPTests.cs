@@ -16,12 +16,21 @@ public class PvPTests
 		season["start"] = server.State.Now() - (end - secondsLeft);
 	}
 
+	/// <summary>Plays on, a second at a time, until the screen shows text.</summary>
+	static void WaitFor(GamePlayer player, string text)
+	{
+		for (int i = 0; i < 120 && !player.Dump().Contains(text); i++)
+			player.Command("wait 1");
+		Assert.Contains(text, player.Dump());
+	}
+
 	/// <summary>
 	/// The team page of the week: the arena, its countdown, registering (YES in the box) and the PvP team chosen in the
-	/// locker room; the board. Then the battle phase: the opponents, one tapped and fought, which hands over to the battle.
+	/// locker room; the board, its "Find me" and reward posters. Then the battle phase: the opponents, the strongest tapped and
+	/// fought; the fallen team's revive, paid and then short of crystals; the lost fight saved.
 	/// </summary>
 	[Fact]
-	public void RegisteringOnTheTeamPageThenFightingAnOpponentInTheBattle()
+	public void RegisteringOnTheTeamPageThenLosingToAnOpponentInTheBattle()
 	{
 		using (GamePlayer player = GamePlayer.Boot())
 		{
@@ -53,6 +62,11 @@ public class PvPTests
 			player.Command("click buttonLeaderBoad");
 			player.Command("wait 1");
 			Assert.Contains("CellContentDefault/lblNameHolder/lblName label=\"Scarecrow Sid\"", player.Dump());
+			player.Command("click btnFindMe");
+			player.Command("wait 1");
+			Assert.Contains("CellRoot7/CellContentRoot/CellContentDefault/lblNameHolder/lblName label=\"Player\"", player.Dump());
+			player.Command("click btnReward");
+			Assert.Contains("rewardPopup(Clone)/pagePrefabHolder/pagePrefab(Clone)/Content texture=pvp_reward_hollow_pit", player.Dump());
 			player.Command("click btnBack");
 			player.Command("wait 1");
 
@@ -64,19 +78,43 @@ public class PvPTests
 			player.Command("wait 1");
 			player.Command("click buttonLockerRoom");
 			player.Command("wait 1");
-			JToken first = player.Server.State.Data["pvp"]["opponents"].First(o => (int)o["uid"] == (int)me.Data["pvp"]["opponents"][0]);
-			Assert.Contains("CellRoot0/CellContentRoot/CellContentDefault/opponentNameHolder/opponentName label=\"" + first["name"] + "\"", player.Dump());
+			JArray list = (JArray)me.Data["pvp"]["opponents"];
+			JToken strongest = player.Server.State.Data["pvp"]["opponents"].First(o => (int)o["uid"] == (int)list.Last());
+			string cell = "tableOpponents/RootTransform/CellRoot" + (list.Count - 1) + "/CellContentRoot/CellContentDefault";
+			string opponents = player.Dump();
+			Assert.Contains(cell + "/opponentNameHolder/opponentName label=\"" + strongest["name"] + "\"", opponents);
+			Assert.Contains(cell + "/opponentVPHolder/opponentVP label=\"Reward [9a0902]30 VP\"", opponents);
 
-			player.Command("click tableOpponents/RootTransform/CellRoot0/CellContentRoot/CellContentDefault");
+			player.Command("click " + cell);
 			player.Command("wait 1");
-			Assert.Contains("wgtBarOpponentName label=\"" + first["name"] + "\"", player.Dump());
+			Assert.Contains("wgtBarOpponentName label=\"" + strongest["name"] + "\"", player.Dump());
 			player.Command("click wgtBtnFight");
 			player.Command("wait 1");
 			Assert.Same(BattleState.instance, State.currentState);
-			Assert.Equal((int)first["uid"], (int)me.Data["pvp"]["fight"]["uid"]);
+			Assert.Equal((int)strongest["uid"], (int)me.Data["pvp"]["fight"]["uid"]);
 			BattleData battle = (BattleData)PvPState.Instance.getData(BattleState.instance);
 			Assert.Equal(new[] { "Breezel", "Glowmoth" }, battle.monsters.Select(m => m.name));
-			Assert.Equal(first["monsters"].Count(), battle.enemies.Length);
+			Assert.Equal(strongest["monsters"].Count(), battle.enemies.Length);
+
+			// The team falls: reviving both is offered at its cost and paid; when it falls again the crystals left fall short.
+			string offer = "RecoverPopup(Clone)/messageLabelHolder/messageLabel label=\"You have {0} crystals.\\nRevive all your monsters for 4 crystals?";
+			WaitFor(player, string.Format(offer, 11));
+			me.Crystal = 5;
+			player.Command("click RecoverPopup(Clone)/button2Holder/button2");
+			player.Command("wait 1");
+			Assert.Equal(1, me.Crystal);
+			Assert.All(battle.monsters, m => Assert.Equal((double)me.Monster(m.user_monster_id)["hp"], (double)me.Monster(m.user_monster_id)["current_hp"]));
+			WaitFor(player, string.Format(offer, 1));
+			player.Command("click RecoverPopup(Clone)/button2Holder/button2");
+			player.Command("wait 1");
+			Assert.Contains("SmallPopup(Clone)/messageLabelHolder/messageLabel label=\"You have 1 crystals, but you need 4 to revive all your monsters.\"", player.Dump());
+
+			// Not reviving saves the lost fight.
+			player.Command("click SmallPopup(Clone)/button2Holder/button2");
+			player.Command("wait 2");
+			Assert.Same(PvPState.Instance, State.currentState);
+			Assert.Equal(1, (int)me.Data["pvp"]["lose_num"]);
+			Assert.Equal(JTokenType.Null, me.Data["pvp"]["fight"].Type);
 		}
 	}
 }
