@@ -51,7 +51,8 @@ public class GameFlowBehaviour : MonoBehaviour
 	{
 		UserData.Instance.FetchUserData(delegate(bool success) {
 			if (success) {
-				State.setState(StartState.instance);
+				// At once, so the login bonus check after this listener sees the start page and holds the bonus for home.
+				State.setState(StartState.instance, null, false, true);
 			}
 			else {
 				ViewsManager.Instance.ShowNetworkError(FetchUser);

@@ -238,9 +238,10 @@ public class HomeMenu : GUIController
 		if (UserData.Instance.User.login_bonus != null) {
 			if (UserData.Instance.User.login_bonus.show || UserModel.loginBonusShowNext)
 			{
-				// Cleared before the delayed call runs so the bonus is not queued twice. IsShowing
-				// guards against a controller that is already open.
+				// Both are cleared before the delayed call runs so the bonus is not queued twice, nor
+				// again on the next return home. IsShowing guards against a controller that is already open.
 				UserModel.loginBonusShowNext = false;
+				UserData.Instance.User.login_bonus.show = false;
 
 				SimpleWaitAFrameThenCallback.instance.waitSomeTimeThenCallback(delegate {
 					if(!LoginBonusController.IsShowing) {

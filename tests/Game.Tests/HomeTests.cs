@@ -74,7 +74,7 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void TheFirstUserFetchOfADayGrantsTheLoginBonusAndThePopupShowsItsRewards()
+	public void TheFirstUserFetchOfADayGrantsTheLoginBonusAndThePopupShowsItsRewardsOnceAtHome()
 	{
 		using (GamePlayer player = GamePlayer.Boot(null, null, 0.5f))
 		{
@@ -84,6 +84,10 @@ public class HomeTests
 			bonus.popup = prefab.GetComponent<Popup>();
 			bonus.rewards = Enumerable.Range(0, 5).Select(i => prefab.transform.Find("reward" + i).GetComponent<LoginBonusReward>()).ToArray();
 			player.Command("wait 3");
+			// Held back on the start page.
+			Assert.Same(StartState.instance, State.currentState);
+			Assert.True(UserModel.loginBonusShowNext);
+			Assert.DoesNotContain("LoginBonus(Clone)", player.Dump());
 			player.Command("click startGameButton");
 			player.Command("wait 3");
 			GameServer.PlayerState pl = player.Server.State.PlayerByUid(1000001);
@@ -98,6 +102,18 @@ public class HomeTests
 			string screen = player.Dump();
 			Assert.Contains("LoginBonus(Clone)/reward0/dayRequiredHolder/dayRequired label=\"Day 1\"", screen);
 			Assert.Contains("LoginBonus(Clone)/reward4/dayRequiredHolder/dayRequired label=\"Day 7\"", screen);
+
+			// Closed, it does not come back on the next return home.
+			player.Command("click btnOK");
+			player.Command("click button1");
+			player.Command("wait 2");
+			Assert.DoesNotContain("LoginBonus(Clone)", player.Dump());
+			player.Command("click wgtLodge");
+			player.Command("wait 2");
+			player.Command("click backToHome");
+			player.Command("wait 3");
+			Assert.Same(MainMenuState.Instance, State.currentState);
+			Assert.DoesNotContain("LoginBonus(Clone)", player.Dump());
 		}
 	}
 
