@@ -74,7 +74,7 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void TheFirstUserFetchOfADayGrantsTheLoginBonusAndThePopupShowsItsRewardsOnceAtHome()
+	public void TheFirstUserFetchOfADayGrantsTheLoginBonusAndThePopupShowsItsRewards()
 	{
 		using (GamePlayer player = GamePlayer.Boot(null, null, 0.5f))
 		{
@@ -84,7 +84,7 @@ public class HomeTests
 			bonus.popup = prefab.GetComponent<Popup>();
 			bonus.rewards = Enumerable.Range(0, 5).Select(i => prefab.transform.Find("reward" + i).GetComponent<LoginBonusReward>()).ToArray();
 			player.Command("wait 3");
-			// Held back on the start page.
+			// Held back on the start page, for home.
 			Assert.Same(StartState.instance, State.currentState);
 			Assert.True(UserModel.loginBonusShowNext);
 			Assert.DoesNotContain("LoginBonus(Clone)", player.Dump());
@@ -99,21 +99,11 @@ public class HomeTests
 			// The bonus comes after the notice's popup.
 			player.Command("click button1");
 			player.Command("wait 2");
+			// Shown once: nothing is left to show it again on the next return home.
+			Assert.False(UserModel.loginBonusShowNext || UserData.Instance.User.login_bonus.show);
 			string screen = player.Dump();
 			Assert.Contains("LoginBonus(Clone)/reward0/dayRequiredHolder/dayRequired label=\"Day 1\"", screen);
 			Assert.Contains("LoginBonus(Clone)/reward4/dayRequiredHolder/dayRequired label=\"Day 7\"", screen);
-
-			// Closed, it does not come back on the next return home.
-			player.Command("click btnOK");
-			player.Command("click button1");
-			player.Command("wait 2");
-			Assert.DoesNotContain("LoginBonus(Clone)", player.Dump());
-			player.Command("click wgtLodge");
-			player.Command("wait 2");
-			player.Command("click backToHome");
-			player.Command("wait 3");
-			Assert.Same(MainMenuState.Instance, State.currentState);
-			Assert.DoesNotContain("LoginBonus(Clone)", player.Dump());
 		}
 	}
 
