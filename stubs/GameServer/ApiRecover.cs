@@ -30,7 +30,8 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>MonsterBase {user_monster_id, seed_required, crystal_required}, with no auto-recovery running (recover_time 0).</summary>
+		/// <summary>MonsterBase {user_monster_id, seed_required, crystal_required} with the monster's auto-recovery (PlayerState.Recover);
+		/// recover_time 0 when the client asks with auto_recover 0.</summary>
 		[Api("/get_recover_cost_required")]
 		JToken RecoverCostRequired(Request r)
 		{
@@ -38,7 +39,9 @@ namespace GameServer
 			cost["user_monster_id"] = m["user_monster_id"];
 			cost["monster_id"] = m["monster_id"];
 			cost["hp"] = m["hp"]; cost["sp"] = m["sp"]; cost["current_hp"] = m["current_hp"]; cost["current_sp"] = m["current_sp"];
-			cost["recover_time"] = 0;
+			cost["recover_time"] = (int?)r.Data["auto_recover"] == 0 ? 0 : m["recover_time"];
+			foreach (string f in new[] { "start_time", "start_hp", "start_sp", "hp_per_second", "sp_per_second", "required_time_to_revive" })
+				if (m[f] != null) cost[f] = m[f];
 			return cost;
 		}
 

@@ -1,4 +1,6 @@
 // Stands in for the game server's player record: the UserModel fields it keeps (User) and its server-side records (Data).
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -13,6 +15,8 @@ namespace GameServer
 		/// <summary>Server-side records not sent as they are: tutorial, notices, missions_seen, registered ...</summary>
 		public readonly JObject Data = new JObject();
 		readonly ServerState state;
+		/// <summary>The current_hp and current_sp that Recover last left on each recovering monster.</summary>
+		readonly Dictionary<string, double[]> recovering = new Dictionary<string, double[]>();
 
 		public PlayerState(ServerState state, string key, int uid, string nick, string uuid)
 		{
@@ -64,6 +68,42 @@ namespace GameServer
 		public bool InDeck(string userMonsterId)
 		{
 			return Decks.Any(d => d["monsters"].Any(x => (string)x == userMonsterId));
+		}
+
+		/// <summary>Auto-recovery: a monster below its maximum with a recover_time regains monster_recover_hp_num HP and monster_recover_sp_num
+		/// SP every recover_time seconds (a dead one after a wait of recover_time), counted from the last change of its HP or SP. Brings
+		/// current_hp and current_sp up to now as the client counts them, and keeps on the monster the fields the client counts with
+		/// (start_time, start_hp, start_sp, hp_per_second, sp_per_second, required_time_to_revive).</summary>
+		public void Recover()
+		{
+			long now = state.Now();
+			foreach (JObject m in Monsters.Children<JObject>())
+			{
+				string id = (string)m["user_monster_id"];
+				double hp = (double)m["hp"], sp = (double)m["sp"], curHp = (double)m["current_hp"], curSp = (double)m["current_sp"];
+				int every = (int?)m["recover_time"] ?? 0;
+				double[] left;
+				if (recovering.TryGetValue(id, out left) && left[0] == curHp && left[1] == curSp)
+				{
+					long dif = now - ((long)m["start_time"] + (long)m["required_time_to_revive"]);
+					if (dif > 0)
+					{
+						m["current_hp"] = curHp = Math.Min(hp, Math.Ceiling((int)m["start_hp"] + dif * (double)m["hp_per_second"]));
+						m["current_sp"] = curSp = Math.Min(sp, Math.Ceiling((int)m["start_sp"] + dif * (double)m["sp_per_second"]));
+					}
+				}
+				else if (every > 0 && (curHp < hp || curSp < sp))
+				{
+					m["start_time"] = now;
+					m["start_hp"] = (int)curHp;
+					m["start_sp"] = (int)curSp;
+					m["hp_per_second"] = (double)User["monster_recover_hp_num"] / every;
+					m["sp_per_second"] = (double)User["monster_recover_sp_num"] / every;
+					m["required_time_to_revive"] = curHp <= 0 ? every : 0;
+				}
+				if (every > 0 && (curHp < hp || curSp < sp)) recovering[id] = new[] { curHp, curSp };
+				else recovering.Remove(id);
+			}
 		}
 
 		/// <summary>Count of items of a server-side list (Data[name]) whose field is 0, e.g. unread gifts or news.</summary>

@@ -93,10 +93,18 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>The calling player's state, created from new_player.json on first sight.</summary>
+		/// <summary>The calling player's state, created from new_player.json on first sight, its monsters' auto-recovery brought up to now.</summary>
 		public PlayerState Player
 		{
-			get { return player ?? (player = server.State.GetPlayer(PlayerKey, Header("ZERO-NICK"), Header("ZERO-UUID"))); }
+			get
+			{
+				if (player == null)
+				{
+					player = server.State.GetPlayer(PlayerKey, Header("ZERO-NICK"), Header("ZERO-UUID"));
+					player.Recover();
+				}
+				return player;
+			}
 		}
 	}
 }
