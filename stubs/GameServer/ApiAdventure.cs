@@ -36,6 +36,28 @@ namespace GameServer
 			return i == 0 || StageCleared(pl, all[i - 1]);
 		}
 
+		/// <summary>The stage a player has reached: its first open stage not yet cleared, else the last of all.</summary>
+		JToken ReachedStage(PlayerState pl)
+		{
+			JToken[] all = State.Data["stages"].ToArray();
+			return all.FirstOrDefault(s => StageOpen(pl, s) && !StageCleared(pl, s)) ?? all.Last();
+		}
+
+		/// <summary>Friend {uid, name, avatar, monster_img (the leader's monster), avatar_type, last_login} of each of the caller's friends
+		/// who has reached the stage.</summary>
+		JArray StageFriends(PlayerState pl, JToken stage)
+		{
+			return new JArray(UidList(pl, "friends").Select(x => State.PlayerByUid((int)x)).Where(f => f != null && ReachedStage(f) == stage).Select(f =>
+			{
+				JObject m = FriendModel(f);
+				return new JObject
+				{
+					["uid"] = m["uid"], ["name"] = m["nickname"], ["avatar"] = m["avatar"], ["monster_img"] = m["avatar"],
+					["avatar_type"] = m["avatar_type"], ["last_login"] = m["last_login"]
+				};
+			}));
+		}
+
 		/// <summary>Area {area_id, name, status}: OPEN|ACTIVE once its first stage is open, CLEARED once all its stages are.</summary>
 		JObject AreaModel(PlayerState pl, JToken area)
 		{
@@ -70,7 +92,7 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>StageMap {area_id (0: the area last entered), stages with status and dungeons, monsters (the current deck), stories}. A closed area is refused.</summary>
+		/// <summary>StageMap {area_id (0: the area last entered), stages with status, dungeons and the friends there, monsters (the current deck), stories}. A closed area is refused.</summary>
 		[Api("/adventure/stage")]
 		JToken AdventureStage(Request r)
 		{
@@ -94,7 +116,7 @@ namespace GameServer
 					return new JObject
 					{
 						["stage_id"] = s["stage_id"], ["name"] = s["name"], ["stage_icon"] = s["stage_icon"], ["status"] = status,
-						["star"] = ds.Length == 0 ? 0 : ds.Min(d => ClearLevel(pl, (int)d["dungeon_id"])), ["friends"] = new JArray(),
+						["star"] = ds.Length == 0 ? 0 : ds.Min(d => ClearLevel(pl, (int)d["dungeon_id"])), ["friends"] = StageFriends(pl, s),
 						["dungeons"] = new JArray(ds.Select(d => StageDungeon(pl, d, open)))
 					};
 				})),
