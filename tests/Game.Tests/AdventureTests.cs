@@ -41,20 +41,20 @@ public class AdventureTests
 		{
 			string areas = player.Dump();
 			Assert.Same(AreaState.instance, State.currentState);
-			Assert.Contains("Area1/nameLabelHolder/nameLabel label=\"PUMPKIN HOLLOW\"", areas);
+			Assert.Contains("Area2/nameLabelHolder/nameLabel label=\"PUMPKIN HOLLOW\"", areas);
 			// The second area is locked until the first one is cleared.
-			Assert.Contains("Area2/lockSpriteHolder/lockSprite", areas);
+			Assert.Contains("Area3/lockSpriteHolder/lockSprite", areas);
 
-			player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area1/Button");
+			player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area2/Button");
 			player.Command("wait 3");
 			Assert.Same(StageState.instance, State.currentState);
-			Assert.Contains("_container/101/stagenumb label=\"1\"", player.Dump());
+			Assert.Contains("_container/201/stagenumb label=\"1\"", player.Dump());
 
-			EnterFirstDungeon(player, "101");
+			EnterFirstDungeon(player, "201");
 			Assert.Same(DungeonState.instance, State.currentState);
-			Assert.Equal(1011, DungeonState.instance.CurrentDungeon.dungeon_id);
+			Assert.Equal(2011, DungeonState.instance.CurrentDungeon.dungeon_id);
 			GameServer.PlayerState me = server.State.PlayerByUid(1000001);
-			Assert.Equal(1011, (int)me.User["current_dungeon"]["dungeon_id"]);
+			Assert.Equal(2011, (int)me.User["current_dungeon"]["dungeon_id"]);
 
 			// Box 2, next to the entrance, holds a pumpkin.
 			player.Command("click boxContainer/2");
@@ -70,9 +70,9 @@ public class AdventureTests
 		using (GameServer.GameServer server = GameServer.GameServer.Start())
 		using (GamePlayer player = ToAreaMap(server))
 		{
-			player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area1/Button");
+			player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area2/Button");
 			player.Command("wait 3");
-			EnterFirstDungeon(player, "101");
+			EnterFirstDungeon(player, "201");
 			GameServer.PlayerState me = server.State.PlayerByUid(1000001);
 			Assert.NotNull(me.User["current_dungeon"] as JObject);
 
@@ -102,9 +102,9 @@ public class AdventureTests
 			using (GamePlayer player = ToAreaMap(server))
 			{
 				int seeds = me.Seed;
-				player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area1/Button");
+				player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area2/Button");
 				player.Command("wait 3");
-				player.Command("click _container/101/state");
+				player.Command("click _container/201/state");
 				player.Command("wait 1");
 				player.Command("click AdvMainPopup(Clone)/wgtBtnRecoverHolder/wgtBtnRecover");
 				player.Command("wait 1");

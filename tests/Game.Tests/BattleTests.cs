@@ -98,9 +98,9 @@ public class BattleTests
 				player.Command("wait 2");
 				player.Command("click wgtAdventure");
 				player.Command("wait 2");
-				player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area1/Button");
+				player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area2/Button");
 				player.Command("wait 3");
-				player.Command("click _container/101/state");
+				player.Command("click _container/201/state");
 				player.Command("wait 1");
 				AdvMainPopup popup = ViewsManager.Instance.GetController<AdvMainPopup>();
 				foreach (Transform icon in popup.containerDungeon.transform)

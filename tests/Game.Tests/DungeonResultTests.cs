@@ -28,7 +28,7 @@ public class DungeonResultTests
 		server.State.Data["news"] = new JArray();
 		server.State.GetPlayer("1000001", null, null).User["current_dungeon"] = new JObject
 		{
-			["dungeon_id"] = 1011, ["level"] = 1, ["current_position"] = 4, ["collect_pumpkin"] = 0,
+			["dungeon_id"] = 2011, ["level"] = 1, ["current_position"] = 4, ["collect_pumpkin"] = 0,
 			["cleared_boxes"] = new JArray(3, 4), ["pumpkins"] = new JArray()
 		};
 		return GamePlayer.Boot(server.Url);

@@ -30,8 +30,8 @@ public class EventTests
 			string areas = player.Dump();
 			Assert.Contains("Area1000/nameLabelHolder/nameLabel label=\"CANDY HUNT\"", areas);
 			Assert.Contains("Area1000/Finger", areas);
-			Assert.DoesNotContain("Area1/nameLabelHolder/nameLabel", areas);
-			Assert.False(player.Find("AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area1/Button").GetComponent<UnityEngine.BoxCollider>().enabled);
+			Assert.DoesNotContain("Area2/nameLabelHolder/nameLabel", areas);
+			Assert.False(player.Find("AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area2/Button").GetComponent<UnityEngine.BoxCollider>().enabled);
 		}
 	}
 
@@ -46,7 +46,7 @@ public class EventTests
 			player.Command("click wgtAdventure");
 			player.Command("wait 2");
 			string areas = player.Dump();
-			Assert.Contains("Area1/nameLabelHolder/nameLabel label=\"PUMPKIN HOLLOW\"", areas);
+			Assert.Contains("Area2/nameLabelHolder/nameLabel label=\"PUMPKIN HOLLOW\"", areas);
 			Assert.DoesNotContain("Area1000/nameLabel", areas);
 		}
 	}

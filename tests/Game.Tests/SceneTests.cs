@@ -20,7 +20,7 @@ public class SceneTests
 		{
 			player.Command("click Adventure");
 			Assert.StartsWith("OnSuccess:", Message(player));
-			Assert.Contains("\"area_id\":1", Message(player));
+			Assert.Contains("\"area_id\":2", Message(player));
 
 			player.Command("click Common");
 			player.Command("click MonsterStatus");
