@@ -87,6 +87,10 @@ public class HomeTests
 		using (GamePlayer player = GamePlayer.Boot(null, null, 0.5f))
 		{
 			player.Command("wait 3");
+			// Held back on the start page, for home.
+			Assert.Same(StartState.instance, State.currentState);
+			Assert.True(UserModel.loginBonusShowNext);
+			Assert.DoesNotContain("LoginBonus(Clone)", player.Dump());
 			player.Command("click startGameButton");
 			player.Command("wait 3");
 			GameServer.PlayerState pl = player.Server.State.PlayerByUid(1000001);
@@ -98,6 +102,8 @@ public class HomeTests
 			// The bonus comes after the notice's popup.
 			player.Command("click button1");
 			player.Command("wait 2");
+			// Shown once: nothing is left to show it again on the next return home.
+			Assert.False(UserModel.loginBonusShowNext || UserData.Instance.User.login_bonus.show);
 			string screen = player.Dump();
 			Assert.Contains("LoginBonus(Clone)/reward0/dayRequiredHolder/dayRequired label=\"Day 1\"", screen);
 			Assert.Contains("LoginBonus(Clone)/reward4/dayRequiredHolder/dayRequired label=\"Day 7\"", screen);
