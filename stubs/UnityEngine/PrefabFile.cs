@@ -3,11 +3,14 @@
 //
 // The file is a JSON object. Each key names a component reached from the prefab's root: a component type, then a chain of
 // fields (`PumpkinController.garden.gridOfPumpkin`), where `:Type` takes another component on the object reached
-// (`CollectionController.tableView:UIPanel`). Each value is an object whose keys set that component's fields or properties:
+// (`CollectionController.tableView:UIPanel`) and `field/path` the part at that path below the field's object, made there as on
+// any placeholder (`BankController.purchaseComponent/PurchasePackage1/price:UILabel`). Each value is an object whose keys set
+// that component's fields or properties:
 // - numbers, booleans, strings (an enum by name or number), an array of numbers for a vector, colour or rect, `null` to leave
 //   a field empty as the prefab does;
 // - for a GameObject, Transform or Component field: the path of a part below that component's object (`.` is the object
-//   itself), made there as a placeholder part carrying the field's type; a list of paths for an array or list of them;
+//   itself, a leading `/` starts at the prefab's root), made there as a placeholder part carrying the field's type; a list
+//   of paths for an array or list of them;
 // - an object for a field holding a plain serialized class: its fields, the same way;
 // - `"active": false` keeps the object a template (inactive).
 // A part made for a field replaces the placeholder the engine had filled it with.
@@ -39,7 +42,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// The object a key names: `Type(.field)*(:Type)?` from the root, each `:Type` a component on the object reached.
+		/// The object a key names: `Type(.field(/path)?)*(:Type)?` from the root, each `:Type` a component on the object reached.
 		static object Reach(GameObject root, string key)
 		{
 			object cur = null;
@@ -47,7 +50,12 @@ namespace UnityEngine
 			{
 				var parts = seg.Split(':');
 				if (cur == null) cur = ComponentOf(root, parts[0]);
-				else if (parts[0].Length > 0) cur = Get(cur, parts[0]);
+				else if (parts[0].Length > 0)
+				{
+					var path = parts[0].Split('/', 2);
+					cur = Get(cur, path[0]);
+					if (path.Length > 1 && cur != null) cur = GameObjectOf(cur).transform.Find(path[1])?.gameObject;
+				}
 				for (int i = 1; i < parts.Length; i++) cur = ComponentOf(GameObjectOf(cur), parts[i]);
 				if (cur == null) throw new InvalidDataException(key + ": " + seg + " is empty");
 			}
@@ -116,7 +124,8 @@ namespace UnityEngine
 			{
 				var at = GameObjectOf(owner).transform;
 				var path = v.GetString();
-				var part = path == "." ? at : at.Find(path);
+				if (path.StartsWith("/")) { while (at.parentT != null) at = at.parentT; path = path.Substring(1); }
+				var part = path == "." || path.Length == 0 ? at : at.Find(path);
 				if (part == null) throw new InvalidDataException("no part " + path);
 				return type == typeof(GameObject) ? part.gameObject : type == typeof(Transform) ? part : (object)part.gameObject.GetComponent(type);
 			}
