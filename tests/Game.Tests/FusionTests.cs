@@ -5,45 +5,6 @@ using Xunit;
 /// <summary>The mixing screen, reached from the Lodge: enhancing a monster and selling one for seeds.</summary>
 public class FusionTests
 {
-	/// <summary>A placeholder prefab leaves its lists empty: this gives it count parts named name0.., each carrying a T.</summary>
-	static T[] Parts<T>(GameObject prefab, string name, int count) where T : Component
-	{
-		return Enumerable.Range(0, count).Select(i => prefab.transform.FindChild(name + i).GetComponent<T>()).ToArray();
-	}
-
-	/// <summary>The five skill slots a monster cell holds.</summary>
-	static FusionMonsterCell Cell(GameObject prefab)
-	{
-		FusionMonsterCell cell = prefab.GetComponent<FusionMonsterCell>();
-		cell.skills = Parts<UITexture>(prefab, "skill", 5).ToList();
-		cell.level_skills = Parts<UILabel>(prefab, "levelSkill", 5);
-		cell.level_progress_texture = Parts<UISprite>(prefab, "levelProgress", 5);
-		return cell;
-	}
-
-	/// <summary>
-	/// What the mixing screen's prefab holds: both lists wired to the screen, the cells' and the base panel's skill slots,
-	/// the sell popup's avatars, the two page dots, a swiping page scroller, the popup templates kept inactive; the sell
-	/// cells and the tables' last selected cell are set at run time, not in the prefab.
-	/// </summary>
-	static void FillPrefabs()
-	{
-		GameObject prefab = Resources.Load<GameObject>("prefabs/FusionNew");
-		Fusion fusion = prefab.GetComponent<Fusion>();
-		fusion.selectMC.fusionController = prefab;
-		fusion.sellMC.fusionController = prefab;
-		fusion.selectMC.tableView.lastBehaviorSelectedCell = null;
-		fusion.sellMC.tableView.lastBehaviorSelectedCell = null;
-		Cell(fusion.selectMC.prefabCell);
-		Cell(fusion.sellMC.prefabCell).fusionController = null;
-		fusion.componentBaseMonster.skills = Parts<UITexture>(fusion.componentBaseMonster.gameObject, "skill", 5);
-		fusion.sellMC.sellPopup.monsterAvatar = Parts<UITexture>(fusion.sellMC.sellPopup.gameObject, "monsterAvatar", 20).Select(t => t.gameObject).ToList();
-		fusion.sellMC.sellPopup.gameObject.SetActive(false);
-		fusion.resultPopup.gameObject.SetActive(false);
-		Parts<UISprite>(fusion._pageIndicatorGroup, "page", 2);
-		fusion.scroller.useGesture = true;
-	}
-
 	static void OpenFusion(GamePlayer player)
 	{
 		player.Command("click startGameButton");
@@ -78,7 +39,6 @@ public class FusionTests
 	{
 		using (GamePlayer player = GamePlayer.Boot())
 		{
-			FillPrefabs();
 			OpenFusion(player);
 			GameServer.PlayerState me = player.Server.State.PlayerByUid(1000001);
 			int seeds = me.Seed;
@@ -108,7 +68,6 @@ public class FusionTests
 	{
 		using (GamePlayer player = GamePlayer.Boot())
 		{
-			FillPrefabs();
 			OpenFusion(player);
 			GameServer.PlayerState me = player.Server.State.PlayerByUid(1000001);
 			int seeds = me.Seed;
