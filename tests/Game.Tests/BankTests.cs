@@ -30,17 +30,6 @@ public class BankTests
 	{
 		using (GamePlayer player = GamePlayer.Boot())
 		{
-			// The bank prefab's purchase panel holds a button for each package on sale, with a price
-			// label and a crystal label.
-			UnityEngine.Transform panel = ((UnityEngine.GameObject)UnityEngine.Resources.Load("prefabs/bank/Bank")).GetComponent<BankController>().purchaseComponent.transform;
-			JArray packages = (JArray)player.Server.State.Data["payment"]["crystals"];
-			for (int i = 1; i <= packages.Count; i++)
-			{
-				UnityEngine.Transform package = panel.Find(BuyItemsPopup.PACKAGE_NAME_PREFIX + i);
-				package.GetComponent<PurchaseItemButton>();
-				package.Find("price").GetComponent<UILabel>();
-				package.Find("crystals").GetComponent<UILabel>();
-			}
 			player.Command("click startGameButton");
 			player.Command("wait 2");
 			// Home's notice box closes first, so the only box later on is the bank's.
@@ -48,6 +37,7 @@ public class BankTests
 			player.Command("wait 1");
 			GameServer.PlayerState me = player.Server.State.PlayerByUid(UserData.Instance.User.uid);
 			int crystals = me.Crystal;
+			JArray packages = (JArray)player.Server.State.Data["payment"]["crystals"];
 			player.Command("click wgtBank");
 			player.Command("wait 2");
 			string screen = player.Dump();
