@@ -38,6 +38,8 @@ namespace GameServer
 		/// <summary>The seeded local player, used when a request carries no ZERO-UID.</summary>
 		public PlayerState DefaultPlayer { get { return Players[DefaultUid]; } }
 		public long Now() { return Clock(); }
+		/// <summary>From now on the clock runs with a host's time in seconds (the game's time), from the clock's time now.</summary>
+		public void RunWith(Func<double> seconds) { long start = Clock(); Clock = () => start + (long)seconds(); }
 
 		/// <summary>1 (normal), or 401 (upgrade needed) when the app's version is below min_app_version.</summary>
 		public int AppStatus(string appVersion)

@@ -35,6 +35,7 @@ public class GamePlayer : IDisposable
 		}
 		player.ServerUrl = serverUrl.TrimEnd('/');
 		Engine.Reset();
+		player.Server?.State.RunWith(() => Time.time);
 		ResetGameStatics();
 		DevelopmentSettings.rootUrl = player.ServerUrl;
 		DevelopmentSettings.analyticRootUrl = player.ServerUrl;
