@@ -11,9 +11,6 @@ public class PumpkinTests
 	static GamePlayer ToGarden(out GameServer.PlayerState me)
 	{
 		GamePlayer player = GamePlayer.Boot();
-		// The garden prefab's grid is 4 by 4.
-		GridOfPumpkin grid = ((UnityEngine.GameObject)UnityEngine.Resources.Load("prefabs/Pumkin_garden/PrefabPumpkin")).GetComponent<PumpkinController>().garden.gridOfPumpkin;
-		grid.numberOfColumn = grid.numberOfRow = 4;
 		player.Command("click startGameButton");
 		player.Command("wait 3");
 		me = player.Server.State.PlayerByUid(UserData.Instance.User.uid);
