@@ -127,7 +127,7 @@ namespace GameServer
 			List<JObject> materials;
 			JObject b = (JObject)r.Player.Monster((string)r.Data["base_user_monster_id"])?.DeepClone();
 			JObject material = r.Player.Monster((string)r.Data["material_user_monster_id"]);
-			JArray from = new JArray(b?["skills"] ?? new JArray(), material?["skills"] ?? new JArray());
+			JArray from = new JArray((b?["skills"] ?? new JArray()).Concat(material?["skills"] ?? new JArray()));
 			List<JObject> chosen = (r.Data["skills"] as JArray ?? new JArray()).Take(5).Select(c => from.Children<JObject>().FirstOrDefault(s =>
 				(int)s["skill_id"] == (int)c["skill_id"] && (string)s["user_monster_id"] == (string)c["user_monster_id"])).ToList();
 			if (chosen.Count == 0 || chosen.Any(s => s == null)) throw new ApiException(400, "SELECT_5_SKILLS");
