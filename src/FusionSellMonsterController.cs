@@ -650,11 +650,13 @@ public class FusionSellMonsterController : MonoBehaviour {
 			EnableButton (popup.btnYes.gameObject, true);
 			UIEventListener.Get (popup.btnYes.gameObject).onClick = delegate (GameObject go) {
 				PostSellData (ApiSellMonster.Sell, response1 => {
-					popup.Hide ();
-					FusionState.Instance.selectedPage = 1;
-					// After a sale the page is set and the state is re-entered, so the list is
+					// After a sale, once the popup has closed (its close callback still reaches
+					// this screen), the page is set and the state is re-entered, so the list is
 					// rebuilt from fresh data.
-					State.setState (FusionState.Instance, null, true, true);
+					popup.Hide (() => {
+						FusionState.Instance.selectedPage = 1;
+						State.setState (FusionState.Instance, null, true, true);
+					});
 					TrackEvent.Intance.LogEvent ("monster_mix_sell", AnalyticPositionConstant.MONSTER_MIX_SELL);
 				});
 			};
