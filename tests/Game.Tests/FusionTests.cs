@@ -1,18 +1,24 @@
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
-/// <summary>The mixing screen, reached from the Lodge: enhancing a monster and selling one for seeds.</summary>
+/// <summary>The mixing screen, reached from the Lodge: enhancing and inheriting, and selling a monster for seeds.</summary>
 public class FusionTests
 {
-	static void OpenFusion(GamePlayer player)
+	/// <summary>
+	/// Opens the mixing screen; the monsters given (by monster id) are made after the starters and the day's login bonus
+	/// monster, so the newest of them is the base the screen takes.
+	/// </summary>
+	static GameServer.PlayerState OpenFusion(GamePlayer player, params int[] monsterIds)
 	{
 		player.Command("click startGameButton");
 		player.Command("wait 2");
+		GameServer.PlayerState me = player.Server.State.PlayerByUid(1000001);
+		foreach (int id in monsterIds) me.Monsters.Add(player.Server.State.NewMonster(id, 1));
 		player.Command("click wgtLodge");
 		player.Command("wait 1");
 		player.Command("click wgtFusion");
 		player.Command("wait 2");
+		return me;
 	}
 
 	[Fact]
@@ -30,17 +36,16 @@ public class FusionTests
 	}
 
 	/// <summary>
-	/// Enhance: the first monster is the base, the first material offered is picked, Start asks for the seeds, Yes mixes;
-	/// after the animation the result shows and the server has spent the seeds, removed the material and given each of
-	/// the base's fire skills the exp of the material's two fire skills.
+	/// Enhance: a new Emberpup is the base, the day's Emberpup the first material offered and picked, Start asks for the
+	/// seeds, Yes mixes; after the animation the result shows and the server has spent the seeds, removed the material
+	/// and given each of the base's fire skills the exp of the material's two fire skills. A swipe closes the result.
 	/// </summary>
 	[Fact]
 	public void EnhancingSpendsTheSeedsAndTheMaterialAndRaisesTheBaseSkills()
 	{
 		using (GamePlayer player = GamePlayer.Boot())
 		{
-			OpenFusion(player);
-			GameServer.PlayerState me = player.Server.State.PlayerByUid(1000001);
+			GameServer.PlayerState me = OpenFusion(player, 1);
 			int seeds = me.Seed;
 
 			player.Command("click btnEnhance");
@@ -56,6 +61,39 @@ public class FusionTests
 			Assert.Equal(seeds - 100, me.Seed);
 			Assert.Null(me.Monster(materialId));
 			Assert.All(me.Monster(baseId)["skills"], s => Assert.Equal((2, 20), ((int)s["skill_level"], (int)s["exp"])));
+
+			player.Command("drag resultPopup(Clone)/objBackgroundHolder/objBackground 0 300");
+			player.Command("wait 3");
+			Assert.DoesNotContain("resultPopup(Clone)", player.Dump());
+			Assert.Contains("FusionNew(Clone)/btnEnhanceHolder/btnEnhance", player.Dump());
+		}
+	}
+
+	/// <summary>
+	/// Inherit: a new Nightwing is the base, the day's Emberpup the material; the five skills of the two are picked (the
+	/// list scrolled for the last), Start asks for the seeds, Yes mixes; the server gives the base the five skills.
+	/// </summary>
+	[Fact]
+	public void InheritingGivesTheBaseTheFiveSkillsPicked()
+	{
+		using (GamePlayer player = GamePlayer.Boot())
+		{
+			GameServer.PlayerState me = OpenFusion(player, 8);
+			string cell = "selectMC/tableViewHolder/tableView/RootTransform/CellRoot{0}/CellContentRoot/CellContentTypeSkill";
+
+			player.Command("click btnInherit");
+			player.Command("click btnStart");
+			for (int i = 0; i < 4; i++) player.Command("click " + string.Format(cell, i));
+			player.Command("drag " + string.Format(cell, 3) + " 0 400");
+			player.Command("click " + string.Format(cell, 4));
+			string baseId = ((Fusion)FusionState.Instance.getController()).baseMonster.user_monster_id;
+			player.Command("click btnStart");
+			Assert.Contains("confirmMessage label=\"You will use [9ac429]900 Seeds[-]...\"", player.Dump());
+			player.Command("click buttonConfirmYes");
+			player.Command("wait 10");
+
+			Assert.Contains("resultPopup(Clone)/txtMonsterNameHolder/txtMonsterName label=\"[402b12]Nightwing[-]\"", player.Dump());
+			Assert.Equal(new[] { 11, 10, 8, 1, 2 }, me.Monster(baseId)["skills"].Select(s => (int)s["skill_id"]));
 		}
 	}
 
@@ -68,8 +106,7 @@ public class FusionTests
 	{
 		using (GamePlayer player = GamePlayer.Boot())
 		{
-			OpenFusion(player);
-			GameServer.PlayerState me = player.Server.State.PlayerByUid(1000001);
+			GameServer.PlayerState me = OpenFusion(player);
 			int seeds = me.Seed;
 
 			player.Command("drag scroller -300 0");
