@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-/// <summary>The farmer's market: its offers, and a draw paid in crystals.</summary>
+/// <summary>The farmer's market: its offers and poster, and a draw paid in crystals.</summary>
 public class MarketTests
 {
 	[Fact]
@@ -19,6 +19,10 @@ public class MarketTests
 			Assert.Same(FarmerMarketState.Instance, State.currentState);
 			Assert.Contains("txtUserCrystal label=\"" + crystals + "\"", player.Dump());
 			Assert.Contains("description label=\"Hatches one monster, rare ones included.\"", player.Dump());
+			// The unread poster pops up; a swipe closes it and the server holds it read.
+			player.Command("drag popupPoster(Clone)/scrollerHolder/scroller 0 300");
+			Assert.DoesNotContain("popupPoster(Clone)", player.Dump());
+			Assert.Equal(new[] { 1 }, me.Data["posters_read"].Select(x => (int)x));
 
 			player.Command("click Farmer(Clone)/swipePageHolder/swipePage/marketPage(Clone)/marketItem(Clone)/imageHolder/image");
 			Assert.Contains("txtCost label=", player.Dump());
@@ -30,6 +34,8 @@ public class MarketTests
 			Assert.Equal(monsters + 1, me.Monsters.Count);
 			Assert.Contains(player.Server.Log, l => l == "/v1/market/gacha 200");
 			Assert.Contains((int)me.Monsters.Last()["monster_id"], new[] { 5, 6, 7, 8, 9 });
+			player.Command("drag popupResult(Clone)/swipePageHolder/swipePage 0 300");
+			Assert.DoesNotContain("popupResult(Clone)", player.Dump());
 		}
 	}
 }
