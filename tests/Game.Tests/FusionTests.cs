@@ -1,57 +1,24 @@
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
-/// <summary>The mixing screen, reached from the Lodge: enhancing a monster and selling one for seeds.</summary>
+/// <summary>The mixing screen, reached from the Lodge: enhancing and inheriting, and selling a monster for seeds.</summary>
 public class FusionTests
 {
-	/// <summary>A placeholder prefab leaves its lists empty: this gives it count parts named name0.., each carrying a T.</summary>
-	static T[] Parts<T>(GameObject prefab, string name, int count) where T : Component
-	{
-		return Enumerable.Range(0, count).Select(i => prefab.transform.FindChild(name + i).GetComponent<T>()).ToArray();
-	}
-
-	/// <summary>The five skill slots a monster cell holds.</summary>
-	static FusionMonsterCell Cell(GameObject prefab)
-	{
-		FusionMonsterCell cell = prefab.GetComponent<FusionMonsterCell>();
-		cell.skills = Parts<UITexture>(prefab, "skill", 5).ToList();
-		cell.level_skills = Parts<UILabel>(prefab, "levelSkill", 5);
-		cell.level_progress_texture = Parts<UISprite>(prefab, "levelProgress", 5);
-		return cell;
-	}
-
 	/// <summary>
-	/// What the mixing screen's prefab holds: both lists wired to the screen, the cells' and the base panel's skill slots,
-	/// the sell popup's avatars, the two page dots, a swiping page scroller, the popup templates kept inactive; the sell
-	/// cells and the tables' last selected cell are set at run time, not in the prefab.
+	/// Opens the mixing screen; the monsters given (by monster id) are made after the starters and the day's login bonus
+	/// monster, so the newest of them is the base the screen takes.
 	/// </summary>
-	static void FillPrefabs()
-	{
-		GameObject prefab = Resources.Load<GameObject>("prefabs/FusionNew");
-		Fusion fusion = prefab.GetComponent<Fusion>();
-		fusion.selectMC.fusionController = prefab;
-		fusion.sellMC.fusionController = prefab;
-		fusion.selectMC.tableView.lastBehaviorSelectedCell = null;
-		fusion.sellMC.tableView.lastBehaviorSelectedCell = null;
-		Cell(fusion.selectMC.prefabCell);
-		Cell(fusion.sellMC.prefabCell).fusionController = null;
-		fusion.componentBaseMonster.skills = Parts<UITexture>(fusion.componentBaseMonster.gameObject, "skill", 5);
-		fusion.sellMC.sellPopup.monsterAvatar = Parts<UITexture>(fusion.sellMC.sellPopup.gameObject, "monsterAvatar", 20).Select(t => t.gameObject).ToList();
-		fusion.sellMC.sellPopup.gameObject.SetActive(false);
-		fusion.resultPopup.gameObject.SetActive(false);
-		Parts<UISprite>(fusion._pageIndicatorGroup, "page", 2);
-		fusion.scroller.useGesture = true;
-	}
-
-	static void OpenFusion(GamePlayer player)
+	static GameServer.PlayerState OpenFusion(GamePlayer player, params int[] monsterIds)
 	{
 		player.Command("click startGameButton");
 		player.Command("wait 2");
+		GameServer.PlayerState me = player.Server.State.PlayerByUid(1000001);
+		foreach (int id in monsterIds) me.Monsters.Add(player.Server.State.NewMonster(id, 1));
 		player.Command("click wgtLodge");
 		player.Command("wait 1");
 		player.Command("click wgtFusion");
 		player.Command("wait 2");
+		return me;
 	}
 
 	[Fact]
@@ -69,18 +36,16 @@ public class FusionTests
 	}
 
 	/// <summary>
-	/// Enhance: the first monster is the base, the first material offered is picked, Start asks for the seeds, Yes mixes;
-	/// after the animation the result shows and the server has spent the seeds, removed the material and given each of
-	/// the base's fire skills the exp of the material's two fire skills.
+	/// Enhance: a new Emberpup is the base, the day's Emberpup the first material offered and picked, Start asks for the
+	/// seeds, Yes mixes; after the animation the result shows and the server has spent the seeds, removed the material
+	/// and given each of the base's fire skills the exp of the material's two fire skills. A swipe closes the result.
 	/// </summary>
 	[Fact]
 	public void EnhancingSpendsTheSeedsAndTheMaterialAndRaisesTheBaseSkills()
 	{
 		using (GamePlayer player = GamePlayer.Boot())
 		{
-			FillPrefabs();
-			OpenFusion(player);
-			GameServer.PlayerState me = player.Server.State.PlayerByUid(1000001);
+			GameServer.PlayerState me = OpenFusion(player, 1);
 			int seeds = me.Seed;
 
 			player.Command("click btnEnhance");
@@ -96,6 +61,39 @@ public class FusionTests
 			Assert.Equal(seeds - 100, me.Seed);
 			Assert.Null(me.Monster(materialId));
 			Assert.All(me.Monster(baseId)["skills"], s => Assert.Equal((2, 20), ((int)s["skill_level"], (int)s["exp"])));
+
+			player.Command("drag resultPopup(Clone)/objBackgroundHolder/objBackground 0 300");
+			player.Command("wait 3");
+			Assert.DoesNotContain("resultPopup(Clone)", player.Dump());
+			Assert.Contains("FusionNew(Clone)/btnEnhanceHolder/btnEnhance", player.Dump());
+		}
+	}
+
+	/// <summary>
+	/// Inherit: a new Nightwing is the base, the day's Emberpup the material; the five skills of the two are picked (the
+	/// list scrolled for the last), Start asks for the seeds, Yes mixes; the server gives the base the five skills.
+	/// </summary>
+	[Fact]
+	public void InheritingGivesTheBaseTheFiveSkillsPicked()
+	{
+		using (GamePlayer player = GamePlayer.Boot())
+		{
+			GameServer.PlayerState me = OpenFusion(player, 8);
+			string cell = "selectMC/tableViewHolder/tableView/RootTransform/CellRoot{0}/CellContentRoot/CellContentTypeSkill";
+
+			player.Command("click btnInherit");
+			player.Command("click btnStart");
+			for (int i = 0; i < 4; i++) player.Command("click " + string.Format(cell, i));
+			player.Command("drag " + string.Format(cell, 3) + " 0 400");
+			player.Command("click " + string.Format(cell, 4));
+			string baseId = ((Fusion)FusionState.Instance.getController()).baseMonster.user_monster_id;
+			player.Command("click btnStart");
+			Assert.Contains("confirmMessage label=\"You will use [9ac429]900 Seeds[-]...\"", player.Dump());
+			player.Command("click buttonConfirmYes");
+			player.Command("wait 10");
+
+			Assert.Contains("resultPopup(Clone)/txtMonsterNameHolder/txtMonsterName label=\"[402b12]Nightwing[-]\"", player.Dump());
+			Assert.Equal(new[] { 11, 10, 8, 1, 2 }, me.Monster(baseId)["skills"].Select(s => (int)s["skill_id"]));
 		}
 	}
 
@@ -108,9 +106,7 @@ public class FusionTests
 	{
 		using (GamePlayer player = GamePlayer.Boot())
 		{
-			FillPrefabs();
-			OpenFusion(player);
-			GameServer.PlayerState me = player.Server.State.PlayerByUid(1000001);
+			GameServer.PlayerState me = OpenFusion(player);
 			int seeds = me.Seed;
 
 			player.Command("drag scroller -300 0");
