@@ -7,7 +7,8 @@
 // - numbers, booleans, strings (an enum by name or number), an array of numbers for a vector, colour or rect, `null` to leave
 //   a field empty as the prefab does;
 // - for a GameObject, Transform or Component field: the path of a part below that component's object (`.` is the object
-//   itself), made there as a placeholder part carrying the field's type; a list of paths for an array or list of them;
+//   itself, a leading `../` its parent), made there as a placeholder part carrying the field's type; a list of paths for
+//   an array or list of them;
 // - an object for a field holding a plain serialized class: its fields, the same way;
 // - `"active": false` keeps the object a template (inactive).
 // A part made for a field replaces the placeholder the engine had filled it with.
@@ -116,6 +117,7 @@ namespace UnityEngine
 			{
 				var at = GameObjectOf(owner).transform;
 				var path = v.GetString();
+				for (; path.StartsWith("../"); path = path.Substring(3)) at = at.parentT;
 				var part = path == "." ? at : at.Find(path);
 				if (part == null) throw new InvalidDataException("no part " + path);
 				return type == typeof(GameObject) ? part.gameObject : type == typeof(Transform) ? part : (object)part.gameObject.GetComponent(type);

@@ -7,11 +7,10 @@ using Xunit;
 public class HelpTests
 {
 	/// <summary>Boots with no announcements in the way and walks from the home screen into My team.</summary>
-	static GamePlayer BootIntoMyTeam(GameServer.GameServer server, System.Action prefabs = null)
+	static GamePlayer BootIntoMyTeam(GameServer.GameServer server)
 	{
 		server.State.Data["news"] = new JArray();
 		GamePlayer player = GamePlayer.Boot(server.Url);
-		if (prefabs != null) prefabs();
 		player.Command("click startGameButton");
 		player.Command("wait 2");
 		player.Command("click wgtLodge");
@@ -49,30 +48,11 @@ public class HelpTests
 		}
 	}
 
-	/// <summary>The count parts named name0.. of a placeholder prefab, each with its T (the prefab's arrays are not written).</summary>
-	static T[] Parts<T>(Transform prefab, string name, int count) where T : Component
-	{
-		T[] parts = new T[count];
-		for (int i = 0; i < count; i++) parts[i] = prefab.FindChild(name + i).GetComponent<T>();
-		return parts;
-	}
-
-	/// <summary>The team row and detail popup prefabs hold five skill icons, the popup four rarity stars.</summary>
-	static void FillPrefabs()
-	{
-		MonsterRowDetail row = ((GameObject)Resources.Load("prefabs/MyDeckController")).GetComponent<MyDeckController>().deckGridMode.prefabMonsterRow;
-		row.uiTexSkills = Parts<UITexture>(row.transform, "skill", 5);
-		row.stars = Parts<UISprite>(row.transform.FindChild("stars"), "star", 4);
-		SkillPopup popup = ((GameObject)Resources.Load("prefabs/popup/SkillPopup")).GetComponent<SkillPopup>();
-		popup.skillTextures = Parts<UITexture>(popup.transform, "skill", 5);
-		popup.stars = Parts<UISprite>(popup.transform.FindChild("stars"), "star", 4);
-	}
-
 	[Fact]
 	public void HoldingAMonsterInMyTeamShowsItsStatsAndSkillsAndSwipingUpClosesIt()
 	{
 		using (GameServer.GameServer server = GameServer.GameServer.Start())
-		using (GamePlayer player = BootIntoMyTeam(server, FillPrefabs))
+		using (GamePlayer player = BootIntoMyTeam(server))
 		{
 			GameServer.PlayerState me = server.State.PlayerByUid(UserData.Instance.User.uid);
 			JObject held = me.Monster((string)me.CurrentDeck["monsters"][0]);

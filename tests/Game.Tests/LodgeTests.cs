@@ -74,51 +74,15 @@ public class LodgeTests
 		}
 	}
 
-	/// <summary>A placeholder prefab leaves its lists empty: this gives it count parts named name0.., each carrying a T.</summary>
-	static T[] Parts<T>(GameObject prefab, string name, int count) where T : Component
-	{
-		return Enumerable.Range(0, count).Select(i => prefab.transform.Find(name + i).GetComponent<T>()).ToArray();
-	}
-
 	/// <summary>
-	/// What the team screen's prefab holds: a six-slot snapping wheel with its default item and its touch area beside it
-	/// (the wheel clears its own children as it wakes), the info panel's stars and skill icons, the rename popup's OK and
-	/// Cancel with the popup template kept inactive, and the picker's table height and its cells' skill slots and stars.
-	/// </summary>
-	static void FillTeamPrefab()
-	{
-		MyDeckController team = Resources.Load<GameObject>("prefabs/MyDeckController").GetComponent<MyDeckController>();
-		MyDeckEllipseMode wheel = team.deckEllipseMode;
-		UIEllipseScroll scroller = wheel.scrollerMonsters;
-		scroller.numberOfItems = 6;
-		scroller.isSnapItem = true;
-		scroller.ellipseDefaultItem = wheel.transform.Find("ellipseDefaultItem").gameObject;
-		scroller.touchBound = wheel.transform.Find("touchBound").GetComponent<BoxCollider>();
-		scroller.touchBound.transform.localScale = new Vector3(600, 300, 1);
-		wheel.stars = Parts<UISprite>(wheel.monsterInfoContainer, "star", 5);
-		wheel.uiTexSkills = Parts<UITexture>(wheel.skill_holder, "skill", 5);
-		GameObject rename = team.prefabSetDeckNamePopup.gameObject;
-		rename.GetComponent<UIMessageBox>().arrayButtons = new[] { "buttonOK", "buttonCancel" }.Select(n => rename.transform.Find(n).gameObject).ToList();
-		rename.SetActive(false);
-		SelectMonsterController picker = team.prefabSelectMonster;
-		picker.tableView.lastBehaviorSelectedCell = null;
-		picker.botDummy.transform.localPosition = new Vector3(0, -740, 0);
-		SelectMonsterCell cell = picker.prefabCell.GetComponent<SelectMonsterCell>();
-		cell.skills = Parts<UITexture>(picker.prefabCell, "skill", 5).ToList();
-		cell.level_skills = Parts<UILabel>(picker.prefabCell, "levelSkill", 5);
-		cell.level_progress_texture = Parts<UISprite>(picker.prefabCell, "levelProgress", 5);
-		cell.stars = Parts<UISprite>(picker.prefabCell, "star", 5);
-	}
-
-	/// <summary>
-	/// Renaming the current team through the rename popup, turning the wheel to its second monster and making it the
+	/// Renaming the current team through the rename popup (another team's name refused), turning the wheel to its second monster and making it the
 	/// leader, turning on to the third and removing it, then tapping the emptied slot and picking the first monster the
 	/// picker offers: the server holds the new name, the new leader, the emptied slot and then the picked monster in it.
 	/// </summary>
 	[Fact]
 	public void RenamingTheTeamChangingItsLeaderAndSwappingAMemberIsKeptOnTheServer()
 	{
-		using (GamePlayer player = BootIntoLodge(p => FillTeamPrefab()))
+		using (GamePlayer player = BootIntoLodge())
 		{
 			JObject deck = (JObject)Held(player).Decks[0];
 			player.Command("click wgtDeck");
@@ -128,6 +92,13 @@ public class LodgeTests
 			player.Command("click prefabSetDeckNamePopup(Clone)/buttonOK");
 			player.Command("wait 1");
 			Assert.Contains("popupDecks/textLabelHolder/textLabel label=\"Hunters\"", player.Dump());
+			Assert.Equal("Hunters", (string)deck["name"]);
+
+			// Names are compared without case: another team's name is refused and nothing is sent.
+			player.Command("click buttonEditDeckName");
+			player.Command("type prefabSetDeckNamePopup(Clone)/deckNameHolder/deckName team 2");
+			player.Command("click prefabSetDeckNamePopup(Clone)/buttonOK");
+			Assert.Contains("messageLabel label=\"A team with this name already exists.\"", player.Dump());
 			Assert.Equal("Hunters", (string)deck["name"]);
 
 			// A 60-pixel swipe on the 600-wide touch area turns the wheel one slot, its momentum included.
