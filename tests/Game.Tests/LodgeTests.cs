@@ -159,12 +159,14 @@ public class LodgeTests
 	}
 
 	[Fact]
-	public void EditingTheStatusShowsItAndKeepsIt()
+	public void TheProfileShowsTheTeamAtItsLeaderAndKeepsAnEditedStatus()
 	{
 		using (GamePlayer player = BootIntoLodge())
 		{
+			UserModel me = UserData.Instance.User;
 			player.Command("click wgtProfile");
-			Assert.Contains("labelUserName label=\"" + UserData.Instance.User.nickname + "\"", player.Dump());
+			Assert.Contains("labelUserName label=\"" + me.nickname + "\"", player.Dump());
+			Assert.Contains("currentMonsterName label=\"" + me.getMonsterByID(me.decks[me.getCurrentDeckIndex()].leader).name + "\"", player.Dump());
 
 			player.Command("click buttonEditStatus");
 			player.Command("type prefabProfileInputStatusPopup(Clone)/statusTextHolder/statusText Out hunting");
