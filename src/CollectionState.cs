@@ -38,6 +38,7 @@ public class CollectionState : BaseState
 			CollectionSelectMonserController list = ((CollectionController)getController()).collectionSelectMonserController;
 			list.monsterCollectionModel = monsters;
 			list.skillCollectionModel = skills as SkillCollectionModel;
+			list.onSelectSkill = list.ReloadData;
 			list.Init();
 			ViewsManager.Instance.HideLoadingSpiner();
 			onCompleted(true);

@@ -449,7 +449,7 @@ namespace UnityEngine
 		static GameObject CopyTree(GameObject src, GameObject parent, Dictionary<Object, Object> map)
 		{
 			var g = new GameObject(src.name) { layer = src.layer, tag = src.tag };
-			g.selfActive = src.selfActive; g.built = src.built; g.placeholder = parent == null ? src.IsPlaceholder : src.placeholder;   // a copied part of a placeholder stays one
+			g.selfActive = src.selfActive; g.built = src.built; g.copy = true; g.placeholder = parent == null ? src.IsPlaceholder : src.placeholder;   // a copied part of a placeholder stays one
 			map[src] = g; map[src.transform] = g.transform;
 			var t = g.transform;
 			t.localPosition = src.transform.localPosition; t.localRotation = src.transform.localRotation; t.localScale = src.transform.localScale;

@@ -12,6 +12,7 @@ namespace UnityEngine
 		internal bool placeholder;   // stands for a prefab: GetComponent adds what is missing, AddComponent fills null fields
 		internal bool asset;         // a loaded prefab, not in the scene: no lifecycle
 		internal bool built;         // made at run time by the game's code, not a part of a prefab: Find makes no missing child on it
+		internal bool copy;          // made by Instantiate
 		Transform tr;
 
 		public GameObject() : this("New Game Object") { }
@@ -48,10 +49,12 @@ namespace UnityEngine
 			try { var c = (Component)Activator.CreateInstance(t, true); c.go = this; components.Add(c); return c; }
 			finally { Engine.constructing = prev; Engine.creatingAsset = prevAsset; }
 		}
-		public Component AddComponent(Type componentType)
+		// A component the game adds to a copy it has not placed yet is bare, as Unity's (a cell gets its table as the table takes it).
+		public Component AddComponent(Type componentType) { return Add(componentType, !(copy && tr.parent == null)); }
+		internal Component Add(Type componentType, bool fill)
 		{
 			var c = AddRaw(componentType);
-			var holders = IsPlaceholder ? Engine.Fill(c) : null;
+			var holders = fill && IsPlaceholder ? Engine.Fill(c) : null;
 			Engine.Refresh(this, c);
 			if (holders != null) foreach (var h in holders) Engine.Refresh(h);
 			return c;
@@ -63,7 +66,7 @@ namespace UnityEngine
 		{
 			foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
 			if (IsPlaceholder && !destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour))
-				return AddComponent(type);
+				return Add(type, true);
 			return null;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }

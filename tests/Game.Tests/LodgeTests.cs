@@ -199,15 +199,27 @@ public class LodgeTests
 		}
 	}
 
+	/// <summary>The monster book counts the kinds the player has, draws every row, opens a tapped monster's detail (the
+	/// first of its row: the pointer stays at the left edge) and the sort button turns it into the skill book.</summary>
 	[Fact]
-	public void TheCollectionCountsTheMonstersThePlayerHas()
+	public void TheCollectionCountsTheMonstersThePlayerHasAndTurnsToTheSkills()
 	{
 		using (GamePlayer player = BootIntoLodge())
 		{
 			player.Command("click wgtCollection");
-			int all = ((JArray)player.Server.State.Data["monsters"]).Count;
+			JArray monsters = (JArray)player.Server.State.Data["monsters"];
 			int had = Held(player).Monsters.Select(m => (int)m["monster_id"]).Distinct().Count();
-			Assert.Contains("bottomTextObject label=\"" + had + "/" + all + "\"", player.Dump());
+			string dump = player.Dump();
+			Assert.Contains("bottomTextObject label=\"" + had + "/" + monsters.Count + "\"", dump);
+			Assert.Contains("CellRoot" + (monsters.Count - 1) / 5 + "/CellContentRoot/CellContentTypeMonster/Monster1", dump);
+
+			player.Command("click CellRoot0/CellContentRoot/CellContentTypeMonster");
+			Assert.Contains("SkillPopup(Clone)/lblMonsterNameHolder/lblMonsterName label=\"[402b12]" + monsters[0]["name"] + "[-]\"", player.Dump());
+
+			player.Command("click buttonSort");
+			int skills = ((JArray)player.Server.State.Data["skills"]).Count;
+			int known = Held(player).Monsters.SelectMany(m => m["skills"].Select(k => (int)k["skill_id"])).Distinct().Count();
+			Assert.Contains("bottomTextObject label=\"" + known + "/" + skills + "\"", player.Dump());
 		}
 	}
 
