@@ -2,8 +2,9 @@
 // applies when it first makes the placeholder of that path (and so to each copy Instantiate makes of it).
 //
 // The file is a JSON object. Each key names a component reached from the prefab's root: a component type, then a chain of
-// fields (`PumpkinController.garden.gridOfPumpkin`), where `:Type` takes another component on the object reached
-// (`CollectionController.tableView:UIPanel`). Each value is an object whose keys set that component's fields or properties:
+// fields (`PumpkinController.garden.gridOfPumpkin`), where `/path` goes on to a part below the object reached and `:Type`
+// takes another component on the object reached (`CollectionController.tableView:UIPanel`, `HelpController/swipe:BoxCollider`
+// for a part no field names). Each value is an object whose keys set that component's fields or properties:
 // - numbers, booleans, strings (an enum by name or number), an array of numbers for a vector, colour or rect, `null` to leave
 //   a field empty as the prefab does;
 // - for a GameObject, Transform or Component field: the path of a part below that component's object (`.` is the object
@@ -40,15 +41,18 @@ namespace UnityEngine
 			}
 		}
 
-		/// The object a key names: `Type(.field)*(:Type)?` from the root, each `:Type` a component on the object reached.
+		/// The object a key names: `Type(.field)*(:Type)?` from the root, each `/path` a part below the object reached, each
+		/// `:Type` a component on the object reached.
 		static object Reach(GameObject root, string key)
 		{
 			object cur = null;
 			foreach (var seg in key.Split('.'))
 			{
 				var parts = seg.Split(':');
-				if (cur == null) cur = ComponentOf(root, parts[0]);
-				else if (parts[0].Length > 0) cur = Get(cur, parts[0]);
+				var path = parts[0].Split(new[] { '/' }, 2);
+				if (cur == null) cur = ComponentOf(root, path[0]);
+				else if (path[0].Length > 0) cur = Get(cur, path[0]);
+				if (path.Length > 1) cur = GameObjectOf(cur).transform.Find(path[1])?.gameObject;
 				for (int i = 1; i < parts.Length; i++) cur = ComponentOf(GameObjectOf(cur), parts[i]);
 				if (cur == null) throw new InvalidDataException(key + ": " + seg + " is empty");
 			}

@@ -22,7 +22,7 @@ public class HelpTests
 	}
 
 	[Fact]
-	public void MyTeamsHelpButtonOpensItsArticleUnderTheLodgeAndBackClosesIt()
+	public void MyTeamsHelpButtonOpensItsArticleUnderTheLodgeASwipeTurnsItAndBackClosesIt()
 	{
 		File.Delete(Application.temporaryCachePath + "/help.json");
 		using (GameServer.GameServer server = GameServer.GameServer.Start())
@@ -34,6 +34,10 @@ public class HelpTests
 			Assert.Contains("CategoryList/categoryNamePrefab(Clone)/Label label=\"Gift Box\"", dump);
 			Assert.Contains("helpPopup(Clone)/categoryNameHolder/categoryName label=\"My Team\"", dump);
 			Assert.Contains("helpPopup(Clone)/TxtContent label=\"Choose up to six monsters", dump);
+
+			// A swipe to the left turns the article to the next one of its category.
+			player.Command("drag helpPopup(Clone)/touchArea -80 0");
+			Assert.Contains("helpPopup(Clone)/categoryNameHolder/categoryName label=\"Gift Box\"", player.Dump());
 
 			player.Command("click helpPopup(Clone)/btnCloseHolder/btnClose");
 			player.Command("click Help(Clone)/btnBackHolder/btnBack");
