@@ -45,6 +45,7 @@ namespace GameServer
 			Data["notices"] = new JObject();
 			Data["missions_seen"] = new JArray();
 			Data["gifts"] = state.Data["gifts"].DeepClone();
+			Data["post_news"] = state.Data["post_news"].DeepClone();
 		}
 
 		public JArray Monsters { get { return (JArray)User["monsters"]; } }

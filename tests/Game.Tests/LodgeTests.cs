@@ -29,11 +29,15 @@ public class LodgeTests
 	{
 		using (GamePlayer player = BootIntoLodge())
 		{
+			// The news badge counts the unread pages; the first page is read as the screen opens.
+			JArray news = (JArray)player.Server.State.Data["post_news"];
+			Assert.Contains("wgtNews/Idicator/Label label=\"" + news.Count + "\"", player.Dump());
 			player.Command("click wgtNews");
 			Assert.Same(NewsState.Instance, State.currentState);
-			Assert.Contains("/News(Clone)/", player.Dump());
+			Assert.Contains("PageContentList(Clone)/" + news.Last["news_id"] + "/Background texture=BG_page-1", player.Dump());
 			player.Command("click News(Clone)/backToHomeHolder/backToHome");
 			Assert.Same(LodgeState.Instance, State.currentState);
+			Assert.Contains("wgtNews/Idicator/Label label=\"" + (news.Count - 1) + "\"", player.Dump());
 
 			player.Command("click wgtCollection");
 			Assert.Same(CollectionState.Instance, State.currentState);
