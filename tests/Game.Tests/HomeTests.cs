@@ -24,7 +24,7 @@ public class HomeTests
 			{
 				string home = player.Dump();
 				Assert.Contains("wgtAnnouncement/Idicator/Label label=\"2\"", home);
-				Assert.Contains("wgtNews label=\"2\"", home);
+				Assert.Contains("wgtNews label=\"" + (2 + server.State.Data["post_news"].Count()) + "\"", home);
 
 				var routes = new (string button, IState state)[]
 				{
