@@ -29,11 +29,15 @@ public class LodgeTests
 	{
 		using (GamePlayer player = BootIntoLodge())
 		{
+			// The news badge counts the unread pages; the first page is read as the screen opens.
+			JArray news = (JArray)player.Server.State.Data["post_news"];
+			Assert.Contains("wgtNews/Idicator/Label label=\"" + news.Count + "\"", player.Dump());
 			player.Command("click wgtNews");
 			Assert.Same(NewsState.Instance, State.currentState);
-			Assert.Contains("/News(Clone)/", player.Dump());
+			Assert.Contains("PageContentList(Clone)/" + news.Last["news_id"] + "/Background texture=BG_page-1", player.Dump());
 			player.Command("click News(Clone)/backToHomeHolder/backToHome");
 			Assert.Same(LodgeState.Instance, State.currentState);
+			Assert.Contains("wgtNews/Idicator/Label label=\"" + (news.Count - 1) + "\"", player.Dump());
 
 			player.Command("click wgtCollection");
 			Assert.Same(CollectionState.Instance, State.currentState);
@@ -74,51 +78,15 @@ public class LodgeTests
 		}
 	}
 
-	/// <summary>A placeholder prefab leaves its lists empty: this gives it count parts named name0.., each carrying a T.</summary>
-	static T[] Parts<T>(GameObject prefab, string name, int count) where T : Component
-	{
-		return Enumerable.Range(0, count).Select(i => prefab.transform.Find(name + i).GetComponent<T>()).ToArray();
-	}
-
 	/// <summary>
-	/// What the team screen's prefab holds: a six-slot snapping wheel with its default item and its touch area beside it
-	/// (the wheel clears its own children as it wakes), the info panel's stars and skill icons, the rename popup's OK and
-	/// Cancel with the popup template kept inactive, and the picker's table height and its cells' skill slots and stars.
-	/// </summary>
-	static void FillTeamPrefab()
-	{
-		MyDeckController team = Resources.Load<GameObject>("prefabs/MyDeckController").GetComponent<MyDeckController>();
-		MyDeckEllipseMode wheel = team.deckEllipseMode;
-		UIEllipseScroll scroller = wheel.scrollerMonsters;
-		scroller.numberOfItems = 6;
-		scroller.isSnapItem = true;
-		scroller.ellipseDefaultItem = wheel.transform.Find("ellipseDefaultItem").gameObject;
-		scroller.touchBound = wheel.transform.Find("touchBound").GetComponent<BoxCollider>();
-		scroller.touchBound.transform.localScale = new Vector3(600, 300, 1);
-		wheel.stars = Parts<UISprite>(wheel.monsterInfoContainer, "star", 5);
-		wheel.uiTexSkills = Parts<UITexture>(wheel.skill_holder, "skill", 5);
-		GameObject rename = team.prefabSetDeckNamePopup.gameObject;
-		rename.GetComponent<UIMessageBox>().arrayButtons = new[] { "buttonOK", "buttonCancel" }.Select(n => rename.transform.Find(n).gameObject).ToList();
-		rename.SetActive(false);
-		SelectMonsterController picker = team.prefabSelectMonster;
-		picker.tableView.lastBehaviorSelectedCell = null;
-		picker.botDummy.transform.localPosition = new Vector3(0, -740, 0);
-		SelectMonsterCell cell = picker.prefabCell.GetComponent<SelectMonsterCell>();
-		cell.skills = Parts<UITexture>(picker.prefabCell, "skill", 5).ToList();
-		cell.level_skills = Parts<UILabel>(picker.prefabCell, "levelSkill", 5);
-		cell.level_progress_texture = Parts<UISprite>(picker.prefabCell, "levelProgress", 5);
-		cell.stars = Parts<UISprite>(picker.prefabCell, "star", 5);
-	}
-
-	/// <summary>
-	/// Renaming the current team through the rename popup, turning the wheel to its second monster and making it the
+	/// Renaming the current team through the rename popup (another team's name refused), turning the wheel to its second monster and making it the
 	/// leader, turning on to the third and removing it, then tapping the emptied slot and picking the first monster the
 	/// picker offers: the server holds the new name, the new leader, the emptied slot and then the picked monster in it.
 	/// </summary>
 	[Fact]
 	public void RenamingTheTeamChangingItsLeaderAndSwappingAMemberIsKeptOnTheServer()
 	{
-		using (GamePlayer player = BootIntoLodge(p => FillTeamPrefab()))
+		using (GamePlayer player = BootIntoLodge())
 		{
 			JObject deck = (JObject)Held(player).Decks[0];
 			player.Command("click wgtDeck");
@@ -128,6 +96,13 @@ public class LodgeTests
 			player.Command("click prefabSetDeckNamePopup(Clone)/buttonOK");
 			player.Command("wait 1");
 			Assert.Contains("popupDecks/textLabelHolder/textLabel label=\"Hunters\"", player.Dump());
+			Assert.Equal("Hunters", (string)deck["name"]);
+
+			// Names are compared without case: another team's name is refused and nothing is sent.
+			player.Command("click buttonEditDeckName");
+			player.Command("type prefabSetDeckNamePopup(Clone)/deckNameHolder/deckName team 2");
+			player.Command("click prefabSetDeckNamePopup(Clone)/buttonOK");
+			Assert.Contains("messageLabel label=\"A team with this name already exists.\"", player.Dump());
 			Assert.Equal("Hunters", (string)deck["name"]);
 
 			// A 60-pixel swipe on the 600-wide touch area turns the wheel one slot, its momentum included.
@@ -188,12 +163,14 @@ public class LodgeTests
 	}
 
 	[Fact]
-	public void EditingTheStatusShowsItAndKeepsIt()
+	public void TheProfileShowsTheTeamAtItsLeaderAndKeepsAnEditedStatus()
 	{
 		using (GamePlayer player = BootIntoLodge())
 		{
+			UserModel me = UserData.Instance.User;
 			player.Command("click wgtProfile");
-			Assert.Contains("labelUserName label=\"" + UserData.Instance.User.nickname + "\"", player.Dump());
+			Assert.Contains("labelUserName label=\"" + me.nickname + "\"", player.Dump());
+			Assert.Contains("currentMonsterName label=\"" + me.getMonsterByID(me.decks[me.getCurrentDeckIndex()].leader).name + "\"", player.Dump());
 
 			player.Command("click buttonEditStatus");
 			player.Command("type prefabProfileInputStatusPopup(Clone)/statusTextHolder/statusText Out hunting");
@@ -233,15 +210,27 @@ public class LodgeTests
 		}
 	}
 
+	/// <summary>The monster book counts the kinds the player has, draws every row, opens a tapped monster's detail (the
+	/// first of its row: the pointer stays at the left edge) and the sort button turns it into the skill book.</summary>
 	[Fact]
-	public void TheCollectionCountsTheMonstersThePlayerHas()
+	public void TheCollectionCountsTheMonstersThePlayerHasAndTurnsToTheSkills()
 	{
 		using (GamePlayer player = BootIntoLodge())
 		{
 			player.Command("click wgtCollection");
-			int all = ((JArray)player.Server.State.Data["monsters"]).Count;
+			JArray monsters = (JArray)player.Server.State.Data["monsters"];
 			int had = Held(player).Monsters.Select(m => (int)m["monster_id"]).Distinct().Count();
-			Assert.Contains("bottomTextObject label=\"" + had + "/" + all + "\"", player.Dump());
+			string dump = player.Dump();
+			Assert.Contains("bottomTextObject label=\"" + had + "/" + monsters.Count + "\"", dump);
+			Assert.Contains("CellRoot" + (monsters.Count - 1) / 5 + "/CellContentRoot/CellContentTypeMonster/Monster1", dump);
+
+			player.Command("click CellRoot0/CellContentRoot/CellContentTypeMonster/Monster1");
+			Assert.Contains("SkillPopup(Clone)/lblMonsterNameHolder/lblMonsterName label=\"[402b12]" + monsters[0]["name"] + "[-]\"", player.Dump());
+
+			player.Command("click buttonSort");
+			int skills = ((JArray)player.Server.State.Data["skills"]).Count;
+			int known = Held(player).Monsters.SelectMany(m => m["skills"].Select(k => (int)k["skill_id"])).Distinct().Count();
+			Assert.Contains("bottomTextObject label=\"" + known + "/" + skills + "\"", player.Dump());
 		}
 	}
 
