@@ -55,6 +55,7 @@ public class PvPTests
 
 			player.Command("click buttonLockerRoom");
 			player.Command("select popupDecks Team 2");
+			Assert.Contains("currentMonsterName label=\"Breezel\"", player.Dump());
 			player.Command("click buttonBack");
 			player.Command("wait 1");
 			Assert.Equal(1, (int)me.Data["pvp"]["deck_id"]);
