@@ -20,6 +20,12 @@ public class BattleController : GUIController
 	/// Seconds before an active monster uses its skill by itself (the Settings' auto skill).
 	/// </summary>
 	private const float k_AutoCommandTime = 0.5f;
+	/// <summary>
+	/// A drawn gesture commands a skill when both measures pick that skill's gesture within these scores (the
+	/// recognizer's squared error on strokes scaled to a unit size, and its mean angle in degrees).
+	/// </summary>
+	private const float k_SquaredErrorThreshold = 0.05f;
+	private const float k_AngularThreshold = 30f;
 
 	public Monster[] monsterComponents;
 	public Enemy[] enemyComponents;
@@ -35,7 +41,8 @@ public class BattleController : GUIController
 	public GameObject monstersHolder;
 	public GameObject enemiesHolder;
 	/// <summary>
-	/// The battle field: a tap on it commands the active monster's physical attack.
+	/// The battle field: a tap on it commands the active monster's physical attack, a stroke drawn on it the skill
+	/// whose gesture it matches.
 	/// </summary>
 	public OnHoldDetection tapArea;
 	/// <summary>
@@ -106,6 +113,8 @@ public class BattleController : GUIController
 		correctGestures = 0;
 		NGUITools.SetActive (globalMessage.gameObject, false);
 		tapArea.onClick = (go) => CommandActiveMonster (null);
+		UIEventListener.Get (tapArea.gameObject).onDrag = (go, delta) => DrawGesture (delta);
+		gestureAlias.ResetGesture ();
 
 		monsterComponents = monsters.Where (m => m != null).Select ((m, i) => {
 			Monster monster = AddCharacter<Monster> (monstersHolder, "Monster" + i, m);
@@ -144,6 +153,37 @@ public class BattleController : GUIController
 			return;
 		currentActiveSkill = skill;
 		monster.ChangeState (Monster.States.Attack);
+	}
+
+	/// <summary>
+	/// A drag on the battle field draws the active monster's gesture where the pointer goes (from the press point on).
+	/// </summary>
+	void DrawGesture (Vector2 delta)
+	{
+		if (currentActiveMonster == null || deactiveRecognizeSkill)
+			return;
+		if (gestureAlias.points.Count == 0)
+			gestureAlias.AddPoint ((Vector2)Input.mousePosition - delta);
+		gestureAlias.AddPoint (Input.mousePosition);
+	}
+
+	/// <summary>
+	/// When the pointer goes up, a stroke drawn is scored against the gestures of the active monster's skills: the
+	/// skill both measures pick within their thresholds is commanded; a stroke matching none is a miss (no skill).
+	/// </summary>
+	void Update ()
+	{
+		if (!Input.GetMouseButtonUp (0) || gestureAlias.points.Count == 0 || currentActiveMonster == null)
+			return;
+		Skill[] skills = currentActiveMonster.GetComponent<Monster> ().monsterComponent.skills.Where (s => s != null).ToArray ();
+		GestureRecognitonClass[] references = skills.Select (s => GestureRecognitonClass.Load (s.SkillHint)).ToArray ();
+		GestureRecognitionResults results = gestureAlias.Recognize (references);
+		gestureAlias.ResetGesture ();
+		Skill skill = null;
+		if (results.squaredError.reference != null && results.squaredError.reference == results.absError.reference
+			&& results.squaredError.score < k_SquaredErrorThreshold && results.absError.score < k_AngularThreshold)
+			skill = skills [Array.IndexOf (references, results.squaredError.reference)];
+		CommandActiveMonster (skill);
 	}
 
 	/// <summary>
