@@ -144,11 +144,19 @@ public class GamePlayer : IDisposable
 			break;
 		case "drag":
 			{
+				// PATH DX1 DY1 [DX2 DY2 ...]: the path takes all but the last even count of numbers.
 				string[] a = rest.Split(' ');
-				string path = a.Length < 3 ? null : string.Join(" ", a, 0, a.Length - 2);
+				int n = 0;
+				float unused;
+				while (n < a.Length - 1 && float.TryParse(a[a.Length - 1 - n], NumberStyles.Float, CultureInfo.InvariantCulture, out unused)) n++;
+				n -= n % 2;
+				string path = n == 0 ? null : string.Join(" ", a, 0, a.Length - n);
 				GameObject go = path == null ? null : Find(path);
 				if (go == null) return "no object: " + rest + "\n";
-				if (!UICamera.SimulateDrag(go, new Vector2(float.Parse(a[a.Length - 2], CultureInfo.InvariantCulture), float.Parse(a[a.Length - 1], CultureInfo.InvariantCulture))))
+				Vector2[] moves = new Vector2[n / 2];
+				for (int i = 0; i < moves.Length; i++)
+					moves[i] = new Vector2(float.Parse(a[a.Length - n + 2 * i], CultureInfo.InvariantCulture), float.Parse(a[a.Length - n + 2 * i + 1], CultureInfo.InvariantCulture));
+				if (!UICamera.SimulateDrag(go, moves))
 					return Untouchable(path, go);
 			}
 			break;

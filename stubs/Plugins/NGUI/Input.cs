@@ -117,26 +117,31 @@ public class UICamera : MonoBehaviour
 		return true;
 	}
 
-	/// <summary>A drag from go's place by delta (pixels), a step a frame: OnPress(true), OnDrag(step) x4, OnPress(false). A drag is no
-	/// click: OnClick follows only when the press handler asked for BasedOnDelta and the drag stayed under touchClickThreshold.
-	/// False when the touch cannot reach go.</summary>
-	public static bool SimulateDrag(GameObject go, Vector2 delta)
+	/// <summary>A drag from go's place by each delta (pixels) in turn, a step a frame, four to a delta: OnPress(true), OnDrag(step)
+	/// each step, OnPress(false). A drag is no click: OnClick follows only when the press handler asked for BasedOnDelta and the
+	/// pointer never went touchClickThreshold from the press. False when the touch cannot reach go.</summary>
+	public static bool SimulateDrag(GameObject go, params Vector2[] deltas)
 	{
 		GameObject target = TouchTarget(go);
 		if (target == null) return false;
 		Vector3 at = ScreenPoint(go);
 		Press(target, at);
-		Vector2 step = delta * (1f / dragSteps);
-		for (int i = 0; i < dragSteps; i++)
+		bool moved = false;
+		foreach (Vector2 delta in deltas)
 		{
-			at += new Vector3(step.x, step.y, 0f);
-			Engine.Pointer(at, true);
-			currentTouch.delta = step;
-			currentTouch.totalDelta += step;
-			Send(target, "OnDrag", step);
-			Engine.Frame();
+			Vector2 step = delta * (1f / dragSteps);
+			for (int i = 0; i < dragSteps; i++)
+			{
+				at += new Vector3(step.x, step.y, 0f);
+				Engine.Pointer(at, true);
+				currentTouch.delta = step;
+				currentTouch.totalDelta += step;
+				moved |= currentTouch.totalDelta.magnitude >= touchClickThreshold;
+				Send(target, "OnDrag", step);
+				Engine.Frame();
+			}
 		}
-		Release(target, at, currentTouch.clickNotification == ClickNotification.BasedOnDelta && currentTouch.totalDelta.magnitude < touchClickThreshold);
+		Release(target, at, currentTouch.clickNotification == ClickNotification.BasedOnDelta && !moved);
 		return true;
 	}
 }
