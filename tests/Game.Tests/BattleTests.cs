@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -21,6 +22,35 @@ public class BattleTests
 		player.Command("wait 1");
 		Assert.Same(BattleState.instance, State.currentState);
 		return ViewsManager.Instance.GetController<BattleController>();
+	}
+
+	/// <summary>Goes home, enters the first dungeon, opens box 2, then box 3, which holds a monster: its popup's Fight
+	/// starts the battle.</summary>
+	static void FightTheThirdBox(GamePlayer player)
+	{
+		player.Command("click startGameButton");
+		player.Command("wait 2");
+		player.Command("click wgtAdventure");
+		player.Command("wait 2");
+		player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area1/Button");
+		player.Command("wait 3");
+		player.Command("click _container/101/state");
+		player.Command("wait 1");
+		player.Command("click containerDungeon/0");
+		player.Command("wait 3");
+		player.Command("click boxContainer/2");
+		player.Command("wait 2");
+		player.Command("click boxContainer/3");
+		player.Command("wait 1");
+		player.Command("click wgtDungeonBtnFight");
+	}
+
+	/// <summary>Waits for a monster to wait for the player's command.</summary>
+	static Monster NextActive(GamePlayer player, BattleController battle)
+	{
+		for (int i = 0; i < 100 && (battle.currentActiveMonster == null || battle.currentActiveMonster.GetComponent<Monster>().CurrentState != Monster.States.Active); i++)
+			player.Command("wait 0.1");
+		return battle.currentActiveMonster.GetComponent<Monster>();
 	}
 
 	[Fact]
@@ -85,6 +115,44 @@ public class BattleTests
 		}
 	}
 
+	/// <summary>With manual skills, the active monster's skill gesture drawn on the battle field fires that skill (its
+	/// cut-in, its SP spent in a dungeon fight); a stroke like none of its skills' gestures is a miss, the attack
+	/// with no skill.</summary>
+	[Fact]
+	public void ADrawnGestureFiresTheActiveMonstersSkillAndAnUnknownStrokeMisses()
+	{
+		using (GameServer.GameServer server = GameServer.GameServer.Start())
+		{
+			server.State.Data["news"] = new JArray();
+			using (GamePlayer player = GamePlayer.Boot(server.Url))
+			{
+				Setting.Instance.ChooseSkillAuto = false;
+				try
+				{
+					FightTheThirdBox(player);
+					BattleController battle = ViewsManager.Instance.GetController<BattleController>();
+					Monster active = NextActive(player, battle);
+					player.Command("drag tapArea 100 0 0 100 -50 -50");
+					Assert.Equal(Monster.States.Attack, active.CurrentState);
+					Assert.Null(battle.GetCurrentActiveSkill());
+
+					active = NextActive(player, battle);
+					Skill skill = active.monsterComponent.skills[0];
+					float sp = active.monsterComponent.current_sp;
+					// The skill's shipped stroke, 50 pixels a unit, drawn from point to point.
+					List<Vector2> stroke = GestureRecognitonClass.Load(skill.SkillHint).points;
+					player.Command("drag tapArea " + string.Join(" ", stroke.Skip(1).Select((p, i) => (p.x - stroke[i].x) * 50 + " " + (p.y - stroke[i].y) * 50)));
+					Assert.Contains("cutInLabel label=\"" + skill.name + "\"", player.Dump());
+					Assert.Equal(sp - skill.sp, active.monsterComponent.current_sp);
+				}
+				finally
+				{
+					Setting.Instance.ChooseSkillAuto = true;
+				}
+			}
+		}
+	}
+
 	[Fact]
 	public void ADungeonBoxFightWonIsReportedAndClearsTheBox()
 	{
@@ -93,23 +161,7 @@ public class BattleTests
 			server.State.Data["news"] = new JArray();
 			using (GamePlayer player = GamePlayer.Boot(server.Url))
 			{
-				player.Command("click startGameButton");
-				player.Command("wait 2");
-				player.Command("click wgtAdventure");
-				player.Command("wait 2");
-				player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area1/Button");
-				player.Command("wait 3");
-				player.Command("click _container/101/state");
-				player.Command("wait 1");
-				player.Command("click containerDungeon/0");
-				player.Command("wait 3");
-				player.Command("click boxContainer/2");
-				player.Command("wait 2");
-
-				// Box 3 holds a monster: its popup's Fight starts the battle.
-				player.Command("click boxContainer/3");
-				player.Command("wait 1");
-				player.Command("click wgtDungeonBtnFight");
+				FightTheThirdBox(player);
 				player.Command("wait 2");
 				Assert.Same(BattleState.instance, State.currentState);
 				player.Command("wait 20");
