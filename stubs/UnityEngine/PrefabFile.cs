@@ -12,7 +12,6 @@
 // - for a GameObject, Transform or Component field: the path of a part below that component's object (`.` is the object
 //   itself, a leading `../` its parent, a leading `/` the prefab's root), made there as a placeholder part carrying the
 //   field's type; a list of paths for an array or list of them;
-// - an object for a field holding a plain serialized class: its fields, the same way;
 // - `"active": false` keeps the object a template (inactive).
 // A part made for a field replaces the placeholder the engine had filled it with.
 using System;
@@ -99,9 +98,7 @@ namespace UnityEngine
 				if (f == null && p == null) throw new InvalidDataException(target.GetType().Name + " has no field " + v.Name);
 				var type = f != null ? f.FieldType : p.PropertyType;
 				var old = f != null ? f.GetValue(target) : p.CanRead ? p.GetValue(target) : null;
-				object value;
-				if (v.Value.ValueKind == JsonValueKind.Object && old != null && !(old is Object)) { SetAll(old, v.Value); value = old; }
-				else value = Convert(v.Value, type, target);
+				var value = Convert(v.Value, type, target);
 				if (f != null) f.SetValue(target, value); else p.SetValue(target, value);
 				DropFilled(target, v.Name, old, value);
 			}
@@ -132,12 +129,6 @@ namespace UnityEngine
 			if (type.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(type, v.GetString()) : Enum.ToObject(type, v.GetInt32());
 			if (v.ValueKind == JsonValueKind.Array)
 				return Activator.CreateInstance(type, v.EnumerateArray().Select(e => (object)e.GetSingle()).ToArray());
-			if (v.ValueKind == JsonValueKind.Object)
-			{
-				var o = Activator.CreateInstance(type, true);
-				SetAll(o, v);
-				return o;
-			}
 			if (type == typeof(string)) return v.GetString();
 			if (type == typeof(bool)) return v.GetBoolean();
 			return System.Convert.ChangeType(v.GetDouble(), type, System.Globalization.CultureInfo.InvariantCulture);
