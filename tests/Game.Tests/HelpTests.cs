@@ -60,6 +60,10 @@ public class HelpTests
 		{
 			GameServer.PlayerState me = server.State.PlayerByUid(UserData.Instance.User.uid);
 			JObject held = me.Monster((string)me.CurrentDeck["monsters"][0]);
+			// The wheel's front monster opens the same popup.
+			player.Command("hold ItemRoot#1/ItemContentRoot/ItemContent 0.5");
+			Assert.Contains("lblMonsterNameHolder/lblMonsterName label=\"[402b12]" + (string)held["name"] + "[-]\"", player.Dump());
+			player.Command("drag SkillPopup(Clone)/touchComponentHolder/touchComponent 0 120");
 			player.Command("click buttonDeckMode");
 			player.Command("hold gridMonsters/prefabMonsterRow(Clone) 0.5");
 			string dump = player.Dump();

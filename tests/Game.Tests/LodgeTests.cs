@@ -170,7 +170,12 @@ public class LodgeTests
 			UserModel me = UserData.Instance.User;
 			player.Command("click wgtProfile");
 			Assert.Contains("labelUserName label=\"" + me.nickname + "\"", player.Dump());
-			Assert.Contains("currentMonsterName label=\"" + me.getMonsterByID(me.decks[me.getCurrentDeckIndex()].leader).name + "\"", player.Dump());
+			string leader = me.getMonsterByID(me.decks[me.getCurrentDeckIndex()].leader).name;
+			Assert.Contains("currentMonsterName label=\"" + leader + "\"", player.Dump());
+			// A hold on the wheel's front monster opens its detail; a swipe up closes it.
+			player.Command("hold ItemRoot#1/ItemContentRoot/ItemContent 0.5");
+			Assert.Contains("SkillPopup(Clone)/lblMonsterNameHolder/lblMonsterName label=\"[402b12]" + leader + "[-]\"", player.Dump());
+			player.Command("drag SkillPopup(Clone)/touchComponentHolder/touchComponent 0 120");
 
 			player.Command("click buttonEditStatus");
 			player.Command("type prefabProfileInputStatusPopup(Clone)/statusTextHolder/statusText Out hunting");
