@@ -221,12 +221,14 @@ public class LodgeTests
 	}
 
 	/// <summary>The monster book counts the kinds the player has, draws every row, opens a tapped monster's detail (the
-	/// first of its row: the pointer stays at the left edge) and the sort button turns it into the skill book.</summary>
+	/// first of its row: the pointer stays at the left edge) and the sort button turns it into the skill book, whose sixth column
+	/// opens its own skill.</summary>
 	[Fact]
 	public void TheCollectionCountsTheMonstersThePlayerHasAndTurnsToTheSkills()
 	{
 		using (GamePlayer player = BootIntoLodge())
 		{
+			Held(player).Monsters.Add(player.Server.State.NewMonster(7, 1));
 			player.Command("click wgtCollection");
 			JArray monsters = (JArray)player.Server.State.Data["monsters"];
 			int had = Held(player).Monsters.Select(m => (int)m["monster_id"]).Distinct().Count();
@@ -241,6 +243,10 @@ public class LodgeTests
 			int skills = ((JArray)player.Server.State.Data["skills"]).Count;
 			int known = Held(player).Monsters.SelectMany(m => m["skills"].Select(k => (int)k["skill_id"])).Distinct().Count();
 			Assert.Contains("bottomTextObject label=\"" + known + "/" + skills + "\"", player.Dump());
+
+			// Pumpking's Quake, the sixth skill, opens from the row's sixth column.
+			player.Command("click CellRoot0/CellContentRoot/CellContentTypeSkill/Skill6");
+			Assert.Contains("SkillDetail(Clone)/prefabSkillHolder/prefabSkill/skillNameHolder/skillName label=\"Quake\"", player.Dump());
 		}
 	}
 
