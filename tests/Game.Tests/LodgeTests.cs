@@ -69,6 +69,11 @@ public class LodgeTests
 			Assert.Same(MyDeckState.Instance, State.currentState);
 			Assert.Contains("popupDecks/textLabelHolder/textLabel label=\"Team 1\"", player.Dump());
 
+			// In the list, the rows of the empty Team 3 show none of Team 1's skill icons.
+			player.Command("click buttonDeckMode");
+			player.Command("select popupDecks Team 3");
+			Assert.DoesNotMatch("gridMonsters/prefabMonsterRow\\(Clone\\)/.*skill\\d texture=", player.Dump());
+
 			player.Command("select popupDecks Team 2");
 			player.Command("click MyDeckController(Clone)/buttonBackHolder/buttonBack");
 			player.Command("wait 1");
@@ -170,7 +175,12 @@ public class LodgeTests
 			UserModel me = UserData.Instance.User;
 			player.Command("click wgtProfile");
 			Assert.Contains("labelUserName label=\"" + me.nickname + "\"", player.Dump());
-			Assert.Contains("currentMonsterName label=\"" + me.getMonsterByID(me.decks[me.getCurrentDeckIndex()].leader).name + "\"", player.Dump());
+			string leader = me.getMonsterByID(me.decks[me.getCurrentDeckIndex()].leader).name;
+			Assert.Contains("currentMonsterName label=\"" + leader + "\"", player.Dump());
+			// A hold on the wheel's front monster opens its detail; a swipe up closes it.
+			player.Command("hold ItemRoot#1/ItemContentRoot/ItemContent 0.5");
+			Assert.Contains("SkillPopup(Clone)/lblMonsterNameHolder/lblMonsterName label=\"[402b12]" + leader + "[-]\"", player.Dump());
+			player.Command("drag SkillPopup(Clone)/touchComponentHolder/touchComponent 0 120");
 
 			player.Command("click buttonEditStatus");
 			player.Command("type prefabProfileInputStatusPopup(Clone)/statusTextHolder/statusText Out hunting");
@@ -211,12 +221,14 @@ public class LodgeTests
 	}
 
 	/// <summary>The monster book counts the kinds the player has, draws every row, opens a tapped monster's detail (the
-	/// first of its row: the pointer stays at the left edge) and the sort button turns it into the skill book.</summary>
+	/// first of its row: the pointer stays at the left edge) and the sort button turns it into the skill book, whose sixth column
+	/// opens its own skill.</summary>
 	[Fact]
 	public void TheCollectionCountsTheMonstersThePlayerHasAndTurnsToTheSkills()
 	{
 		using (GamePlayer player = BootIntoLodge())
 		{
+			Held(player).Monsters.Add(player.Server.State.NewMonster(7, 1));
 			player.Command("click wgtCollection");
 			JArray monsters = (JArray)player.Server.State.Data["monsters"];
 			int had = Held(player).Monsters.Select(m => (int)m["monster_id"]).Distinct().Count();
@@ -231,6 +243,10 @@ public class LodgeTests
 			int skills = ((JArray)player.Server.State.Data["skills"]).Count;
 			int known = Held(player).Monsters.SelectMany(m => m["skills"].Select(k => (int)k["skill_id"])).Distinct().Count();
 			Assert.Contains("bottomTextObject label=\"" + known + "/" + skills + "\"", player.Dump());
+
+			// Pumpking's Quake, the sixth skill, opens from the row's sixth column.
+			player.Command("click CellRoot0/CellContentRoot/CellContentTypeSkill/Skill6");
+			Assert.Contains("SkillDetail(Clone)/prefabSkillHolder/prefabSkill/skillNameHolder/skillName label=\"Quake\"", player.Dump());
 		}
 	}
 
