@@ -43,6 +43,13 @@ public class AdventureTests
 			Assert.Same(StageState.instance, State.currentState);
 			Assert.Contains("_container/201/stagenumb label=\"1\"", player.Dump());
 
+			// A swipe up closes the team popup, so a stage can be picked again.
+			player.Command("click _container/201/state");
+			player.Command("wait 1");
+			player.Command("drag AdvMainPopup(Clone)/touchArea 0 300");
+			player.Command("wait 1");
+			Assert.DoesNotContain("AdvMainPopup(Clone)", player.Dump());
+
 			EnterFirstDungeon(player, "201");
 			Assert.Same(DungeonState.instance, State.currentState);
 			Assert.Equal(2011, DungeonState.instance.CurrentDungeon.dungeon_id);
