@@ -53,6 +53,10 @@ public class AdventureTests
 			EnterFirstDungeon(player, "201");
 			Assert.Same(DungeonState.instance, State.currentState);
 			Assert.Equal(2011, DungeonState.instance.CurrentDungeon.dungeon_id);
+			// Only box 2, next to the entrance, can be reached: only its finger shows.
+			string dungeon = player.Dump();
+			Assert.Contains("boxContainer/2/Finger", dungeon);
+			Assert.DoesNotContain("boxContainer/3/Finger", dungeon);
 			GameServer.PlayerState me = server.State.PlayerByUid(1000001);
 			Assert.Equal(2011, (int)me.User["current_dungeon"]["dungeon_id"]);
 
