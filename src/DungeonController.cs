@@ -74,8 +74,6 @@ public class DungeonController : GUIController
         if (mainPopup == null)
         {
             mainPopup = ViewsManager.Instance.GetController<AdvMainPopup>(GUIType.NONE);
-            UIEventListener.Get(mainPopup.wgtDungeonBtnFight).onClick += OnFightClicked;
-            mainPopup.onRecover += OnRecover;
         }
 
         Texture2D t2d = Resources.Load("Texture/Adventure/MazeMap/Line_half") as Texture2D;
@@ -91,13 +89,19 @@ public class DungeonController : GUIController
         roadTiles.Add(t2d);
     }
 
+    void OnEnable()
+    {
+        UIEventListener.Get(mainPopup.wgtDungeonBtnFight).onClick += OnFightClicked;
+        mainPopup.onRecover += OnRecover;
+    }
+
     void OnDisable()
     {
         if (mainPopup != null)
         {
-            // This line replaces the whole onRecover delegate list with only OnRecover, so any
-            // other handlers on the popup are dropped.
-            mainPopup.onRecover = OnRecover;
+            // The popup outlives this screen, so its handlers come off with it.
+            UIEventListener.Get(mainPopup.wgtDungeonBtnFight).onClick -= OnFightClicked;
+            mainPopup.onRecover -= OnRecover;
         }
     }
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -96,6 +97,48 @@ public class AdventureTests
 			player.Command("select deckPopupList Team 2");
 			player.Command("wait 1");
 			Assert.Equal("Team 2", (string)me.CurrentDeck["name"]);
+		}
+	}
+
+	/// <summary>The dungeon screen is made anew for each run; the team popup it shares with the stage map keeps no handler of
+	/// a screen gone: one Recover tap opens one RecoverPopup, one Fight tap on a dead team shows its message once.</summary>
+	[Fact]
+	public void TheTeamPopupAnswersOnceAfterADungeonRun()
+	{
+		using (GameServer.GameServer server = GameServer.GameServer.Start())
+		{
+			GameServer.PlayerState me = server.State.GetPlayer("1000001", null, null);
+			foreach (JObject m in me.Monsters) m["current_hp"] = 0;
+			using (GamePlayer player = ToAreaMap(server))
+			{
+				player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area2/Button");
+				player.Command("wait 3");
+				// A run left by its door.
+				EnterFirstDungeon(player, "201");
+				player.Command("click boxContainer/1");
+				player.Command("wait 1");
+				player.Command("click button2");
+				player.Command("wait 3");
+
+				player.Command("click _container/201/state");
+				player.Command("wait 1");
+				player.Command("click AdvMainPopup(Clone)/wgtBtnRecoverHolder/wgtBtnRecover");
+				player.Command("wait 1");
+				Assert.Single(Regex.Matches(player.Dump(), "RecoverPopup\\(Clone\\)\n"));
+				player.Command("click RecoverPopup(Clone)/buttonCloseHolder/buttonClose");
+				player.Command("wait 1");
+
+				// The next run's screen.
+				player.Command("click containerDungeon/0");
+				player.Command("wait 3");
+				player.Command("click boxContainer/2");
+				player.Command("wait 2");
+				player.Command("click boxContainer/3");
+				player.Command("wait 1");
+				player.Command("click wgtDungeonBtnFight");
+				player.Command("wait 1");
+				Assert.Single(Regex.Matches(player.Dump(), "All your monsters are dead"));
+			}
 		}
 	}
 
