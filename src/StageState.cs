@@ -52,6 +52,15 @@ public class StageState : BaseState
 	}
 
 	/// <summary>
+	/// Closes the team popup the stage map opened, which outlives the stage map.
+	/// </summary>
+	public override bool cleanup()
+	{
+		ViewsManager.Instance.GetController<AdvMainPopup>().HidePopup();
+		return true;
+	}
+
+	/// <summary>
 	/// Hands the dungeon chosen on the map on to the dungeon.
 	/// </summary>
 	public override object getData(IState nextStage)

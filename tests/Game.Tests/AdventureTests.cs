@@ -97,6 +97,12 @@ public class AdventureTests
 			player.Command("select deckPopupList Team 2");
 			player.Command("wait 1");
 			Assert.Equal("Team 2", (string)me.CurrentDeck["name"]);
+
+			// The stage map's Home takes the popup away with it.
+			player.Command("click AdvStage(Clone)/backButtonHolder/backButton");
+			player.Command("wait 3");
+			Assert.Same(MainMenuState.Instance, State.currentState);
+			Assert.DoesNotContain("AdvMainPopup(Clone)", player.Dump());
 		}
 	}
 
