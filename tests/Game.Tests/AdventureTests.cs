@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -43,9 +44,20 @@ public class AdventureTests
 			Assert.Same(StageState.instance, State.currentState);
 			Assert.Contains("_container/201/stagenumb label=\"1\"", player.Dump());
 
+			// A swipe up closes the team popup, so a stage can be picked again.
+			player.Command("click _container/201/state");
+			player.Command("wait 1");
+			player.Command("drag AdvMainPopup(Clone)/touchArea 0 300");
+			player.Command("wait 1");
+			Assert.DoesNotContain("AdvMainPopup(Clone)", player.Dump());
+
 			EnterFirstDungeon(player, "201");
 			Assert.Same(DungeonState.instance, State.currentState);
 			Assert.Equal(2011, DungeonState.instance.CurrentDungeon.dungeon_id);
+			// Only box 2, next to the entrance, can be reached: only its finger shows.
+			string dungeon = player.Dump();
+			Assert.Contains("boxContainer/2/Finger", dungeon);
+			Assert.DoesNotContain("boxContainer/3/Finger", dungeon);
 			GameServer.PlayerState me = server.State.PlayerByUid(1000001);
 			Assert.Equal(2011, (int)me.User["current_dungeon"]["dungeon_id"]);
 
@@ -85,6 +97,54 @@ public class AdventureTests
 			player.Command("select deckPopupList Team 2");
 			player.Command("wait 1");
 			Assert.Equal("Team 2", (string)me.CurrentDeck["name"]);
+
+			// The stage map's Home takes the popup away with it.
+			player.Command("click AdvStage(Clone)/backButtonHolder/backButton");
+			player.Command("wait 3");
+			Assert.Same(MainMenuState.Instance, State.currentState);
+			Assert.DoesNotContain("AdvMainPopup(Clone)", player.Dump());
+		}
+	}
+
+	/// <summary>The dungeon screen is made anew for each run; the team popup it shares with the stage map keeps no handler of
+	/// a screen gone: one Recover tap opens one RecoverPopup, one Fight tap on a dead team shows its message once.</summary>
+	[Fact]
+	public void TheTeamPopupAnswersOnceAfterADungeonRun()
+	{
+		using (GameServer.GameServer server = GameServer.GameServer.Start())
+		{
+			GameServer.PlayerState me = server.State.GetPlayer("1000001", null, null);
+			foreach (JObject m in me.Monsters) m["current_hp"] = 0;
+			using (GamePlayer player = ToAreaMap(server))
+			{
+				player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area2/Button");
+				player.Command("wait 3");
+				// A run left by its door.
+				EnterFirstDungeon(player, "201");
+				player.Command("click boxContainer/1");
+				player.Command("wait 1");
+				player.Command("click button2");
+				player.Command("wait 3");
+
+				player.Command("click _container/201/state");
+				player.Command("wait 1");
+				player.Command("click AdvMainPopup(Clone)/wgtBtnRecoverHolder/wgtBtnRecover");
+				player.Command("wait 1");
+				Assert.Single(Regex.Matches(player.Dump(), "RecoverPopup\\(Clone\\)\n"));
+				player.Command("click RecoverPopup(Clone)/buttonCloseHolder/buttonClose");
+				player.Command("wait 1");
+
+				// The next run's screen.
+				player.Command("click containerDungeon/0");
+				player.Command("wait 3");
+				player.Command("click boxContainer/2");
+				player.Command("wait 2");
+				player.Command("click boxContainer/3");
+				player.Command("wait 1");
+				player.Command("click wgtDungeonBtnFight");
+				player.Command("wait 1");
+				Assert.Single(Regex.Matches(player.Dump(), "All your monsters are dead"));
+			}
 		}
 	}
 
