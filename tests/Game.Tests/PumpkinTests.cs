@@ -1,5 +1,6 @@
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -91,6 +92,23 @@ public class PumpkinTests
 			Assert.Contains("messageLabel label=\"You do not have enough seeds.\"", player.Dump());
 			Assert.Equal(399, me.Seed);
 			Assert.Equal(0, (int)me.User["pumpkin"]["hours"]);
+
+			// With the seeds, the night's 16 pumpkins ripen into the 4 by 4 grid, each in a cell of its own.
+			me.Seed = 400;
+			player.Command("click btnGrow");
+			player.Command("click eightHourButton");
+			player.Command("wait 2");
+			long now = player.Server.State.Now();
+			player.Server.State.Clock = () => now + 8 * 3600;
+			player.Command("click btnHome");
+			player.Command("wait 2");
+			player.Command("click wgtPumpkin");
+			player.Command("wait 2");
+			Transform[] cells = player.Find("gridOfPumpkin").transform.Cast<Transform>().Where(t => t.name == "pfPumpkinItem(Clone)").ToArray();
+			Assert.Equal(16, cells.Length);
+			Assert.Equal(4, cells.Select(t => t.localPosition.x).Distinct().Count());
+			Assert.Equal(4, cells.Select(t => t.localPosition.y).Distinct().Count());
+			Assert.Equal(16, cells.Select(t => t.localPosition).Distinct().Count());
 		}
 	}
 }
