@@ -24,10 +24,11 @@ public class GardenController : MonoBehaviour
 	public bool isPlayGrowAnimation = true;
 
 	/// <summary>
-	/// Seconds the crop still needs, counted down each frame; at 0 the garden is read again to show
-	/// the ripe pumpkins.
+	/// Seconds the crop still needs, counted each frame from its end time; at 0 the garden is read
+	/// again to show the ripe pumpkins.
 	/// </summary>
 	private float remaining;
+	private float endTime;
 
 	private void Start()
 	{
@@ -47,7 +48,7 @@ public class GardenController : MonoBehaviour
 	{
 		if (remaining <= 0)
 			return;
-		remaining -= Time.deltaTime;
+		remaining = endTime - Time.realtimeSinceStartup;
 		ShowRemaining();
 		if (remaining <= 0)
 		{
@@ -77,6 +78,7 @@ public class GardenController : MonoBehaviour
 		lblSeed.text = garden.seed.ToString();
 		lblCrystal.text = garden.crystal.ToString();
 		remaining = garden.remaining;
+		endTime = Time.realtimeSinceStartup + remaining;
 		ShowRemaining();
 		ShowPumpkins();
 		ViewsManager.Instance.HideLoadingSpiner();

@@ -66,6 +66,22 @@ public class PumpkinTests
 	}
 
 	[Fact]
+	public void TheCountdownKeepsToTheCropsEndTime()
+	{
+		GameServer.PlayerState me;
+		using (GamePlayer player = ToGarden(out me))
+		{
+			// An hour's crop shows the last 10 s left when they are left (not seconds early), then ripens on time.
+			player.Command("click btnGrow");
+			player.Command("click oneHourButton");
+			player.Command("wait 3590");
+			Assert.Contains("lblRemaining label=\"00:00:10\"", player.Dump());
+			player.Command("wait 10");
+			Assert.Equal(4, player.Dump().Split('\n').Count(l => l.EndsWith("pfPumpkinItem(Clone)")));
+		}
+	}
+
+	[Fact]
 	public void PlantingOverAGrowingCropAsksThenThrowsItAwayAndNeedsTheSeeds()
 	{
 		GameServer.PlayerState me;
