@@ -98,21 +98,23 @@ public class FusionTests
 	}
 
 	/// <summary>
-	/// Selling: a swipe to the sell page, the one monster outside a deck chosen, Sell quotes the seeds, Yes sells it; the
-	/// server has removed it and added its seeds, and the screen reloads on the sell page with the new balance.
+	/// Selling: a swipe to the sell page, which lists the three monsters outside a deck, one row each; the first chosen, Sell
+	/// quotes the seeds, Yes sells it; the server has removed it and added its seeds, and the screen reloads on the sell page
+	/// with the new balance.
 	/// </summary>
 	[Fact]
 	public void SellingAFreeMonsterTurnsItIntoSeeds()
 	{
 		using (GamePlayer player = GamePlayer.Boot())
 		{
-			GameServer.PlayerState me = OpenFusion(player);
+			GameServer.PlayerState me = OpenFusion(player, 1, 2);
 			int seeds = me.Seed;
 
 			player.Command("drag scroller -300 0");
 			string page = player.Dump();
 			Assert.Contains("titleHolder/title label=\"MONSTERS\"", page);
-			Assert.Contains("numberOfMonsters label=\"1/1\"", page);
+			Assert.Contains("numberOfMonsters label=\"3/3\"", page);
+			Assert.Equal(3, page.Split('\n').Count(l => l.Contains("sellMC/tableViewHolder/tableView/RootTransform/CellRoot") && l.EndsWith("/CellContentTypeSell")));
 
 			player.Command("click sellMC/tableViewHolder/tableView/RootTransform/CellRoot0/CellContentRoot/CellContentTypeSell");
 			string sold = ((Fusion)FusionState.Instance.getController()).sellMC.selectedMonster.Single().user_monster_id;
@@ -125,7 +127,7 @@ public class FusionTests
 			Assert.Equal(seeds + 60, me.Seed);
 			page = player.Dump();
 			Assert.Contains("numberOfSeeds label=\"" + me.Seed + "\"", page);
-			Assert.Contains("numberOfMonsters label=\"0/0\"", page);
+			Assert.Contains("numberOfMonsters label=\"2/2\"", page);
 		}
 	}
 }
