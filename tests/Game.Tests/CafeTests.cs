@@ -41,6 +41,8 @@ public class CafeTests
 		using (GamePlayer player = ToCafe(out me, out alice, out bob))
 		{
 			Assert.Contains("gridIncoming/" + alice.Uid + "/usernameHolder/username label=\"Alice\"", player.Dump());
+			// The row template is kept out of sight: no empty row shows.
+			Assert.DoesNotContain("username label=\"\"", player.Dump());
 			player.Command("click gridIncoming/" + alice.Uid);
 			player.Command("click button1");
 			player.Command("wait 2");
