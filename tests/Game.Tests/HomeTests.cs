@@ -131,6 +131,9 @@ public class HomeTests
 				m["addtime"] = state.Now() + winner.Item4;
 				state.GetPlayer(winner.Item1, winner.Item2, null).Monsters.Add(m);
 			}
+			// The poster and the firework are templates, kept out of sight until the newspaper is tapped.
+			Assert.DoesNotContain("breakingNewsPopupHolder/breakingNewsPopup", player.Dump());
+			Assert.DoesNotContain("fireworkPrefabHolder/fireworkPrefab", player.Dump());
 			player.Command("click wgtBreakingNews");
 			player.Command("wait 2");
 			string poster = player.Dump();
