@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Base of the touch-driven views. Turns the NGUI messages its object receives into touchState
-/// (begin, move, stationary, end: one phase a frame), a hold once the press has lasted
+/// Base of the touch-driven views. Turns the NGUI messages its object receives (without useCollider,
+/// the pointer wherever it is pressed) into touchState (begin, move, stationary, end: one phase a
+/// frame), a hold once the press has lasted
 /// k_HoldThreshold seconds of game time without a swipe-long drag (OnHold), and a swipe when the
 /// press ends (onSwipeCallback).
 /// </summary>
@@ -33,6 +34,13 @@ public class GestureComponent : MonoBehaviour
 
 	protected virtual void Update()
 	{
+		if (!useCollider) {
+			if (Input.GetMouseButtonDown(0)) {
+				touchState = TouchState.begin;
+			} else if (Input.GetMouseButtonUp(0)) {
+				touchState = TouchState.end;
+			}
+		}
 		float time = Time.time - pressTime;
 		// Fires once for each press; a drag long enough to be a swipe is no hold.
 		if (pressed && !held && time >= k_HoldThreshold && dragDelta.magnitude < SwipeComponent.k_MinSwipeDistance) {

@@ -159,6 +159,10 @@ public class HomeTests
 			string dump = player.Dump();
 			Assert.Contains("_pageIndicatorGroup/Child0 sprite=page_other", dump);
 			Assert.Contains("_pageIndicatorGroup/Child1 sprite=page_current", dump);
+			// A tap after the swipe reaches the building.
+			player.Command("click wgtBank");
+			player.Command("wait 1");
+			Assert.Same(BankState.Instance, State.currentState);
 		}
 	}
 }
