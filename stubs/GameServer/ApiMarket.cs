@@ -71,6 +71,7 @@ namespace GameServer
 				JToken pick = pool.First(m => (roll -= (int)m["weight"]) < 0);
 				JObject monster = State.NewMonster((int)pick["monster_id"], (int)pick["level"]);
 				pl.Monsters.Add(monster);
+				((JArray)pl.Data["hatched"]).Add(monster["user_monster_id"]);
 				drawn.Add(monster.DeepClone());
 			}
 			return new JObject

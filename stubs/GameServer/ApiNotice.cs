@@ -32,14 +32,13 @@ namespace GameServer
 			return new JObject { ["gifts"] = r.Player.Data["gifts"]?.DeepClone() ?? new JArray() };
 		}
 
-		/// <summary>BreakingNewsModel {monsters}: the three newest monsters any player got after signing up that a market gacha gives,
+		/// <summary>BreakingNewsModel {monsters}: the three newest monsters any player hatched by a market draw,
 		/// each with its owner's nickname and avatar.</summary>
 		[Api("/market/newest_gacha_monsters")]
 		JToken NewestGachaMonsters(Request r)
 		{
-			int[] pool = State.Data["market"]["gachas"].SelectMany(g => g["monsters"].Select(m => (int)m["monster_id"])).ToArray();
 			var won = State.Players.Values.SelectMany(pl => pl.Monsters.Children<JObject>()
-				.Where(m => (long)m["addtime"] > (long)pl.User["addtime"] && pool.Contains((int)m["monster_id"]))
+				.Where(m => pl.Data["hatched"].Any(id => (string)id == (string)m["user_monster_id"]))
 				.Select(m => new { pl, m }));
 			return new JObject
 			{

@@ -48,6 +48,7 @@ namespace GameServer
 			Data["tutorial"] = np["tutorial"].DeepClone();
 			Data["notices"] = new JObject();
 			Data["missions_seen"] = new JArray();
+			Data["hatched"] = new JArray();
 			Data["gifts"] = state.Data["gifts"].DeepClone();
 			Data["post_news"] = state.Data["post_news"].DeepClone();
 		}

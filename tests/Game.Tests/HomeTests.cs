@@ -129,8 +129,12 @@ public class HomeTests
 			{
 				JObject m = state.NewMonster(winner.Item3, 1);
 				m["addtime"] = state.Now() + winner.Item4;
-				state.GetPlayer(winner.Item1, winner.Item2, null).Monsters.Add(m);
+				GameServer.PlayerState pl = state.GetPlayer(winner.Item1, winner.Item2, null);
+				pl.Monsters.Add(m);
+				((JArray)pl.Data["hatched"]).Add(m["user_monster_id"]);
 			}
+			// The player signed up yesterday: today's login-bonus monster (of an egg's pool) is no winner.
+			state.PlayerByUid(1000001).User["addtime"] = state.Now() - 86400;
 			// The poster and the firework are templates, kept out of sight until the newspaper is tapped.
 			Assert.DoesNotContain("breakingNewsPopupHolder/breakingNewsPopup", player.Dump());
 			Assert.DoesNotContain("fireworkPrefabHolder/fireworkPrefab", player.Dump());
@@ -141,6 +145,7 @@ public class HomeTests
 			Assert.Contains("breakingNewsPopup(Clone)/1/monster texture=0008", poster);
 			Assert.Contains("breakingNewsPopup(Clone)/2/playerName label=\"Alice\\njust got ...\"", poster);
 			Assert.Contains("breakingNewsPopup(Clone)/2/monsterName label=\"Gloomcat\"", poster);
+			Assert.Contains("breakingNewsPopup(Clone)/3/playerName label=\"\"", poster);
 
 			player.Command("click Paper");
 			player.Command("wait 2");

@@ -36,6 +36,12 @@ public class MarketTests
 			Assert.Contains((int)me.Monsters.Last()["monster_id"], new[] { 5, 6, 7, 8, 9 });
 			player.Command("drag popupResult(Clone)/swipePageHolder/swipePage 0 300");
 			Assert.DoesNotContain("popupResult(Clone)", player.Dump());
+			// Back home, the breaking news lists the draw.
+			player.Command("click btnBack");
+			player.Command("wait 3");
+			player.Command("click wgtBreakingNews");
+			player.Command("wait 2");
+			Assert.Contains("breakingNewsPopup(Clone)/1/monsterName label=\"" + me.Monsters.Last()["name"] + "\"", player.Dump());
 		}
 	}
 }
