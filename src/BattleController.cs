@@ -168,14 +168,16 @@ public class BattleController : GUIController
 	}
 
 	/// <summary>
-	/// When the pointer goes up, a stroke drawn is scored against the gestures of the active monster's skills: the
-	/// skill both measures pick within their thresholds is commanded; a stroke matching none is a miss (no skill).
+	/// When the pointer goes up, a stroke drawn is scored against the gestures of the skills the active monster's SP
+	/// affords: the skill both measures pick within their thresholds is commanded; a stroke matching none is a miss
+	/// (no skill).
 	/// </summary>
 	void Update ()
 	{
 		if (!Input.GetMouseButtonUp (0) || gestureAlias.points.Count == 0 || currentActiveMonster == null)
 			return;
-		Skill[] skills = currentActiveMonster.GetComponent<Monster> ().monsterComponent.skills.Where (s => s != null).ToArray ();
+		MonsterStats stats = currentActiveMonster.GetComponent<Monster> ().monsterComponent;
+		Skill[] skills = stats.skills.Where (s => s != null && (stats.ActiveSkillsFlag () & s.flag) != 0).ToArray ();
 		GestureRecognitonClass[] references = skills.Select (s => GestureRecognitonClass.Load (s.SkillHint)).ToArray ();
 		GestureRecognitionResults results = gestureAlias.Recognize (references);
 		gestureAlias.ResetGesture ();
