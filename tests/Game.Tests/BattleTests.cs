@@ -53,6 +53,13 @@ public class BattleTests
 		return battle.currentActiveMonster.GetComponent<Monster>();
 	}
 
+	/// <summary>Draws the skill's shipped stroke on the battle field, 50 pixels a unit, from point to point.</summary>
+	static void DrawGesture(GamePlayer player, Skill skill)
+	{
+		List<Vector2> stroke = GestureRecognitonClass.Load(skill.SkillHint).points;
+		player.Command("drag tapArea " + string.Join(" ", stroke.Skip(1).Select((p, i) => (p.x - stroke[i].x) * 50 + " " + (p.y - stroke[i].y) * 50)));
+	}
+
 	[Fact]
 	public void ADojoPracticeIsWonWithAutoSkillsAndLeavesTheMonstersAsTheyWere()
 	{
@@ -117,13 +124,18 @@ public class BattleTests
 
 	/// <summary>With manual skills, the active monster's skill gesture drawn on the battle field fires that skill (its
 	/// cut-in, its SP spent in a dungeon fight); a stroke like none of its skills' gestures is a miss, the attack
-	/// with no skill.</summary>
+	/// with no skill, and so is the gesture of a skill its SP can't pay.</summary>
 	[Fact]
 	public void ADrawnGestureFiresTheActiveMonstersSkillAndAnUnknownStrokeMisses()
 	{
 		using (GameServer.GameServer server = GameServer.GameServer.Start())
 		{
 			server.State.Data["news"] = new JArray();
+			// The team's second monster, the second to act, is 1 SP short of its first skill.
+			GameServer.PlayerState me = server.State.GetPlayer("1000001", null, null);
+			JObject second = me.Monster((string)me.CurrentDeck["monsters"][1]);
+			second["current_sp"] = (int)second["skills"][0]["sp"] - 1;
+			second["recover_time"] = 0;
 			using (GamePlayer player = GamePlayer.Boot(server.Url))
 			{
 				Setting.Instance.ChooseSkillAuto = false;
@@ -136,12 +148,16 @@ public class BattleTests
 					Assert.Equal(Monster.States.Attack, active.CurrentState);
 					Assert.Null(battle.GetCurrentActiveSkill());
 
+					// Short of its first skill's SP, the second monster's gesture of that skill is a plain hit.
+					active = NextActive(player, battle);
+					DrawGesture(player, active.monsterComponent.skills[0]);
+					Assert.Equal(Monster.States.Attack, active.CurrentState);
+					Assert.Null(battle.GetCurrentActiveSkill());
+
 					active = NextActive(player, battle);
 					Skill skill = active.monsterComponent.skills[0];
 					float sp = active.monsterComponent.current_sp;
-					// The skill's shipped stroke, 50 pixels a unit, drawn from point to point.
-					List<Vector2> stroke = GestureRecognitonClass.Load(skill.SkillHint).points;
-					player.Command("drag tapArea " + string.Join(" ", stroke.Skip(1).Select((p, i) => (p.x - stroke[i].x) * 50 + " " + (p.y - stroke[i].y) * 50)));
+					DrawGesture(player, skill);
 					Assert.Contains("cutInLabel label=\"" + skill.name + "\"", player.Dump());
 					Assert.Equal(sp - skill.sp, active.monsterComponent.current_sp);
 				}
