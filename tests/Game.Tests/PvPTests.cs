@@ -56,6 +56,9 @@ public class PvPTests
 			player.Command("click buttonLockerRoom");
 			player.Command("select popupDecks Team 2");
 			Assert.Contains("currentMonsterName label=\"Breezel\"", player.Dump());
+			player.Command("hold ItemRoot#1/ItemContentRoot/ItemContent 0.5");
+			Assert.Contains("SkillPopup(Clone)/lblMonsterNameHolder/lblMonsterName label=\"[402b12]Breezel[-]\"", player.Dump());
+			player.Command("drag SkillPopup(Clone)/touchComponentHolder/touchComponent 0 120");
 			player.Command("click buttonBack");
 			player.Command("wait 1");
 			Assert.Equal(1, (int)me.Data["pvp"]["deck_id"]);
