@@ -69,10 +69,12 @@ public class LodgeTests
 			Assert.Same(MyDeckState.Instance, State.currentState);
 			Assert.Contains("popupDecks/textLabelHolder/textLabel label=\"Team 1\"", player.Dump());
 
-			// In the list, the rows of the empty Team 3 show none of Team 1's skill icons.
+			// In the list, the rows of the empty Team 3 show none of Team 1's skill icons, and the row template is no row.
 			player.Command("click buttonDeckMode");
 			player.Command("select popupDecks Team 3");
-			Assert.DoesNotMatch("gridMonsters/prefabMonsterRow\\(Clone\\)/.*skill\\d texture=", player.Dump());
+			string list = player.Dump();
+			Assert.DoesNotMatch("gridMonsters/prefabMonsterRow\\(Clone\\)/.*skill\\d texture=", list);
+			Assert.DoesNotContain("prefabMonsterRowHolder/prefabMonsterRow/", list);
 
 			player.Command("select popupDecks Team 2");
 			player.Command("click MyDeckController(Clone)/buttonBackHolder/buttonBack");
