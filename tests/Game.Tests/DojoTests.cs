@@ -25,6 +25,7 @@ public class DojoTests
 				Assert.Same(DojoState.Instance, State.currentState);
 				string list = player.Dump();
 				Assert.Contains("Dojo(Clone)/lblMonsterNumHolder/lblMonsterNum label=\"6/100\"", list);
+				Assert.DoesNotContain("monsterPrefabHolder/monsterPrefab/", list);
 
 				for (int i = 0; i < 6; i++)
 				{
