@@ -32,6 +32,7 @@ public class FusionTests
 			string screen = player.Dump();
 			Assert.Contains("FusionNew(Clone)/numberOfSeedsHolder/numberOfSeeds label=\"" + player.Server.State.PlayerByUid(1000001).Seed + "\"", screen);
 			Assert.Contains(player.Server.Log, l => l == "/v1/mix 200");
+			Assert.DoesNotMatch("Holder/(prefabCell|prefabSkillCell|fusionAnimation)\\s", screen);
 		}
 	}
 

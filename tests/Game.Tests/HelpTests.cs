@@ -34,6 +34,7 @@ public class HelpTests
 			Assert.Contains("CategoryList/categoryNamePrefab(Clone)/Label label=\"Gift Box\"", dump);
 			Assert.Contains("helpPopup(Clone)/categoryNameHolder/categoryName label=\"My Team\"", dump);
 			Assert.Contains("helpPopup(Clone)/TxtContent label=\"Choose up to six monsters", dump);
+			Assert.DoesNotMatch("Holder/(categoryNamePrefab|pageIndicatorPrefab)\\s", dump);
 
 			// A swipe to the left turns the article to the next one of its category.
 			player.Command("drag helpPopup(Clone)/touchArea -80 0");
@@ -70,6 +71,7 @@ public class HelpTests
 			Assert.Contains("lblMonsterNameHolder/lblMonsterName label=\"[402b12]" + (string)held["name"] + "[-]\"", dump);
 			Assert.Contains("lblHPHolder/lblHP label=\"" + (int)held["hp"] + "\"", dump);
 			Assert.Contains("lblAttackHolder/lblAttack label=\"" + (int)held["attack"] + "\"", dump);
+			Assert.DoesNotMatch("Holder/prefabSkill\\s", dump);
 			foreach (JToken skill in held["skills"])
 				Assert.Contains("skillNameHolder/skillName label=\"" + (string)skill["skill_name"] + "\"", dump);
 

@@ -35,6 +35,7 @@ public class LodgeTests
 			player.Command("click wgtNews");
 			Assert.Same(NewsState.Instance, State.currentState);
 			Assert.Contains("PageContentList(Clone)/" + news.Last["news_id"] + "/Background texture=BG_page-1", player.Dump());
+			Assert.DoesNotMatch("Holder/pfPageIndicator\\s", player.Dump());
 			player.Command("click News(Clone)/backToHomeHolder/backToHome");
 			Assert.Same(LodgeState.Instance, State.currentState);
 			Assert.Contains("wgtNews/Idicator/Label label=\"" + (news.Count - 1) + "\"", player.Dump());
@@ -152,6 +153,7 @@ public class LodgeTests
 			Assert.Same(GiftState.Instance, State.currentState);
 			Assert.Contains("giftName label=\"Welcome seeds\"", player.Dump());
 			Assert.Contains("totalGift label=\"5/100\"", player.Dump());
+			Assert.DoesNotMatch("Holder/(prefabCell|gachaAnimPrefab)\\s", player.Dump());
 
 			player.Command("click btnAcceptAll");
 			Assert.Contains("totalGift label=\"0/100\"", player.Dump());
@@ -179,6 +181,7 @@ public class LodgeTests
 			Assert.Contains("labelUserName label=\"" + me.nickname + "\"", player.Dump());
 			string leader = me.getMonsterByID(me.decks[me.getCurrentDeckIndex()].leader).name;
 			Assert.Contains("currentMonsterName label=\"" + leader + "\"", player.Dump());
+			Assert.DoesNotMatch("Holder/(prefabProfileInputStatusPopup|spriteMonsterShadowPrefab)\\s", player.Dump());
 			// A hold on the wheel's front monster opens its detail; a swipe up closes it.
 			player.Command("hold ItemRoot#1/ItemContentRoot/ItemContent 0.5");
 			Assert.Contains("SkillPopup(Clone)/lblMonsterNameHolder/lblMonsterName label=\"[402b12]" + leader + "[-]\"", player.Dump());
@@ -210,6 +213,7 @@ public class LodgeTests
 			JToken post = ((JArray)Held(player).Data["wall"]).Single();
 			Assert.Equal(UserData.Instance.User.uid, (int)post["comment_uid"]);
 			Assert.Contains("postElementPrefab(Clone)/labelMessageHolder/labelMessage label=\"" + text.Substring(0, 60) + "...\"", player.Dump());
+			Assert.DoesNotMatch("Holder/(postElementPrefab|prefabProfileInputStatusPopup|prefabConfirmRemovePopup)\\s", player.Dump());
 
 			player.Command("hold postElementPrefab(Clone) 1");
 			Assert.Contains("prefabProfileInputStatusPopup(Clone)/statusTextHolder/statusText/labelHolder/label label=\"" + text + "\"", player.Dump());
@@ -237,6 +241,7 @@ public class LodgeTests
 			string dump = player.Dump();
 			Assert.Contains("bottomTextObject label=\"" + had + "/" + monsters.Count + "\"", dump);
 			Assert.Contains("CellRoot" + (monsters.Count - 1) / 5 + "/CellContentRoot/CellContentTypeMonster/Monster1", dump);
+			Assert.DoesNotMatch("Holder/(prefabCell|prefabSkillCell)\\s", dump);
 
 			player.Command("click CellRoot0/CellContentRoot/CellContentTypeMonster/Monster1");
 			Assert.Contains("SkillPopup(Clone)/lblMonsterNameHolder/lblMonsterName label=\"[402b12]" + monsters[0]["name"] + "[-]\"", player.Dump());
