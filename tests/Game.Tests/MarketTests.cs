@@ -34,6 +34,7 @@ public class MarketTests
 			Assert.Equal(monsters + 1, me.Monsters.Count);
 			Assert.Contains(player.Server.Log, l => l == "/v1/market/gacha 200");
 			Assert.Contains((int)me.Monsters.Last()["monster_id"], new[] { 5, 6, 7, 8, 9 });
+			Assert.DoesNotMatch("Holder/(animGacha|animGachaOverlay|marketPage|marketItem|fingerObject|popupConfirm|popupNotEnough|popupResult|pfbDetailInfo|pfbPagination)\\s", player.Dump());
 			player.Command("drag popupResult(Clone)/swipePageHolder/swipePage 0 300");
 			Assert.DoesNotContain("popupResult(Clone)", player.Dump());
 			// Back home, the breaking news lists the draw.

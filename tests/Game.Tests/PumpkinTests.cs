@@ -47,6 +47,7 @@ public class PumpkinTests
 			player.Command("click wgtPumpkin");
 			player.Command("wait 2");
 			Assert.Equal(4, player.Dump().Split('\n').Count(l => l.EndsWith("pfPumpkinItem(Clone)/Sprite Pumpkin sprite=1")));
+			Assert.DoesNotMatch("Holder/pfPumpkinItem\\s", player.Dump());
 
 			player.Command("click gridOfPumpkin/pfPumpkinItem(Clone)");
 			player.Command("wait 2");
@@ -58,6 +59,7 @@ public class PumpkinTests
 			player.Command("wait 2");
 			Assert.Contains("completionRate label=\"1%\"", player.Dump());
 			Assert.Contains("Page/1/indicator/Label label=\"1\"", player.Dump());
+			Assert.DoesNotMatch("Holder/pfListItem\\s", player.Dump());
 			player.Command("click pumpkinTable/pfListItem(Clone)");
 			player.Command("wait 2");
 			Assert.Contains("PumpkinName label=\"[c89e1f]Name:[-] Seed Pumpkin\"", player.Dump());

@@ -69,6 +69,9 @@ public class PvPTests
 			player.Command("click btnFindMe");
 			player.Command("wait 1");
 			Assert.Contains("CellRoot7/CellContentRoot/CellContentDefault/lblNameHolder/lblName label=\"Player\"", player.Dump());
+			player.Command("click btnRankPage");
+			Assert.DoesNotMatch("Holder/prefabOpponentCell\\s", player.Dump());
+			player.Command("click backgroundOverlay");
 			player.Command("click btnReward");
 			Assert.Contains("rewardPopup(Clone)/pagePrefabHolder/pagePrefab(Clone)/Content texture=pvp_reward_hollow_pit", player.Dump());
 			player.Command("click btnBack");
@@ -88,6 +91,7 @@ public class PvPTests
 			string opponents = player.Dump();
 			Assert.Contains(cell + "/opponentNameHolder/opponentName label=\"" + strongest["name"] + "\"", opponents);
 			Assert.Contains(cell + "/opponentVPHolder/opponentVP label=\"Reward [9a0902]30 VP\"", opponents);
+			Assert.DoesNotMatch("Holder/(prefabOpponentCell|prefabOpponentCellBottomPadding)\\s", opponents);
 
 			player.Command("click " + cell);
 			player.Command("wait 1");
