@@ -43,10 +43,12 @@ public class AdventureTests
 			player.Command("wait 3");
 			Assert.Same(StageState.instance, State.currentState);
 			Assert.Contains("_container/201/stagenumb label=\"1\"", player.Dump());
+			Assert.DoesNotMatch("Holder/(_prefab|_dot|candyNewsPopupComponent)\\s", player.Dump());
 
 			// A swipe up closes the team popup, so a stage can be picked again.
 			player.Command("click _container/201/state");
 			player.Command("wait 1");
+			Assert.DoesNotMatch("Holder/prefabMonsterIcon\\s", player.Dump());
 			player.Command("drag AdvMainPopup(Clone)/touchArea 0 300");
 			player.Command("wait 1");
 			Assert.DoesNotContain("AdvMainPopup(Clone)", player.Dump());
@@ -58,6 +60,7 @@ public class AdventureTests
 			string dungeon = player.Dump();
 			Assert.Contains("boxContainer/2/Finger", dungeon);
 			Assert.DoesNotContain("boxContainer/3/Finger", dungeon);
+			Assert.DoesNotMatch("Holder/(roadPrefab|boxPrefab|playerPrefab|pumpkinClickEf|pumpkinTrailEf|overlayPrefab|gachaAnimPrefab|learningSkillPrefab)\\s", dungeon);
 			GameServer.PlayerState me = server.State.PlayerByUid(1000001);
 			Assert.Equal(2011, (int)me.User["current_dungeon"]["dungeon_id"]);
 

@@ -37,6 +37,7 @@ public class DungeonResultTests
 		string result = player.Dump();
 		Assert.Contains("DungeonResultPopup(Clone)/seedAnimHolder/seedAnim/targetLabelHolder/targetLabel label=\"" + me.Seed + "\"", result);
 		Assert.Contains("myMonstersContainer/myMonster2/Icon texture=0003", result);
+		Assert.DoesNotMatch("DungeonResultPopup\\(Clone\\)/(starEffectPrefab|monsterLevelUpPrefab)Holder/", result);
 		player.Command("wait 10");
 		Assert.Contains("messageLabel label=\"Fire Claw can awaken into Blaze Claw!\"", player.Dump());
 		player.Command("click AwakenSkillNoticePopup(Clone)/button1Holder/button1");

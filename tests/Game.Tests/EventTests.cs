@@ -51,6 +51,7 @@ public class EventTests
 			string map = player.Dump();
 			Assert.Same(StageState.instance, State.currentState);
 			Assert.Contains("candyNewsPopupComponent(Clone)/pagePrefabHolder/pagePrefab(Clone)/Content texture=2_2", map);
+			Assert.DoesNotMatch("Holder/pagePrefab\\s", map);
 			Assert.Contains("candyBonusRateButton/textLabelHolder/textLabel label=\"x 1.5\"", map);
 			Assert.Contains("candyPointLabel label=\"0\"", map);
 
@@ -68,6 +69,7 @@ public class EventTests
 			player.Command("wait 12");
 			// 120 candies reach the first reward (100): received, shown and credited.
 			Assert.Contains("CandyRewardPopup(Clone)/rewardContainerHolder/rewardContainer/prefabRewardItem(Clone) sprite=seeds label=\"x 500\"", player.Dump());
+			Assert.DoesNotMatch("Holder/prefabRewardItem\\s", player.Dump());
 			Assert.Equal(seeds + 100 + 500, me.Seed);
 
 			player.Command("click CandyRewardPopup(Clone)/btnCloseHolder/btnClose");
