@@ -69,6 +69,7 @@ public class LodgeTests
 			player.Command("click wgtDeck");
 			Assert.Same(MyDeckState.Instance, State.currentState);
 			Assert.Contains("popupDecks/textLabelHolder/textLabel label=\"Team 1\"", player.Dump());
+			Assert.DoesNotMatch("Holder/(prefabSelectMonster|ellipseDefaultItem|spriteMonsterShadowPrefab|prefabLeaderCheck|prefabRemoveCheck)\\s", player.Dump());
 
 			// In the list, the rows of the empty Team 3 show none of Team 1's skill icons, and the row template is no row.
 			player.Command("click buttonDeckMode");
@@ -134,6 +135,7 @@ public class LodgeTests
 			player.Command("wait 1");
 			string cell = "prefabSelectMonster(Clone)/tableViewHolder/tableView/RootTransform/CellRoot0/CellContentRoot/CellContentDefault";
 			string picked = player.Find(cell + "/monsterNameHolder/monsterName").GetComponent<UILabel>().text;
+			Assert.DoesNotMatch("Holder/prefabCell\\s", player.Dump());
 			player.Command("click " + cell);
 			player.Command("wait 1");
 			Assert.Equal(picked, UserData.Instance.User.getMonsterByID((string)deck["monsters"][2]).name);
@@ -181,7 +183,7 @@ public class LodgeTests
 			Assert.Contains("labelUserName label=\"" + me.nickname + "\"", player.Dump());
 			string leader = me.getMonsterByID(me.decks[me.getCurrentDeckIndex()].leader).name;
 			Assert.Contains("currentMonsterName label=\"" + leader + "\"", player.Dump());
-			Assert.DoesNotMatch("Holder/(prefabProfileInputStatusPopup|spriteMonsterShadowPrefab)\\s", player.Dump());
+			Assert.DoesNotMatch("Holder/(prefabProfileInputStatusPopup|spriteMonsterShadowPrefab|ellipseDefaultItem)\\s", player.Dump());
 			// A hold on the wheel's front monster opens its detail; a swipe up closes it.
 			player.Command("hold ItemRoot#1/ItemContentRoot/ItemContent 0.5");
 			Assert.Contains("SkillPopup(Clone)/lblMonsterNameHolder/lblMonsterName label=\"[402b12]" + leader + "[-]\"", player.Dump());

@@ -56,6 +56,7 @@ public class PvPTests
 			player.Command("click buttonLockerRoom");
 			player.Command("select popupDecks Team 2");
 			Assert.Contains("currentMonsterName label=\"Breezel\"", player.Dump());
+			Assert.DoesNotMatch("Holder/(ellipseDefaultItem|spriteMonsterShadowPrefab|prefabLeaderCheck|prefabRemoveCheck)\\s", player.Dump());
 			player.Command("hold ItemRoot#1/ItemContentRoot/ItemContent 0.5");
 			Assert.Contains("SkillPopup(Clone)/lblMonsterNameHolder/lblMonsterName label=\"[402b12]Breezel[-]\"", player.Dump());
 			player.Command("drag SkillPopup(Clone)/touchComponentHolder/touchComponent 0 120");
