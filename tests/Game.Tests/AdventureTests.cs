@@ -39,11 +39,17 @@ public class AdventureTests
 			// The second area is locked until the first one is cleared.
 			Assert.Contains("Area3/lockSpriteHolder/lockSprite", areas);
 
+			// A friend who has reached the first stage shows on it; a tap lists the friends there.
+			server.State.PlayerByUid(1000001).Data["friends"] = new JArray(server.State.GetPlayer("2000001", "Alice", null).Uid);
 			player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area2/Button");
 			player.Command("wait 3");
 			Assert.Same(StageState.instance, State.currentState);
 			Assert.Contains("_container/201/stagenumb label=\"1\"", player.Dump());
 			Assert.DoesNotMatch("Holder/(_prefab|_dot|candyNewsPopupComponent)\\s", player.Dump());
+			player.Command("click _container/201/friend");
+			Assert.Contains("FriendListPopup(Clone)/tableViewHolder/tableView/RootTransform/CellRoot0/CellContentRoot/CellContentDefault/usernameHolder/username label=\"Alice\"", player.Dump());
+			Assert.DoesNotMatch("Holder/prefabCell\\s", player.Dump());
+			player.Command("click FriendListPopup(Clone)/closeButtonHolder/closeButton");
 
 			// A swipe up closes the team popup, so a stage can be picked again.
 			player.Command("click _container/201/state");
