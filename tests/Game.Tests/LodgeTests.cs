@@ -35,6 +35,7 @@ public class LodgeTests
 			player.Command("click wgtNews");
 			Assert.Same(NewsState.Instance, State.currentState);
 			Assert.Contains("PageContentList(Clone)/" + news.Last["news_id"] + "/Background texture=BG_page-1", player.Dump());
+			Assert.DoesNotMatch("Holder/pfPageIndicator\\s", player.Dump());
 			player.Command("click News(Clone)/backToHomeHolder/backToHome");
 			Assert.Same(LodgeState.Instance, State.currentState);
 			Assert.Contains("wgtNews/Idicator/Label label=\"" + (news.Count - 1) + "\"", player.Dump());
@@ -68,6 +69,7 @@ public class LodgeTests
 			player.Command("click wgtDeck");
 			Assert.Same(MyDeckState.Instance, State.currentState);
 			Assert.Contains("popupDecks/textLabelHolder/textLabel label=\"Team 1\"", player.Dump());
+			Assert.DoesNotMatch("Holder/(prefabSelectMonster|ellipseDefaultItem|spriteMonsterShadowPrefab|prefabLeaderCheck|prefabRemoveCheck)\\s", player.Dump());
 
 			// In the list, the rows of the empty Team 3 show none of Team 1's skill icons, and the row template is no row.
 			player.Command("click buttonDeckMode");
@@ -133,6 +135,7 @@ public class LodgeTests
 			player.Command("wait 1");
 			string cell = "prefabSelectMonster(Clone)/tableViewHolder/tableView/RootTransform/CellRoot0/CellContentRoot/CellContentDefault";
 			string picked = player.Find(cell + "/monsterNameHolder/monsterName").GetComponent<UILabel>().text;
+			Assert.DoesNotMatch("Holder/prefabCell\\s", player.Dump());
 			player.Command("click " + cell);
 			player.Command("wait 1");
 			Assert.Equal(picked, UserData.Instance.User.getMonsterByID((string)deck["monsters"][2]).name);
@@ -152,6 +155,7 @@ public class LodgeTests
 			Assert.Same(GiftState.Instance, State.currentState);
 			Assert.Contains("giftName label=\"Welcome seeds\"", player.Dump());
 			Assert.Contains("totalGift label=\"5/100\"", player.Dump());
+			Assert.DoesNotMatch("Holder/(prefabCell|gachaAnimPrefab)\\s", player.Dump());
 
 			player.Command("click btnAcceptAll");
 			Assert.Contains("totalGift label=\"0/100\"", player.Dump());
@@ -179,6 +183,7 @@ public class LodgeTests
 			Assert.Contains("labelUserName label=\"" + me.nickname + "\"", player.Dump());
 			string leader = me.getMonsterByID(me.decks[me.getCurrentDeckIndex()].leader).name;
 			Assert.Contains("currentMonsterName label=\"" + leader + "\"", player.Dump());
+			Assert.DoesNotMatch("Holder/(prefabProfileInputStatusPopup|spriteMonsterShadowPrefab|ellipseDefaultItem)\\s", player.Dump());
 			// A hold on the wheel's front monster opens its detail; a swipe up closes it.
 			player.Command("hold ItemRoot#1/ItemContentRoot/ItemContent 0.5");
 			Assert.Contains("SkillPopup(Clone)/lblMonsterNameHolder/lblMonsterName label=\"[402b12]" + leader + "[-]\"", player.Dump());
@@ -210,6 +215,7 @@ public class LodgeTests
 			JToken post = ((JArray)Held(player).Data["wall"]).Single();
 			Assert.Equal(UserData.Instance.User.uid, (int)post["comment_uid"]);
 			Assert.Contains("postElementPrefab(Clone)/labelMessageHolder/labelMessage label=\"" + text.Substring(0, 60) + "...\"", player.Dump());
+			Assert.DoesNotMatch("Holder/(postElementPrefab|prefabProfileInputStatusPopup|prefabConfirmRemovePopup)\\s", player.Dump());
 
 			player.Command("hold postElementPrefab(Clone) 1");
 			Assert.Contains("prefabProfileInputStatusPopup(Clone)/statusTextHolder/statusText/labelHolder/label label=\"" + text + "\"", player.Dump());
@@ -237,6 +243,7 @@ public class LodgeTests
 			string dump = player.Dump();
 			Assert.Contains("bottomTextObject label=\"" + had + "/" + monsters.Count + "\"", dump);
 			Assert.Contains("CellRoot" + (monsters.Count - 1) / 5 + "/CellContentRoot/CellContentTypeMonster/Monster1", dump);
+			Assert.DoesNotMatch("Holder/(prefabCell|prefabSkillCell)\\s", dump);
 
 			player.Command("click CellRoot0/CellContentRoot/CellContentTypeMonster/Monster1");
 			Assert.Contains("SkillPopup(Clone)/lblMonsterNameHolder/lblMonsterName label=\"[402b12]" + monsters[0]["name"] + "[-]\"", player.Dump());

@@ -56,6 +56,7 @@ public class PvPTests
 			player.Command("click buttonLockerRoom");
 			player.Command("select popupDecks Team 2");
 			Assert.Contains("currentMonsterName label=\"Breezel\"", player.Dump());
+			Assert.DoesNotMatch("Holder/(ellipseDefaultItem|spriteMonsterShadowPrefab|prefabLeaderCheck|prefabRemoveCheck)\\s", player.Dump());
 			player.Command("hold ItemRoot#1/ItemContentRoot/ItemContent 0.5");
 			Assert.Contains("SkillPopup(Clone)/lblMonsterNameHolder/lblMonsterName label=\"[402b12]Breezel[-]\"", player.Dump());
 			player.Command("drag SkillPopup(Clone)/touchComponentHolder/touchComponent 0 120");
@@ -69,6 +70,9 @@ public class PvPTests
 			player.Command("click btnFindMe");
 			player.Command("wait 1");
 			Assert.Contains("CellRoot7/CellContentRoot/CellContentDefault/lblNameHolder/lblName label=\"Player\"", player.Dump());
+			player.Command("click btnRankPage");
+			Assert.DoesNotMatch("Holder/prefabOpponentCell\\s", player.Dump());
+			player.Command("click backgroundOverlay");
 			player.Command("click btnReward");
 			Assert.Contains("rewardPopup(Clone)/pagePrefabHolder/pagePrefab(Clone)/Content texture=pvp_reward_hollow_pit", player.Dump());
 			player.Command("click btnBack");
@@ -88,6 +92,7 @@ public class PvPTests
 			string opponents = player.Dump();
 			Assert.Contains(cell + "/opponentNameHolder/opponentName label=\"" + strongest["name"] + "\"", opponents);
 			Assert.Contains(cell + "/opponentVPHolder/opponentVP label=\"Reward [9a0902]30 VP\"", opponents);
+			Assert.DoesNotMatch("Holder/(prefabOpponentCell|prefabOpponentCellBottomPadding)\\s", opponents);
 
 			player.Command("click " + cell);
 			player.Command("wait 1");
