@@ -60,6 +60,9 @@ public class PvPTests
 			player.Command("hold ItemRoot#1/ItemContentRoot/ItemContent 0.5");
 			Assert.Contains("SkillPopup(Clone)/lblMonsterNameHolder/lblMonsterName label=\"[402b12]Breezel[-]\"", player.Dump());
 			player.Command("drag SkillPopup(Clone)/touchComponentHolder/touchComponent 0 120");
+			// The list view's rows show the team's skills.
+			player.Command("click buttonDeckMode");
+			Assert.Contains("gridMonsters/prefabMonsterRow(Clone)/gridSkillsHolder/gridSkills/skill0 texture=", player.Dump());
 			player.Command("click buttonBack");
 			player.Command("wait 1");
 			Assert.Equal(1, (int)me.Data["pvp"]["deck_id"]);
