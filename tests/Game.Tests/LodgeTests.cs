@@ -221,6 +221,14 @@ public class LodgeTests
 			Assert.Contains("prefabProfileInputStatusPopup(Clone)/statusTextHolder/statusText/labelHolder/label label=\"" + text + "\"", player.Dump());
 			player.Command("click prefabProfileInputStatusPopup(Clone)/buttonOkHolder/buttonOk");
 
+			// A second post takes the top and the focus; Delete, pressed off the list, removes that post.
+			player.Command("click buttonComment");
+			player.Command("type prefabProfileInputStatusPopup(Clone)/statusTextHolder/statusText Second post");
+			player.Command("click prefabProfileInputStatusPopup(Clone)/buttonEnterTextHolder/buttonEnterText");
+			player.Command("click buttonDelete");
+			player.Command("click prefabConfirmRemovePopup(Clone)/btnConfirmHolder/btnConfirm");
+			Assert.Equal(text, (string)((JArray)Held(player).Data["wall"]).Single()["comment"]);
+
 			player.Command("click Post(Clone)/buttonBackHolder/buttonBack");
 			player.Command("wait 1");
 			Assert.Same(ProfileState.Instance, State.currentState);
