@@ -155,6 +155,7 @@ public class LodgeTests
 			Assert.Same(GiftState.Instance, State.currentState);
 			Assert.Contains("giftName label=\"Welcome seeds\"", player.Dump());
 			Assert.Contains("totalGift label=\"5/100\"", player.Dump());
+			Assert.Equal(5, player.Dump().Split('\n').Count(l => l.Contains("/giftName label=")));
 			Assert.DoesNotMatch("Holder/(prefabCell|gachaAnimPrefab)\\s", player.Dump());
 
 			player.Command("click btnAcceptAll");
