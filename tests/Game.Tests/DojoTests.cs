@@ -25,7 +25,7 @@ public class DojoTests
 				Assert.Same(DojoState.Instance, State.currentState);
 				string list = player.Dump();
 				Assert.Contains("Dojo(Clone)/lblMonsterNumHolder/lblMonsterNum label=\"6/100\"", list);
-				Assert.DoesNotContain("monsterPrefabHolder/monsterPrefab/", list);
+				Assert.DoesNotMatch("(monsterPrefabHolder/monsterPrefab|lastBehaviorSelectedCell)/", list);
 
 				for (int i = 0; i < 6; i++)
 				{

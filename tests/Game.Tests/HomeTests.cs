@@ -61,7 +61,7 @@ public class HomeTests
 			player.Command("wait 2");
 			Assert.Same(AnnouncementState.Instance, State.currentState);
 			Assert.Contains("title label=\"The servers rest every Tuesday", player.Dump());
-			Assert.DoesNotMatch("Holder/prefabCell\\s", player.Dump());
+			Assert.DoesNotMatch("Holder/(prefabCell|lastBehaviorSelectedCell|announcementPopup)\\s", player.Dump());
 			// Each notice of the list opens in its popup, which a swipe up closes.
 			foreach (var notice in new[] { ("CellRoot0", "The servers rest every Tuesday"), ("CellRoot1", "Welcome to the pumpkin patch.") })
 			{
