@@ -37,7 +37,7 @@ public abstract class UIWidget : MonoBehaviour
 
 public class UILabel : UIWidget
 {
-	string mText = "";
+	[SerializeField] string mText = "";
 	public int lineWidth;
 	UIFont mFont;
 
