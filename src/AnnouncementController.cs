@@ -82,11 +82,12 @@ public class AnnouncementController : GUIController
     {
         var cell = selectedCell.GetComponent<AnnouncementCell>();
         cell.readIcon.gameObject.SetActive(true);
-        // Only unread items are queued; reopening an item in the same visit adds its id again, so
-        // readList can hold duplicates.
+        // Only unread items are queued; the item is then marked read so reopening it in the same
+        // visit does not add its id again.
         if (anouncementModel.news[selectedCell.GetComponent<UITableViewCell2>().cellIndex].if_read == 0)
         {
             readList.Add(anouncementModel.news[selectedCell.GetComponent<UITableViewCell2>().cellIndex].news_id);
+            anouncementModel.news[selectedCell.GetComponent<UITableViewCell2>().cellIndex].if_read = 1;
         }
         else
         {
@@ -161,8 +162,7 @@ public class AnnouncementController : GUIController
     {
         GameObject cell = null;
 
-        // A reused cell keeps old state; TableViewUpdateCellAtIndex resets colours but only hides
-        // readIcon, never shows it.
+        // A reused cell keeps old state; TableViewUpdateCellAtIndex resets colours and readIcon.
         cell = tableView.dequeReusableTableViewCell("Default");
         if (cell == null)
         {
@@ -192,6 +192,10 @@ public class AnnouncementController : GUIController
         if (anouncementModel.news[position].if_read == 1)
         {
             cell.readIcon.gameObject.SetActive(false);
+        }
+        else
+        {
+            cell.readIcon.gameObject.SetActive(true);
         }
         cell.bg.color = new Color(186 / 255f, 150 / 255f, 107 / 255f);
         cell.title.color = new Color(237 / 255f, 228 / 255f, 192 / 255f, 1);
