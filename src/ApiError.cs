@@ -55,12 +55,11 @@ public class ApiError
 	}
 
     /// <summary>
-    /// Matches by text in the message, not by code. Any message containing 500, 502 or 900 counts,
-    /// and a null message throws.
+    /// Matches by code: any code of 500 or above counts as a server error.
     /// </summary>
     public bool IsServerError()
     {
-		return message.Contains("500") || message.Contains("502") || message.Contains("900");
+		return code >= (int)ErrorCode.INTERNAL_SERVER_ERROR;
     }
 
 	public bool IsClientError()
