@@ -35,6 +35,7 @@ public class AreaDisplay : MonoBehaviour
 
 		if(isOpen && !hasEvent)
 		{
+			UIEventListener.Get(changed).onClick -= OnAreaIconClick;
 			UIEventListener.Get(changed).onClick += OnAreaIconClick;
 
 			changed.GetComponent<BoxCollider>().enabled = true;
