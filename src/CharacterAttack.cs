@@ -735,11 +735,15 @@ public class CharacterAttack
                 haveBadEffect = true;
                 Common.DestroyStatusEffect(monster, badIds[i]);
                 monster.status_effect.Remove(badIds[i]);
-                // The indexer throws when a set bad flag has no timer under its id.
-                Skill skill = monster.status_effect_timer[badIds[i].ToString()].skill;
+                // A set bad flag may have no timer under its id when it was applied with zero duration.
+                Skill skill = monster.status_effect_timer.ContainsKey(badIds[i].ToString()) ? monster.status_effect_timer[badIds[i].ToString()].skill : null;
                 if (skill != null)
                 {
                     monster.RemoveStatusEffect(skill.status_effect, skill.attribute);
+                }
+                else
+                {
+                    monster.StatusEffectFlag &= ~(1 << badIds[i]);
                 }
                 monster.status_effect_timer.Remove(badIds[i].ToString());
             }
