@@ -183,6 +183,7 @@ public class CollectionSelectMonserController : MonoBehaviour {
                         }
                         temp.enabled = true;
                         temp.shader = Shader.Find("Unlit/Premultiplied Colored");
+                        tempGO.SetActive(true);
                         GUIHelper.SetTexture(tempGO, "Monster_HeadShot", tempMonster.ResourceId, SetTexture.HeadShotPlaceHolder);
                     }
                 }
@@ -219,6 +220,7 @@ public class CollectionSelectMonserController : MonoBehaviour {
                         }
                         temp.enabled = true;
                         temp.shader = Shader.Find("Unlit/Transparent Colored");
+                        tempGO.SetActive(true);
                         GUIHelper.SetTexture(tempGO, "SkillIcons", tempMonster.ResourceId, SetTexture.SkillIconPlaceHolder);
                     }
                 }                
@@ -312,8 +314,9 @@ public class CollectionSelectMonserController : MonoBehaviour {
         if (currentSortValue == SortType.Skill)
         {
             filterObject.SetActive(true);
-            // Only the popup's label is reset to ALL. mCurrentFilterSkill keeps its last value.
-            popupFilter.GetComponent<UIPopupList>().textLabel.text = FILTER_ALL;
+            // The popup's selection is reset to ALL here, which also resets mCurrentFilterSkill, so
+            // choosing the same element again is a change.
+            popupFilter.selection = FILTER_ALL;
 			TrackEvent.Intance.LogEvent("collection_skill", AnalyticPositionConstant.COLLECTION_SKILL, null, null);
         }
         else
@@ -350,6 +353,7 @@ public class CollectionSelectMonserController : MonoBehaviour {
             // Rebuilding from the model drops any element filter, so the grid shows every skill
             // again.
             mSkills = skillCollectionModel.skills;
+            mCurrentFilterSkill = FILTER_ALL;
 
             mSortedSkills = new List<Skill>(mSkills);
             numOfRow = Mathf.CeilToInt (mSortedSkills.Count / (float)NUM_SKILL_IN_ROW);
