@@ -259,7 +259,7 @@ public class DungeonResultController : MonoBehaviour
 
     void ShowNextMonsterAnimation ()
     {
-        while (monsterAnimationIndex < result.monsters.Length)
+        while (result.monsters != null && monsterAnimationIndex < result.monsters.Length)
         {
             MonsterStats monster = result.monsters[monsterAnimationIndex++];
             // Only monsters that learned or can awaken a skill get an animation; the rest are
@@ -274,7 +274,7 @@ public class DungeonResultController : MonoBehaviour
 
         // When every monster has been shown, the choices are sent if any exist; either way the
         // user data is then reloaded.
-        if (monsterAnimationIndex >= result.monsters.Length)
+        if (result.monsters == null || monsterAnimationIndex >= result.monsters.Length)
         {
             if(postData != null) PostAwakenSkillConfirmation ();
             else

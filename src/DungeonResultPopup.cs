@@ -224,7 +224,7 @@ public class DungeonResultPopup : Popup
         // Null monster entries are skipped without using a slot, so slot index and array index can
         // differ.
         int count = 0;
-        foreach (var monster in result.monsters)
+        foreach (var monster in result.monsters ?? new MonsterStats[0])
         {
             if (monster == null)
                 continue;
