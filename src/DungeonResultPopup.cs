@@ -485,11 +485,21 @@ public class DungeonResultPopup : Popup
             gaugeClipSources.Remove(go.name);
         }
 
-        // The index parsed from the name is used on result.monsters, which only matches the slot
-        // when no earlier entry was null.
+        // The index parsed from the name counts only non-null entries of result.monsters, so it
+        // matches the slot.
         int index = int.Parse(go.name);
 
-        MonsterStats monster = result.monsters[index];
+        MonsterStats monster = null;
+        foreach (var candidate in result.monsters)
+        {
+            if (candidate == null)
+                continue;
+            if (index-- == 0)
+            {
+                monster = candidate;
+                break;
+            }
+        }
         int levelChanged = monster.current_level.level - monster.previous_level.level;
         
         // A level gain plays the level-up effect and reports finish when its fade ends; otherwise
