@@ -29,7 +29,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 			}, 1f);
 		}
 		else {
-			// These two flags also clear the skill, so attackMonster runs with a null usedSkill.
+			// These two flags clear the skill, so attackMonster makes a plain attack on one monster.
 			if ((entity.enemyComponent.StatusEffectFlag & 32768) != 0
                     || (entity.enemyComponent.StatusEffectFlag & 16777216) != 0) { // hiệu ứng cưỡng bức hoặc hiệu ứng ra đòn trước
 				usedSkill = null;
@@ -88,6 +88,9 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 		}
 		else if ((entity.enemyComponent.StatusEffectFlag & 16384) != 0) {
 			CharacterAttack.EnemyAttackAllyByChaos(entity.enemyComponent, entity.BattleController.enemyComponents);
+		}
+		else if (usedSkill == null) {
+			CharacterAttack.EnemyAttackMonsterBySpecialEffect(entity.enemyComponent, entity.monstersComponent);
 		}
 		else {
 			bool isFoundRemoveStatusEffectMonster = false; // dung de tinh trailing skill
