@@ -790,6 +790,11 @@ public class FarmerMarketController : GUIController
             popup.message = GetError(error);
             popup.crystal = farmerMarketData.crystal.ToString();
             popup.button1Text = "OK";
+            popup.OnHide += delegate(Popup obj)
+            {
+                isGacha = false;
+                EnablePopup();
+            };
             popup.button1Click = delegate
             {
                 isGacha = false;
@@ -858,6 +863,7 @@ public class FarmerMarketController : GUIController
             Destroy(page);
         }
         marketPages.Clear();
+        marketItems.Clear();
         DisplayMarketPage();
 
         ViewsManager.Instance.HideLoadingSpiner();
