@@ -494,7 +494,7 @@ public class FarmerMarketController : GUIController
                 DisplayMarketItem(page, item);
             }
 
-            Vector3 localPosition = page.transform.position;
+            Vector3 localPosition = page.transform.localPosition;
             // Pages sit side by side at x = 0, 640, 1280... so one swipe of pageWidth moves one
             // page.
             localPosition.x = pageWidth * (i - 1);

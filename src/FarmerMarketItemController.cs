@@ -17,7 +17,7 @@ public class FarmerMarketItemController : MonoBehaviour {
         // Descriptions with a line break are moved to y = -107, apparently to fit two lines.
         if (marketItem.description.IndexOf("\n") != -1)
         {
-            Vector3 descriptionPosition = description.transform.position;
+            Vector3 descriptionPosition = description.transform.localPosition;
             descriptionPosition.y = -107;
             description.transform.localPosition = descriptionPosition;
         }

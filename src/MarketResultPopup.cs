@@ -75,7 +75,7 @@ public class MarketResultPopup : Popup {
 			
 			controller.monsterStats = monsterStats;
 			
-			Vector3 pos = obj.transform.position;	
+			Vector3 pos = obj.transform.localPosition;	
 			// Pages sit side by side, one pageWidth apart, matching swipePage.scrollWidth.
 			pos.x = pageWidth * (count - 1);
 			
