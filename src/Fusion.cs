@@ -1841,6 +1841,12 @@ public class Fusion : GUIController
 
 				_pageIndicatorGroup.SetActive(false);
 			}
+			else
+			{
+				fusionType = FusionType.home;
+				ShowMessage(Messages.NOT_HAVE_MATERIAL);
+				return;
+			}
 		}
 		else if (fusionType == FusionType.limitBreak)
 		{
