@@ -51,19 +51,20 @@ public class BaseMonster : MonoBehaviour {
 		{
 			if (DevelopmentSettings.USE_LOCAL_RESOURCE)
 			{
+				int index = i;
 				ResourceManager.Load<Texture2D>(monster.skills[i].Icon, DevelopmentSettings.GetDefaultResourcePath("skill"), 
 					delegate(string url, object data) {	
 		
 						if (data != null) 
 						{
-							// The lambda captures the loop variable i; the callback uses whatever
-							// value i holds when it runs.
-							monsterTexture.skills[i].enabled = true;
-							monsterTexture.skills[i].mainTexture = data as Texture2D;
+							// The lambda reads a copy of the loop variable, so it fills its own slot.
+							monsterTexture.skills[index].enabled = true;
+							monsterTexture.skills[index].mainTexture = data as Texture2D;
 						}
 						
 					});
 			} else {
+				monsterTexture.skills[i].enabled = true;
 				GUIHelper.SetTexture(monsterTexture.skills[i].gameObject, 
 			                     "SkillIcons", 
 			                     monster.skills[i].ResourceId, 

@@ -58,6 +58,7 @@ public class FusionBaseMonster : MonoBehaviour
             }
             else
             {
+                skills[i].enabled = true;
                 GUIHelper.SetTexture(skills[i].gameObject, "SkillIcons",
                         monster.skills[i].ResourceId, SetTexture.SkillIconPlaceHolder);
             }
