@@ -172,6 +172,9 @@ public class FusionResultPopup : Popup
     /// <returns>The animation.</returns>
     private IEnumerator ResultAnimation()
     {        
+        // Hold one count until the final endAnimation call below.
+        animationCount++;
+
         // The max level animation runs only on a limit break that actually changed the maximum.
         if(this.fusionType == FusionType.limitBreak 
             && !this.baseMonster.max_level.Equals(this.resultMonster.max_level))
@@ -191,8 +194,8 @@ public class FusionResultPopup : Popup
             index++;
         }
 
-        // The final endAnimation call matches no started animation, so the popup still becomes
-        // ready when nothing animated.
+        // The final endAnimation call releases the count held at the start, so the popup still
+        // becomes ready when nothing animated.
         yield return new WaitForSeconds(0.1f);        
         endAnimation();
     }
