@@ -794,6 +794,21 @@ public class FusionSelectMonsterController : MonoBehaviour
 		
 		currentFilter = filter;
 		FilterUpdate(filter);
+		switch(currentSortValue)
+		{
+			case SortValue.NEWEST:
+				mFilteredMonsters = mFilteredMonsters.OrderByDescending(x => x.addtime).ToList();
+				break;
+			case SortValue.STRONGEST:
+				mFilteredMonsters = mFilteredMonsters.OrderByDescending(x => x.strength).ToList();
+				break;
+			case SortValue.WEAKEST:
+				mFilteredMonsters = mFilteredMonsters.OrderBy(x => x.strength).ToList();
+				break;
+			case SortValue.LIMIT_BREAK:
+				mFilteredMonsters = mFilteredMonsters.Where(x => x.limit_breakable).OrderBy(x => x.limit_breakable).ToList();
+				break;
+		}
 		ResetTableView();
 	}
 	

@@ -467,6 +467,15 @@ public class FusionSellMonsterController : MonoBehaviour {
 		SoundManager.Instance.Play (SoundManager.Instance.ButtonTap);
 		currentFilter = filter;
 		FilterUpdate (filter);
+		// FilterUpdate rebuilds the list newest first, so the current sort is applied again.
+		switch (currentSortValue) {
+		case SortValue.STRONGEST:
+			mFilteredMonsters = mFilteredMonsters.OrderByDescending (x => x.strength).ToList ();
+			break;
+		case SortValue.WEAKEST:
+			mFilteredMonsters = mFilteredMonsters.OrderBy (x => x.strength).ToList ();
+			break;
+		}
 
 		ResetTableView ();
 	}
