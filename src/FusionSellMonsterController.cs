@@ -200,19 +200,20 @@ public class FusionSellMonsterController : MonoBehaviour {
 					int levelSkills = 0;
 
 					if (DevelopmentSettings.USE_LOCAL_RESOURCE) {
+						int slot = i;
 						ResourceManager.Load<Texture2D> (monsterModel.skills [i].Icon, DevelopmentSettings.GetDefaultResourcePath ("skill"), (url, data) => {
 							if (data != null) {
-								monsterCell.skills [i].gameObject.SetActive (true);
-								monsterCell.skills [i].pivot = UIWidget.Pivot.Left;
+								monsterCell.skills [slot].gameObject.SetActive (true);
+								monsterCell.skills [slot].pivot = UIWidget.Pivot.Left;
 
 								if (monsterModel.IsDead == true) {
 									// shader is greyscale
-									monsterCell.skills [i].shader = GUIHelper.GetGreyScaleShader ();
+									monsterCell.skills [slot].shader = GUIHelper.GetGreyScaleShader ();
 								} else {
 									// shader is normal
-									monsterCell.skills [i].shader = GUIHelper.GetTransparentColorShader ();
+									monsterCell.skills [slot].shader = GUIHelper.GetTransparentColorShader ();
 								}
-								monsterCell.skills [i].mainTexture = data as Texture2D;
+								monsterCell.skills [slot].mainTexture = data as Texture2D;
 							}
 						});
 					} else {

@@ -87,19 +87,20 @@ public class MonsterRowDetail : MonoBehaviour
                     uiTexSkills[i].gameObject.SetActive(true);
                     if (DevelopmentSettings.USE_LOCAL_RESOURCE)
                     {
+                        int index = i;
                         ResourceManager.Load<Texture2D>(monsterModel.skills[i].Icon, delegate(string url, object data)
                         {
                             // If the load returns no data, the default skill texture is used.
                             Texture2D skillTex = texSkillDefault as Texture2D;
                             if (data != null) skillTex = (Texture2D)data;
-                            uiTexSkills[i].mainTexture = skillTex;
+                            uiTexSkills[index].mainTexture = skillTex;
                             if (monsterModel.IsDead)
                             {
-                                uiTexSkills[i].shader = GUIHelper.GetGreyScaleShader();
+                                uiTexSkills[index].shader = GUIHelper.GetGreyScaleShader();
                             }
                             else
                             {
-                                uiTexSkills[i].shader = GUIHelper.GetTransparentColorShader();
+                                uiTexSkills[index].shader = GUIHelper.GetTransparentColorShader();
                             }
                         });
                     }
