@@ -1097,6 +1097,7 @@ public class HomeMenu : GUIController
 				ViewsManager.Instance.ShowNetworkError(delegate() {
 					SetupMenuTutorialMode(returnHandler);
 				}, null, null);
+				return;
 			}
 		
 			else
