@@ -7,6 +7,7 @@ public class ImageSaver : MonoBehaviour {
 
     public Texture2D test;
     WWW www;
+    bool fileWritten;
 
 	// Use this for initialization
 	void Start () {
@@ -21,15 +22,18 @@ public class ImageSaver : MonoBehaviour {
     public IEnumerator SaveTexture(string imageName, string saveAs) {
         WWW www = new WWW("file://" + Application.dataPath + "//Resources//Deck//" + imageName + ".png");
         yield return www;
-        if(www.texture != null) {
-            Debug.Log("success");
+        if(!string.IsNullOrEmpty(www.error) || www.texture == null) {
+            Debug.Log(www.error);
+            yield break;
         }
+        Debug.Log("success");
         Texture2D tex = www.texture;
         byte[] byteArray = tex.EncodeToPNG();
         string temp = System.Convert.ToBase64String(byteArray);
         PlayerPrefs.SetString(saveAs, temp);
         PlayerPrefs.SetInt(saveAs + "_w", tex.width);
         PlayerPrefs.SetInt(saveAs + "_h", tex.height);
+        fileWritten = false;
     }
 
     /// <summary>
@@ -58,7 +62,12 @@ public class ImageSaver : MonoBehaviour {
     }
     
         void Update () {
-        // Runs every frame, so the preference is decoded and the file rewritten once per frame.
+        // Runs every frame, but the preference is decoded and the file written only once after each
+        // save, and not before the preference exists.
+        if (fileWritten || !PlayerPrefs.HasKey("bar")) {
+            return;
+        }
+        fileWritten = true;
         test = RetriveTexture("bar");
         SaveTextureToFile(test, "fyq");
         }
