@@ -278,7 +278,7 @@ public class ListView: Scroller
 
                         if (preItemNum == itemNum)
                         {
-                            if (itemNum < dataSource.GetNumberItem())
+                            if (itemNum >= 0 && itemNum < dataSource.GetNumberItem())
                             {
                                 dataSource.OnItemClicked(itemNum);
 
@@ -394,7 +394,7 @@ public class ListView: Scroller
         int itemNum = ItemAtPosition(distance);
 
         // A hold only fires on the item that already has focus.
-        if (itemNum == currentItemIndex ) {
+        if (itemNum >= 0 && itemNum == currentItemIndex ) {
 			dataSource.OnHoldItem(currentItemIndex);
 		}
 	}
