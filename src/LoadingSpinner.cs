@@ -98,9 +98,13 @@ public class LoadingSpinner : GUIController
 	
 	public void StartLoading()
 	{
-		// Only the counter is reset here; the slider value and fill direction keep their last
-		// values.
+		// The counter is reset here; the slider value and fill direction are reset as well
+		// when the text mode is off.
 		spinnerCounter = 0;					
+		if (!isTextSpinner)
+		{
+			ResetSpinner();
+		}
 		gameObject.SetActive(true);
 		isLoading = true;
 	}
