@@ -51,7 +51,9 @@ public class LoadingTips : MonoBehaviour {
 			// The object may already be destroyed; Unity's null check on the destroyed component
 			// guards against that.
 			if( currentLoading ) {
-				if (currentLoading.currentState == State.Appearing || currentLoading.currentState == State.Showing) {
+				if (currentLoading.currentState == State.Idle && currentLoading.nextState == State.Appearing) {
+					currentLoading.nextState = State.Idle;
+				} else if (currentLoading.currentState == State.Appearing || currentLoading.currentState == State.Showing || currentLoading.nextState == State.Appearing) {
 					currentLoading.StartDisplay( display );
 				}
 			}
