@@ -212,9 +212,8 @@ public class MonsterStats : MonsterBase
             if (eft.skill.status_effect.status_effect_id == CharacterAttack.STATUS_EFFECT_BERSERK || eft.skill.status_effect.status_effect_id == CharacterAttack.STATUS_EFFECT_CHARGE || eft.skill.status_effect.status_effect_id == CharacterAttack.STATUS_EFFECT_REVERSE)
                 continue;
 
-            // se_duration is in milliseconds and divided as an int, so 2500 gives 2 seconds and
-            // anything under 1000 expires on the first update.
-            if (eft.timerCounter >= (eft.skill.status_effect.se_duration / 1000))
+            // se_duration is in milliseconds and divided as a float, so 2500 gives 2.5 seconds.
+            if (eft.timerCounter >= (eft.skill.status_effect.se_duration / 1000f))
             {
                 Common.DestroyStatusEffect(this, eft.statusID);
                 status_effect.Remove(eft.statusID);
