@@ -445,6 +445,7 @@ public class MyDeckEllipseMode : MonoBehaviour
                     if (i < skillLength)
                     {
                         uiTexSkills[i].gameObject.SetActive(true);
+                        int skillIndex = i;
                         ResourceManager.Load<Texture2D>(model.skills[i].Icon, DevelopmentSettings.GetDefaultResourcePath("skill"),
                                                         delegate(string url, object data)
                         {
@@ -454,8 +455,8 @@ public class MyDeckEllipseMode : MonoBehaviour
                                 tex = (Texture2D)data;
                                 // A new material is made for each icon, so icons that share a
                                 // material do not all change when one is set.
-                                uiTexSkills[i].material = new Material(Shader.Find("Unlit/Transparent Colored"));
-                                uiTexSkills[i].material.mainTexture = tex;
+                                uiTexSkills[skillIndex].material = new Material(Shader.Find("Unlit/Transparent Colored"));
+                                uiTexSkills[skillIndex].material.mainTexture = tex;
 
                             }
                         });
