@@ -99,6 +99,7 @@ public class Popup : MonoBehaviour {
 			SoundManager.Instance.Play(slideClip, false, false, 1);
 		}else{
 			ready = true;
+			FinishShow();
 		}
 	}
 	
