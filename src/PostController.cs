@@ -155,7 +155,8 @@ public class PostController : GUIController, IListViewDataBinding {
 		Feeds feed = new Feeds();
 		// Only the wall id and the viewer's uid are sent; the server decides whether this user may
 		// delete the post.
-		feed.user_wall_id = profileModel.feeds[selectedItem].user_wall_id;
+		Feeds selectedFeed = profileModel.feeds[selectedItem];
+		feed.user_wall_id = selectedFeed.user_wall_id;
 		feed.uid = UserData.Instance.User.uid;
 
 		ServerApi.Instance.ReadObject<ServerApiResponse<object>, object> (ApiProfile.RemoveWall, feed, 
@@ -172,7 +173,7 @@ public class PostController : GUIController, IListViewDataBinding {
 		(response) => { // OnSuccess
 			ViewsManager.Instance.HideLoadingSpiner(false);
 			//comment เลือก
-			profileModel.feeds.RemoveAt(selectedItem);
+			profileModel.feeds.Remove(selectedFeed);
 			//OnDataSourceChanged listview
 			listPost.OnDataSourceChanged();
 			//รีเซต ตำแหน่ง ค่า comment
