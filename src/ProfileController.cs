@@ -228,7 +228,9 @@ public class ProfileController : GUIController
 						// Pixel-perfect size first, then scaling per monster, then the global
 						// scale; in a different order the scales would be overwritten.
 						uiTex.gameObject.transform.localScale = uiTex.gameObject.transform.localScale * DevelopmentSettings.sMonsterScaleNormal;
-						monsterTextures[index] = texture;
+						if(index < monsterTextures.Length){
+							monsterTextures[index] = texture;
+						}
 					}
 				});
 		}
@@ -248,7 +250,9 @@ public class ProfileController : GUIController
 					uiTex.MakePixelPerfect();
 					GUIHelper.ScaleMonserTexture(monsterModel, uiTex.gameObject);
 					uiTex.gameObject.transform.localScale = uiTex.gameObject.transform.localScale * DevelopmentSettings.sMonsterScaleNormal;
-					monsterTextures[index] = texture;
+					if(index < monsterTextures.Length){
+						monsterTextures[index] = texture;
+					}
 				}
 			},
 			delegate(string url, System.Object fault) { // OnFailure
@@ -395,12 +399,13 @@ public class ProfileController : GUIController
 				if(i < skillCount){
 					uiTexSkills[i].gameObject.SetActive(true);
 					if(DevelopmentSettings.USE_LOCAL_RESOURCE){	
+						int slot = i;
 						ResourceManager.Load<Texture2D>( monsterModel.skills[i].Icon, DevelopmentSettings.GetDefaultResourcePath("skill"), 
 							delegate(String url, System.Object data){
 								if(data != null){
 									tex = (Texture2D)data;
-									uiTexSkills[i].material = new Material(Shader.Find("Unlit/Transparent Colored"));
-									uiTexSkills[i].material.mainTexture = tex;
+									uiTexSkills[slot].material = new Material(Shader.Find("Unlit/Transparent Colored"));
+									uiTexSkills[slot].material.mainTexture = tex;
 								}
 							});
 					}
