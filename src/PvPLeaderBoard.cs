@@ -192,7 +192,7 @@ public class PvPLeaderBoard : GUIController {
 						// If the player's row and the rows below it fill the view, that row goes
 						// at the top. Otherwise the table scrolls back so the view ends near the
 						// bottom of the list. Example: a 640-high view holds 4 rows of 160, so a
-						// row at index 20 snaps to row 16.
+						// list of 22 rows snaps to row 18.
 						int rowsBelow = mData.rows.Length - mMyRankIndex;
 						if(rowsBelow * CELL_HEIGHT >= TableHeight())
 						{
@@ -200,7 +200,7 @@ public class PvPLeaderBoard : GUIController {
 						}
 						else
 						{
-							int firstIndex = mMyRankIndex - (int)(TableHeight() / CELL_HEIGHT);
+							int firstIndex = mData.rows.Length - (int)(TableHeight() / CELL_HEIGHT);
 							firstIndex = Mathf.Max(0, firstIndex);
 							tableOpponents.SnapToCell(firstIndex, 0f);
 						}
