@@ -320,7 +320,9 @@ public class ProfileController : GUIController
 			_ShowMonsterDetailPopup(monsterModel);
 		}
 		SkillPopup skillPopupCtl = ViewsManager.Instance.GetController<SkillPopup>(GUIType.NONE);
-		skillPopupCtl.LockTouch(true);
+		if(!skillPopupCtl.gameObject.activeSelf){
+			skillPopupCtl.LockTouch(true);
+		}
 		skillPopupCtl.SetMonsterTexture(GetMonsterTextureAtIndex(index));
 		skillPopupCtl.SetSkillTexture(uiTexSkills);
 	}

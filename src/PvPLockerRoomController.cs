@@ -261,7 +261,9 @@ public class PvPLockerRoomController:GUIController
 			ShowMonsterDetailPopup (monsterModel);
 		}
 		SkillPopup skillPopup = ViewsManager.Instance.GetController<SkillPopup> ();
-		skillPopup.LockTouch (true);
+		if (!skillPopup.gameObject.activeSelf) {
+			skillPopup.LockTouch (true);
+		}
 		skillPopup.SetMonsterTexture (deckEllipseMode.GetMonsterTextureAtIndex (index));
 
 		if (mIsEllipseMode) {
