@@ -34,12 +34,13 @@ public class PvPOpponentCell : MonoBehaviour
 					monsters [i].transform.parent.gameObject.SetActive (true);
 
 					if (DevelopmentSettings.USE_LOCAL_RESOURCE) {
-						// The callback reads the loop variable i when it runs; a load that
-						// finishes after the loop ends sees i as 6.
+						// The callback reads a per-iteration copy of the slot index, so a load that
+						// finishes after the loop ends still targets its own slot.
+						int index = i;
 						ResourceManager.Load<Texture2D> (monster.Icon, DevelopmentSettings.GetDefaultResourcePath ("icon"), delegate(string url, object data) {
 						if(data!=null){
 							Texture2D texture=data as Texture2D;
-							monsters[i].mainTexture =texture;
+							monsters[index].mainTexture =texture;
 						}
 					});
 					} else {
