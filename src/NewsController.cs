@@ -161,7 +161,10 @@ public class NewsController : GUIController
 		{
 			Vector3 vector = this.mousePosition * 0.5f + Input.mousePosition * 0.5f;
 			this.cameraMove = (this.mousePosition - vector).x / this.cameraScale;
-			this.cameraForce += (this.cameraMove / Time.deltaTime - this.cameraSpeed) * 1f / Time.deltaTime;
+			if (Time.deltaTime > 0)
+			{
+				this.cameraForce += (this.cameraMove / Time.deltaTime - this.cameraSpeed) * 1f / Time.deltaTime;
+			}
 			this.mousePosition = vector;
 			if (Mathf.Abs(this.cameraForce) > 20f && this.canSwipe)
 			{

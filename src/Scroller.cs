@@ -103,7 +103,10 @@ public class Scroller: GestureComponent
                         moveAverage += Mathf.Abs(cameraMove);
                         // Force that makes the speed match the finger movement this frame; a zero
                         // deltaTime would divide by zero.
-                        cameraForce += (cameraMove / Time.deltaTime - cameraSpeed) * mass / Time.deltaTime;
+                        if (Time.deltaTime > 0)
+                        {
+                            cameraForce += (cameraMove / Time.deltaTime - cameraSpeed) * mass / Time.deltaTime;
+                        }
 
                         mousePosition = tmpPosition;
                     } else if (Input.GetMouseButtonUp(0))

@@ -418,7 +418,9 @@ public class StageMapController : GUIController {
                 Vector3 pos2 = (mousePosition * MOUSE_POSITION_FILTER_COEFFICIENT) + (Input.mousePosition * MOUSE_POSITION_FILTER_COEFFICIENT);
                 float dist = (mousePosition - pos2).x / cameraScale;
 
-                cameraForce += (((dist / Time.deltaTime) - cameraSpeed) * CAMERA_MASS) / Time.deltaTime;
+                if (Time.deltaTime > 0) {
+                    cameraForce += (((dist / Time.deltaTime) - cameraSpeed) * CAMERA_MASS) / Time.deltaTime;
+                }
                 mousePosition = pos2;
             } else if (Input.GetMouseButtonUp(0)) {
                 float cameraSpeed2 = cameraSpeed * CAMERA_MASS;
