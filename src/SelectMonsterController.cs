@@ -110,9 +110,9 @@ public class SelectMonsterController : MonoBehaviour {
 		// early meanwhile.
 		SimpleWaitAFrameThenCallback.instance.waitAFrameThenCallback(() => {
 			mMonsters = _monsters;
-			// Because FilterUpdate skips a filter equal to the current one, a second call with the
-			// same ALL filter keeps the old filtered list instead of rebuilding it from the new
-			// monsters.
+			// FilterUpdate skips a filter equal to the current one, so the current filter is cleared
+			// first to rebuild the filtered list from the new monsters.
+			mCurrentFilter = string.Empty;
 			FilterUpdate(FILTER_ALL);
 			
 			ResetTableView();
