@@ -125,15 +125,14 @@ public class ServerApi
 		get { return serverTime; }
 	}
 	
-	private static Dictionary<string, string> dict = new Dictionary<string, string>();
     public void ReadObject<T, V>(string api, string jsonParam, HttpRequest.OnFailure onFailure = null,
 	 HttpRequest.OnSuccess onSuccess = null, RequestType requestType = RequestType.POST)
 		where T : ServerApiResponse<V>
 		where V : class
 	{
-		// Both overloads reuse one static dictionary, so its contents are replaced on every call
-		// and are shared with any request still holding it.
-		dict.Clear();
+		// Each call builds its own parameter dictionary, so a pending request keeps its own
+		// contents.
+		Dictionary<string, string> dict = new Dictionary<string, string>();
 		if(string.IsNullOrEmpty(jsonParam))
 		{
 			// An empty or null parameter string is sent as "{}" so the server always receives a
@@ -152,7 +151,7 @@ public class ServerApi
 		where T : ServerApiResponse<V>
 		where V : class
 	{
-		dict.Clear();
+		Dictionary<string, string> dict = new Dictionary<string, string>();
 		// A null model is sent as "{}" as well; otherwise its ToString output becomes the "data"
 		// value.
 		if(postData != null)
@@ -187,11 +186,13 @@ public class ServerApi
 		where T : ServerApiResponse<V>
 		where V : class
     {
-		// The cache key pairs the api path with the hash of the parameter dictionary; a null
+		// The cache key pairs the api path with a hash of the parameter contents; a null
 		// dictionary uses 0.
 		int hashCode = 0;
 		if(paramters != null) {
-			hashCode = paramters.GetHashCode();
+			foreach(KeyValuePair<string, string> kv in paramters) {
+				hashCode ^= (kv.Key + "\n" + kv.Value).GetHashCode();
+			}
 		}
 		
 		if(DevelopmentSettings.ENABLE_API_CACHE)
@@ -299,7 +300,10 @@ public class ServerApi
 				
 		string logData = "Api Error";
 		logData += "\nUrl: " + url;
-		logData += "\nHeader: " + JsonWriter.Serialize(HttpRequest.Header);
+		Hashtable logHeader = new Hashtable(HttpRequest.Header);
+		logHeader.Remove("AUTHORIZATION");
+		logHeader.Remove("ZERO-FACEBOOK-ACCESS-TOKEN");
+		logData += "\nHeader: " + JsonWriter.Serialize(logHeader);
 		
 		if(param != null)
 			logData += "Params: " + JsonWriter.Serialize(param);
