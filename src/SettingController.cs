@@ -161,9 +161,9 @@ public class SettingController : GUIController
 	void OnFriendNotificationClicked (UICheckButton button)
 	{
 		ViewsManager.Instance.ShowLoadingSpiner(true, true);
-		// Uses the same remote-notification call as the system toggle; only the stored flag
-		// differs.
-		RemoteNotification.setRemoteNotificationsEnabled(button.Checked, delegate(SimpleAPIStatus status, Error error) {
+		// Uses the same remote-notification call as the system toggle, kept enabled while system
+		// notifications are on.
+		RemoteNotification.setRemoteNotificationsEnabled(button.Checked || Setting.Instance.SystemNotificationEnabled, delegate(SimpleAPIStatus status, Error error) {
 			ViewsManager.Instance.HideLoadingSpiner();
 			if (status == SimpleAPIStatus.SUCCESS) {
 				Setting.Instance.FriendNotificationEnabled = button.Checked;
@@ -221,12 +221,15 @@ public class SettingController : GUIController
 	}
 
 	/// <summary>
-	/// post is never read here, so every call posts or starts a login.
+	/// When post is false only the local selection changes; otherwise the call posts or starts a login.
 	/// </summary>
 	private void UpdateAvatarSelection(bool isMonster, bool post = true)
 	{
 		AnalyticAddLog();
 		SwitchAvatar(isMonster);
+		if (!post) {
+			return;
+		}
 		if (isMonster) {
 			PostSettingAvatar(0);
 		} else {
@@ -320,7 +323,7 @@ public class SettingController : GUIController
 		ServerApi.Instance.ReadObject<ServerApiResponse<AvatarSelection>, AvatarSelection>(
 			ApiCommon.ChangeAvatar,
 			delegate (object obj) {
-				// Error callback: reverts to the other avatar, which itself posts again.
+				// Error callback: reverts to the other avatar without posting again.
 				UpdateAvatarSelection(!isAvatarMonster, false);
 				ViewsManager.Instance.HideLoadingSpiner();
 				MessageBox.Show("Error", LocalizationText.GetText("NOT_WORK"), "OK");
