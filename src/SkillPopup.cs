@@ -212,13 +212,14 @@ public class SkillPopup : GUIController {
         // monster's skills get the empty icon.
         for (int i = 0, skillCount = monster.skills.Length; i < 5; ++i) {
           if (i < skillCount) {
+            int index = i;
             if (DevelopmentSettings.USE_LOCAL_RESOURCE) {
               // A skill with active 0 shows the default skill image instead of its own icon.
               if (monster.skills[i].active == 0) {
                 ResourceManager.Load<Texture2D>(DevelopmentSettings.GetDefaultResourcePath("skill"), DevelopmentSettings.GetDefaultResourcePath("skill"), delegate(string url, object data) {
                   if (data != null) {
                     var tex = (Texture2D)data;
-                    skillTextures[i].material.mainTexture = tex;
+                    skillTextures[index].material.mainTexture = tex;
                   }
                 });
               }
@@ -226,7 +227,7 @@ public class SkillPopup : GUIController {
                 ResourceManager.Load<Texture2D>(monster.skills[i].Icon, DevelopmentSettings.GetDefaultResourcePath("skill"), delegate(string url, object data) {
                   if (data != null) {
                     var tex = (Texture2D)data;
-                    skillTextures[i].material.mainTexture = tex;
+                    skillTextures[index].material.mainTexture = tex;
                   }
                 });
               }
@@ -304,6 +305,7 @@ public class SkillPopup : GUIController {
       listSprite.transform.localPosition = monsterSprite.transform.localPosition;
       monsterSprite.transform.localPosition = tmp;
       monsterSprite.GetComponent<UISprite>().color = Color.gray;
+      listSprite.GetComponent<UISprite>().color = Color.white;
     }
     else {
       listSprite.GetComponent<UISprite>().depth = 5;
@@ -312,6 +314,7 @@ public class SkillPopup : GUIController {
       listSprite.transform.localPosition = monsterSprite.transform.localPosition;
       monsterSprite.transform.localPosition = tmp;
       listSprite.GetComponent<UISprite>().color = Color.gray;
+      monsterSprite.GetComponent<UISprite>().color = Color.white;
     }
     scroller.SetPage(currentPage);
   }
