@@ -90,18 +90,23 @@ public class SmallPopup : Popup {
 
     void  OnButton1Click (UIBaseButton btn)
     {
-        // The chosen action is stored and run in Close, after the popup is hidden.
-        onClickedButton = button1Click;
+        // When closing, the chosen action is stored and run in Close, after the popup is hidden;
+        // otherwise it runs at once.
 		if (closeOnBtn1Click) {
+	        onClickedButton = button1Click;
 	        Hide();
+		} else if (button1Click != null) {
+			button1Click();
 		}
     }
 
     void OnButton2Click (UIBaseButton btn)
     {
-        onClickedButton = button2Click;
 		if (closeOnBtn2Click) {
+        	onClickedButton = button2Click;
         	Hide();
+		} else if (button2Click != null) {
+			button2Click();
 		}
     }
 
@@ -116,9 +121,10 @@ public class SmallPopup : Popup {
             Vector3 pos = buttonGroupPosition;
             pos.y -= addSize;
             groupButtons.transform.localPosition = pos;
-            bgSize.y += addSize;
-            background.cachedTransform.localScale = bgSize;
-            bgCollider.size = bgSize;
+            Vector3 size = bgSize;
+            size.y += addSize;
+            background.cachedTransform.localScale = size;
+            bgCollider.size = size;
             // Centre placed at minus half the height, so the collider extends downward from its
             // top edge.
             bgCollider.center = new Vector3(0, -bgCollider.size.y/2f, 0);
