@@ -124,7 +124,7 @@ public class SoundManager : MonoBehaviour {
 	/// ボリューム Volume
 	/// </param>
 	public void ChangeVolumeBackgroundMusic(float newVolume) {
-		if(!Setting.Instance.SoundEffectEnabled){
+		if(!Setting.Instance.MusicEnabled){
 			return;
 		}
 		_audio.volume = newVolume;
