@@ -36,6 +36,8 @@ public class StageMap {
 			Stage stage = stages[i];
 			if(stage == null)
 				continue;
+			if(stage.status != 15)
+				return stage;
 			if(stage.status == 15)
 			{
 				// Status 15 marks a finished stage; the first non-15 entry right after one is the
@@ -45,8 +47,8 @@ public class StageMap {
 			}
 
 		}
-		// Reached when no opened stage is followed by an unopened one, including every stage being
-		// 15 or only nulls after the last 15; throws when stages is empty.
+		// Reached when every non-null stage is 15, including when only nulls follow the last 15;
+		// throws when stages is empty.
 		return stages[stages.Length-1];
 	}
 
