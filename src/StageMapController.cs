@@ -647,6 +647,7 @@ public class StageMapController : GUIController {
                     nodeList.Add(new Node { id = nodeID, type = nodeType, position = new Vector2(nodePositionX, nodePositionY) });
                 }
 
+                pathList.Clear();
                 int pathListCount = binaryReader.ReadInt32();
                 for (; pathListCount-- > 0; ) {
                     Node nodeFirst = nodeList[binaryReader.ReadInt32()];
@@ -1074,8 +1075,9 @@ public class StageMapController : GUIController {
         if (popupController == null) {
             popupController = ViewsManager.Instance.GetController<AdvMainPopup>();
             popupController.OnItemSelected = OnDungeonSelected;
-            popupController.onRecover += OnRecover;
         }
+        popupController.onRecover -= OnRecover;
+        popupController.onRecover += OnRecover;
 
         isScrollLocked = true;
 
@@ -1470,7 +1472,6 @@ public class StageMapController : GUIController {
         if ((_dungeon != null) && (dungeonLevel != DungeonStatus.LOCKED)) {
             if (IsTutorial && UserData.Instance.User.tutorial_data.current_step_id < 19) {
                 UserData.Instance.MarkTutorialStep(2, UserData.Instance.User.tutorial_data.current_step_id, (success) => {
-                    SwitchToDungeonState((int)dungeonLevel);
                     UserData.Instance.User.tutorial_data.current_step_id = 6;
                     ViewsManager.Instance.HideFinger();
                     SwitchToDungeonState((int)dungeonLevel);
