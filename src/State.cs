@@ -16,8 +16,8 @@ public class State
 
     /// <summary>
     /// Fills the two lists with the parts of the current and target chains that differ, then cleans
-    /// up the states being left. This is a side effect, so canEnterState also runs those cleanups
-    /// and moves currentState. resetupCommonAncestor is not read here.
+    /// up the states being left. This is a side effect that moves currentState, so canEnterState
+    /// does not call it. resetupCommonAncestor is not read here.
     /// </summary>
     static void getTargetAndToRemoveLists(IState targetState, bool resetupCommonAncestor,
             List<IState> statesToDeactivate, List<IState> statesToActivate)
@@ -43,7 +43,7 @@ public class State
         {
             bool cleanedUpWell = statesToDeactivate[i].cleanup();
             // On a failed cleanup, currentState stays on the state that failed and the remaining
-            // parents are not cleaned up. The caller still goes on to load the activate list.
+            // parents are not cleaned up. The caller then stops and does not load the activate list.
             if(cleanedUpWell == false)
             {
                 Debug.LogError("Wasn't able to clean up a state: " + statesToDeactivate[i].GetType() + " .  Make sure to look at fallback behaviour, especially if we, as programmers can expect this");
@@ -59,16 +59,15 @@ public class State
 
     /// <summary>
     /// Asks only the states that would be newly entered whether they can be entered. The states on
-    /// the current branch are already cleaned up at this point, and currentState has moved,
-    /// whatever the answer is.
+    /// the current branch are not cleaned up, and currentState does not move.
     /// </summary>
     public static bool canEnterState(IState targetState, bool resetupCommonAncestor = false)
     {
-        List<IState> statesToDeactivate = new List<IState>();
         List<IState> statesToActivate = new List<IState>();
 
-        getTargetAndToRemoveLists(targetState, resetupCommonAncestor,
-            statesToDeactivate, statesToActivate);
+        List<IState> currentStateStack = getStateStack(currentState);
+        statesToActivate.AddRange(getStateStack(targetState));
+        statesToActivate.RemoveAll(delegate(IState toRemove) { return currentStateStack.Contains(toRemove); });
         
         foreach (IState curState in statesToActivate)
         {
@@ -103,6 +102,8 @@ public class State
             List<IState> statesToActivate = new List<IState>();
 
             getTargetAndToRemoveLists(targetState, resetupCommonAncestor, statesToDeactivate, statesToActivate);
+            if (statesToDeactivate.Count > 0 && currentState != statesToDeactivate[0].getStateParentNode().parentState)
+                return;
 
             internalSetState(targetState, statesToDeactivate, statesToActivate, resetupCommonAncestor, onReturn);
             Debug.Log("after internalSetState : " + targetState.GetType().Name);
@@ -121,6 +122,8 @@ public class State
                     // The lists are worked out inside the callback, so they use the currentState
                     // as it stands one frame later, not at the time of the call.
                     getTargetAndToRemoveLists(targetState, resetupCommonAncestor, statesToDeactivate, statesToActivate);
+                    if (statesToDeactivate.Count > 0 && currentState != statesToDeactivate[0].getStateParentNode().parentState)
+                        return;
 
                     internalSetState(targetState, statesToDeactivate, statesToActivate, resetupCommonAncestor, onReturn);
                     Debug.Log("after internalSetState : " + targetState.GetType().Name);
