@@ -28,7 +28,7 @@ public class StoryClip
 	public bool NextScene()
 	{
 		bool bSuccess = false;
-		if(!IsFinish()) {
+		if(!IsFinish() && curSceneIndex < _story.global_story.Length) {
 			bSuccess = true;
 			storyController.OnStartScene(curSceneIndex);
 
@@ -60,7 +60,9 @@ public class StoryClip
 	private void _FinishStory ()
 	{
 		// Setting the index to Length keeps NextScene and Update from starting another scene.
-		curSceneIndex = _story.global_story.Length;
+		if(_story != null) {
+			curSceneIndex = _story.global_story.Length;
+		}
 		isFinishStory = true;
 		
 		if(storyController != null) {
