@@ -208,6 +208,10 @@ public class StoryDialogController : GUIController
                     this.isFinish = true;
 				});
             }
+            else
+            {
+                this.isFinish = true;
+            }
         }
         else
         {
@@ -662,6 +666,7 @@ public class StoryDialogController : GUIController
 
 	void HideCharacter(GameObject character)
 	{
+		character.name = string.Empty;
 		Transform firstChild = character.transform.GetChild(0);
 		firstChild.GetComponent<MeshRenderer>().enabled = true;
 		NcSpriteAnimation anim = firstChild.GetComponent<NcSpriteAnimation>();
