@@ -382,8 +382,8 @@ public class TestServerProtocolHandler:MonoBehaviour
         dict.Add("data", json);
         _message = "POST: " + json;
         setHeader();
-        // The body is built as ApiFusionLimitBreak, but the request goes to ApiFusionEnhance.Api.
-        ServerApi.Instance.ReadObject<ServerApiResponse<MonsterStats>, MonsterStats>(ApiFusionEnhance.Api, OnFailure, OnSuccess, dict);
+        // The body is built as ApiFusionLimitBreak and the request goes to ApiFusionLimitBreak.Api.
+        ServerApi.Instance.ReadObject<ServerApiResponse<MonsterStats>, MonsterStats>(ApiFusionLimitBreak.Api, OnFailure, OnSuccess, dict);
     }
 
     public IEnumerator TestFusionInherit()
