@@ -10,6 +10,7 @@ public class TransitionBattleTutorialEnd : MonoBehaviour {
 	private float screenShutterAlpha = 0f;
 	public float FADE_OUT_DURATION = 2f;
 	public bool destroyOnFinished = true;
+	private bool fadeOutFinished = false;
 
 	void Start() {
 		screenShutterAlpha = 0f;
@@ -20,6 +21,9 @@ public class TransitionBattleTutorialEnd : MonoBehaviour {
 		}
 	}
 	void Update() {
+		if (fadeOutFinished) {
+			return;
+		}
 		// Volume tracks the shutter inversely: at alpha 0.5 the music plays at half volume.
 		SoundManager.Instance.ChangeVolumeBackgroundMusic(1f - screenShutterAlpha);
 		FadeOut();
@@ -32,6 +36,7 @@ public class TransitionBattleTutorialEnd : MonoBehaviour {
 			screenShutterAlpha += Time.deltaTime / FADE_OUT_DURATION;
 		}
 		else {
+			fadeOutFinished = true;
 			SoundManager.Instance.StopMusic();
 			// Volume is restored to full after stopping so the next track does not start silent.
 			SoundManager.Instance.ChangeVolumeBackgroundMusic(1f);

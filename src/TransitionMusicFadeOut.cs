@@ -8,11 +8,15 @@ public class TransitionMusicFadeOut : MonoBehaviour {
 	public System.Action onFadeOutFinished;
 	private float fadeOutLevel = 0f;
 	public float FADE_OUT_DURATION = 2f;
+	private bool fadeOutFinished = false;
 
     void Start() {
 		fadeOutLevel = 0f;
     }
 	void Update() {
+		if (fadeOutFinished) {
+			return;
+		}
 		SoundManager.Instance.ChangeVolumeBackgroundMusic(1f - fadeOutLevel);
 		FadeOut();
 	}
@@ -22,6 +26,7 @@ public class TransitionMusicFadeOut : MonoBehaviour {
 			fadeOutLevel += Time.deltaTime / FADE_OUT_DURATION;
 		}
 		else {
+			fadeOutFinished = true;
 			SoundManager.Instance.StopMusic();
 			SoundManager.Instance.ChangeVolumeBackgroundMusic(1f);
 			// The component destroys itself only when a callback is set; the callback is cleared
