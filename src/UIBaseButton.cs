@@ -57,7 +57,7 @@ public class UIBaseButton : MonoBehaviour {
 
     void OnPress(bool pressed)
     {
-        UpdateImageState(true);
+        UpdateImageState(pressed);
     }
 
     void OnHover(bool isHover)
