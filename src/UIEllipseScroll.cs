@@ -493,7 +493,7 @@ public class UIEllipseScroll : IgnoreTimeScale
 			case UIEllipseScrollSpringState.SpringDoing:
 				// Until within threshold, the angle eases toward the total; the else branch
 				// applies the exact remainder so no drift accumulates.
-				if (mSpringThreshold <= Mathf.Abs(mSpringAngle - mSpringAngleTotal))
+				if (mSpringThreshold < Mathf.Abs(mSpringAngle - mSpringAngleTotal))
 				{
 					float newVal = NGUIMath.SpringLerp(mSpringAngle, mSpringAngleTotal, 5f, delta);
 					EllipseMoveUpdate(newVal - mSpringAngle);
