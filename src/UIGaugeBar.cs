@@ -80,6 +80,7 @@ public class UIGaugeBar : MonoBehaviour
 		else
 		{
 			currentPercentage = newPercentage;
+			percentageSlider.sliderValue = newPercentage;
 			
 			if(finishCallback != null)
 			{
