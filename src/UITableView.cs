@@ -97,7 +97,7 @@ public class UITableView : UIDraggablePanel {
 	/// </summary>
 	public void ReloadTableView(bool bInit)
 	{
-        if (bInit)
+        if (bInit || mRootTransform == null || numberOfCells > mRootTransform.childCount)
         {
             Init();
         }
@@ -127,13 +127,12 @@ public class UITableView : UIDraggablePanel {
 	}
 
     /// <summary>
-    /// The width argument is unused; the clip width is always set to 570 and the list switches into
-    /// skill mode.
+    /// Sets the clip width to the given width, and the list switches into skill mode.
     /// </summary>
     public void setClipRange(float w)
     {
         Vector4 clipRange = panel.clipRange;
-        clipRange.z = 570;
+        clipRange.z = w;
         panel.clipRange = clipRange;
         skillMode = true;
     }
