@@ -115,7 +115,7 @@ public class UITableView2 : UIDraggablePanel {
     public void setClipRange(float w)
     {
         Vector4 clipRange = panel.clipRange;
-        clipRange.z = 570;
+        clipRange.z = w;
         panel.clipRange = clipRange;
     }
 	
@@ -201,7 +201,7 @@ public class UITableView2 : UIDraggablePanel {
         int nrOfCells = numberOfCells;
 
         // With no cells the scan has no reference point, so row 0 is seeded first.
-        if (cells.Count == 0)
+        if (cells.Count == 0 && nrOfCells > 0)
         {
             CellAtIndex(0);
         }
@@ -265,7 +265,7 @@ public class UITableView2 : UIDraggablePanel {
 			if (topCellOffset < visibleRectTop && !removedBottomCells)
 			{
                 offsetIterator = topCellOffset + topCellHeight;
-                while (offsetIterator < visibleRectTop && ind >= 0)
+                while (offsetIterator < visibleRectTop && ind >= 0 && ind < nrOfCells - 1)
                 {
                     offsetIterator += tableViewGetCellHeightAtIndex(this, ++ind);
                     
@@ -280,7 +280,7 @@ public class UITableView2 : UIDraggablePanel {
 			if (botCellOffset > visibleRectBottom && !removedTopCells)
 			{
                 offsetIterator = botCellOffset;
-                while (offsetIterator > visibleRectBottom - botCellHeight && ind >= 0)
+                while (offsetIterator > visibleRectBottom - botCellHeight && ind > 0)
                 {
                     offsetIterator -= tableViewGetCellHeightAtIndex(this, --ind);
                     if (ind >= 0 && offsetIterator < visibleRectTop && ind < nrOfCells) 
@@ -524,9 +524,9 @@ public class UITableView2 : UIDraggablePanel {
             updatedCell.currentOffset = baseCell.currentOffset;
             while (indexIterator != updatedCell.cellIndex)
             {
-                // Moving up subtracts the heights of the rows between; moving down adds the
-                // heights starting from the base row.
-                updatedCell.currentOffset += multiplier * tableViewGetCellHeightAtIndex(this, indexIterator);
+                // Moving up subtracts the heights of the rows from the target to the one above the
+                // base; moving down adds the heights starting from the base row.
+                updatedCell.currentOffset += multiplier * tableViewGetCellHeightAtIndex(this, multiplier < 0 ? indexIterator - 1 : indexIterator);
                 indexIterator += (int)multiplier * 1;
             }
         }
@@ -713,7 +713,7 @@ public class UITableView2 : UIDraggablePanel {
             float snapOffsetY = currentOffset; 
             while (baseId != toSnapToCellIndex) 
             {
-                snapOffsetY += multiplier * tableViewGetCellHeightAtIndex(this, baseId);
+                snapOffsetY += multiplier * tableViewGetCellHeightAtIndex(this, multiplier < 0 ? baseId - 1 : baseId);
 
                 baseId += (int)multiplier * 1;
             }
