@@ -228,6 +228,8 @@ public class PvPOpponentPopup : GUIController
 							Texture2D texture=data as Texture2D;
 							if(monster.IsDead){
 								_icon.GetComponent<UITexture>().shader = GUIHelper.GetGreyScaleShader();
+							} else {
+								_icon.GetComponent<UITexture>().shader = GUIHelper.GetTransparentColorShader();
 							}
 							_icon.GetComponent<UITexture>().mainTexture =texture;
 						}

@@ -68,6 +68,8 @@ public class UITableViewController : MonoBehaviour {
 		MonsterStats monsterModel = mMonsters[index];
         MonsterCell monsterCell = toUpdateCell.GetComponent<MonsterCell>();
 
+		MonsterCell prefabMonsterCell = prefabCell.GetComponent<MonsterCell>();
+
 		// The icon loads asynchronously; the callback sets the texture only when data arrived, and
 		// a null result leaves the old texture.
 		ResourceManager.Load<Texture2D>(monsterModel.Icon,DevelopmentSettings.GetDefaultResourcePath("icon"),delegate(string url, object data){
@@ -75,6 +77,8 @@ public class UITableViewController : MonoBehaviour {
 				Texture2D tex = (Texture2D)data;
 				if(monsterModel.IsDead){
 					monsterCell.avatar.shader = GUIHelper.GetGreyScaleShader();
+				} else {
+					monsterCell.avatar.shader = prefabMonsterCell.avatar.shader;
 				}
 				monsterCell.avatar.mainTexture = tex;
 			}
@@ -91,6 +95,7 @@ public class UITableViewController : MonoBehaviour {
 			if(DevelopmentSettings.USE_LOCAL_RESOURCE) {
 				Texture2D skillTexture = texSkillDefault;
 				int skill_level = 0;
+				monsterCell.skills[j].shader = prefabMonsterCell.skills[j].shader;
 				if(j < num_skills) {
 					// If the skill's own icon is missing, the default skill resource is used
 					// instead.
@@ -108,9 +113,12 @@ public class UITableViewController : MonoBehaviour {
             	monsterCell.level_skills[j].text = (skill_level > 0) ? "" + skill_level : "?";
 				if(j < num_skills) {
 					monsterCell.level_skills[j].color = GameResourceDictionary.getInstance().ColorFromSkillAttribute(monsterModel.skills[j].type);
+				} else {
+					monsterCell.level_skills[j].color = prefabMonsterCell.level_skills[j].color;
 				}
 			} else {
             	monsterCell.skills[j].mainTexture = texSkillDefault;
+            	monsterCell.skills[j].shader = prefabMonsterCell.skills[j].shader;
             	int skill_level = 0; 
             	if(j < num_skills){
 					GUIHelper.SetTexture(monsterCell.skills[j].gameObject,"SkillIcons",monsterModel.skills[j].ResourceId,SetTexture.SkillIconPlaceHolder,monsterModel.IsDead);
@@ -119,6 +127,8 @@ public class UITableViewController : MonoBehaviour {
 				monsterCell.level_skills[j].text = (skill_level > 0) ? "" + skill_level : "?";
 				if(j < num_skills) {
 					monsterCell.level_skills[j].color = GameResourceDictionary.getInstance().ColorFromSkillAttribute(monsterModel.skills[j].type);
+				} else {
+					monsterCell.level_skills[j].color = prefabMonsterCell.level_skills[j].color;
 				}
 			}
 		}
