@@ -10,7 +10,7 @@ public class URLTexture : MonoBehaviour
 
 	/// <summary>
 	/// defaultTexture shows while loading and stands in for a failed image; onLoaded gets the
-	/// texture shown.
+	/// texture shown, and is not called when there is none.
 	/// </summary>
 	public void SetTexture(string url, Texture2D defaultTexture = null, bool makePixelPerfect = false, OnLoaded onLoaded = null)
 	{
@@ -22,7 +22,7 @@ public class URLTexture : MonoBehaviour
 				uiTexture.mainTexture = texture;
 				if (makePixelPerfect) uiTexture.MakePixelPerfect();
 			}
-			if (onLoaded != null) onLoaded(texture);
+			if (onLoaded != null && texture != null) onLoaded(texture);
 		}, defaultTexture);
 	}
 }

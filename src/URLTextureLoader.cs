@@ -64,8 +64,15 @@ public class URLTextureLoader
 												}
 												NotifyResponse(callback, t);
 											}
+											else
+											{
+												NotifyResponse(callback, defaultTex);
+											}
 										},
-										null
+										(url2, error) =>
+										{
+											NotifyResponse(callback, defaultTex);
+										}
 									  )
 		                              );
 	}
