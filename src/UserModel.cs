@@ -214,7 +214,7 @@ public class UserModel : Model
             find.UpdateStatus(monster);
             // A monster that no longer needs recovery, such as one now at full HP and SP, is
             // dropped from the recovery list.
-            if (!find.CanAutoRecover)
+            if (!find.CanAutoRecover && recoverMonsters != null)
             {
                 RemoveRecoveredMonster(monster.user_monster_id);
             }
