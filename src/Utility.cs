@@ -25,7 +25,7 @@ public static class Utility {
     }
 
     public static bool IsWebAddress(string path) {
-        return path.StartsWith("http:", StringComparison.OrdinalIgnoreCase);
+        return path.StartsWith("http:", StringComparison.OrdinalIgnoreCase) || path.StartsWith("https:", StringComparison.OrdinalIgnoreCase);
     }
 
     public static string GetNameFromPath(string path) {
@@ -48,7 +48,7 @@ public static class Utility {
         DateTime _origin = new DateTime(1970, 1, 1, 8, 0, 0, DateTimeKind.Utc);
         double _current_time_stamp = (DateTime.UtcNow - _origin).TotalSeconds;
         // The suffix is Time.time in microseconds, written in hex.
-        string _uuid = SystemInfo.deviceUniqueIdentifier + "-" + string.Format("{0:X}", Convert.ToInt32(Time.time * 1000000));
+        string _uuid = SystemInfo.deviceUniqueIdentifier + "-" + string.Format("{0:X}", Convert.ToInt64(Time.time * 1000000));
         return _uuid;
     }
 
