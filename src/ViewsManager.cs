@@ -346,9 +346,11 @@ public class ViewsManager : MonoBehaviour {
     }
     
     public void DestroyViewController(string name) {
-        // Looks up by GameObject name among the prefabs, but removes the cache entry by that same
-        // name, so both must match.
-        GameObject obj = Instance.FindGameObjectByName(name);
+        // Uses the cached controller of that name, else looks up by GameObject name among the
+        // prefabs, and removes the cache entry by that same name, so both must match.
+        GUIController cached;
+        _controllers.TryGetValue(name, out cached);
+        GameObject obj = cached != null ? cached.gameObject : Instance.FindGameObjectByName(name);
         if (obj != null)
         {
             prefabs.Remove(obj);
