@@ -62,14 +62,16 @@ public class GamePlayer : IDisposable
 
 	/// <summary>
 	/// A fresh game as a new process would start it: the game's statics that outlive the scene
-	/// (the API client bound to the last server URL and signed-in user, the user, the current state,
-	/// cached replies, the request headers, the bonus popup's flag, the event's area entered)
+	/// (the API client bound to the last server URL and signed-in user, the analytics tracker and its
+	/// session id, the user, the current state, cached replies, the request headers, the bonus
+	/// popup's flag, the event's area entered)
 	/// go back to their first values.
 	/// </summary>
 	static void ResetGameStatics()
 	{
 		typeof(ServerApi).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		ServerApi.mobageUid = ServerApi.mobageNick = null;
+		typeof(TrackEvent).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		UserData.Instance.Cleanup();
 		State.currentState = State.lastState = NullState.instance;
 		SimpleApiCache.Instance.ClearMemCache();

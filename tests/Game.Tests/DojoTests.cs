@@ -58,4 +58,25 @@ public class DojoTests
 			}
 		}
 	}
+
+	/// <summary>A screen that logs its first analytics event after more than 36 minutes of play (game time in microseconds
+	/// past the 32-bit range) still opens and wires its buttons.</summary>
+	[Fact]
+	public void TheDojoOpenedAfterHalfAnHourOfPlayStillOpensItsHelp()
+	{
+		using (GameServer.GameServer server = GameServer.GameServer.Start())
+		{
+			server.State.Data["news"] = new JArray();
+			using (GamePlayer player = GamePlayer.Boot(server.Url))
+			{
+				player.Command("click startGameButton");
+				player.Command("wait 2200");
+				player.Command("click wgtDojo");
+				player.Command("wait 2");
+				player.Command("click btnHelp");
+				player.Command("wait 2");
+				Assert.Contains("/Help(Clone)/categoryNameHolder/categoryName label=", player.Dump());
+			}
+		}
+	}
 }
