@@ -103,4 +103,28 @@ public class ServerApiTests
 			}
 		}
 	}
+
+	/// <summary>Two requests made offline each keep their own parameters: the first one's retry sends its own data.</summary>
+	[Fact]
+	public void ARetryOfferedOfflineSendsTheParametersOfItsOwnRequest()
+	{
+		using (GamePlayer player = GamePlayer.Boot())
+		{
+			int port = player.Server.Port;
+			player.Server.Dispose();
+			UnityEngine.Engine.InternetReachability = UnityEngine.NetworkReachability.NotReachable;
+			ServerApi.Instance.ReadObject<ServerApiResponse<AvatarSelection>, AvatarSelection>(ApiCommon.ChangeAvatar, "{\"avatar_type\":1}");
+			player.Command("wait 1");
+			ServerApi.Instance.ReadObject<ServerApiResponse<UserModel>, UserModel>(ApiCommon.User, "{}");
+			player.Command("wait 1");
+
+			UnityEngine.Engine.InternetReachability = UnityEngine.NetworkReachability.ReachableViaLocalAreaNetwork;
+			using (GameServer.GameServer again = GameServer.GameServer.Start(port))
+			{
+				player.Command("click button1");
+				player.Command("wait 1");
+				Assert.Equal(1, (int)again.State.PlayerByUid(1000001).User["avatar_type"]);
+			}
+		}
+	}
 }
