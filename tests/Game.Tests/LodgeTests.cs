@@ -265,6 +265,18 @@ public class LodgeTests
 			// Pumpking's Quake, the sixth skill, opens from the row's sixth column.
 			player.Command("click CellRoot0/CellContentRoot/CellContentTypeSkill/Skill6");
 			Assert.Contains("SkillDetail(Clone)/prefabSkillHolder/prefabSkill/skillNameHolder/skillName label=\"Quake\"", player.Dump());
+
+			// A filter that leaves short rows, then ALL again, shows the full rows; after a turn to the monsters and back
+			// the filter is ALL, so the same element can be chosen again.
+			player.Command("select popupFilter FIRE");
+			player.Command("select popupFilter ALL");
+			Assert.Contains("CellRoot0/CellContentRoot/CellContentTypeSkill/Skill6 texture=", player.Dump());
+			player.Command("select popupFilter FIRE");
+			string fire = player.Dump().Split('\n').Single(l => l.Contains("bottomTextObject label="));
+			player.Command("click buttonSort");
+			player.Command("click buttonSort");
+			player.Command("select popupFilter FIRE");
+			Assert.Contains(fire, player.Dump());
 		}
 	}
 
@@ -280,6 +292,29 @@ public class LodgeTests
 			player.Command("click monsterButton");
 			Assert.Contains("monsterButton/sprImageHolder/sprImage sprite=check_on", player.Dump());
 			Assert.Equal(0, (int)Held(player).User["avatar_type"]);
+		}
+	}
+
+	/// <summary>A change of avatar that the server refuses goes back to the avatar held, and is not sent again.</summary>
+	[Fact]
+	public void AnAvatarChangeTheServerRefusesGoesBackOnce()
+	{
+		using (GamePlayer player = BootIntoLodge(p => { p.User["avatar_type"] = 1; UserData.Instance.User.avatar_type = 1; }))
+		{
+			FacebookAndroid.TestAccessToken = "token";
+			try
+			{
+				player.Server.Failing[ApiCommon.ChangeAvatar] = 500;
+				player.Command("click buttonSetting");
+				player.Command("click monsterButton");
+				player.Command("wait 3");
+				Assert.Single(player.Server.Log, l => l.Contains(ApiCommon.ChangeAvatar));
+				Assert.Contains("monsterButton/sprImageHolder/sprImage sprite=check_off", player.Dump());
+			}
+			finally
+			{
+				FacebookAndroid.TestAccessToken = null;
+			}
 		}
 	}
 }
