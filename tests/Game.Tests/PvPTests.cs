@@ -73,6 +73,9 @@ public class PvPTests
 			player.Command("click btnFindMe");
 			player.Command("wait 1");
 			Assert.Contains("CellRoot7/CellContentRoot/CellContentDefault/lblNameHolder/lblName label=\"Player\"", player.Dump());
+			// The player's row, the last of 8 rows of 160, ends inside the view the table has scrolled to.
+			UITableView2 table = player.Find("tableOpponents").GetComponent<UITableView2>();
+			Assert.True(table.transform.localPosition.y + table.panel.clipRange.w >= 8 * 160);
 			player.Command("click btnRankPage");
 			Assert.DoesNotMatch("Holder/prefabOpponentCell\\s", player.Dump());
 			player.Command("click backgroundOverlay");
