@@ -418,7 +418,9 @@ public class StageMapController : GUIController {
                 Vector3 pos2 = (mousePosition * MOUSE_POSITION_FILTER_COEFFICIENT) + (Input.mousePosition * MOUSE_POSITION_FILTER_COEFFICIENT);
                 float dist = (mousePosition - pos2).x / cameraScale;
 
-                cameraForce += (((dist / Time.deltaTime) - cameraSpeed) * CAMERA_MASS) / Time.deltaTime;
+                if (Time.deltaTime > 0) {
+                    cameraForce += (((dist / Time.deltaTime) - cameraSpeed) * CAMERA_MASS) / Time.deltaTime;
+                }
                 mousePosition = pos2;
             } else if (Input.GetMouseButtonUp(0)) {
                 float cameraSpeed2 = cameraSpeed * CAMERA_MASS;
@@ -645,6 +647,7 @@ public class StageMapController : GUIController {
                     nodeList.Add(new Node { id = nodeID, type = nodeType, position = new Vector2(nodePositionX, nodePositionY) });
                 }
 
+                pathList.Clear();
                 int pathListCount = binaryReader.ReadInt32();
                 for (; pathListCount-- > 0; ) {
                     Node nodeFirst = nodeList[binaryReader.ReadInt32()];
@@ -1072,8 +1075,9 @@ public class StageMapController : GUIController {
         if (popupController == null) {
             popupController = ViewsManager.Instance.GetController<AdvMainPopup>();
             popupController.OnItemSelected = OnDungeonSelected;
-            popupController.onRecover += OnRecover;
         }
+        popupController.onRecover -= OnRecover;
+        popupController.onRecover += OnRecover;
 
         isScrollLocked = true;
 
@@ -1468,7 +1472,6 @@ public class StageMapController : GUIController {
         if ((_dungeon != null) && (dungeonLevel != DungeonStatus.LOCKED)) {
             if (IsTutorial && UserData.Instance.User.tutorial_data.current_step_id < 19) {
                 UserData.Instance.MarkTutorialStep(2, UserData.Instance.User.tutorial_data.current_step_id, (success) => {
-                    SwitchToDungeonState((int)dungeonLevel);
                     UserData.Instance.User.tutorial_data.current_step_id = 6;
                     ViewsManager.Instance.HideFinger();
                     SwitchToDungeonState((int)dungeonLevel);
