@@ -410,37 +410,37 @@ public class CharacterAttack
 
     public static Enemy[] FilterEnemyTarget(Enemy[] availableTargetObject)
     {
-        Enemy[] _Tmp = new Enemy[availableTargetObject.Length];
+        Enemy[] filteredTargets = new Enemy[availableTargetObject.Length];
         for (int i = 0; i < availableTargetObject.Length; i++)
         {
             if (availableTargetObject[i] == null || !availableTargetObject[i].CanbeAttack())
             {
-                _Tmp[i] = null;
+                filteredTargets[i] = null;
             }
             else
             {
-                _Tmp[i] = availableTargetObject[i];
+                filteredTargets[i] = availableTargetObject[i];
             }
         }
         // Nulls and entries that cannot be attacked are dropped, keeping the original order.
-        return _Tmp.Where(val => val != null).ToArray();
+        return filteredTargets.Where(val => val != null).ToArray();
     }
 
     public static Monster[] FilterMonsterTarget(Monster[] availableTargetObject)
     {
-        Monster[] _Tmp = new Monster[availableTargetObject.Length];
+        Monster[] filteredTargets = new Monster[availableTargetObject.Length];
         for (int i = 0; i < availableTargetObject.Length; i++)
         {
             if (availableTargetObject[i] == null || !availableTargetObject[i].CanbeAttack())
             {
-                _Tmp[i] = null;
+                filteredTargets[i] = null;
             }
             else
             {
-                _Tmp[i] = availableTargetObject[i];
+                filteredTargets[i] = availableTargetObject[i];
             }
         }
-        return _Tmp.Where(val => val != null).ToArray();
+        return filteredTargets.Where(val => val != null).ToArray();
     }
 
     public static bool EnemyAttackMonsterBySpecialEffect(MonsterStats monster, Monster[] availableTargetObject)
