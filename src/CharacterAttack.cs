@@ -6,7 +6,7 @@ using UnityEngine;
 public class CharacterAttack
 {
     private const int par1 = 1000;
-    private const float par2 = 1.15f;
+    private const float comboMultiplier = 1.15f;
     public const int STATUS_EFFECT_BURN = 1;
     public const int STATUS_EFFECT_SHOCK = 2;
     public const int STATUS_EFFECT_FOG = 3;
@@ -126,7 +126,7 @@ public class CharacterAttack
         double damage = ((attack * actor.se_attack) +
                          (skill.skill_attack *
                           (1 + ((attack * actor.se_attack) / 1000)) * actor.se_skill *
-                          Math.Pow(par2, combo))
+                          Math.Pow(comboMultiplier, combo))
                          - (def * target.se_defense));
         // Attribute must be 1 or more or the se_tolerance index goes negative; attribute 7 or
         // higher must still fit that array.
@@ -188,8 +188,8 @@ public class CharacterAttack
     public static int CalculatePhysicalDamage(MonsterStats actor, MonsterStats target, int combo)
     {
         int result = 0;
-        float atk = actor.attack * actor.se_attack * (float)Math.Pow(par2, combo) - target.defense * target.se_defense;
-        float mAtk = actor.magic_attack * actor.se_attack * (float)Math.Pow(par2, combo) - target.magic_defense * target.se_defense;
+        float atk = actor.attack * actor.se_attack * (float)Math.Pow(comboMultiplier, combo) - target.defense * target.se_defense;
+        float mAtk = actor.magic_attack * actor.se_attack * (float)Math.Pow(comboMultiplier, combo) - target.magic_defense * target.se_defense;
         result = (int)Mathf.Max(atk, mAtk);
         if (result < 0)
             result = 0;
@@ -206,7 +206,7 @@ public class CharacterAttack
         int result = 0;
         // Unlike the other formulas this uses the separate magic attack and magic defense
         // multipliers.
-        double damage = actor.magic_attack * actor.se_magic_attack * Math.Pow(par2, combo) - target.magic_defense * target.se_magic_defense;
+        double damage = actor.magic_attack * actor.se_magic_attack * Math.Pow(comboMultiplier, combo) - target.magic_defense * target.se_magic_defense;
         result = (int)damage;
         if (result < 0)
             result = 0;
@@ -594,7 +594,7 @@ public class CharacterAttack
         // Heal scales like skill damage but is multiplied by tolerance percent, so resistance to
         // the element strengthens the heal. The result is then tripled and capped at max HP.
         float cureValue = (float)(skill.skill_attack * (1 + ((actor.magic_attack * actor.se_attack) / 1000)) *
-                                actor.se_skill * Math.Pow(par2, combo) *
+                                actor.se_skill * Math.Pow(comboMultiplier, combo) *
                                 (tolerance * receiver.se_tolerance[skill.attribute-1] / 100f));
         if (cureValue <= 0)
             return 0;
