@@ -113,7 +113,7 @@ public class CharacterAttack
         // Tolerance is in percent: 100 is neutral, the damage factor is 2 minus tolerance times
         // multiplier over 100. For example 50 gives 1.5 times damage and 150 gives 0.5 times.
         float elemental_reduction = GetTolerance(target, skill.attribute);
-        if (skill.type == 1)
+        if (skill.type == Skill.SKILL_TYPE_PHYSICS)
         {
             attack = actor.attack;
             def = target.defense;
