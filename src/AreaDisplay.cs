@@ -31,14 +31,14 @@ public class AreaDisplay : MonoBehaviour
 		// event area.
 		bool hasEvent 	= EventManager.Instance.HasEvent && this.areaInfo.area_id != 1000 && !EventManager.Instance.IsForcedToEventArea;
 
-		GameObject changed = transform.FindChild("Button").gameObject;
+		GameObject button = transform.FindChild("Button").gameObject;
 
 		if(isOpen && !hasEvent)
 		{
-			UIEventListener.Get(changed).onClick -= OnAreaIconClick;
-			UIEventListener.Get(changed).onClick += OnAreaIconClick;
+			UIEventListener.Get(button).onClick -= OnAreaIconClick;
+			UIEventListener.Get(button).onClick += OnAreaIconClick;
 
-			changed.GetComponent<BoxCollider>().enabled = true;
+			button.GetComponent<BoxCollider>().enabled = true;
 
 			// The finger is only ever switched on here, never off.
 			if(this.areaInfo.area_id == 1000 && !EventManager.Instance.IsForcedToEventArea)
@@ -49,9 +49,9 @@ public class AreaDisplay : MonoBehaviour
 		else
 		{
 			// Removing a handler that was never added does nothing, so closing a tile is harmless.
-			UIEventListener.Get(changed).onClick -= OnAreaIconClick;
+			UIEventListener.Get(button).onClick -= OnAreaIconClick;
 			
-			changed.GetComponent<BoxCollider>().enabled = false;
+			button.GetComponent<BoxCollider>().enabled = false;
 		}
 
 		this.nameLabel.text = this.areaInfo.name.ToUpper();
