@@ -197,17 +197,17 @@ public class CollectionSelectMonserController : MonoBehaviour {
                 
                 //case đặc biệt index*6+i không tồn tại trong mSortedSkills (ko có đủ skill hiển thị)
                 if ((index * NUM_SKILL_IN_ROW + i) >= mSortedSkills.Count) {
-                    GameObject monster = toUpdateCell.transform.FindChild ("Skill" + monsterIndex).gameObject;
-                    monster.SetActive(false);
+                    GameObject skillSlot = toUpdateCell.transform.FindChild ("Skill" + monsterIndex).gameObject;
+                    skillSlot.SetActive(false);
                 }
                 else {
-                    Skill tempMonster = mSortedSkills [index * NUM_SKILL_IN_ROW + i];
+                    Skill tempSkill = mSortedSkills [index * NUM_SKILL_IN_ROW + i];
                     GameObject tempGO = toUpdateCell.transform.FindChild ("Skill" + monsterIndex).gameObject;
-                    if (tempMonster.active == 0){
+                    if (tempSkill.active == 0){
                         SetTextureToGameObject (tempGO, "skill", "skill");
                     }
                     else if (DevelopmentSettings.USE_LOCAL_RESOURCE) {
-                        SetTextureToGameObject (tempGO, tempMonster.Icon, "skill");
+                        SetTextureToGameObject (tempGO, tempSkill.Icon, "skill");
                     }
                     else {
                         UISprite sprite = tempGO.GetComponent<UISprite>();
@@ -221,7 +221,7 @@ public class CollectionSelectMonserController : MonoBehaviour {
                         temp.enabled = true;
                         temp.shader = Shader.Find("Unlit/Transparent Colored");
                         tempGO.SetActive(true);
-                        GUIHelper.SetTexture(tempGO, "SkillIcons", tempMonster.ResourceId, SetTexture.SkillIconPlaceHolder);
+                        GUIHelper.SetTexture(tempGO, "SkillIcons", tempSkill.ResourceId, SetTexture.SkillIconPlaceHolder);
                     }
                 }                
             }
