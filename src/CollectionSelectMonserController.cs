@@ -257,9 +257,9 @@ public class CollectionSelectMonserController : MonoBehaviour {
         // Set default sprite
         if (path == "icon" || path == "skill") {
             // Set atlas
-            UITexture tmpSetting = gObject.GetComponent<UITexture>();
-            if (tmpSetting) {
-                DestroyImmediate(tmpSetting);
+            UITexture oldTexture = gObject.GetComponent<UITexture>();
+            if (oldTexture) {
+                DestroyImmediate(oldTexture);
             }
 
             UISprite tempSprite = gObject.GetComponent<UISprite>();
