@@ -33,7 +33,7 @@ public class AnnouncementController : GUIController
                     readList = null;
                     // Marks cached API data dirty after the read ids are posted so it is not
                     // served stale.
-                    SimpleApiCache.Instance.DirtyFlag(1048576ul);
+                    SimpleApiCache.Instance.DirtyFlag(SimpleApiCache.ANNOUNCEMENT);
                     State.setState(MainMenuState.Instance, null, false, false);
                 });
             }
