@@ -140,7 +140,7 @@ public class DevelopmentSettings
 		if (ENABLE_API_CACHE) {
 			var rules = new System.Collections.Generic.Dictionary<string, CacheRule>
 			{
-				{ApiAnnouncement.Api, new CacheRule {flag = 1074790400UL, rule = 4, val = 300}},
+				{ApiAnnouncement.Api, new CacheRule {flag = SimpleApiCache.FLAG_ACTIVE | SimpleApiCache.ANNOUNCEMENT, rule = CacheRule.REFRESH_SOMETIME, val = 300}},
 			};
 			
 			SimpleApiCache.Instance.Initialize(rules);
