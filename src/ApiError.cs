@@ -39,7 +39,7 @@ public class ApiError
 
 	public ApiError()
 	{
-		this.code = -1;
+		this.code = (int)ErrorCode.UNKNOWN;
 		this.message = string.Empty;
 	}
 
