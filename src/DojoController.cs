@@ -621,7 +621,7 @@ public class DojoController : GUIController
 			}
 			else
 			{
-				dojoMonsterCellControl.skills[i].mainTexture = defaultIcon as Texture;
+				dojoMonsterCellControl.skills[i].mainTexture = defaultIcon;
 				if (i < skillCount)
 				{
 					GUIHelper.SetTexture(dojoMonsterCellControl.skills[i].gameObject, "SkillIcons", monster.skills[i].ResourceId);
