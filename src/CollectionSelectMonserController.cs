@@ -234,9 +234,8 @@ public class CollectionSelectMonserController : MonoBehaviour {
     }
     
     public void TableViewClickCellAtIndex(UITableView2 tableView, int index, GameObject clickedCell) {
-        Vector3 vec = Input.mousePosition;
         // The table only reports the row, so the column comes from the tap's x position.
-        indexInRow = GetItemIndexInRow (vec);
+        indexInRow = GetItemIndexInRow (Input.mousePosition);
         if (mode == 1) {
             ShowDetailMonster (index * NUM_MONSTER_IN_ROW + indexInRow);
         }else {
