@@ -197,17 +197,17 @@ public class CollectionSelectMonserController : MonoBehaviour {
                 
                 //case đặc biệt index*6+i không tồn tại trong mSortedSkills (ko có đủ skill hiển thị)
                 if ((index * NUM_SKILL_IN_ROW + i) >= mSortedSkills.Count) {
-                    GameObject monster = toUpdateCell.transform.FindChild ("Skill" + monsterIndex).gameObject;
-                    monster.SetActive(false);
+                    GameObject skillSlot = toUpdateCell.transform.FindChild ("Skill" + monsterIndex).gameObject;
+                    skillSlot.SetActive(false);
                 }
                 else {
-                    Skill tempMonster = mSortedSkills [index * NUM_SKILL_IN_ROW + i];
+                    Skill tempSkill = mSortedSkills [index * NUM_SKILL_IN_ROW + i];
                     GameObject tempGO = toUpdateCell.transform.FindChild ("Skill" + monsterIndex).gameObject;
-                    if (tempMonster.active == 0){
+                    if (tempSkill.active == 0){
                         SetTextureToGameObject (tempGO, "skill", "skill");
                     }
                     else if (DevelopmentSettings.USE_LOCAL_RESOURCE) {
-                        SetTextureToGameObject (tempGO, tempMonster.Icon, "skill");
+                        SetTextureToGameObject (tempGO, tempSkill.Icon, "skill");
                     }
                     else {
                         UISprite sprite = tempGO.GetComponent<UISprite>();
@@ -221,7 +221,7 @@ public class CollectionSelectMonserController : MonoBehaviour {
                         temp.enabled = true;
                         temp.shader = Shader.Find("Unlit/Transparent Colored");
                         tempGO.SetActive(true);
-                        GUIHelper.SetTexture(tempGO, "SkillIcons", tempMonster.ResourceId, SetTexture.SkillIconPlaceHolder);
+                        GUIHelper.SetTexture(tempGO, "SkillIcons", tempSkill.ResourceId, SetTexture.SkillIconPlaceHolder);
                     }
                 }                
             }
@@ -234,9 +234,8 @@ public class CollectionSelectMonserController : MonoBehaviour {
     }
     
     public void TableViewClickCellAtIndex(UITableView2 tableView, int index, GameObject clickedCell) {
-        Vector3 vec = Input.mousePosition;
         // The table only reports the row, so the column comes from the tap's x position.
-        indexInRow = GetItemIndexInRow (vec);
+        indexInRow = GetItemIndexInRow (Input.mousePosition);
         if (mode == 1) {
             ShowDetailMonster (index * NUM_MONSTER_IN_ROW + indexInRow);
         }else {
@@ -257,9 +256,9 @@ public class CollectionSelectMonserController : MonoBehaviour {
         // Set default sprite
         if (path == "icon" || path == "skill") {
             // Set atlas
-            UITexture tmpSetting = gObject.GetComponent<UITexture>();
-            if (tmpSetting) {
-                DestroyImmediate(tmpSetting);
+            UITexture oldTexture = gObject.GetComponent<UITexture>();
+            if (oldTexture) {
+                DestroyImmediate(oldTexture);
             }
 
             UISprite tempSprite = gObject.GetComponent<UISprite>();
