@@ -18,8 +18,8 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 	/// </summary>
 	public override void Enter() {
 		entity.actived = true;
-		// With flag 16384 set, no skill is chosen and the turn unlocks and ends after 1 second.
-		if ((entity.enemyComponent.StatusEffectFlag & 16384) != 0) {
+		// With the chaos flag set, no skill is chosen and the turn unlocks and ends after 1 second.
+		if ((entity.enemyComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHAOS)) != 0) {
 			usedSkill = null;
 			attackMonster();
 			entity.BattleController.waitSomeTimeThenCallback( () => {
@@ -30,8 +30,8 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 		}
 		else {
 			// These two flags clear the skill, so attackMonster makes a plain attack on one monster.
-			if ((entity.enemyComponent.StatusEffectFlag & 32768) != 0
-                    || (entity.enemyComponent.StatusEffectFlag & 16777216) != 0) { // hiệu ứng cưỡng bức hoặc hiệu ứng ra đòn trước
+			if ((entity.enemyComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_BERSERK)) != 0
+                    || (entity.enemyComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_REVERSE)) != 0) { // hiệu ứng cưỡng bức hoặc hiệu ứng ra đòn trước
 				usedSkill = null;
 			}
 			else {
@@ -62,7 +62,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 	/// support effects on enemies.
 	/// </summary>
 	public void attackMonster() {
-		if ((entity.enemyComponent.StatusEffectFlag & 16384) == 0) {
+		if ((entity.enemyComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHAOS)) == 0) {
             entity.tools.DisplayFlashAnimation();
 		}
 
@@ -86,7 +86,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
                 entity.BattleController.EnterNextTutorialStep();
 			}, 2f);
 		}
-		else if ((entity.enemyComponent.StatusEffectFlag & 16384) != 0) {
+		else if ((entity.enemyComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHAOS)) != 0) {
 			CharacterAttack.EnemyAttackAllyByChaos(entity.enemyComponent, entity.BattleController.enemyComponents);
 		}
 		else if (usedSkill == null) {
@@ -97,7 +97,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 			// From here usedSkill is dereferenced, so this branch needs a chosen skill.
 			entity.BattleController.PlaySkillSound(usedSkill.attribute);
 			// Types 1 and 2 deal damage; all other types apply the skill's status effect.
-			if (usedSkill.type == 1 || usedSkill.type == 2) {
+			if (usedSkill.type == Skill.SKILL_TYPE_PHYSICS || usedSkill.type == Skill.SKILL_TYPE_MAGIC) {
 				List<Monster> monsters = new List<Monster>();
 				for (int i = 0; i < entity.monstersComponent.Length; i++) {
 					if (entity.monstersComponent[i].monsterComponent != null && 
@@ -118,8 +118,8 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 							MonsterStats ms = monsters[i].monsterComponent;
 							// Monsters with any of these four flags are avoided when a target
 							// without them exists.
-							if ((ms.StatusEffectFlag & 64) != 0 || (ms.StatusEffectFlag & 128) != 0
-                                || (ms.StatusEffectFlag & 256) != 0 || (ms.StatusEffectFlag & 16384) != 0
+							if ((ms.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_STUN)) != 0 || (ms.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_SLEEP)) != 0
+                                || (ms.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHARM)) != 0 || (ms.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHAOS)) != 0
                             ) {
 								monsters.RemoveAt(i);
 							}
@@ -159,7 +159,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
                                                     // revive animation.
                                                     Skill reviveAnimSkill = new Skill();
                                                     reviveAnimSkill.status_effect = new StatusEffect();
-                                                    reviveAnimSkill.status_effect.status_effect_id = 17;
+                                                    reviveAnimSkill.status_effect.status_effect_id = CharacterAttack.STATUS_EFFECT_REVIVE;
                                                     entity.tools.DisplayStatusEffectAnimation(monster, reviveAnimSkill);
                                                 }
 											}
@@ -178,7 +178,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
                             // Effect 27 first removes its own existing effect 27 and marks it so
                             // the one-turn cleanup below skips it.
                             if (statusEffect.status_effect_id == 27) {
-                                if ((entity.enemyComponent.StatusEffectFlag & 134217728) != 0) {
+                                if ((entity.enemyComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHARGE)) != 0) {
                                     // remove status effect
                                     Common.DestroyStatusEffect(entity.enemyComponent, 27);
                                     entity.enemyComponent.status_effect.Remove(27);
@@ -409,7 +409,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 						}
 					}
                     // remove status effect 1 turn
-                    if (!isFoundRemoveStatusEffectMonster && (entity.enemyComponent.StatusEffectFlag & 134217728) != 0) {
+                    if (!isFoundRemoveStatusEffectMonster && (entity.enemyComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHARGE)) != 0) {
                         // remove status effect
                         Common.DestroyStatusEffect(entity.enemyComponent, 27);
                         entity.enemyComponent.status_effect.Remove(27);
