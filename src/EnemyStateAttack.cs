@@ -198,17 +198,17 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 								entity.BattleController.PlayReviveSound();
 								if (usedSkill.range == 1) {
 									// one way
-									bool found = true;
+									bool noneRevived = true;
 									Enemy otherEnemy = CharacterAttack.ChoseRandomEnemy(entity.BattleController.enemyComponents);
 									if (otherEnemy != null) {
 										bool isRevive = CharacterAttack.Revive(otherEnemy.enemyComponent, usedSkill);
 										if (isRevive) {
-											found = false;
+											noneRevived = false;
 											otherEnemy.Revive();
 											CharacterAttack.SetStatusEffect(otherEnemy.enemyComponent, usedSkill, entity.tools);
 										}
 									}
-									if (found) {
+									if (noneRevived) {
 										// Animation 
 										GameObject anim = entity.tools.DisplayStatusEffectAnimation(entity.enemyComponent, usedSkill);
 										entity.BattleController.waitSomeTimeThenCallback(() => {
@@ -221,7 +221,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 								}
 								else {
 									// group
-									bool found = true;
+									bool noneRevived = true;
 									if (entity.BattleController.enemyComponents.Length > 0) {
 										for (int i = 0; i < entity.BattleController.enemyComponents.Length; i++) {
 											if (entity.BattleController.enemyComponents[i] != null) {
@@ -230,7 +230,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 												if (monster.IsDead) {
 													bool isRevive = CharacterAttack.Revive(monster, usedSkill);
 													if (isRevive) {
-														found = false;
+														noneRevived = false;
 														ui_MonsterComp.Revive();
 														CharacterAttack.SetStatusEffect(monster, usedSkill, entity.tools);
 													}
@@ -238,7 +238,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 											}
 										}
 									}
-									if (found) {
+									if (noneRevived) {
 										// Animation
 										GameObject anim = entity.tools.DisplayStatusEffectAnimation(entity.enemyComponent, usedSkill);
 										entity.BattleController.waitSomeTimeThenCallback(() => {
@@ -291,7 +291,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 								}
 							}
 							else {
-								bool isFoundCureMonster = true;
+								bool noAllyCured = true;
 								Enemy cureMonster = null;
 								if (entity.BattleController.enemyComponents.Length > 0) {
 									for (int i = 0; i < entity.BattleController.enemyComponents.Length; i++) {
@@ -304,7 +304,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 											if (otherMonster.current_hp < otherMonster.hp) {
 												int cureHp = CharacterAttack.Cure(entity.enemyComponent, otherMonster, usedSkill);
 												if (cureHp > 0) {
-													isFoundCureMonster = false;
+													noAllyCured = false;
 													entity.tools.DisplayStatusEffectAnimation(otherMonster, usedSkill);
 													cureMonster.DrawHPSPBar(true);
 													cureMonster.DisplayCureTextAnimation(cureHp);
@@ -314,7 +314,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 									}
 								}
 								// The caster heals itself only when no ally received any healing.
-								if (isFoundCureMonster) {
+								if (noAllyCured) {
                                     entity.tools.DisplayStatusEffectAnimation(entity.enemyComponent, usedSkill);
 									int cureHp = CharacterAttack.Cure(entity.enemyComponent, entity.enemyComponent, usedSkill);
 									if (cureHp > 0) {
@@ -384,7 +384,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 							}
 							else {
 								// group
-								bool found = true;
+								bool noAllyCleansed = true;
 								if (entity.BattleController.enemyComponents.Length > 0) {
 									for (int i = 0; i < entity.BattleController.enemyComponents.Length; i++) {
 										if (entity.BattleController.enemyComponents[i] != null) {
@@ -392,13 +392,13 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 											if (otherMonster.IsDead || entity.BattleController.enemyComponents[i] == entity) continue;
 											// Any living ally counts, even one with no bad
 											// effects.
-											found = false;
+											noAllyCleansed = false;
 											CharacterAttack.RemoveAllBadStatusEffect(otherMonster, entity.tools);
 											entity.tools.DisplayStatusEffectAnimation(otherMonster, usedSkill);
 										}
 									}
 								}
-								if (found) {
+								if (noAllyCleansed) {
 									// remove for self
 									CharacterAttack.RemoveAllBadStatusEffect(entity.enemyComponent, entity.tools);
 									entity.tools.DisplayStatusEffectAnimation(entity.enemyComponent, usedSkill, true);
