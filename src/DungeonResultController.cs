@@ -124,19 +124,19 @@ public class DungeonResultController : MonoBehaviour
             {
                 // A type outside 1, 2, 3 and 100 starts nothing and still returns, so nothing
                 // calls back and the sequence stops there.
-                if (pumpkin.pumpkin_type == 2)
+                if (pumpkin.pumpkin_type == (int)DungeonResultPumpkinType.Crystal)
                 {
                     StartCoroutine(ExcuteGachaAnimation(GachaAnimationType.Crystal, pumpkin.crystal));
                 }
-                else if (pumpkin.pumpkin_type == 1)
+                else if (pumpkin.pumpkin_type == (int)DungeonResultPumpkinType.Seed)
                 {
                     StartCoroutine(ExcuteGachaAnimation(GachaAnimationType.Seed, pumpkin.seed));
                 }
-                else if (pumpkin.pumpkin_type == 3)
+                else if (pumpkin.pumpkin_type == (int)DungeonResultPumpkinType.Monster)
                 {
                     StartCoroutine(ExcuteGachaAnimation(GachaAnimationType.Monster, pumpkin.monster));
                 }
-                else if (pumpkin.pumpkin_type == 100)
+                else if (pumpkin.pumpkin_type == (int)DungeonResultPumpkinType.Candy)
                 {
                     StartCoroutine(ExcuteGachaAnimation(GachaAnimationType.Candy, pumpkin.event_point));
                 }

@@ -102,7 +102,7 @@ public class DungeonResultPopup : Popup
         foreach (var pumpkinGacha in result.pumpkin_gachas)
         {
             // Only gacha entries of pumpkin_type 3 that carry a monster are shown as won monsters.
-            if (pumpkinGacha.pumpkin_type == 3)
+            if (pumpkinGacha.pumpkin_type == (int)DungeonResultPumpkinType.Monster)
             {
                 if (pumpkinGacha.monster != null)
                     pumpkinMonsters.Add(pumpkinGacha.monster);
