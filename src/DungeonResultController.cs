@@ -152,8 +152,8 @@ public class DungeonResultController : MonoBehaviour
         GameObject go = NGUITools.AddChild(PopupManager.Instance.popupContainer, gachaAnimPrefab);
         go.transform.localPosition = new Vector3(0f, -20f, -200f);
 
-        GameObject monsterObj = go.transform.FindChild("offset/monster").gameObject as GameObject;
-        GameObject textObj = go.transform.FindChild("offset/text_combo").gameObject as GameObject;
+        GameObject monsterObj = go.transform.FindChild("offset/monster").gameObject;
+        GameObject textObj = go.transform.FindChild("offset/text_combo").gameObject;
 
         if (type == GachaAnimationType.Monster)
         {
