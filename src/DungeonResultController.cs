@@ -393,15 +393,15 @@ public class DungeonResultController : MonoBehaviour
 
     void AddConfirmationPostData(MonsterStats monster, bool accept)
     {
-        MonsterAwakenSkill a = new MonsterAwakenSkill ();
-        a.user_monster_id = monster.user_monster_id;
-        a.current_skill_id = monster.awaken_skill.current_skill.skill_id;
-        a.awaken_skill_id = monster.awaken_skill.awaken_skill.skill_id;
-        a.awaken_accept = accept ? 1 : 0;
+        MonsterAwakenSkill choice = new MonsterAwakenSkill ();
+        choice.user_monster_id = monster.user_monster_id;
+        choice.current_skill_id = monster.awaken_skill.current_skill.skill_id;
+        choice.awaken_skill_id = monster.awaken_skill.awaken_skill.skill_id;
+        choice.awaken_accept = accept ? 1 : 0;
 
         // The count of choices matches the array size only because each monster offering an
         // awakening is asked exactly once.
-        postData.monsters [monsterCount++] = a;
+        postData.monsters [monsterCount++] = choice;
     }
 
     /// <summary>
