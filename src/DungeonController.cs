@@ -785,7 +785,7 @@ public class DungeonController : GUIController
         {
             // Stories are looked up for entering a box, matched on boxId through the context's
             // situation_value.
-            story = DungeonState.instance.CurrentDungeon.GetGlobalStory((int)TriggerEvent.ADVENTURE_ENTER_BOX, 2002, context);
+            story = DungeonState.instance.CurrentDungeon.GetGlobalStory((int)TriggerEvent.ADVENTURE_ENTER_BOX, (int)ScreenId.DUNGEON_MAP, context);
         }
 
         return story;
