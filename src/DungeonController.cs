@@ -266,8 +266,7 @@ public class DungeonController : GUIController
         Friend[] friends = new Friend[currentDungeon.friend_help.friends.Length];
         for (int i = 0; i < currentDungeon.friend_help.friends.Length; i++)
         {
-            Friend friend = currentDungeon.friend_help.friends[i].ToFriend();
-            friends[i] = friend;
+            friends[i] = currentDungeon.friend_help.friends[i].ToFriend();
         }
         FriendListPopup.Show(friends);
     }
