@@ -31,8 +31,8 @@ public class FarmerMarketController : GUIController
     private int resultGachaTotalMonster;
 
     /// <summary>
-    /// Place id sent with every tutorial request; OnStart and the completion checks use the same
-    /// literal 9.
+    /// Place id sent with every tutorial request, and the place OnStart and the completion checks
+    /// test.
     /// </summary>
     private const int PLACE_ID = 9;
     private ApiSocial.ShareBundle shareBundle;
@@ -150,8 +150,8 @@ public class FarmerMarketController : GUIController
         #region FarmerMarket tutorial
 	    // If the server's tutorial data is for another place, step 3 is marked complete first and
 	    // the data is fetched again, so OnTutorial always reads this place's steps.
-	    if (!UserData.Instance.IsCompleteTutorial(9)) {
-        	if (UserData.Instance.User.tutorial_data != null && UserData.Instance.User.tutorial_data.current_place_id == 9) {
+	    if (!UserData.Instance.IsCompleteTutorial(PLACE_ID)) {
+        	if (UserData.Instance.User.tutorial_data != null && UserData.Instance.User.tutorial_data.current_place_id == PLACE_ID) {
                 OnTutorial();
             } else {
                 ViewsManager.Instance.ShowLoadingSpiner(true, true);
@@ -523,7 +523,7 @@ public class FarmerMarketController : GUIController
         controller.SetActive();
         marketItems.Add(controller);
         //disable all buttons
-        if (!UserData.Instance.IsCompleteTutorial(9)) {
+        if (!UserData.Instance.IsCompleteTutorial(PLACE_ID)) {
             EnableButton(controller.image, false);
         }
     }
@@ -622,7 +622,7 @@ public class FarmerMarketController : GUIController
         {
             // The share prompt appears only after the walkthrough is complete and the server sent
             // share data.
-            if (shareBundle != null && UserData.Instance.IsCompleteTutorial(9))
+            if (shareBundle != null && UserData.Instance.IsCompleteTutorial(PLACE_ID))
             {
                 var box = MessageBox.Show(
                                           LocalizationText.GetText("GACHA_FB_POPUP_TITLE"),
@@ -868,7 +868,7 @@ public class FarmerMarketController : GUIController
 
         ViewsManager.Instance.HideLoadingSpiner();
         // Play global story when not normal tutorial
-        if (UserData.Instance.IsCompleteTutorial(9) && farmerMarketData.global_stories != null
+        if (UserData.Instance.IsCompleteTutorial(PLACE_ID) && farmerMarketData.global_stories != null
             && farmerMarketData.global_stories.Length > 0)
         {
             PlayGlobalStory(farmerMarketData.global_stories[0]);
