@@ -484,10 +484,10 @@ public class FarmerMarketController : GUIController
         {
             GameObject page = NGUITools.AddChild(swipePage.gameObject, marketPage);
 
-            int iCheck = i * 4 - 4;
+            int firstIndex = i * 4 - 4;
             // Every page but the last is full; the last takes the rest, e.g. 9 - 8 = 1 on page 3.
-            int itemCount = i < pageCount ? 4 : listMarketItemData.Count - iCheck;
-            List<MarketItemModel> listItem = listMarketItemData.GetRange(iCheck, itemCount);
+            int itemCount = i < pageCount ? 4 : listMarketItemData.Count - firstIndex;
+            List<MarketItemModel> listItem = listMarketItemData.GetRange(firstIndex, itemCount);
 
             foreach (MarketItemModel item in listItem)
             {
