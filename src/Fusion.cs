@@ -1550,8 +1550,7 @@ public class Fusion : GUIController
 	private void PostEnhanceData()
 	{
 		fusionType = FusionType.enhance;
-		var tmp = EnhanceData();
-		ServerApi.Instance.ReadObject<ServerApiResponse<MonsterStats>, MonsterStats>(ApiFusionEnhance.Api, OnPostFusionFailure, OnPostFusionSuccess, tmp);
+		ServerApi.Instance.ReadObject<ServerApiResponse<MonsterStats>, MonsterStats>(ApiFusionEnhance.Api, OnPostFusionFailure, OnPostFusionSuccess, EnhanceData());
 		ViewsManager.Instance.ShowLoadingSpiner();
 	}
 
