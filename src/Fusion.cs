@@ -1351,7 +1351,7 @@ public class Fusion : GUIController
 		// captured here before the reorder. The result does not depend on order, because it only
 		// asks whether some monster_id appears twice or more. For example, ids [7, 7, 3] give {7},
 		// so limit break is enabled, while [7, 3] leave it disabled.
-		var _MonstersId = monsterFilteredList.GroupBy(g => g.monster_id)
+		var duplicatedMonsterIds = monsterFilteredList.GroupBy(g => g.monster_id)
                                             .Where(w => w.Count() > 1)
                                             .Select(s => s.Key);
 		if (!UserData.Instance.IsCompleteTutorial(PLACE_ID))
@@ -1365,7 +1365,7 @@ public class Fusion : GUIController
 
 		// Limit break needs at least two owned monsters with the same monster_id, one as the base
 		// and one as the material.
-		if (_MonstersId.Count() > 0)
+		if (duplicatedMonsterIds.Count() > 0)
 		{
 			activeLimitBreak = true;
 			EnableButton(btnLimitBreak, true);
