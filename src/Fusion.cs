@@ -1242,8 +1242,8 @@ public class Fusion : GUIController
             place_id = PLACE_ID
         };
 
-        Dictionary<string, string> inputParam = new Dictionary<string, string>();
-        inputParam.Add("data", postData.ToString());
+        Dictionary<string, string> requestParam = new Dictionary<string, string>();
+        requestParam.Add("data", postData.ToString());
 
         ServerApi.Instance.ReadObject<ServerApiResponse<TutorialModel>, TutorialModel>(ApiTutorial.Place, (error) =>
         {
@@ -1253,7 +1253,7 @@ public class Fusion : GUIController
                 ViewsManager.Instance.ShowLoadingSpiner();
                 GetTutorialData(callback);
             });
-        }, callback, inputParam);
+        }, callback, requestParam);
     }
 
     private void MarkCompleteTutorial(int step, HttpRequest.OnSuccess callback)
@@ -1264,13 +1264,13 @@ public class Fusion : GUIController
             step_id = step
         };
 
-        Dictionary<string, string> inputParam = new Dictionary<string, string>();
-        inputParam.Add("data", postData.ToString());
+        Dictionary<string, string> requestParam = new Dictionary<string, string>();
+        requestParam.Add("data", postData.ToString());
 		// The callback and step are kept so that OnMarkTutorialFailure can resend the same mark on
 		// Retry. Only the most recent pending mark is remembered.
 		callBackTutorial = callback;
 		callBackTutorialStep = step;
-		ServerApi.Instance.ReadObject<ServerApiResponse<object>, object>(ApiTutorialMark.Api, OnMarkTutorialFailure, callback, inputParam);
+		ServerApi.Instance.ReadObject<ServerApiResponse<object>, object>(ApiTutorialMark.Api, OnMarkTutorialFailure, callback, requestParam);
 
     }
 	private void OnMarkTutorialFailure(object error)
@@ -1541,10 +1541,10 @@ public class Fusion : GUIController
 
 		postData.material_user_monster_ids = selectedMonsterIds;
 		
-		Dictionary<string, string> inputParam = new Dictionary<string, string>();
-		inputParam.Add("data", postData.ToString());
+		Dictionary<string, string> requestParam = new Dictionary<string, string>();
+		requestParam.Add("data", postData.ToString());
 
-		return inputParam;
+		return requestParam;
 	}
 
 	private void PostEnhanceData()
@@ -1922,10 +1922,10 @@ public class Fusion : GUIController
 
 		postData.material_user_monster_ids = selectedMonsterIds;
 
-		Dictionary<string, string> inputParam = new Dictionary<string, string>();
-		inputParam.Add("data", postData.ToString());
+		Dictionary<string, string> requestParam = new Dictionary<string, string>();
+		requestParam.Add("data", postData.ToString());
 
-		return inputParam;
+		return requestParam;
 	}
 
 	private void PostLimitBreakData()
