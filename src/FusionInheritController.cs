@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class FusionInheritController : MonoBehaviour
 {
-    FusionBaseMonster monsterTexture;
+    FusionBaseMonster componentBaseMonster;
     public GameObject baseMonsterObject;
     public FusionSkillControl[] skillCell = new FusionSkillControl[5];
 
@@ -28,18 +28,18 @@ public class FusionInheritController : MonoBehaviour
     {
         // Uses the avatar of the FusionBaseMonster on baseMonsterObject, so that object must carry
         // one.
-        monsterTexture = baseMonsterObject.GetComponent<FusionBaseMonster>();
+        componentBaseMonster = baseMonsterObject.GetComponent<FusionBaseMonster>();
         if (DevelopmentSettings.USE_LOCAL_RESOURCE)
         {
             ResourceManager.Load<Texture2D>(monster.Icon, DevelopmentSettings.GetDefaultResourcePath("icon"), (url, data) =>
             {
                 if (data != null)
-                    monsterTexture.avatar.mainTexture = data as Texture2D;
+                    componentBaseMonster.avatar.mainTexture = data as Texture2D;
             });
         }
         else
         {
-            GUIHelper.SetTexture(monsterTexture.avatar.gameObject, "Monster_HeadShot",
+            GUIHelper.SetTexture(componentBaseMonster.avatar.gameObject, "Monster_HeadShot",
                     monster.ResourceId, SetTexture.HeadShotPlaceHolder);
         }
 
