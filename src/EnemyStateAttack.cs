@@ -93,7 +93,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 			CharacterAttack.EnemyAttackMonsterBySpecialEffect(entity.enemyComponent, entity.monstersComponent);
 		}
 		else {
-			bool isFoundRemoveStatusEffectMonster = false; // dung de tinh trailing skill
+			bool isChargeEffectAdded = false; // dung de tinh trailing skill
 			// From here usedSkill is dereferenced, so this branch needs a chosen skill.
 			entity.BattleController.PlaySkillSound(usedSkill.attribute);
 			// Types 1 and 2 deal damage; all other types apply the skill's status effect.
@@ -189,7 +189,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
                                                                                  entity.enemyComponent.status_effect_timer["27"].skill.attribute);
                                     }
                                 }
-                                isFoundRemoveStatusEffectMonster = true;
+                                isChargeEffectAdded = true;
                             }
 							CharacterAttack.SetStatusEffect(entity.enemyComponent, usedSkill, entity.tools);
 							break;
@@ -409,7 +409,7 @@ public class EnemyStateAttack : FSMState<Enemy, Enemy.States> {
 						}
 					}
                     // remove status effect 1 turn
-                    if (!isFoundRemoveStatusEffectMonster && (entity.enemyComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHARGE)) != 0) {
+                    if (!isChargeEffectAdded && (entity.enemyComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHARGE)) != 0) {
                         // remove status effect
                         Common.DestroyStatusEffect(entity.enemyComponent, 27);
                         entity.enemyComponent.status_effect.Remove(27);
