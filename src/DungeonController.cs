@@ -266,8 +266,7 @@ public class DungeonController : GUIController
         Friend[] friends = new Friend[currentDungeon.friend_help.friends.Length];
         for (int i = 0; i < currentDungeon.friend_help.friends.Length; i++)
         {
-            Friend friend = currentDungeon.friend_help.friends[i].ToFriend();
-            friends[i] = friend;
+            friends[i] = currentDungeon.friend_help.friends[i].ToFriend();
         }
         FriendListPopup.Show(friends);
     }
@@ -785,7 +784,7 @@ public class DungeonController : GUIController
         {
             // Stories are looked up for entering a box, matched on boxId through the context's
             // situation_value.
-            story = DungeonState.instance.CurrentDungeon.GetGlobalStory((int)TriggerEvent.ADVENTURE_ENTER_BOX, 2002, context);
+            story = DungeonState.instance.CurrentDungeon.GetGlobalStory((int)TriggerEvent.ADVENTURE_ENTER_BOX, (int)ScreenId.DUNGEON_MAP, context);
         }
 
         return story;

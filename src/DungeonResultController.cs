@@ -124,19 +124,19 @@ public class DungeonResultController : MonoBehaviour
             {
                 // A type outside 1, 2, 3 and 100 starts nothing and still returns, so nothing
                 // calls back and the sequence stops there.
-                if (pumpkin.pumpkin_type == 2)
+                if (pumpkin.pumpkin_type == (int)DungeonResultPumpkinType.Crystal)
                 {
                     StartCoroutine(ExcuteGachaAnimation(GachaAnimationType.Crystal, pumpkin.crystal));
                 }
-                else if (pumpkin.pumpkin_type == 1)
+                else if (pumpkin.pumpkin_type == (int)DungeonResultPumpkinType.Seed)
                 {
                     StartCoroutine(ExcuteGachaAnimation(GachaAnimationType.Seed, pumpkin.seed));
                 }
-                else if (pumpkin.pumpkin_type == 3)
+                else if (pumpkin.pumpkin_type == (int)DungeonResultPumpkinType.Monster)
                 {
                     StartCoroutine(ExcuteGachaAnimation(GachaAnimationType.Monster, pumpkin.monster));
                 }
-                else if (pumpkin.pumpkin_type == 100)
+                else if (pumpkin.pumpkin_type == (int)DungeonResultPumpkinType.Candy)
                 {
                     StartCoroutine(ExcuteGachaAnimation(GachaAnimationType.Candy, pumpkin.event_point));
                 }
@@ -152,8 +152,8 @@ public class DungeonResultController : MonoBehaviour
         GameObject go = NGUITools.AddChild(PopupManager.Instance.popupContainer, gachaAnimPrefab);
         go.transform.localPosition = new Vector3(0f, -20f, -200f);
 
-        GameObject monsterObj = go.transform.FindChild("offset/monster").gameObject as GameObject;
-        GameObject textObj = go.transform.FindChild("offset/text_combo").gameObject as GameObject;
+        GameObject monsterObj = go.transform.FindChild("offset/monster").gameObject;
+        GameObject textObj = go.transform.FindChild("offset/text_combo").gameObject;
 
         if (type == GachaAnimationType.Monster)
         {
@@ -393,15 +393,15 @@ public class DungeonResultController : MonoBehaviour
 
     void AddConfirmationPostData(MonsterStats monster, bool accept)
     {
-        MonsterAwakenSkill a = new MonsterAwakenSkill ();
-        a.user_monster_id = monster.user_monster_id;
-        a.current_skill_id = monster.awaken_skill.current_skill.skill_id;
-        a.awaken_skill_id = monster.awaken_skill.awaken_skill.skill_id;
-        a.awaken_accept = accept ? 1 : 0;
+        MonsterAwakenSkill choice = new MonsterAwakenSkill ();
+        choice.user_monster_id = monster.user_monster_id;
+        choice.current_skill_id = monster.awaken_skill.current_skill.skill_id;
+        choice.awaken_skill_id = monster.awaken_skill.awaken_skill.skill_id;
+        choice.awaken_accept = accept ? 1 : 0;
 
         // The count of choices matches the array size only because each monster offering an
         // awakening is asked exactly once.
-        postData.monsters [monsterCount++] = a;
+        postData.monsters [monsterCount++] = choice;
     }
 
     /// <summary>

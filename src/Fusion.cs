@@ -1242,8 +1242,8 @@ public class Fusion : GUIController
             place_id = PLACE_ID
         };
 
-        Dictionary<string, string> inputParam = new Dictionary<string, string>();
-        inputParam.Add("data", postData.ToString());
+        Dictionary<string, string> requestParam = new Dictionary<string, string>();
+        requestParam.Add("data", postData.ToString());
 
         ServerApi.Instance.ReadObject<ServerApiResponse<TutorialModel>, TutorialModel>(ApiTutorial.Place, (error) =>
         {
@@ -1253,7 +1253,7 @@ public class Fusion : GUIController
                 ViewsManager.Instance.ShowLoadingSpiner();
                 GetTutorialData(callback);
             });
-        }, callback, inputParam);
+        }, callback, requestParam);
     }
 
     private void MarkCompleteTutorial(int step, HttpRequest.OnSuccess callback)
@@ -1264,13 +1264,13 @@ public class Fusion : GUIController
             step_id = step
         };
 
-        Dictionary<string, string> inputParam = new Dictionary<string, string>();
-        inputParam.Add("data", postData.ToString());
+        Dictionary<string, string> requestParam = new Dictionary<string, string>();
+        requestParam.Add("data", postData.ToString());
 		// The callback and step are kept so that OnMarkTutorialFailure can resend the same mark on
 		// Retry. Only the most recent pending mark is remembered.
 		callBackTutorial = callback;
 		callBackTutorialStep = step;
-		ServerApi.Instance.ReadObject<ServerApiResponse<object>, object>(ApiTutorialMark.Api, OnMarkTutorialFailure, callback, inputParam);
+		ServerApi.Instance.ReadObject<ServerApiResponse<object>, object>(ApiTutorialMark.Api, OnMarkTutorialFailure, callback, requestParam);
 
     }
 	private void OnMarkTutorialFailure(object error)
@@ -1351,7 +1351,7 @@ public class Fusion : GUIController
 		// captured here before the reorder. The result does not depend on order, because it only
 		// asks whether some monster_id appears twice or more. For example, ids [7, 7, 3] give {7},
 		// so limit break is enabled, while [7, 3] leave it disabled.
-		var _MonstersId = monsterFilteredList.GroupBy(g => g.monster_id)
+		var duplicatedMonsterIds = monsterFilteredList.GroupBy(g => g.monster_id)
                                             .Where(w => w.Count() > 1)
                                             .Select(s => s.Key);
 		if (!UserData.Instance.IsCompleteTutorial(PLACE_ID))
@@ -1365,7 +1365,7 @@ public class Fusion : GUIController
 
 		// Limit break needs at least two owned monsters with the same monster_id, one as the base
 		// and one as the material.
-		if (_MonstersId.Count() > 0)
+		if (duplicatedMonsterIds.Count() > 0)
 		{
 			activeLimitBreak = true;
 			EnableButton(btnLimitBreak, true);
@@ -1541,17 +1541,16 @@ public class Fusion : GUIController
 
 		postData.material_user_monster_ids = selectedMonsterIds;
 		
-		Dictionary<string, string> inputParam = new Dictionary<string, string>();
-		inputParam.Add("data", postData.ToString());
+		Dictionary<string, string> requestParam = new Dictionary<string, string>();
+		requestParam.Add("data", postData.ToString());
 
-		return inputParam;
+		return requestParam;
 	}
 
 	private void PostEnhanceData()
 	{
 		fusionType = FusionType.enhance;
-		var tmp = EnhanceData();
-		ServerApi.Instance.ReadObject<ServerApiResponse<MonsterStats>, MonsterStats>(ApiFusionEnhance.Api, OnPostFusionFailure, OnPostFusionSuccess, tmp);
+		ServerApi.Instance.ReadObject<ServerApiResponse<MonsterStats>, MonsterStats>(ApiFusionEnhance.Api, OnPostFusionFailure, OnPostFusionSuccess, EnhanceData());
 		ViewsManager.Instance.ShowLoadingSpiner();
 	}
 
@@ -1923,10 +1922,10 @@ public class Fusion : GUIController
 
 		postData.material_user_monster_ids = selectedMonsterIds;
 
-		Dictionary<string, string> inputParam = new Dictionary<string, string>();
-		inputParam.Add("data", postData.ToString());
+		Dictionary<string, string> requestParam = new Dictionary<string, string>();
+		requestParam.Add("data", postData.ToString());
 
-		return inputParam;
+		return requestParam;
 	}
 
 	private void PostLimitBreakData()
