@@ -220,17 +220,17 @@ public class HelpController : GUIController
 						{
 							for (int i = 0; i < responseHelp.help.Count; i++)
 							{
-								bool isNewHelp = false;
+								bool isReplaced = false;
 						        for (int j = 0; j < helpItemList.help.Count; j++) 
 						           	{
 							    	   if ( responseHelp.help [i].help_id == helpItemList.help [j].help_id)
 							        	{
 								          helpItemList.help [j] = responseHelp.help [i];
-								          isNewHelp = true;
+								          isReplaced = true;
 										  break;
 							         	}
 						          	}
-							       if (isNewHelp == false)
+							       if (isReplaced == false)
 						     	  {
 							         helpItemList.help.Add (responseHelp.help [i]);
 						    	  }
