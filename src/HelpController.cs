@@ -461,14 +461,14 @@ public class HelpController : GUIController
         // Destroy is deferred to the end of the frame, so the old dots are still children while
         // the new ones are added.
         children.ForEach(child1 => Destroy(child1));
-        var j = pageList.Count / 2 * -30;
+        var startPos = pageList.Count / 2 * -30;
         for (int i = 0; i < (pageList.Count + 1); i++)
         {
             var itObj = Instantiate(pageIndicatorPrefab) as GameObject;
 			itObj.layer = LayerMask.NameToLayer ("Popup");
             itObj.transform.parent = this.pageIndicatorGroup.transform;
             itObj.transform.localScale = Vector3.one;
-            itObj.transform.localPosition = new Vector3(0 + ((i * 30) + j), 0, 0);
+            itObj.transform.localPosition = new Vector3(0 + ((i * 30) + startPos), 0, 0);
 
             if (pageIndicatorCurrentIndex == i)
             {
