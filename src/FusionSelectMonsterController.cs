@@ -883,7 +883,7 @@ public class FusionSelectMonsterController : MonoBehaviour
 		// WEAKEST, LIMIT_BREAK, then back to NEWEST. The filter is reapplied first so the sort
 		// starts from the full filtered set.
 		currentSortValue	= nextSortValue;
-		List<MonsterStats> tmp = new List<MonsterStats>();
+		List<MonsterStats> sorted = new List<MonsterStats>();
 		UILabel	labelButton	= textButtonObject.GetComponent<UILabel>();
 		FilterUpdate(currentFilter);
 		
@@ -899,28 +899,28 @@ public class FusionSelectMonsterController : MonoBehaviour
 			case SortValue.NEWEST:
 				labelButton.text	= SORT_NEWEST;
 				nextSortValue		= SortValue.STRONGEST;
-				tmp = mFilteredMonsters.OrderByDescending(x => x.addtime).ToList();
+				sorted = mFilteredMonsters.OrderByDescending(x => x.addtime).ToList();
 				break;
 			case SortValue.STRONGEST:
 				labelButton.text	= SORT_STRONGEST;
 				nextSortValue		= SortValue.WEAKEST;
-				tmp = mFilteredMonsters.OrderByDescending(x => x.strength).ToList();
+				sorted = mFilteredMonsters.OrderByDescending(x => x.strength).ToList();
 				break;
 			case SortValue.WEAKEST:
 				labelButton.text	= SORT_WEAKEST;
 				nextSortValue		= SortValue.LIMIT_BREAK;
-				tmp = mFilteredMonsters.OrderBy (x => x.strength).ToList ();
+				sorted = mFilteredMonsters.OrderBy (x => x.strength).ToList ();
 				break;
 			case SortValue.LIMIT_BREAK:
 				labelButton.text	= SORT_LIMIT_BREAK;
 				nextSortValue		= SortValue.NEWEST;
-				tmp = mFilteredMonsters.Where (x => x.limit_breakable).OrderBy (x => x.limit_breakable).ToList ();
+				sorted = mFilteredMonsters.Where (x => x.limit_breakable).OrderBy (x => x.limit_breakable).ToList ();
 				break;
 		}
 		
 		// This replaces the list object itself rather than its contents, so no caller should hold
 		// on to an earlier mFilteredMonsters reference.
-		mFilteredMonsters	= tmp;
+		mFilteredMonsters	= sorted;
 
 		ResetTableView();
 	}
