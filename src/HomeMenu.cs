@@ -202,12 +202,12 @@ public class HomeMenu : GUIController
 		{
 			wgtAnnouncement.SetActive(true);
 			
-			List<AnnouncementItem> temp =  anouncementModel.news.FindAll(x => x.if_read == 0);
-			if (temp != null && temp.Count > 0)
+			List<AnnouncementItem> unreadNews =  anouncementModel.news.FindAll(x => x.if_read == 0);
+			if (unreadNews != null && unreadNews.Count > 0)
 			{
 				wgtAnnouncement.transform.FindChild("Idicator").gameObject.SetActive(true);
 				GUIHelper.SetNotification(wgtAnnouncement.transform.FindChild("Idicator/Background").gameObject,
-				                          wgtAnnouncement.transform.FindChild("Idicator/Label").GetComponent<UILabel>(), temp.Count.ToString());
+				                          wgtAnnouncement.transform.FindChild("Idicator/Label").GetComponent<UILabel>(), unreadNews.Count.ToString());
 			}
 			else
 			{
@@ -257,21 +257,21 @@ public class HomeMenu : GUIController
 		// Shows one popup at a time; the loop body always breaks after the first item. After the
 		// server confirms, show_popup is cleared locally and this runs again, so the next item
 		// appears. When none are left, the login bonus check runs.
-		List<AnnouncementItem> temp =  anouncementModel.news.FindAll(x => x.show_popup == 1);
-		if (temp != null && temp.Count > 0)
+		List<AnnouncementItem> popupNews =  anouncementModel.news.FindAll(x => x.show_popup == 1);
+		if (popupNews != null && popupNews.Count > 0)
 		{
-			for (int i = 0; i < temp.Count; i++)
+			for (int i = 0; i < popupNews.Count; i++)
 			{
 				// The callback runs after the loop has exited, but because of the break, i is
-				// still 0 at that point, so temp[i] refers to the item shown.
-				MessageBox.Show("Announcement",GUIHelper.FitWord( temp[i].content,70) ,"OK", null,false,delegate() {
+				// still 0 at that point, so popupNews[i] refers to the item shown.
+				MessageBox.Show("Announcement",GUIHelper.FitWord( popupNews[i].content,70) ,"OK", null,false,delegate() {
 					ViewsManager.Instance.ShowLoadingSpiner(true, true);
 					
 					Dictionary<string, string> postData = new Dictionary<string, string>();
 					ApiAnnouncementUpdateShow param = new ApiAnnouncementUpdateShow();
 					
 					param.news_ids = new List<int>();
-					param.news_ids.Add(temp[i].news_id);
+					param.news_ids.Add(popupNews[i].news_id);
 					string str = param.ToString();
 					Debug.Log("post data: " + str);
 					postData.Add("data", str);
@@ -289,7 +289,7 @@ public class HomeMenu : GUIController
 						{
 						SimpleApiCache.Instance.DirtyFlag(1048576ul);
 						ViewsManager.Instance.HideLoadingSpiner(false);
-						anouncementModel.news.Find(x => x.news_id == temp[i].news_id).show_popup = 0;
+						anouncementModel.news.Find(x => x.news_id == popupNews[i].news_id).show_popup = 0;
 						ShowAnnouncementPopup();
 					}, postData, RequestType.POST);
 				});
