@@ -959,9 +959,8 @@ public class FusionSelectMonsterController : MonoBehaviour
 
 	public void ShowSkill(Skill[] skills)
 	{
-		// This overload sets mode to 3 directly instead of using FusionType.skill. Any mode other
-		// than substance takes the skill branches.
-		mode = 3;
+		// Any mode other than substance takes the skill branches.
+		mode = (int)FusionType.skill;
 		CELL_HEIGHT_NORMAL = 170;
 		
 		tableView.setClipRange(570f);
