@@ -551,12 +551,12 @@ public class FusionSellMonsterController : MonoBehaviour {
 
 		// During the tutorial, until mix is unlocked, page scrolling stays off after the popup
 		// closes. Outside the tutorial it is turned back on only on the home fusion page once
-		// tutorial step 3 is complete.
+		// the mix tutorial is complete.
 		if (UserData.Instance.IsTutorial && ((UserData.Instance.unlockedStatus == null) || ((UserData.Instance.unlockedStatus != null) && (UserData.Instance.unlockedStatus.mix <= 0)))) {
 			fusionController.GetComponent<Fusion> ().scroller.EnableScroll = false;
 		} else {
 			// enable back to let other pages scroll
-			if (fusionController.gameObject.GetComponent<Fusion> ().fusionType == FusionType.home && UserData.Instance.IsCompleteTutorial (3)) {
+			if (fusionController.gameObject.GetComponent<Fusion> ().fusionType == FusionType.home && UserData.Instance.IsCompleteTutorial ((int)GUIController.Place.MIX)) {
 				fusionController.GetComponent<Fusion> ().scroller.EnableScroll = true;
 			}
 		}
