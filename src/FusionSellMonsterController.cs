@@ -69,7 +69,7 @@ public class FusionSellMonsterController : MonoBehaviour {
 	/// </summary>
 	private const int SKILL_ALL = SKILL_FIRE | SKILL_WATER | SKILL_EARTH | SKILL_AIR | SKILL_LIGHT | SKILL_DARK | SKILL_XTRA;
 
-	private int buttonAction = 4;
+	private int buttonAction = (int)FusionFlashMenu.Action.Sell;
 
 	enum CellStatus
 	{
@@ -265,14 +265,14 @@ public class FusionSellMonsterController : MonoBehaviour {
 		}
 
 		// button action 0 will select nothing
-		if (buttonAction != 0) {
+		if (buttonAction != (int)FusionFlashMenu.Action.Home) {
 			MonsterStats monster = mFilteredMonsters [index];
 
 			if (selectedMonster.Contains (monster) == true) {
 				// With buttonAction 1, the monster leaves the list but the cell's button is not
 				// refreshed. Every other nonzero value goes through RemoveMonster, which resets
 				// the cell. This screen sets buttonAction to 4.
-				if (buttonAction == 1) {
+				if (buttonAction == (int)FusionFlashMenu.Action.Fusion) {
 					DeSelectMonster (monster, clickedCell);
 				} else {
 					RemoveMonster (monster, clickedCell);
