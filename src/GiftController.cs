@@ -777,8 +777,8 @@ public class GiftController : GUIController
     //return Cell Height
     public float TableViewGetCellHeightAtIndex(UITableView2 tableView, int index)
     {
-        // This is the same value as CELL_HEIGHT_NORMAL. Every row has this height.
-        return 120.0f ;
+        // Every row has this height.
+        return CELL_HEIGHT_NORMAL ;
     }
 
     //update to a clone of Cell
