@@ -205,17 +205,17 @@ public class GiftController : GUIController
         GameObject monsterObj = go.transform.FindChild("offset/monster").gameObject;
 
         Texture2D tex = null;
-        if (pumpkinItem.type == 1)
+        if (pumpkinItem.type == (int)DungeonResultPumpkinType.Seed)
         {
             tex = gachaSeedTex;
             // Seed and crystal art use a fixed 309x256 scale. Monster art is scaled from the
             // monster data instead.
             monsterObj.transform.localScale = new Vector3(309, 256, 1);
-        } else if (pumpkinItem.type == 2)
+        } else if (pumpkinItem.type == (int)DungeonResultPumpkinType.Crystal)
         {
             tex = gachaCrystalTex;
             monsterObj.transform.localScale = new Vector3(309, 256, 1);
-        } else if (pumpkinItem.type == 3)
+        } else if (pumpkinItem.type == (int)DungeonResultPumpkinType.Monster)
         {
             ResourceManager.Load<Texture2D>(pumpkinItem.monster.LargeIcon, DevelopmentSettings.GetDefaultResourcePath("monster"),(url, data) =>
             {
@@ -253,7 +253,7 @@ public class GiftController : GUIController
         SoundManager.Instance.ChangeVolumeBackgroundMusic(1f);
         GameObject.Destroy(go);
 
-        if (pumpkinItem.type == 1)
+        if (pumpkinItem.type == (int)DungeonResultPumpkinType.Seed)
         {
             StartCoroutine(internalShowOverLay(false));
             MessageBox.Show("REWARDS", "[fde29d]You just got[-]\n[d49418]" + pumpkinItem.number.ToString() + " Seeds![-]", null, "COOL!", true, delegate
@@ -269,7 +269,7 @@ public class GiftController : GUIController
             
             yield return new WaitForSeconds(0.5f);
         }
-        else if (pumpkinItem.type == 2)
+        else if (pumpkinItem.type == (int)DungeonResultPumpkinType.Crystal)
         {
             StartCoroutine(internalShowOverLay(false));
             MessageBox.Show("REWARDS", "[fde29d]You just got[-]\n[d49418]" + pumpkinItem.number.ToString() + " Crystals![-]", null, "COOL!", true, delegate
@@ -284,7 +284,7 @@ public class GiftController : GUIController
             }, "icon_rewards");
             yield return new WaitForSeconds(0.5f);
         }
-        else if (pumpkinItem.type == 3)
+        else if (pumpkinItem.type == (int)DungeonResultPumpkinType.Monster)
         {            
             // The monster popup reuses the texture gathered above, then slides in with the
             // overlay.
@@ -395,13 +395,13 @@ public class GiftController : GUIController
             // A pumpkin gift is counted by the kind of its inner item, and then plays the gacha
             // animation.
             PumpkinItem item = filteredGiftList[oldIndex].pumpkin;
-            if (item.type == 1)
+            if (item.type == (int)DungeonResultPumpkinType.Seed)
             {
                 totalCollectedSeeds += item.number;
-            } else if (item.type == 2)
+            } else if (item.type == (int)DungeonResultPumpkinType.Crystal)
             {
                 totalCollectedCrystals += item.number;
-            } else if (item.type == 3)
+            } else if (item.type == (int)DungeonResultPumpkinType.Monster)
             {
                 totalCollectedMonsters++;
                 if (UserData.Instance.User.monsters.Count + totalCollectedMonsters > UserData.Instance.User.max_monster_num)
