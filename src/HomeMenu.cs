@@ -981,7 +981,7 @@ public class HomeMenu : GUIController
 		}
 		else if (tutorialMode == 2)
 		{
-			if(!UserData.Instance.IsCompleteTutorial(8))
+			if(!UserData.Instance.IsCompleteTutorial((int)Place.PUMPKIN_PATCH))
 			{
 				wgtPumpkin.transform.FindChild("Finger").gameObject.SetActive(true);
 			}
@@ -1078,8 +1078,8 @@ public class HomeMenu : GUIController
 	private void SetupMenuTutorialMode(HttpRequest.OnSuccess returnHandler)
 	{
 		ApiTutorialMark markParam = new ApiTutorialMark();
-		// Place id 16 is requested here; the reply's place_data fills unlockedStatus.
-		markParam.place_id = 16;
+		// The home menu's place is requested here; the reply's place_data fills unlockedStatus.
+		markParam.place_id = (int)Place.HOME_MENU;
 		ServerApi.Instance.ReadObject<ServerApiResponse<TutorialModel>, TutorialModel> (ApiTutorial.Place, markParam,
 		           delegate(object response) {
 			ViewsManager.Instance.ShowApiError(response as ApiError, delegate() {
@@ -1109,9 +1109,9 @@ public class HomeMenu : GUIController
 
 
 				
-			if(UserData.Instance.IsCompleteTutorial(8))
+			if(UserData.Instance.IsCompleteTutorial((int)Place.PUMPKIN_PATCH))
 					coin_pumkin = true;
-				if(UserData.Instance.IsCompleteTutorial(9))
+				if(UserData.Instance.IsCompleteTutorial((int)Place.FARMER_MARKET))
 					defence_monster = true;
 				if(UserData.Instance.unlockedStatus.pvp > 0)
 					pvpOpen = true;
@@ -1133,7 +1133,7 @@ public class HomeMenu : GUIController
 					// but every LoadTutorial request has already been sent.
 					if (coin_pumkin == true)
 					{
-						if(!UserData.Instance.IsCompleteTutorial(9))
+						if(!UserData.Instance.IsCompleteTutorial((int)Place.FARMER_MARKET))
 						{
 							tutorialMode = 3;
 							LoadTutorial(Place.FARMER_MARKET);
@@ -1145,7 +1145,7 @@ public class HomeMenu : GUIController
 					}
 					if (defence_monster == true)
 					{
-						if(!UserData.Instance.IsCompleteTutorial(10))
+						if(!UserData.Instance.IsCompleteTutorial((int)Place.TEAM))
 						{
 							tutorialMode = 4;
 							LoadTutorial(Place.TEAM);
@@ -1156,13 +1156,13 @@ public class HomeMenu : GUIController
 							GUIHelper.EnableWidgetButton(lodgeObject, true);
 						}
 					}
-					if(pvpOpen && !UserData.Instance.IsCompleteTutorial(4))
+					if(pvpOpen && !UserData.Instance.IsCompleteTutorial((int)Place.PVP))
 					{
 						tutorialMode = 5;
 						LoadTutorial(Place.PVP);
 					}
 					
-					if (!UserData.Instance.IsCompleteTutorial(8))
+					if (!UserData.Instance.IsCompleteTutorial((int)Place.PUMPKIN_PATCH))
 					{
 						tutorialMode = 2;
 						SetupTutorial();
@@ -1204,7 +1204,7 @@ public class HomeMenu : GUIController
 					pvp.SetActive(false);
 				if(UserData.Instance.unlockedStatus.pvp > 0 && pvpOpen == true)
 				{
-					bool needTutotrial = !UserData.Instance.IsCompleteTutorial(4);
+					bool needTutotrial = !UserData.Instance.IsCompleteTutorial((int)Place.PVP);
 					pvpInfo.SetActive(!needTutotrial);
 				}
 				}
@@ -1260,7 +1260,7 @@ public class HomeMenu : GUIController
 	}
 	private void FinishPvpTurorial()
 	{
-		UserData.Instance.MarkTutorialStep(4, 3, delegate(bool success) {
+		UserData.Instance.MarkTutorialStep((int)Place.PVP, 3, delegate(bool success) {
 			if (! success) {
 				// Retries without limit until the server accepts the PvP tutorial completion, then
 				// leaves for the adventure state.
@@ -1280,7 +1280,7 @@ public class HomeMenu : GUIController
 				// Mirrors the server locally after the fetch: the tutorial is cleared and place 4
 				// (PvP) is marked complete, so the countdown can start.
 				UserData.Instance.User.tutorial_data.current_step_id = 0;
-				UserData.Instance.User.tutorial_data.complete_place_ids.Add(4);
+				UserData.Instance.User.tutorial_data.complete_place_ids.Add((int)Place.PVP);
 				StartPvPCountDown();
 			} else {
 				ViewsManager.Instance.ShowNetworkError(delegate () {
@@ -1315,7 +1315,7 @@ public class HomeMenu : GUIController
 	}
 	public void PlayGlobalStory()
 	{
-		GlobalStory gStory = UserData.Instance.User.GetGlobalStory(16,16000);
+		GlobalStory gStory = UserData.Instance.User.GetGlobalStory((int)Place.HOME_MENU,(int)ScreenId.MAIN_MENU);
 		if (gStory != null)
 		{
 			scroller.EnableScroll = false;
