@@ -287,7 +287,7 @@ public class HomeMenu : GUIController
 						}, null);
 					}, delegate(object response) 
 						{
-						SimpleApiCache.Instance.DirtyFlag(1048576ul);
+						SimpleApiCache.Instance.DirtyFlag(SimpleApiCache.ANNOUNCEMENT);
 						ViewsManager.Instance.HideLoadingSpiner(false);
 						anouncementModel.news.Find(x => x.news_id == popupNews[i].news_id).show_popup = 0;
 						ShowAnnouncementPopup();
