@@ -476,7 +476,7 @@ public class DungeonCell : Model
 	{
 		get
 		{
-			int DirAll = 0x01;
+			int DirAll = DirectionLeft;
 			
 			switch (road) {
 				case 1:
