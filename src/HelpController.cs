@@ -74,8 +74,8 @@ public class HelpController : GUIController
         {
             if (!isCanSwipe) return;
             helpSubCategory.SetActive(false);
-            createPageList(0);
-            ShowSubCategoryData(0, false, 0);
+            createPageList(ROOT_PARENT_ID);
+            ShowSubCategoryData(ROOT_PARENT_ID, false, 0);
             pageIndicatorCurrentIndex = 0;
             ShowPageList();
 
@@ -105,12 +105,12 @@ public class HelpController : GUIController
 		if (string.IsNullOrEmpty(category_code)) {
 			ShowSubCategoryData(this.parent_id, false);
 			pageIndicatorCurrentIndex = 0;
-			createPageList (0);
+			createPageList (ROOT_PARENT_ID);
 			ShowPageList ();
 		} else {
             // Only set when the matched code is a root category.
             bool isSwipeAlready = false;
-			createPageList (0);
+			createPageList (ROOT_PARENT_ID);
 			for (int i = 0; i < helpItemList.help.Count; i++) {
 				if (helpItemList.help [i].category_code == category_code) {
 					int help_id = -1;
@@ -324,7 +324,7 @@ public class HelpController : GUIController
     //用给定的参数找它下一层的类别
 	public void ShowSubCategoryData(int help_id, bool isMoveAminate = true, int moveType=0)
 	{
-		if (help_id == 0) {
+		if (help_id == ROOT_PARENT_ID) {
 			helpCategory.SetActive (true);
 			helpSubCategory.SetActive (false);
 			ShowCategoryData (isMoveAminate);
@@ -530,7 +530,7 @@ public class HelpController : GUIController
             // Page 0 is the root list, so swiping back to it shows the root categories.
             if (pageIndicatorCurrentIndex == 0)
             {
-                ShowSubCategoryData(0, true, 1);
+                ShowSubCategoryData(ROOT_PARENT_ID, true, 1);
             }
             else
             {
