@@ -330,7 +330,7 @@ public class GridOfPumpkin : MonoBehaviour {
 		row = numberOfRow - 1 - row;
 		
 		Debug.Log(">>>>>>>>>>>>>>>col : " + col + " row" + row);
-		int calcIndex = (int)(col + row * numberOfColumn);
+		int calcIndex = col + row * numberOfColumn;
 		Debug.Log(">>>>>>>>>>>>>>>IndexForPosition : " + calcIndex);
 		
 		return calcIndex;
