@@ -547,13 +547,12 @@ public class HomeMenu : GUIController
 
 	void UpdatePageIndicators(int page)
 	{
-		int currentPage = page;
 		foreach (Transform childTransform in _pageIndicatorGroup.transform) {
 			GUIHelper.SetUISprite(childTransform.gameObject, "page_other", true);
 		}
 		// Assumes that each child of _pageIndicatorGroup maps to a page index; page must be below
 		// the child count.
-		GUIHelper.SetUISprite(_pageIndicatorGroup.transform.GetChild(currentPage).gameObject, "page_current", true);
+		GUIHelper.SetUISprite(_pageIndicatorGroup.transform.GetChild(page).gameObject, "page_current", true);
 
 		// Page 1 holds breaking news, so the friend hint that points there is hidden once the
 		// player arrives.
