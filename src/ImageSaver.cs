@@ -29,8 +29,7 @@ public class ImageSaver : MonoBehaviour {
         Debug.Log("success");
         Texture2D tex = www.texture;
         byte[] byteArray = tex.EncodeToPNG();
-        string temp = System.Convert.ToBase64String(byteArray);
-        PlayerPrefs.SetString(saveAs, temp);
+        PlayerPrefs.SetString(saveAs, System.Convert.ToBase64String(byteArray));
         PlayerPrefs.SetInt(saveAs + "_w", tex.width);
         PlayerPrefs.SetInt(saveAs + "_h", tex.height);
         fileWritten = false;
