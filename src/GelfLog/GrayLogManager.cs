@@ -35,13 +35,13 @@ namespace GelfLog
         /*
          * Método que convierte un log en formato JSON
          */
-        public static string RenderLog(GrayLogMessage logger)
+        public static string RenderLog(GrayLogMessage message)
         {
             // Serialises with JsonWriter like GrayLog.SendLog, but returns the text instead of
             // sending it.
             var builder = new StringBuilder();
             JsonWriter writer = new JsonWriter(builder);
-            writer.Write(logger);
+            writer.Write(message);
             return builder.ToString();
         }
     }
