@@ -69,7 +69,7 @@ public class FusionSellMonsterController : MonoBehaviour {
 	/// </summary>
 	private const int SKILL_ALL = SKILL_FIRE | SKILL_WATER | SKILL_EARTH | SKILL_AIR | SKILL_LIGHT | SKILL_DARK | SKILL_XTRA;
 
-	private int buttonAction = 4;
+	private int buttonAction = (int)FusionFlashMenu.Action.Sell;
 
 	enum CellStatus
 	{
@@ -265,14 +265,14 @@ public class FusionSellMonsterController : MonoBehaviour {
 		}
 
 		// button action 0 will select nothing
-		if (buttonAction != 0) {
+		if (buttonAction != (int)FusionFlashMenu.Action.Home) {
 			MonsterStats monster = mFilteredMonsters [index];
 
 			if (selectedMonster.Contains (monster) == true) {
 				// With buttonAction 1, the monster leaves the list but the cell's button is not
 				// refreshed. Every other nonzero value goes through RemoveMonster, which resets
 				// the cell. This screen sets buttonAction to 4.
-				if (buttonAction == 1) {
+				if (buttonAction == (int)FusionFlashMenu.Action.Fusion) {
 					DeSelectMonster (monster, clickedCell);
 				} else {
 					RemoveMonster (monster, clickedCell);
@@ -551,12 +551,12 @@ public class FusionSellMonsterController : MonoBehaviour {
 
 		// During the tutorial, until mix is unlocked, page scrolling stays off after the popup
 		// closes. Outside the tutorial it is turned back on only on the home fusion page once
-		// tutorial step 3 is complete.
+		// the mix tutorial is complete.
 		if (UserData.Instance.IsTutorial && ((UserData.Instance.unlockedStatus == null) || ((UserData.Instance.unlockedStatus != null) && (UserData.Instance.unlockedStatus.mix <= 0)))) {
 			fusionController.GetComponent<Fusion> ().scroller.EnableScroll = false;
 		} else {
 			// enable back to let other pages scroll
-			if (fusionController.gameObject.GetComponent<Fusion> ().fusionType == FusionType.home && UserData.Instance.IsCompleteTutorial (3)) {
+			if (fusionController.gameObject.GetComponent<Fusion> ().fusionType == FusionType.home && UserData.Instance.IsCompleteTutorial ((int)GUIController.Place.MIX)) {
 				fusionController.GetComponent<Fusion> ().scroller.EnableScroll = true;
 			}
 		}

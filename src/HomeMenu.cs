@@ -202,12 +202,12 @@ public class HomeMenu : GUIController
 		{
 			wgtAnnouncement.SetActive(true);
 			
-			List<AnnouncementItem> temp =  anouncementModel.news.FindAll(x => x.if_read == 0);
-			if (temp != null && temp.Count > 0)
+			List<AnnouncementItem> unreadNews =  anouncementModel.news.FindAll(x => x.if_read == 0);
+			if (unreadNews != null && unreadNews.Count > 0)
 			{
 				wgtAnnouncement.transform.FindChild("Idicator").gameObject.SetActive(true);
 				GUIHelper.SetNotification(wgtAnnouncement.transform.FindChild("Idicator/Background").gameObject,
-				                          wgtAnnouncement.transform.FindChild("Idicator/Label").GetComponent<UILabel>(), temp.Count.ToString());
+				                          wgtAnnouncement.transform.FindChild("Idicator/Label").GetComponent<UILabel>(), unreadNews.Count.ToString());
 			}
 			else
 			{
@@ -257,21 +257,21 @@ public class HomeMenu : GUIController
 		// Shows one popup at a time; the loop body always breaks after the first item. After the
 		// server confirms, show_popup is cleared locally and this runs again, so the next item
 		// appears. When none are left, the login bonus check runs.
-		List<AnnouncementItem> temp =  anouncementModel.news.FindAll(x => x.show_popup == 1);
-		if (temp != null && temp.Count > 0)
+		List<AnnouncementItem> popupNews =  anouncementModel.news.FindAll(x => x.show_popup == 1);
+		if (popupNews != null && popupNews.Count > 0)
 		{
-			for (int i = 0; i < temp.Count; i++)
+			for (int i = 0; i < popupNews.Count; i++)
 			{
 				// The callback runs after the loop has exited, but because of the break, i is
-				// still 0 at that point, so temp[i] refers to the item shown.
-				MessageBox.Show("Announcement",GUIHelper.FitWord( temp[i].content,70) ,"OK", null,false,delegate() {
+				// still 0 at that point, so popupNews[i] refers to the item shown.
+				MessageBox.Show("Announcement",GUIHelper.FitWord( popupNews[i].content,70) ,"OK", null,false,delegate() {
 					ViewsManager.Instance.ShowLoadingSpiner(true, true);
 					
 					Dictionary<string, string> postData = new Dictionary<string, string>();
 					ApiAnnouncementUpdateShow param = new ApiAnnouncementUpdateShow();
 					
 					param.news_ids = new List<int>();
-					param.news_ids.Add(temp[i].news_id);
+					param.news_ids.Add(popupNews[i].news_id);
 					string str = param.ToString();
 					Debug.Log("post data: " + str);
 					postData.Add("data", str);
@@ -287,9 +287,9 @@ public class HomeMenu : GUIController
 						}, null);
 					}, delegate(object response) 
 						{
-						SimpleApiCache.Instance.DirtyFlag(1048576ul);
+						SimpleApiCache.Instance.DirtyFlag(SimpleApiCache.ANNOUNCEMENT);
 						ViewsManager.Instance.HideLoadingSpiner(false);
-						anouncementModel.news.Find(x => x.news_id == temp[i].news_id).show_popup = 0;
+						anouncementModel.news.Find(x => x.news_id == popupNews[i].news_id).show_popup = 0;
 						ShowAnnouncementPopup();
 					}, postData, RequestType.POST);
 				});
@@ -547,13 +547,12 @@ public class HomeMenu : GUIController
 
 	void UpdatePageIndicators(int page)
 	{
-		int currentPage = page;
 		foreach (Transform childTransform in _pageIndicatorGroup.transform) {
 			GUIHelper.SetUISprite(childTransform.gameObject, "page_other", true);
 		}
 		// Assumes that each child of _pageIndicatorGroup maps to a page index; page must be below
 		// the child count.
-		GUIHelper.SetUISprite(_pageIndicatorGroup.transform.GetChild(currentPage).gameObject, "page_current", true);
+		GUIHelper.SetUISprite(_pageIndicatorGroup.transform.GetChild(page).gameObject, "page_current", true);
 
 		// Page 1 holds breaking news, so the friend hint that points there is hidden once the
 		// player arrives.
@@ -981,7 +980,7 @@ public class HomeMenu : GUIController
 		}
 		else if (tutorialMode == 2)
 		{
-			if(!UserData.Instance.IsCompleteTutorial(8))
+			if(!UserData.Instance.IsCompleteTutorial((int)Place.PUMPKIN_PATCH))
 			{
 				wgtPumpkin.transform.FindChild("Finger").gameObject.SetActive(true);
 			}
@@ -1078,8 +1077,8 @@ public class HomeMenu : GUIController
 	private void SetupMenuTutorialMode(HttpRequest.OnSuccess returnHandler)
 	{
 		ApiTutorialMark markParam = new ApiTutorialMark();
-		// Place id 16 is requested here; the reply's place_data fills unlockedStatus.
-		markParam.place_id = 16;
+		// The home menu's place is requested here; the reply's place_data fills unlockedStatus.
+		markParam.place_id = (int)Place.HOME_MENU;
 		ServerApi.Instance.ReadObject<ServerApiResponse<TutorialModel>, TutorialModel> (ApiTutorial.Place, markParam,
 		           delegate(object response) {
 			ViewsManager.Instance.ShowApiError(response as ApiError, delegate() {
@@ -1109,9 +1108,9 @@ public class HomeMenu : GUIController
 
 
 				
-			if(UserData.Instance.IsCompleteTutorial(8))
+			if(UserData.Instance.IsCompleteTutorial((int)Place.PUMPKIN_PATCH))
 					coin_pumkin = true;
-				if(UserData.Instance.IsCompleteTutorial(9))
+				if(UserData.Instance.IsCompleteTutorial((int)Place.FARMER_MARKET))
 					defence_monster = true;
 				if(UserData.Instance.unlockedStatus.pvp > 0)
 					pvpOpen = true;
@@ -1133,7 +1132,7 @@ public class HomeMenu : GUIController
 					// but every LoadTutorial request has already been sent.
 					if (coin_pumkin == true)
 					{
-						if(!UserData.Instance.IsCompleteTutorial(9))
+						if(!UserData.Instance.IsCompleteTutorial((int)Place.FARMER_MARKET))
 						{
 							tutorialMode = 3;
 							LoadTutorial(Place.FARMER_MARKET);
@@ -1145,7 +1144,7 @@ public class HomeMenu : GUIController
 					}
 					if (defence_monster == true)
 					{
-						if(!UserData.Instance.IsCompleteTutorial(10))
+						if(!UserData.Instance.IsCompleteTutorial((int)Place.TEAM))
 						{
 							tutorialMode = 4;
 							LoadTutorial(Place.TEAM);
@@ -1156,13 +1155,13 @@ public class HomeMenu : GUIController
 							GUIHelper.EnableWidgetButton(lodgeObject, true);
 						}
 					}
-					if(pvpOpen && !UserData.Instance.IsCompleteTutorial(4))
+					if(pvpOpen && !UserData.Instance.IsCompleteTutorial((int)Place.PVP))
 					{
 						tutorialMode = 5;
 						LoadTutorial(Place.PVP);
 					}
 					
-					if (!UserData.Instance.IsCompleteTutorial(8))
+					if (!UserData.Instance.IsCompleteTutorial((int)Place.PUMPKIN_PATCH))
 					{
 						tutorialMode = 2;
 						SetupTutorial();
@@ -1204,7 +1203,7 @@ public class HomeMenu : GUIController
 					pvp.SetActive(false);
 				if(UserData.Instance.unlockedStatus.pvp > 0 && pvpOpen == true)
 				{
-					bool needTutotrial = !UserData.Instance.IsCompleteTutorial(4);
+					bool needTutotrial = !UserData.Instance.IsCompleteTutorial((int)Place.PVP);
 					pvpInfo.SetActive(!needTutotrial);
 				}
 				}
@@ -1260,7 +1259,7 @@ public class HomeMenu : GUIController
 	}
 	private void FinishPvpTurorial()
 	{
-		UserData.Instance.MarkTutorialStep(4, 3, delegate(bool success) {
+		UserData.Instance.MarkTutorialStep((int)Place.PVP, 3, delegate(bool success) {
 			if (! success) {
 				// Retries without limit until the server accepts the PvP tutorial completion, then
 				// leaves for the adventure state.
@@ -1280,7 +1279,7 @@ public class HomeMenu : GUIController
 				// Mirrors the server locally after the fetch: the tutorial is cleared and place 4
 				// (PvP) is marked complete, so the countdown can start.
 				UserData.Instance.User.tutorial_data.current_step_id = 0;
-				UserData.Instance.User.tutorial_data.complete_place_ids.Add(4);
+				UserData.Instance.User.tutorial_data.complete_place_ids.Add((int)Place.PVP);
 				StartPvPCountDown();
 			} else {
 				ViewsManager.Instance.ShowNetworkError(delegate () {
@@ -1315,7 +1314,7 @@ public class HomeMenu : GUIController
 	}
 	public void PlayGlobalStory()
 	{
-		GlobalStory gStory = UserData.Instance.User.GetGlobalStory(16,16000);
+		GlobalStory gStory = UserData.Instance.User.GetGlobalStory((int)Place.HOME_MENU,(int)ScreenId.MAIN_MENU);
 		if (gStory != null)
 		{
 			scroller.EnableScroll = false;
