@@ -25,7 +25,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 		#region Monster Confuse
 		// Confusion takes priority over everything else and returns early, so a confused monster
 		// never uses its selected skill.
-		if ((entity.monsterComponent.StatusEffectFlag & 16384) != 0) {
+		if ((entity.monsterComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHAOS)) != 0) {
 			entity.BattleController.ResetComboCounter ();
 			
 			// Confused might attack ally
@@ -54,8 +54,8 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 		// skill path use the same hit count.
 		int hits = entity.BattleController.SetComboCounter ();
 		// Either of these two flags forces an automatic attack in place of the selected skill.
-		if ((entity.monsterComponent.StatusEffectFlag & 32768) != 0
-		    || (entity.monsterComponent.StatusEffectFlag & 16777216) != 0) {
+		if ((entity.monsterComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_BERSERK)) != 0
+		    || (entity.monsterComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_REVERSE)) != 0) {
 			entity.BattleController.DisplayCutInAnimation ();
 			// The attack lands 1.0s after the cut-in, and the turn ends at 3.0s, leaving time for
 			// its animation.
@@ -155,7 +155,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 							if(status_effect.status_effect_id == 27) {									
 								// An already active charge is removed first so the new one
 								// replaces it instead of stacking.
-								if((entity.monsterComponent.StatusEffectFlag & 134217728) != 0) {
+								if((entity.monsterComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHARGE)) != 0) {
 									Common.DestroyStatusEffect(entity.monsterComponent, 27);
 									if(entity.monsterComponent.status_effect.ContainsKey(27)) {
 										entity.monsterComponent.status_effect.Remove(27);
@@ -457,7 +457,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 		
 		// A charge from an earlier turn is used up by this action and cleared here, unless this
 		// turn just set a new one.
-		if(!isChargeEffectAdded && (entity.monsterComponent.StatusEffectFlag & 134217728) != 0) {
+		if(!isChargeEffectAdded && (entity.monsterComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHARGE)) != 0) {
 			Common.DestroyStatusEffect(entity.monsterComponent, 27);
 
 			if(entity.monsterComponent.status_effect.ContainsKey(27)) {
