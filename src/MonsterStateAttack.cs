@@ -110,7 +110,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 
 						switch (status_effect.status_effect_id) {
 						
-						case 25: // Revive dead allies
+						case CharacterAttack.STATUS_EFFECT_SACRIFICE: // Revive dead allies
 							// Skipped when the living count equals the team size, meaning nobody
 							// is dead.
 							if (entity.BattleController.CurrentMonsterNumber() != entity.BattleController.MonstersNumber) {
@@ -132,7 +132,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 												reviveSkill.status_effect = new StatusEffect();
 												// A throwaway skill only used to show the
 												// single-revive animation on each revived ally.
-												reviveSkill.status_effect.status_effect_id = 17;
+												reviveSkill.status_effect.status_effect_id = CharacterAttack.STATUS_EFFECT_REVIVE;
 												entity.tools.DisplayStatusEffectAnimation(monsterMap, reviveSkill, true);
 											}
 										} 
@@ -149,21 +149,21 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 							
 							break;
 						
-						case 15:
-						case 27:
+						case CharacterAttack.STATUS_EFFECT_BERSERK:
+						case CharacterAttack.STATUS_EFFECT_CHARGE:
 							// Current skill is Charges Next Damning Skill by 1.5, current effect will add to the next turn
-							if(status_effect.status_effect_id == 27) {									
+							if(status_effect.status_effect_id == CharacterAttack.STATUS_EFFECT_CHARGE) {									
 								// An already active charge is removed first so the new one
 								// replaces it instead of stacking.
 								if((entity.monsterComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHARGE)) != 0) {
-									Common.DestroyStatusEffect(entity.monsterComponent, 27);
-									if(entity.monsterComponent.status_effect.ContainsKey(27)) {
-										entity.monsterComponent.status_effect.Remove(27);
+									Common.DestroyStatusEffect(entity.monsterComponent, CharacterAttack.STATUS_EFFECT_CHARGE);
+									if(entity.monsterComponent.status_effect.ContainsKey(CharacterAttack.STATUS_EFFECT_CHARGE)) {
+										entity.monsterComponent.status_effect.Remove(CharacterAttack.STATUS_EFFECT_CHARGE);
 									}
 
 									// The timer dictionary is keyed by the effect id as a string;
 									// this lookup assumes the key exists while the flag is set.
-									MonsterStats.EffectTimer statusEffectTimer = entity.monsterComponent.status_effect_timer[27.ToString()];
+									MonsterStats.EffectTimer statusEffectTimer = entity.monsterComponent.status_effect_timer[CharacterAttack.STATUS_EFFECT_CHARGE.ToString()];
 									if(statusEffectTimer.skill != null) {
 										entity.monsterComponent.RemoveStatusEffect(statusEffectTimer.skill.status_effect, statusEffectTimer.skill.attribute);
 									}
@@ -177,7 +177,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 							CharacterAttack.SetStatusEffect(entity.monsterComponent, currentActiveSkill, entity.tools, true, true);
 							break;
 							
-						case 17: // Revive one ally
+						case CharacterAttack.STATUS_EFFECT_REVIVE: // Revive one ally
 						case 24: // Revive allies status effect
 							entity.BattleController.PlayReviveSound();
 							if (entity.BattleController.CurrentMonsterNumber() != entity.BattleController.MonstersNumber) {
@@ -234,7 +234,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 							}
 							break;
 						
-						case 16: // Recover by status effect
+						case CharacterAttack.STATUS_EFFECT_CURE: // Recover by status effect
 							entity.BattleController.PlayRecoverSound();
 							
 							// Range 1 heals only the living ally with the lowest hp ratio, e.g.
@@ -321,13 +321,13 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 							}
 							break;
 							
-						case 18:
+						case CharacterAttack.STATUS_EFFECT_INVINSIBLE:
 							CharacterAttack.SetStatusEffect(entity.monsterComponent, currentActiveSkill, entity.tools, true, true);
 							break;
 						
-						case 19:
-						case 20:
-						case 21:
+						case CharacterAttack.STATUS_EFFECT_EMPOWER1:
+						case CharacterAttack.STATUS_EFFECT_EMPOWER2:
+						case CharacterAttack.STATUS_EFFECT_EMPOWER3:
 							// Range 1 buffs only the caster; otherwise every ally with hp above
 							// zero gets the buff.
 							if (currentActiveSkill.range == 1) {
@@ -347,7 +347,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 							
 							break;
 						
-						case 26: // Resill - remove all bad status effect
+						case CharacterAttack.STATUS_EFFECT_CANCEL: // Resill - remove all bad status effect
 							if(currentActiveSkill.range == 1) {
 								MonsterStats tmpMonster = null;
 								for (int i = 0; i < entity.BattleController.monsterComponents.Length; i++) {
@@ -458,13 +458,13 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 		// A charge from an earlier turn is used up by this action and cleared here, unless this
 		// turn just set a new one.
 		if(!isChargeEffectAdded && (entity.monsterComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHARGE)) != 0) {
-			Common.DestroyStatusEffect(entity.monsterComponent, 27);
+			Common.DestroyStatusEffect(entity.monsterComponent, CharacterAttack.STATUS_EFFECT_CHARGE);
 
-			if(entity.monsterComponent.status_effect.ContainsKey(27)) {
-				entity.monsterComponent.status_effect.Remove(27);
+			if(entity.monsterComponent.status_effect.ContainsKey(CharacterAttack.STATUS_EFFECT_CHARGE)) {
+				entity.monsterComponent.status_effect.Remove(CharacterAttack.STATUS_EFFECT_CHARGE);
 			}
 			
-			MonsterStats.EffectTimer statusEffectTimer = entity.monsterComponent.status_effect_timer[27.ToString()];
+			MonsterStats.EffectTimer statusEffectTimer = entity.monsterComponent.status_effect_timer[CharacterAttack.STATUS_EFFECT_CHARGE.ToString()];
 			if(statusEffectTimer.skill != null) {
 				entity.monsterComponent.RemoveStatusEffect(statusEffectTimer.skill.status_effect, statusEffectTimer.skill.attribute);	
 			}
