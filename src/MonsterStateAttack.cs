@@ -88,7 +88,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 			
 			// Types 1 and 2 deal damage to enemies; any other type is a support skill handled by
 			// status effect id.
-			if (currentActiveSkill.type == 1 || currentActiveSkill.type == 2) {
+			if (currentActiveSkill.type == Skill.SKILL_TYPE_PHYSICS || currentActiveSkill.type == Skill.SKILL_TYPE_MAGIC) {
 				if (attackEnemy (hits)) {
 					waitTime = 3.0f;
 				} else {
