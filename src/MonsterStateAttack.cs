@@ -120,9 +120,9 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 										MonsterStats monsterMap = monster.monsterComponent;
 										
 										if (monsterMap.IsDead) {
-											bool canAttack = CharacterAttack.Revive(monsterMap, currentActiveSkill);
+											bool revived = CharacterAttack.Revive(monsterMap, currentActiveSkill);
 											
-											if(canAttack) {
+											if(revived) {
 												isMiss = false;
 												
 												// Turn get back
@@ -185,9 +185,9 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 									// Revive one dead ally by random
 									Monster monster = CharacterAttack.ChoseRandomDeathMonster (entity.BattleController.monsterComponents);
 									if (monster != null) {
-										bool canAttack = CharacterAttack.Revive(monster.monsterComponent, currentActiveSkill);
+										bool revived = CharacterAttack.Revive(monster.monsterComponent, currentActiveSkill);
 										
-										if(canAttack) {
+										if(revived) {
 											isMiss = false;
 											
 											// Turn get back
@@ -208,9 +208,9 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 											MonsterStats monsterMap = monster.monsterComponent;
 											
 											if (monsterMap.IsDead) {
-												bool canAttack = CharacterAttack.Revive(monsterMap, currentActiveSkill);
+												bool revived = CharacterAttack.Revive(monsterMap, currentActiveSkill);
 												
-												if(canAttack) {
+												if(revived) {
 													isMiss = false;
 													
 													// Turn get back
@@ -349,7 +349,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 						
 						case CharacterAttack.STATUS_EFFECT_CANCEL: // Resill - remove all bad status effect
 							if(currentActiveSkill.range == 1) {
-								MonsterStats tmpMonster = null;
+								MonsterStats cleanseTarget = null;
 								for (int i = 0; i < entity.BattleController.monsterComponents.Length; i++) {
 									if (entity.BattleController.monsterComponents [i] != null) {
 										MonsterStats monsterMap = entity.BattleController.monsterComponents [i].monsterComponent;
@@ -365,16 +365,16 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 										if(needCure) {
 											isMiss = false;
 											
-											if(tmpMonster == null) {
-												tmpMonster = monsterMap;
+											if(cleanseTarget == null) {
+												cleanseTarget = monsterMap;
 											} else {
 												// This is integer division, so the ratio is 0 for
 												// any monster below full hp and 1 at full hp.
-												float currentHPIndex = tmpMonster.current_hp / tmpMonster.hp;
+												float currentHPIndex = cleanseTarget.current_hp / cleanseTarget.hp;
 												float comparedHPIndex = monsterMap.current_hp / monsterMap.hp;
 												
 												if (comparedHPIndex < currentHPIndex) {
-													tmpMonster = monsterMap;
+													cleanseTarget = monsterMap;
 												}
 											}
 										}
@@ -385,8 +385,8 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 									CharacterAttack.RemoveAllBadStatusEffect(entity.monsterComponent, entity.tools);
 									entity.tools.DisplayStatusEffectAnimation (entity.monsterComponent, currentActiveSkill, true);
 								} else {
-									CharacterAttack.RemoveAllBadStatusEffect(tmpMonster, entity.tools);
-									entity.tools.DisplayStatusEffectAnimation (tmpMonster, currentActiveSkill, true);
+									CharacterAttack.RemoveAllBadStatusEffect(cleanseTarget, entity.tools);
+									entity.tools.DisplayStatusEffectAnimation (cleanseTarget, currentActiveSkill, true);
 								}
 							} else {
 								for (int i = 0; i < entity.BattleController.monsterComponents.Length; i++) {
