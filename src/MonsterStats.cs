@@ -78,7 +78,7 @@ public class MonsterStats : MonsterBase
     public float[] se_tolerance = new float[] { 1f, 1f, 1f, 1f, 1f, 1f, 1f };
 
     public Dictionary<int, GameObject> status_effect = new Dictionary<int, GameObject>();
-    public int[] StatusEffectAttributeFlag = new int[27];
+    public int[] StatusEffectAttributeFlag = new int[CharacterAttack.STATUS_EFFECT_COUNT];
 
 
 
@@ -336,7 +336,7 @@ public class MonsterStats : MonsterBase
 
         StatusEffectFlag = 0;
         // Index is status_effect_id, so ids must stay below 27.
-        StatusEffectAttributeFlag = new int[27];
+        StatusEffectAttributeFlag = new int[CharacterAttack.STATUS_EFFECT_COUNT];
     }
 
 
