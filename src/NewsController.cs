@@ -114,7 +114,7 @@ public class NewsController : GUIController
 
 	public void ActiveScrollView()
 	{
-		float num = (float)UnityEngine.Screen.width / 640f;
+		float num = (float)UnityEngine.Screen.width / k_DesignWidth;
 		this.screenWidth = (float)UnityEngine.Screen.width / num;
 		this.cameraPositionMax = (float)(this.totalPage - 1) * this.screenWidth;
 		this.cameraScale = num;
@@ -159,11 +159,11 @@ public class NewsController : GUIController
 		}
 		else if (Input.GetMouseButton(0))
 		{
-			Vector3 vector = this.mousePosition * 0.5f + Input.mousePosition * 0.5f;
+			Vector3 vector = this.mousePosition * MOUSE_POSITION_FILTER_COEFFICIENT + Input.mousePosition * (1 - MOUSE_POSITION_FILTER_COEFFICIENT);
 			this.cameraMove = (this.mousePosition - vector).x / this.cameraScale;
 			if (Time.deltaTime > 0)
 			{
-				this.cameraForce += (this.cameraMove / Time.deltaTime - this.cameraSpeed) * 1f / Time.deltaTime;
+				this.cameraForce += (this.cameraMove / Time.deltaTime - this.cameraSpeed) * CAMERA_MASS / Time.deltaTime;
 			}
 			this.mousePosition = vector;
 			if (Mathf.Abs(this.cameraForce) > 20f && this.canSwipe)
@@ -184,7 +184,7 @@ public class NewsController : GUIController
 		}
 		else if (Input.GetMouseButtonUp(0))
 		{
-			float num = this.cameraSpeed * 1f;
+			float num = this.cameraSpeed * CAMERA_DURATION_MOVE;
 			if (num > this.screenWidth)
 			{
 				this.cameraPageTarget++;
@@ -201,11 +201,11 @@ public class NewsController : GUIController
 		}
 		else
 		{
-			this.cameraForce += ((float)this.cameraPageTarget * this.screenWidth - this.cameraPosition) * 80f - this.cameraSpeed * 20f;
+			this.cameraForce += ((float)this.cameraPageTarget * this.screenWidth - this.cameraPosition) * CAMERA_STIFFNESS - this.cameraSpeed * CAMERA_DAMPING;
 		}
 		if (this.cameraForce != 0f)
 		{
-			this.cameraSpeed += this.cameraForce * Time.deltaTime / 1f;
+			this.cameraSpeed += this.cameraForce * Time.deltaTime / CAMERA_MASS;
 			this.cameraPosition += this.cameraSpeed * Time.deltaTime;
 			if ((double)this.cameraPosition < 0.0)
 			{
