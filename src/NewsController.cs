@@ -76,8 +76,8 @@ public class NewsController : GUIController
 	{
 		if (DevelopmentSettings.USE_LOCAL_RESOURCE)
 		{
-			UnityEngine.GameObject gameObject = Resources.Load("News/PageContentList") as UnityEngine.GameObject;
-			NewsController.OnLoadNews("News/PageContentList", gameObject);
+			UnityEngine.GameObject pageListPrefab = Resources.Load("News/PageContentList") as UnityEngine.GameObject;
+			NewsController.OnLoadNews("News/PageContentList", pageListPrefab);
 		}
 		else
 		{
@@ -87,23 +87,23 @@ public class NewsController : GUIController
 
 	private static void OnLoadNews(string url, object response)
 	{
-		UnityEngine.GameObject gameObject = response as UnityEngine.GameObject;
-		if (gameObject == null)
+		UnityEngine.GameObject pageListPrefab = response as UnityEngine.GameObject;
+		if (pageListPrefab == null)
 		{
 			return;
 		}
-		int num = 0;
-		for (int i = 0; i < gameObject.transform.GetChildCount(); i++)
+		int unreadCount = 0;
+		for (int i = 0; i < pageListPrefab.transform.GetChildCount(); i++)
 		{
-			string name = gameObject.transform.GetChild(i).gameObject.name;
+			string name = pageListPrefab.transform.GetChild(i).gameObject.name;
 			if (PlayerPrefs.GetInt("NEWS_" + name) == 0)
 			{
-				num++;
+				unreadCount++;
 			}
 		}
 		if (UserData.Instance.User.post_box != null)
 		{
-			UserData.Instance.User.post_box.news = (uint)num;
+			UserData.Instance.User.post_box.news = (uint)unreadCount;
 		}
 	}
 
@@ -114,10 +114,10 @@ public class NewsController : GUIController
 
 	public void ActiveScrollView()
 	{
-		float num = (float)UnityEngine.Screen.width / k_DesignWidth;
-		this.screenWidth = (float)UnityEngine.Screen.width / num;
+		float ratio = (float)UnityEngine.Screen.width / k_DesignWidth;
+		this.screenWidth = (float)UnityEngine.Screen.width / ratio;
 		this.cameraPositionMax = (float)(this.totalPage - 1) * this.screenWidth;
-		this.cameraScale = num;
+		this.cameraScale = ratio;
 		this.finishLoading = true;
 	}
 
@@ -159,13 +159,13 @@ public class NewsController : GUIController
 		}
 		else if (Input.GetMouseButton(0))
 		{
-			Vector3 vector = this.mousePosition * MOUSE_POSITION_FILTER_COEFFICIENT + Input.mousePosition * (1 - MOUSE_POSITION_FILTER_COEFFICIENT);
-			this.cameraMove = (this.mousePosition - vector).x / this.cameraScale;
+			Vector3 filteredPosition = this.mousePosition * MOUSE_POSITION_FILTER_COEFFICIENT + Input.mousePosition * (1 - MOUSE_POSITION_FILTER_COEFFICIENT);
+			this.cameraMove = (this.mousePosition - filteredPosition).x / this.cameraScale;
 			if (Time.deltaTime > 0)
 			{
 				this.cameraForce += (this.cameraMove / Time.deltaTime - this.cameraSpeed) * CAMERA_MASS / Time.deltaTime;
 			}
-			this.mousePosition = vector;
+			this.mousePosition = filteredPosition;
 			if (Mathf.Abs(this.cameraForce) > 20f && this.canSwipe)
 			{
 				if (this.cameraMove > 0f && !this.isTurnPageAnimation && this.pageIndicatorCurrentIndex <= this.totalPage - 2)
@@ -184,12 +184,12 @@ public class NewsController : GUIController
 		}
 		else if (Input.GetMouseButtonUp(0))
 		{
-			float num = this.cameraSpeed * CAMERA_DURATION_MOVE;
-			if (num > this.screenWidth)
+			float cameraEstimatePosition = this.cameraSpeed * CAMERA_DURATION_MOVE;
+			if (cameraEstimatePosition > this.screenWidth)
 			{
 				this.cameraPageTarget++;
 			}
-			else if (num < -this.screenWidth)
+			else if (cameraEstimatePosition < -this.screenWidth)
 			{
 				this.cameraPageTarget--;
 			}
@@ -277,9 +277,9 @@ public class NewsController : GUIController
 				PlayerPrefs.SetInt("NEWS_" + name, 1);
 				PlayerPrefs.Save();
 			}
-			foreach (Transform transform in this._pageIndicatorGroup.transform)
+			foreach (Transform indicator in this._pageIndicatorGroup.transform)
 			{
-				GUIHelper.SetUISprite(transform.gameObject, "page_other", true);
+				GUIHelper.SetUISprite(indicator.gameObject, "page_other", true);
 			}
 			GUIHelper.SetUISprite(this._pageIndicatorGroup.transform.GetChild(this.pageIndicatorCurrentIndex).gameObject, "page_current", true);
 		}
@@ -289,8 +289,8 @@ public class NewsController : GUIController
 	{
 		if (DevelopmentSettings.USE_LOCAL_RESOURCE)
 		{
-			UnityEngine.GameObject gameObject = Resources.Load("News/PageContentList") as UnityEngine.GameObject;
-			this.OnBundleResultHandler("News/PageContentList", gameObject);
+			UnityEngine.GameObject pageListPrefab = Resources.Load("News/PageContentList") as UnityEngine.GameObject;
+			this.OnBundleResultHandler("News/PageContentList", pageListPrefab);
 		}
 		else
 		{
@@ -300,13 +300,13 @@ public class NewsController : GUIController
 
 	private void OnBundleResultHandler(string url, object response)
 	{
-		UnityEngine.GameObject gameObject = response as UnityEngine.GameObject;
-		if (gameObject == null)
+		UnityEngine.GameObject pageListPrefab = response as UnityEngine.GameObject;
+		if (pageListPrefab == null)
 		{
 			return;
 		}
-		UnityEngine.GameObject gameObject2 = UnityEngine.Object.Instantiate(gameObject) as UnityEngine.GameObject;
-		if (gameObject2 == null)
+		UnityEngine.GameObject pageList = UnityEngine.Object.Instantiate(pageListPrefab) as UnityEngine.GameObject;
+		if (pageList == null)
 		{
 			MessageBox.Show("Error", LocalizationText.GetText("NOT_WORK"), null, "OK", true, delegate
 			{
@@ -317,28 +317,28 @@ public class NewsController : GUIController
 			}, null, false);
 			return;
 		}
-		Transform transform = base.transform.FindChild("Center_Container").FindChild("News_Content");
-		gameObject2.transform.parent = transform;
-		this.pageContentListObject = gameObject2;
-		for (int i = 0; i < gameObject2.transform.GetChildCount(); i++)
+		Transform newsContent = base.transform.FindChild("Center_Container").FindChild("News_Content");
+		pageList.transform.parent = newsContent;
+		this.pageContentListObject = pageList;
+		for (int i = 0; i < pageList.transform.GetChildCount(); i++)
 		{
-			Transform transform2 = gameObject2.transform.GetChild(i);
-			transform2.FindChild("Background").gameObject.GetComponent<UITexture>().mainTexture = (Resources.Load("Texture/News/BG_page-1") as Texture2D);
-			transform2.FindChild("Background").gameObject.GetComponent<UITexture>().MakePixelPerfect();
-			transform2.FindChild("Background").gameObject.transform.localScale = new Vector3(640f, transform2.FindChild("Background").gameObject.transform.localScale.y, 1f);
+			Transform page = pageList.transform.GetChild(i);
+			page.FindChild("Background").gameObject.GetComponent<UITexture>().mainTexture = (Resources.Load("Texture/News/BG_page-1") as Texture2D);
+			page.FindChild("Background").gameObject.GetComponent<UITexture>().MakePixelPerfect();
+			page.FindChild("Background").gameObject.transform.localScale = new Vector3(640f, page.FindChild("Background").gameObject.transform.localScale.y, 1f);
 		}
-		float num = (float)(gameObject2.transform.GetChildCount() / 2 * -30);
-		for (int j = 0; j < gameObject2.transform.GetChildCount(); j++)
+		float firstIndicatorX = (float)(pageList.transform.GetChildCount() / 2 * -30);
+		for (int j = 0; j < pageList.transform.GetChildCount(); j++)
 		{
-			UnityEngine.GameObject gameObject3 = UnityEngine.Object.Instantiate(this.pfPageIndicator) as UnityEngine.GameObject;
-			gameObject3.transform.parent = this._pageIndicatorGroup.transform;
-			gameObject3.transform.localScale = Vector3.one;
-			gameObject3.transform.localPosition = new Vector3((float)(j * 30) + num, 0f, 0f);
+			UnityEngine.GameObject indicator = UnityEngine.Object.Instantiate(this.pfPageIndicator) as UnityEngine.GameObject;
+			indicator.transform.parent = this._pageIndicatorGroup.transform;
+			indicator.transform.localScale = Vector3.one;
+			indicator.transform.localPosition = new Vector3((float)(j * 30) + firstIndicatorX, 0f, 0f);
 		}
-		gameObject2.SetActive(true);
-		base.gameObject.GetComponent<NewsController>().scrollObject = gameObject2;
-		gameObject2.transform.localPosition = new Vector3(0f, -511f, 0f);
-		gameObject2.transform.localScale = Vector3.one;
+		pageList.SetActive(true);
+		base.gameObject.GetComponent<NewsController>().scrollObject = pageList;
+		pageList.transform.localPosition = new Vector3(0f, -511f, 0f);
+		pageList.transform.localScale = Vector3.one;
 		this._pageIndicatorGroup.SetActive(true);
 		GUIHelper.SetUISprite(this._pageIndicatorGroup.transform.GetChild(0).gameObject, "page_current", true);
 		if (this.pageContentListObject.transform.GetChildCount() > 0)
