@@ -135,17 +135,17 @@ public class LodgeController : GUIController
 	{
 		if (UserData.Instance.IsTutorial)
 		{
-			bool flag = false;
-			bool flag2 = false;
+			bool showTeamTutorial = false;
+			bool showMixTutorial = false;
 			if (UserData.Instance.unlockedStatus != null && UserData.Instance.unlockedStatus.pumpkin > 0 && !UserData.Instance.IsCompleteTutorial(10))
 			{
-				flag = true;
+				showTeamTutorial = true;
 			}
-			if (!flag && UserData.Instance.unlockedStatus != null && UserData.Instance.unlockedStatus.mix > 0 && !UserData.Instance.IsCompleteTutorial(3))
+			if (!showTeamTutorial && UserData.Instance.unlockedStatus != null && UserData.Instance.unlockedStatus.mix > 0 && !UserData.Instance.IsCompleteTutorial(3))
 			{
-				flag2 = true;
+				showMixTutorial = true;
 			}
-			if (flag)
+			if (showTeamTutorial)
 			{
 				this.DisableButton();
 				SimpleWaitAFrameThenCallback.instance.waitSomeTimeThenCallback(delegate
@@ -154,7 +154,7 @@ public class LodgeController : GUIController
 					ViewsManager.Instance.ShowFingerAt(new Vector3(-180f, 90f, -100f), Vector3.up);
 				}, 0.75f);
 			}
-			else if (flag2)
+			else if (showMixTutorial)
 			{
 				this.DisableButton();
 				this.LoadMixTutorial();
