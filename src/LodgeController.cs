@@ -137,11 +137,11 @@ public class LodgeController : GUIController
 		{
 			bool showTeamTutorial = false;
 			bool showMixTutorial = false;
-			if (UserData.Instance.unlockedStatus != null && UserData.Instance.unlockedStatus.pumpkin > 0 && !UserData.Instance.IsCompleteTutorial(10))
+			if (UserData.Instance.unlockedStatus != null && UserData.Instance.unlockedStatus.pumpkin > 0 && !UserData.Instance.IsCompleteTutorial((int)GUIController.Place.TEAM))
 			{
 				showTeamTutorial = true;
 			}
-			if (!showTeamTutorial && UserData.Instance.unlockedStatus != null && UserData.Instance.unlockedStatus.mix > 0 && !UserData.Instance.IsCompleteTutorial(3))
+			if (!showTeamTutorial && UserData.Instance.unlockedStatus != null && UserData.Instance.unlockedStatus.mix > 0 && !UserData.Instance.IsCompleteTutorial((int)GUIController.Place.MIX))
 			{
 				showMixTutorial = true;
 			}
@@ -161,7 +161,7 @@ public class LodgeController : GUIController
 			}
 			else
 			{
-				if (!UserData.Instance.IsCompleteTutorial(10))
+				if (!UserData.Instance.IsCompleteTutorial((int)GUIController.Place.TEAM))
 				{
 					this.wgtDeck.GetComponent<BoxCollider>().enabled = false;
 				}
@@ -177,7 +177,7 @@ public class LodgeController : GUIController
 	private void LoadMixTutorial()
 	{
 		ApiTutorialMark apiTutorialMark = new ApiTutorialMark();
-		apiTutorialMark.place_id = 3;
+		apiTutorialMark.place_id = (int)GUIController.Place.MIX;
 		ServerApi.Instance.ReadObject<ServerApiResponse<TutorialModel>, TutorialModel>(ApiTutorial.Place, apiTutorialMark, delegate(object error)
 		{
 			ViewsManager.Instance.ShowApiError(error as ApiError, delegate
