@@ -186,8 +186,7 @@ public class LodgeController : GUIController
 			}, null);
 		}, delegate(object response)
 		{
-			TutorialModel tutorialModel = response as TutorialModel;
-			UserData.Instance.User.tutorial_data = tutorialModel;
+			UserData.Instance.User.tutorial_data = response as TutorialModel;
 			Step step = UserData.Instance.User.tutorial_data.place.FindStep(3);
 			if (step != null)
 			{
