@@ -64,8 +64,7 @@ public class Model
     // serialize the model as a json string
     public override string ToString()
     {
-        string json = JsonWriter.Serialize(this);
-        return json;
+        return JsonWriter.Serialize(this);
     }
 
     /*

@@ -13,9 +13,7 @@ public class MyUtil{
 	}
 	public string getMonsterImageFromId(int idx) {
 		// Drops the first digit, e.g. 1023 gives "023"; a single-digit id gives an empty string.
-		string id = idx.ToString ().Substring (1);
-		
-		return id;
+		return idx.ToString ().Substring (1);
 	}
 	public string getSkillImageFromId(int idx) {
 		return idx.ToString ();
