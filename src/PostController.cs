@@ -273,7 +273,7 @@ public class PostController : GUIController, IListViewDataBinding {
 	{
 		int uid_comment = profileModel.feeds[position].comment_uid;
 		// Delete is allowed when friend_status is -1 or the comment was written by the viewer.
-		if(profileModel.friend_status == -1 || uid_comment  == UserData.Instance.User.uid ){
+		if(profileModel.friend_status == (int)ConfigCode.FriendStatus.MySelf || uid_comment  == UserData.Instance.User.uid ){
 			selectedItem = position;
 			GUIHelper.EnableWidgetButton(buttonDelete.gameObject, true, false);
 		}

@@ -83,7 +83,7 @@ public class ProfileController : GUIController
 			
 			// Only friend_status 0 gets a click handler; any other status shows the button
 			// disabled.
-			if(profileData.friend_status == 0){
+			if(profileData.friend_status == (int)ConfigCode.FriendStatus.NotFriend){
 				UIEventListener.Get(buttonAddFriend.gameObject).onClick = OnButtonAddFriendClick;
 			} else {
 				GUIHelper.EnableWidgetButton(buttonAddFriend.gameObject, false, false);
