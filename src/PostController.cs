@@ -119,7 +119,7 @@ public class PostController : GUIController, IListViewDataBinding {
 				// on the server and dropped locally only once that removal succeeds, while the new
 				// post is added at the top at once. A failed removal is ignored, so the list can
 				// briefly hold 31.
-				if(profileModel.feeds.Count == 30){
+				if(profileModel.feeds.Count == ConfigCode.TOTAL_POST_AVAILABLE){
 					Feeds deletedFeed = profileModel.feeds[29];
 					ServerApi.Instance.ReadObject<ServerApiResponse<object>, object>(ApiProfile.RemoveWall, deletedFeed, (delete) => { // OnFailure
 						// Do nothing.
