@@ -169,7 +169,7 @@ public class ProfileController : GUIController
 				FriendModel friendModel = new FriendModel( profileData );
 				friendListModel.AddFriendOutgoingRequest( friendModel );
 				friendListModel.save(string.Empty);
-				SimpleApiCache.Instance.DirtyFlag( 64ul );
+				SimpleApiCache.Instance.DirtyFlag( SimpleApiCache.CAFE );
 			}
 			
 			GUIHelper.EnableWidgetButton(buttonAddFriend.gameObject, false, false);
