@@ -73,17 +73,17 @@ public class MonsterCell : MonoBehaviour
         SetDisplayMonsterInfo(false);
         // For example, s = 0.5 gives a content offset of 15 and a background height of 175. s = 0
         // gives 0 and 110.
-        float a = Mathf.Lerp(MOVE_CONTENT_FROM, MOVE_CONTENT_TO, s);
+        float contentOffset = Mathf.Lerp(MOVE_CONTENT_FROM, MOVE_CONTENT_TO, s);
         Vector3 lp = monsterDetail.transform.localPosition;
-        lp.y = a;
+        lp.y = contentOffset;
         monsterDetail.transform.localPosition = lp;
         lp = monsterInfo.transform.localPosition;
-        lp.y = a;
+        lp.y = contentOffset;
         monsterInfo.transform.localPosition = lp;
 
-        float b = Mathf.Lerp(BG_HEIGHT_FROM, BG_HEIGHT_TO, s);
+        float backgroundHeight = Mathf.Lerp(BG_HEIGHT_FROM, BG_HEIGHT_TO, s);
         Vector3 bgScale = background.cachedTransform.localScale;
-        bgScale.y = b;
+        bgScale.y = backgroundHeight;
         background.cachedTransform.localScale = bgScale;
     }
 }
