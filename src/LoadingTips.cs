@@ -218,14 +218,14 @@ public class LoadingTips : MonoBehaviour {
 		// position.
 		float factor = delta / TEXT_CHANGE_ANIM_TIME;
 		
-		Vector3 aux = Vector3.Lerp(startTextPosition, endTextPosition, factor);
+		Vector3 textPosition = Vector3.Lerp(startTextPosition, endTextPosition, factor);
 		if( isIn ) {
 			// On the way in, the 1.5 offset makes the text slide from +1.5 to 0; on the way out it
 			// slides from 0 to -1.5, in world units.
-			aux.x+=distanceSize.x;
+			textPosition.x+=distanceSize.x;
 		}
 		
-		textLabel.transform.position = new Vector3(aux.x,
+		textLabel.transform.position = new Vector3(textPosition.x,
 		                                          textLabel.transform.position.y,
 		                                          textLabel.transform.position.z);
 		return delta >= TEXT_CHANGE_ANIM_TIME;
