@@ -470,18 +470,18 @@ public class MonsterBase : Model
             {
                 // Linear regeneration from the start values. Example: dif 30 s at 0.5 HP/s from
                 // start_hp 10 gives ceil(10 + 15) = 25.
-                float hp = dif * hp_per_second;
-                float sp = dif * sp_per_second;
+                float recoveredHp = dif * hp_per_second;
+                float recoveredSp = dif * sp_per_second;
 
                 // Checked before current_hp changes so that IsDead reflects the state before this
                 // tick.
-                if (IsDead && hp > 0)
+                if (IsDead && recoveredHp > 0)
                 {
                     auto_recover_status = 2;
                 }
 
-                current_hp = Mathf.CeilToInt(start_hp + hp);
-                current_sp = Mathf.CeilToInt(start_sp + sp);
+                current_hp = Mathf.CeilToInt(start_hp + recoveredHp);
+                current_sp = Mathf.CeilToInt(start_sp + recoveredSp);
                 if (current_hp > this.hp) current_hp = this.hp;
                 if (current_sp > this.sp) current_sp = this.sp;
 
