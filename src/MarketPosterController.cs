@@ -33,17 +33,17 @@ public class MarketPosterController : GUIController {
 		
 		for (int i=0; i< model.posters.Count; i++)
 		{
-			GameObject pagePosterPrefab = Instantiate(pagePrefab) as GameObject;
+			GameObject posterPage = Instantiate(pagePrefab) as GameObject;
 	
-			pagePosterPrefab.transform.parent = pagePrefab.transform.parent;
+			posterPage.transform.parent = pagePrefab.transform.parent;
 			// Pages sit 768 units apart along x, one page width each, so page i starts at i*768.
-			pagePosterPrefab.transform.localPosition = pagePrefab.transform.localPosition + new Vector3(768*i,0,0);
-			pagePosterPrefab.transform.localRotation = pagePrefab.transform.localRotation;
-			pagePosterPrefab.transform.localScale = pagePrefab.transform.localScale;
+			posterPage.transform.localPosition = pagePrefab.transform.localPosition + new Vector3(768*i,0,0);
+			posterPage.transform.localRotation = pagePrefab.transform.localRotation;
+			posterPage.transform.localScale = pagePrefab.transform.localScale;
 			
-			pagePosterPrefab.SetActive(true);
+			posterPage.SetActive(true);
 			
-			pages[i] = pagePosterPrefab;
+			pages[i] = posterPage;
 			
 			GameObject imgOfPoster = pages[i].transform.FindChild("Content").gameObject;
 			
@@ -79,18 +79,18 @@ public class MarketPosterController : GUIController {
 				
 			if (i > 0)
 			{
-				GameObject pageIndexPosterPrefab = Instantiate(pageIndexPrefab) as GameObject;
+				GameObject pageDot = Instantiate(pageIndexPrefab) as GameObject;
 	
-				pageIndexPosterPrefab.transform.parent = pageIndexPrefab.transform.parent;
+				pageDot.transform.parent = pageIndexPrefab.transform.parent;
 				// Dots sit 25 units apart; the group then shifts left by pageCount*5, e.g. 4
 				// posters moves it 20 units.
-				pageIndexPosterPrefab.transform.localPosition = pageIndexPrefab.transform.localPosition + new Vector3(25*i,0,0);
-				pageIndexPosterPrefab.transform.localRotation = pageIndexPrefab.transform.localRotation;
-				pageIndexPosterPrefab.transform.localScale = pageIndexPrefab.transform.localScale;
+				pageDot.transform.localPosition = pageIndexPrefab.transform.localPosition + new Vector3(25*i,0,0);
+				pageDot.transform.localRotation = pageIndexPrefab.transform.localRotation;
+				pageDot.transform.localScale = pageIndexPrefab.transform.localScale;
 	
-				GUIHelper.SetUISprite(pageIndexPosterPrefab, "page_other");
+				GUIHelper.SetUISprite(pageDot, "page_other");
 				
-				pageIndexPosterPrefab.SetActive(true);
+				pageDot.SetActive(true);
 			}
 
 		}
