@@ -75,25 +75,25 @@ public class MyDeckGridMode : MonoBehaviour
 
         for (int i = 0; i < NUMBER_OF_ROWS; i++)
         {
-            MonsterRowDetail prefab = Instantiate(prefabMonsterRow) as MonsterRowDetail;
-            MonsterRowOverlay overlayPrefab = Instantiate(prefabMonsterRowOverlay) as MonsterRowOverlay;
+            MonsterRowDetail row = Instantiate(prefabMonsterRow) as MonsterRowDetail;
+            MonsterRowOverlay overlay = Instantiate(prefabMonsterRowOverlay) as MonsterRowOverlay;
 
-            prefab.transform.parent = gridMonsters.transform;
-            prefab.transform.localPosition = Vector3.zero;
-            prefab.transform.localScale = Vector3.one;
+            row.transform.parent = gridMonsters.transform;
+            row.transform.localPosition = Vector3.zero;
+            row.transform.localScale = Vector3.one;
 
-            overlayPrefab.transform.parent = gridOverlay.transform;
-            overlayPrefab.transform.localPosition = Vector3.zero;
-            overlayPrefab.transform.localScale = Vector3.one;
+            overlay.transform.parent = gridOverlay.transform;
+            overlay.transform.localPosition = Vector3.zero;
+            overlay.transform.localScale = Vector3.one;
 
-            prefab.overlay = overlayPrefab;
+            row.overlay = overlay;
 
-            prefab.rowIndex = i;
+            row.rowIndex = i;
             // A copy made per loop pass, so each closure keeps its own row index instead of
             // sharing the loop variable.
             int indexAtBinding = i;
 
-            OnHoldDetection onHold = prefab.gameObject.AddComponent<OnHoldDetection>();
+            OnHoldDetection onHold = row.gameObject.AddComponent<OnHoldDetection>();
             onHold.onClick = obj =>
             {
                 _DidClickRowAtIndex(indexAtBinding);
@@ -103,7 +103,7 @@ public class MyDeckGridMode : MonoBehaviour
             {
                 _DidHoldAtIndex(indexAtBinding);
             };
-            mListRows.Add(prefab);
+            mListRows.Add(row);
         }
         gridMonsters.Reposition();
         gridOverlay.Reposition();
