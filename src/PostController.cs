@@ -85,7 +85,7 @@ public class PostController : GUIController, IListViewDataBinding {
 	private void OnButtonCommentClick(GameObject go)
 	{
 		popupInput = PopupManager.Instance.CreatePopup<ProfileInputStatusPopup>(prefabProfileInputStatusPopup);
-		popupInput.btnEnterListener = delegate(UIButton button) {UIEventListener.Get(button.gameObject).onClick =  remove =>{_WriteNewComment();};};
+		popupInput.btnEnterListener = delegate(UIButton button) {UIEventListener.Get(button.gameObject).onClick =  enter =>{_WriteNewComment();};};
 		popupInput.Show();
 	}
 

@@ -131,7 +131,7 @@ public class ProfileController : GUIController
 	{
 		popup = PopupManager.Instance.CreatePopup<ProfileInputStatusPopup>(prefabProfileInputStatusPopup);
 		popup.statusText.text = labelUserStatus.text;
-		popup.btnEnterListener = delegate(UIButton button) {UIEventListener.Get(button.gameObject).onClick =  remove =>{popup.Hide();_EditStatus();};};
+		popup.btnEnterListener = delegate(UIButton button) {UIEventListener.Get(button.gameObject).onClick =  enter =>{popup.Hide();_EditStatus();};};
 		popup.btnCancelListener = delegate(UIButton buttonCancel) {UIEventListener.Get(buttonCancel.gameObject).onClick =  cancel =>{popup.Hide();};};
 		popup.Show();
 	}
