@@ -135,17 +135,17 @@ public class LodgeController : GUIController
 	{
 		if (UserData.Instance.IsTutorial)
 		{
-			bool flag = false;
-			bool flag2 = false;
-			if (UserData.Instance.unlockedStatus != null && UserData.Instance.unlockedStatus.pumpkin > 0 && !UserData.Instance.IsCompleteTutorial(10))
+			bool showTeamTutorial = false;
+			bool showMixTutorial = false;
+			if (UserData.Instance.unlockedStatus != null && UserData.Instance.unlockedStatus.pumpkin > 0 && !UserData.Instance.IsCompleteTutorial((int)GUIController.Place.TEAM))
 			{
-				flag = true;
+				showTeamTutorial = true;
 			}
-			if (!flag && UserData.Instance.unlockedStatus != null && UserData.Instance.unlockedStatus.mix > 0 && !UserData.Instance.IsCompleteTutorial(3))
+			if (!showTeamTutorial && UserData.Instance.unlockedStatus != null && UserData.Instance.unlockedStatus.mix > 0 && !UserData.Instance.IsCompleteTutorial((int)GUIController.Place.MIX))
 			{
-				flag2 = true;
+				showMixTutorial = true;
 			}
-			if (flag)
+			if (showTeamTutorial)
 			{
 				this.DisableButton();
 				SimpleWaitAFrameThenCallback.instance.waitSomeTimeThenCallback(delegate
@@ -154,14 +154,14 @@ public class LodgeController : GUIController
 					ViewsManager.Instance.ShowFingerAt(new Vector3(-180f, 90f, -100f), Vector3.up);
 				}, 0.75f);
 			}
-			else if (flag2)
+			else if (showMixTutorial)
 			{
 				this.DisableButton();
 				this.LoadMixTutorial();
 			}
 			else
 			{
-				if (!UserData.Instance.IsCompleteTutorial(10))
+				if (!UserData.Instance.IsCompleteTutorial((int)GUIController.Place.TEAM))
 				{
 					this.wgtDeck.GetComponent<BoxCollider>().enabled = false;
 				}
@@ -177,7 +177,7 @@ public class LodgeController : GUIController
 	private void LoadMixTutorial()
 	{
 		ApiTutorialMark apiTutorialMark = new ApiTutorialMark();
-		apiTutorialMark.place_id = 3;
+		apiTutorialMark.place_id = (int)GUIController.Place.MIX;
 		ServerApi.Instance.ReadObject<ServerApiResponse<TutorialModel>, TutorialModel>(ApiTutorial.Place, apiTutorialMark, delegate(object error)
 		{
 			ViewsManager.Instance.ShowApiError(error as ApiError, delegate
@@ -186,8 +186,7 @@ public class LodgeController : GUIController
 			}, null);
 		}, delegate(object response)
 		{
-			TutorialModel tutorialModel = response as TutorialModel;
-			UserData.Instance.User.tutorial_data = tutorialModel;
+			UserData.Instance.User.tutorial_data = response as TutorialModel;
 			Step step = UserData.Instance.User.tutorial_data.place.FindStep(3);
 			if (step != null)
 			{

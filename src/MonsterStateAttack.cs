@@ -25,7 +25,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 		#region Monster Confuse
 		// Confusion takes priority over everything else and returns early, so a confused monster
 		// never uses its selected skill.
-		if ((entity.monsterComponent.StatusEffectFlag & 16384) != 0) {
+		if ((entity.monsterComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHAOS)) != 0) {
 			entity.BattleController.ResetComboCounter ();
 			
 			// Confused might attack ally
@@ -54,8 +54,8 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 		// skill path use the same hit count.
 		int hits = entity.BattleController.SetComboCounter ();
 		// Either of these two flags forces an automatic attack in place of the selected skill.
-		if ((entity.monsterComponent.StatusEffectFlag & 32768) != 0
-		    || (entity.monsterComponent.StatusEffectFlag & 16777216) != 0) {
+		if ((entity.monsterComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_BERSERK)) != 0
+		    || (entity.monsterComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_REVERSE)) != 0) {
 			entity.BattleController.DisplayCutInAnimation ();
 			// The attack lands 1.0s after the cut-in, and the turn ends at 3.0s, leaving time for
 			// its animation.
@@ -88,7 +88,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 			
 			// Types 1 and 2 deal damage to enemies; any other type is a support skill handled by
 			// status effect id.
-			if (currentActiveSkill.type == 1 || currentActiveSkill.type == 2) {
+			if (currentActiveSkill.type == Skill.SKILL_TYPE_PHYSICS || currentActiveSkill.type == Skill.SKILL_TYPE_MAGIC) {
 				if (attackEnemy (hits)) {
 					waitTime = 3.0f;
 				} else {
@@ -110,7 +110,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 
 						switch (status_effect.status_effect_id) {
 						
-						case 25: // Revive dead allies
+						case CharacterAttack.STATUS_EFFECT_SACRIFICE: // Revive dead allies
 							// Skipped when the living count equals the team size, meaning nobody
 							// is dead.
 							if (entity.BattleController.CurrentMonsterNumber() != entity.BattleController.MonstersNumber) {
@@ -120,9 +120,9 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 										MonsterStats monsterMap = monster.monsterComponent;
 										
 										if (monsterMap.IsDead) {
-											bool canAttack = CharacterAttack.Revive(monsterMap, currentActiveSkill);
+											bool revived = CharacterAttack.Revive(monsterMap, currentActiveSkill);
 											
-											if(canAttack) {
+											if(revived) {
 												isMiss = false;
 												
 												// Turn get back
@@ -132,7 +132,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 												reviveSkill.status_effect = new StatusEffect();
 												// A throwaway skill only used to show the
 												// single-revive animation on each revived ally.
-												reviveSkill.status_effect.status_effect_id = 17;
+												reviveSkill.status_effect.status_effect_id = CharacterAttack.STATUS_EFFECT_REVIVE;
 												entity.tools.DisplayStatusEffectAnimation(monsterMap, reviveSkill, true);
 											}
 										} 
@@ -149,21 +149,21 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 							
 							break;
 						
-						case 15:
-						case 27:
+						case CharacterAttack.STATUS_EFFECT_BERSERK:
+						case CharacterAttack.STATUS_EFFECT_CHARGE:
 							// Current skill is Charges Next Damning Skill by 1.5, current effect will add to the next turn
-							if(status_effect.status_effect_id == 27) {									
+							if(status_effect.status_effect_id == CharacterAttack.STATUS_EFFECT_CHARGE) {									
 								// An already active charge is removed first so the new one
 								// replaces it instead of stacking.
-								if((entity.monsterComponent.StatusEffectFlag & 134217728) != 0) {
-									Common.DestroyStatusEffect(entity.monsterComponent, 27);
-									if(entity.monsterComponent.status_effect.ContainsKey(27)) {
-										entity.monsterComponent.status_effect.Remove(27);
+								if((entity.monsterComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHARGE)) != 0) {
+									Common.DestroyStatusEffect(entity.monsterComponent, CharacterAttack.STATUS_EFFECT_CHARGE);
+									if(entity.monsterComponent.status_effect.ContainsKey(CharacterAttack.STATUS_EFFECT_CHARGE)) {
+										entity.monsterComponent.status_effect.Remove(CharacterAttack.STATUS_EFFECT_CHARGE);
 									}
 
 									// The timer dictionary is keyed by the effect id as a string;
 									// this lookup assumes the key exists while the flag is set.
-									MonsterStats.EffectTimer statusEffectTimer = entity.monsterComponent.status_effect_timer[27.ToString()];
+									MonsterStats.EffectTimer statusEffectTimer = entity.monsterComponent.status_effect_timer[CharacterAttack.STATUS_EFFECT_CHARGE.ToString()];
 									if(statusEffectTimer.skill != null) {
 										entity.monsterComponent.RemoveStatusEffect(statusEffectTimer.skill.status_effect, statusEffectTimer.skill.attribute);
 									}
@@ -177,7 +177,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 							CharacterAttack.SetStatusEffect(entity.monsterComponent, currentActiveSkill, entity.tools, true, true);
 							break;
 							
-						case 17: // Revive one ally
+						case CharacterAttack.STATUS_EFFECT_REVIVE: // Revive one ally
 						case 24: // Revive allies status effect
 							entity.BattleController.PlayReviveSound();
 							if (entity.BattleController.CurrentMonsterNumber() != entity.BattleController.MonstersNumber) {
@@ -185,9 +185,9 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 									// Revive one dead ally by random
 									Monster monster = CharacterAttack.ChoseRandomDeathMonster (entity.BattleController.monsterComponents);
 									if (monster != null) {
-										bool canAttack = CharacterAttack.Revive(monster.monsterComponent, currentActiveSkill);
+										bool revived = CharacterAttack.Revive(monster.monsterComponent, currentActiveSkill);
 										
-										if(canAttack) {
+										if(revived) {
 											isMiss = false;
 											
 											// Turn get back
@@ -208,9 +208,9 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 											MonsterStats monsterMap = monster.monsterComponent;
 											
 											if (monsterMap.IsDead) {
-												bool canAttack = CharacterAttack.Revive(monsterMap, currentActiveSkill);
+												bool revived = CharacterAttack.Revive(monsterMap, currentActiveSkill);
 												
-												if(canAttack) {
+												if(revived) {
 													isMiss = false;
 													
 													// Turn get back
@@ -234,7 +234,7 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 							}
 							break;
 						
-						case 16: // Recover by status effect
+						case CharacterAttack.STATUS_EFFECT_CURE: // Recover by status effect
 							entity.BattleController.PlayRecoverSound();
 							
 							// Range 1 heals only the living ally with the lowest hp ratio, e.g.
@@ -321,13 +321,13 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 							}
 							break;
 							
-						case 18:
+						case CharacterAttack.STATUS_EFFECT_INVINSIBLE:
 							CharacterAttack.SetStatusEffect(entity.monsterComponent, currentActiveSkill, entity.tools, true, true);
 							break;
 						
-						case 19:
-						case 20:
-						case 21:
+						case CharacterAttack.STATUS_EFFECT_EMPOWER1:
+						case CharacterAttack.STATUS_EFFECT_EMPOWER2:
+						case CharacterAttack.STATUS_EFFECT_EMPOWER3:
 							// Range 1 buffs only the caster; otherwise every ally with hp above
 							// zero gets the buff.
 							if (currentActiveSkill.range == 1) {
@@ -347,9 +347,9 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 							
 							break;
 						
-						case 26: // Resill - remove all bad status effect
+						case CharacterAttack.STATUS_EFFECT_CANCEL: // Resill - remove all bad status effect
 							if(currentActiveSkill.range == 1) {
-								MonsterStats tmpMonster = null;
+								MonsterStats cleanseTarget = null;
 								for (int i = 0; i < entity.BattleController.monsterComponents.Length; i++) {
 									if (entity.BattleController.monsterComponents [i] != null) {
 										MonsterStats monsterMap = entity.BattleController.monsterComponents [i].monsterComponent;
@@ -365,16 +365,16 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 										if(needCure) {
 											isMiss = false;
 											
-											if(tmpMonster == null) {
-												tmpMonster = monsterMap;
+											if(cleanseTarget == null) {
+												cleanseTarget = monsterMap;
 											} else {
 												// This is integer division, so the ratio is 0 for
 												// any monster below full hp and 1 at full hp.
-												float currentHPIndex = tmpMonster.current_hp / tmpMonster.hp;
+												float currentHPIndex = cleanseTarget.current_hp / cleanseTarget.hp;
 												float comparedHPIndex = monsterMap.current_hp / monsterMap.hp;
 												
 												if (comparedHPIndex < currentHPIndex) {
-													tmpMonster = monsterMap;
+													cleanseTarget = monsterMap;
 												}
 											}
 										}
@@ -385,8 +385,8 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 									CharacterAttack.RemoveAllBadStatusEffect(entity.monsterComponent, entity.tools);
 									entity.tools.DisplayStatusEffectAnimation (entity.monsterComponent, currentActiveSkill, true);
 								} else {
-									CharacterAttack.RemoveAllBadStatusEffect(tmpMonster, entity.tools);
-									entity.tools.DisplayStatusEffectAnimation (tmpMonster, currentActiveSkill, true);
+									CharacterAttack.RemoveAllBadStatusEffect(cleanseTarget, entity.tools);
+									entity.tools.DisplayStatusEffectAnimation (cleanseTarget, currentActiveSkill, true);
 								}
 							} else {
 								for (int i = 0; i < entity.BattleController.monsterComponents.Length; i++) {
@@ -457,14 +457,14 @@ public class MonsterStateAttack : FSMState<Monster, Monster.States>
 		
 		// A charge from an earlier turn is used up by this action and cleared here, unless this
 		// turn just set a new one.
-		if(!isChargeEffectAdded && (entity.monsterComponent.StatusEffectFlag & 134217728) != 0) {
-			Common.DestroyStatusEffect(entity.monsterComponent, 27);
+		if(!isChargeEffectAdded && (entity.monsterComponent.StatusEffectFlag & (1 << CharacterAttack.STATUS_EFFECT_CHARGE)) != 0) {
+			Common.DestroyStatusEffect(entity.monsterComponent, CharacterAttack.STATUS_EFFECT_CHARGE);
 
-			if(entity.monsterComponent.status_effect.ContainsKey(27)) {
-				entity.monsterComponent.status_effect.Remove(27);
+			if(entity.monsterComponent.status_effect.ContainsKey(CharacterAttack.STATUS_EFFECT_CHARGE)) {
+				entity.monsterComponent.status_effect.Remove(CharacterAttack.STATUS_EFFECT_CHARGE);
 			}
 			
-			MonsterStats.EffectTimer statusEffectTimer = entity.monsterComponent.status_effect_timer[27.ToString()];
+			MonsterStats.EffectTimer statusEffectTimer = entity.monsterComponent.status_effect_timer[CharacterAttack.STATUS_EFFECT_CHARGE.ToString()];
 			if(statusEffectTimer.skill != null) {
 				entity.monsterComponent.RemoveStatusEffect(statusEffectTimer.skill.status_effect, statusEffectTimer.skill.attribute);	
 			}

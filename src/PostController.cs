@@ -85,7 +85,7 @@ public class PostController : GUIController, IListViewDataBinding {
 	private void OnButtonCommentClick(GameObject go)
 	{
 		popupInput = PopupManager.Instance.CreatePopup<ProfileInputStatusPopup>(prefabProfileInputStatusPopup);
-		popupInput.btnEnterListener = delegate(UIButton button) {UIEventListener.Get(button.gameObject).onClick =  remove =>{_WriteNewComment();};};
+		popupInput.btnEnterListener = delegate(UIButton button) {UIEventListener.Get(button.gameObject).onClick =  enter =>{_WriteNewComment();};};
 		popupInput.Show();
 	}
 
@@ -119,7 +119,7 @@ public class PostController : GUIController, IListViewDataBinding {
 				// on the server and dropped locally only once that removal succeeds, while the new
 				// post is added at the top at once. A failed removal is ignored, so the list can
 				// briefly hold 31.
-				if(profileModel.feeds.Count == 30){
+				if(profileModel.feeds.Count == ConfigCode.TOTAL_POST_AVAILABLE){
 					Feeds deletedFeed = profileModel.feeds[29];
 					ServerApi.Instance.ReadObject<ServerApiResponse<object>, object>(ApiProfile.RemoveWall, deletedFeed, (delete) => { // OnFailure
 						// Do nothing.
@@ -273,7 +273,7 @@ public class PostController : GUIController, IListViewDataBinding {
 	{
 		int uid_comment = profileModel.feeds[position].comment_uid;
 		// Delete is allowed when friend_status is -1 or the comment was written by the viewer.
-		if(profileModel.friend_status == -1 || uid_comment  == UserData.Instance.User.uid ){
+		if(profileModel.friend_status == (int)ConfigCode.FriendStatus.MySelf || uid_comment  == UserData.Instance.User.uid ){
 			selectedItem = position;
 			GUIHelper.EnableWidgetButton(buttonDelete.gameObject, true, false);
 		}

@@ -83,7 +83,7 @@ public class ProfileController : GUIController
 			
 			// Only friend_status 0 gets a click handler; any other status shows the button
 			// disabled.
-			if(profileData.friend_status == 0){
+			if(profileData.friend_status == (int)ConfigCode.FriendStatus.NotFriend){
 				UIEventListener.Get(buttonAddFriend.gameObject).onClick = OnButtonAddFriendClick;
 			} else {
 				GUIHelper.EnableWidgetButton(buttonAddFriend.gameObject, false, false);
@@ -131,7 +131,7 @@ public class ProfileController : GUIController
 	{
 		popup = PopupManager.Instance.CreatePopup<ProfileInputStatusPopup>(prefabProfileInputStatusPopup);
 		popup.statusText.text = labelUserStatus.text;
-		popup.btnEnterListener = delegate(UIButton button) {UIEventListener.Get(button.gameObject).onClick =  remove =>{popup.Hide();_EditStatus();};};
+		popup.btnEnterListener = delegate(UIButton button) {UIEventListener.Get(button.gameObject).onClick =  enter =>{popup.Hide();_EditStatus();};};
 		popup.btnCancelListener = delegate(UIButton buttonCancel) {UIEventListener.Get(buttonCancel.gameObject).onClick =  cancel =>{popup.Hide();};};
 		popup.Show();
 	}
@@ -169,7 +169,7 @@ public class ProfileController : GUIController
 				FriendModel friendModel = new FriendModel( profileData );
 				friendListModel.AddFriendOutgoingRequest( friendModel );
 				friendListModel.save(string.Empty);
-				SimpleApiCache.Instance.DirtyFlag( 64ul );
+				SimpleApiCache.Instance.DirtyFlag( SimpleApiCache.CAFE );
 			}
 			
 			GUIHelper.EnableWidgetButton(buttonAddFriend.gameObject, false, false);
