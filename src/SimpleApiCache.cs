@@ -117,7 +117,7 @@ public class SimpleApiCache
                     bool isExpired = false;
                     // Bit 0x01 never expires. The entry is served while the hash code matches and
                     // the rule is not stale.
-                    if ((rule.rule & 0x01) > 0)
+                    if ((rule.rule & CacheRule.REFRESH_MANUAL) > 0)
                     {
                         cache = _GetCacheObject<T>(api, hashCode, rule);
                         if (cache != null && DevelopmentSettings.IsDebug)
@@ -131,7 +131,7 @@ public class SimpleApiCache
                         // anything.
                         if (rule.val > 0)
                         {
-                            if ((rule.rule & 0x04) > 0)
+                            if ((rule.rule & CacheRule.REFRESH_SOMETIME) > 0)
                             {
                                 var epoch = Utility.ConvertToUnixTimestamp(DateTime.Now);
                                 // Time expiry compares seconds-since-store, in the unit
@@ -145,7 +145,7 @@ public class SimpleApiCache
                             // Count expiry, for example with val 3: the first three reads after a
                             // SetCache are served and the fourth expires. When both bits are set,
                             // either one expiring wins.
-                            if ((rule.rule & 0x08) > 0)
+                            if ((rule.rule & CacheRule.REFRESH_AFTER_REQUEST) > 0)
                             {
                                 if (rule.nRequest < rule.val)
                                 {
