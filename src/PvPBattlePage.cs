@@ -63,9 +63,9 @@ public class PvPBattlePage : GUIController {
 		UIEventListener.Get(buttonBack).onClick += OnBack;
 		UIEventListener.Get(buttonRefresh).onClick += OnRefresh;
 
-		// The help button is shown disabled until tutorial step 4 is done, but its click handler
+		// The help button is shown disabled until the PvP tutorial is done, but its click handler
 		// is still attached.
-		if(!UserData.Instance.IsCompleteTutorial(4))
+		if(!UserData.Instance.IsCompleteTutorial((int)Place.PVP))
 		{
 			GUIHelper.EnableWidgetButton(btnHelp, false, false);
 		}

@@ -59,7 +59,7 @@ public class PvPLeaderBoard : GUIController {
 		UIEventListener.Get(btnFindMe).onClick = FindMe;
 		UIEventListener.Get(btnRankPage).onClick = ShowSelectPage;
 
-		if(!UserData.Instance.IsCompleteTutorial(4))
+		if(!UserData.Instance.IsCompleteTutorial((int)Place.PVP))
 		{
 			GUIHelper.EnableWidgetButton(btnHelp, false, false);
 		}

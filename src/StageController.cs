@@ -78,7 +78,7 @@ public class StageController : GUIController
             state = this.gameObject.transform.FindChild(arenaIsAvailable ? "arena" : "arena_soon").gameObject;
             state.SetActive(true);
 
-            if (!UserData.Instance.IsCompleteTutorial(4) && _parent.isTutorial && _parent.tutorialMode == 3 && UserData.Instance.User.tutorial_data.current_step_id < 2)
+            if (!UserData.Instance.IsCompleteTutorial((int)Place.PVP) && _parent.isTutorial && _parent.tutorialMode == 3 && UserData.Instance.User.tutorial_data.current_step_id < 2)
             {
                 this.gameObject.transform.FindChild("Finger").gameObject.SetActive(true);
             }
