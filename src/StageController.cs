@@ -39,7 +39,7 @@ public class StageController : GUIController
         node.Controller = this;
         this._parent = stageMap;
         
-        bool isArena = node.type == 3;
+        bool isArena = node.type == StageMapController.NODE_PVP_TYPE;
 
         if (!isArena)
         {
@@ -51,7 +51,7 @@ public class StageController : GUIController
             this.friend0 = this.friend.transform.FindChild("friend0").gameObject;
             
             Transform numb = this.gameObject.transform.FindChild("stagenumb");
-            if (node.type == 0)
+            if (node.type == StageMapController.NODE_HOME_TYPE)
             {
                 numb.gameObject.SetActive(false);
             }
@@ -142,7 +142,7 @@ public class StageController : GUIController
     /// </summary>
     public void updateNodeStatus()
     {       
-        bool isArena = _node.type == 3;
+        bool isArena = _node.type == StageMapController.NODE_PVP_TYPE;
         
         if (!isArena)
         {
@@ -155,14 +155,14 @@ public class StageController : GUIController
         // state moves another 40 units left every time this runs.
         switch (_node.type)
         {
-            case 0:
+            case StageMapController.NODE_HOME_TYPE:
                 {
                     GameObject obj = this.gameObject.transform.FindChild("house").gameObject;
                     obj.SetActive(true);
                     this.state.SetActive(false);
                     break;
                 }
-            case 3:
+            case StageMapController.NODE_PVP_TYPE:
                 {
                     if (_node.state == StageMapController.Node.State.opened)
                     {
@@ -174,11 +174,11 @@ public class StageController : GUIController
                     }
                     break;
                 }
-            case 2:
+            case StageMapController.NODE_EVENT_TYPE:
                 {
                     break;
                 }
-            case 7:
+            case StageMapController.NODE_JUNCTION_TYPE:
                 {
                     GUIHelper.SetUISprite(this.state, "dot_connector", true);
                     this.state.transform.localScale = new Vector3(50f, 50f, 0f);
