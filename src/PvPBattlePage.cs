@@ -241,16 +241,16 @@ public class PvPBattlePage : GUIController {
 	{
 		switch(mPvPStatus)
 		{
-		case 1:
-			mPvPStatus = 2;
+		case (int)PvPData.PvPStatus.PREPARE:
+			mPvPStatus = (int)PvPData.PvPStatus.FIGHTING;
 			mTimeCountDown += 10800;
 			break;
-		case 2:
-			mPvPStatus = 3;
+		case (int)PvPData.PvPStatus.FIGHTING:
+			mPvPStatus = (int)PvPData.PvPStatus.LOCK;
 			mTimeCountDown += 172800;
 			break;
-		case 3:
-			mPvPStatus = 1;
+		case (int)PvPData.PvPStatus.LOCK:
+			mPvPStatus = (int)PvPData.PvPStatus.PREPARE;
 			mTimeCountDown += 421200;
 			// Wrapping back to status 1 closes the page and any open opponent popup.
 			if(onHideBattlePage != null)

@@ -89,17 +89,17 @@ public class PvpMainPageController : GUIController
 		// zero.
 		switch (mPvPStatus)
 		{
-			case 1:
-				mPvPStatus = 2;
+			case (int)PvPData.PvPStatus.PREPARE:
+				mPvPStatus = (int)PvPData.PvPStatus.FIGHTING;
 				mTimeCountDown += 10800f;
 				break;
-			case 2:
-				mPvPStatus = 3;
+			case (int)PvPData.PvPStatus.FIGHTING:
+				mPvPStatus = (int)PvPData.PvPStatus.LOCK;
 				mTimeCountDown += 172800f;
 				mNeedRefreshData = true;
 				break;
-			case 3:
-				mPvPStatus = 1;
+			case (int)PvPData.PvPStatus.LOCK:
+				mPvPStatus = (int)PvPData.PvPStatus.PREPARE;
 				mTimeCountDown += 421200f;
 				break;
 		}
@@ -211,13 +211,13 @@ public class PvpMainPageController : GUIController
 	{
 		switch (mPvPStatus)
 		{
-			case 1:
+			case (int)PvPData.PvPStatus.PREPARE:
 				battleStatus.text = LocalizationText.GetText("PVP_STATUS_TEAM_PAGE");
 				break;
-			case 2:
+			case (int)PvPData.PvPStatus.FIGHTING:
 				battleStatus.text = LocalizationText.GetText("PVP_STATUS_PRE_BATTLE");
 				break;
-			case 3:
+			case (int)PvPData.PvPStatus.LOCK:
 				// Battle counts as ending soon in its last 9 hours: remaining / 10800 < 3 means
 				// under 32400 s.
 				bool isEndSoon = (mTimeCountDown / 10800f) < 3f;
@@ -248,26 +248,26 @@ public class PvpMainPageController : GUIController
 				// too; keep the two in step.
 				switch (mPvPStatus)
 				{
-					case 1:
+					case (int)PvPData.PvPStatus.PREPARE:
 						battleStatus.text = LocalizationText.GetText("PVP_STATUS_PRE_BATTLE");
-						mPvPStatus = 2;
+						mPvPStatus = (int)PvPData.PvPStatus.FIGHTING;
 						mTimeCountDown += 10800f;
 						break;
-					case 2:
+					case (int)PvPData.PvPStatus.FIGHTING:
 						battleStatus.text = LocalizationText.GetText("PVP_STATUS_BATTLE");
-						mPvPStatus = 3;
+						mPvPStatus = (int)PvPData.PvPStatus.LOCK;
 						mTimeCountDown += 172800f;
 						mNeedRefreshData = true;
 						break;
-					case 3:
+					case (int)PvPData.PvPStatus.LOCK:
 						battleStatus.text = LocalizationText.GetText("PVP_STATUS_TEAM_PAGE");
-						mPvPStatus = 1;
+						mPvPStatus = (int)PvPData.PvPStatus.PREPARE;
 						mTimeCountDown += 421200f;
 						break;
 				}
 			}
 
-			if (mPvPStatus == 3)
+			if (mPvPStatus == (int)PvPData.PvPStatus.LOCK)
 			{
 				bool isEndSoon = (mTimeCountDown / 10800f) < 3f;
 				if (isEndSoon)
@@ -313,7 +313,7 @@ public class PvpMainPageController : GUIController
 				{
 					// Status 1 with a different deck index asks PvPState to change deck; every
 					// path returns to this page.
-					if (status == 1 && index != PvPState.Instance.pvpData.deck_id)
+					if (status == (int)PvPData.PvPStatus.PREPARE && index != PvPState.Instance.pvpData.deck_id)
 					{
 
 						PvPState.Instance.ChangeDeck(index);
@@ -362,7 +362,7 @@ public class PvpMainPageController : GUIController
 	{
 		StartPvPStatus();
 		// StartPvPStatus first so the phase check uses up-to-date time.
-		bShow &= (mPvPStatus == 3);
+		bShow &= (mPvPStatus == (int)PvPData.PvPStatus.LOCK);
 
 		if (mBattlePage == null)
 		{
@@ -465,7 +465,7 @@ public class PvpMainPageController : GUIController
 		// the battle page.
 		switch (mPvPStatus)
 		{
-			case 1:
+			case (int)PvPData.PvPStatus.PREPARE:
 
 				if (PvPState.Instance.pvpData.is_registration_arena)
 				{
@@ -482,7 +482,7 @@ public class PvpMainPageController : GUIController
 				}
 
 				break;
-			case 2:
+			case (int)PvPData.PvPStatus.FIGHTING:
 				if (PvPState.Instance.pvpData.is_registration_arena && !PvPState.Instance.pvpData.is_first_time)
 				{
 					ViewsManager.Instance.ShowLoadingSpiner(true, true);
@@ -498,7 +498,7 @@ public class PvpMainPageController : GUIController
 				}
 
 				break;
-			case 3:
+			case (int)PvPData.PvPStatus.LOCK:
 
 				System.Action showBattlePageCallback =
 					()=>{
@@ -553,8 +553,8 @@ public class PvpMainPageController : GUIController
 
 		// The leaderboard is blocked during pre-battle and the first hour of battle: 169200 =
 		// 172800 - 3600.
-		if (mPvPStatus == 2 ||
-			(mPvPStatus == 3 && mTimeCountDown > 169200f)){
+		if (mPvPStatus == (int)PvPData.PvPStatus.FIGHTING ||
+			(mPvPStatus == (int)PvPData.PvPStatus.LOCK && mTimeCountDown > 169200f)){
 			MessageBox.Show("Oops!", LocalizationText.GetText("PVP_AVAILABLE_SOON"), LocalizationText.GetText("COMMON_OK"));
 		}else{
 			ShowLeaderBoard(true);
@@ -588,7 +588,7 @@ public class PvpMainPageController : GUIController
 		if (PvPState.Instance.pvpData.is_registration_arena){
 			MessageBox.Show("Oops!", LocalizationText.GetText("PVP_REGISTERED_ARENA"), LocalizationText.GetText("COMMON_OK"));
 			return;
-		}else if (mPvPStatus != 1){
+		}else if (mPvPStatus != (int)PvPData.PvPStatus.PREPARE){
 			MessageBox.Show("Oops!", LocalizationText.GetText("PVP_REGISTRATION_OVER"), LocalizationText.GetText("COMMON_OK"));
 		}else{
 			MessageBox.Show("Hi!", LocalizationText.GetText("PVP_ASK_REGISTER"),
