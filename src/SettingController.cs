@@ -308,15 +308,15 @@ public class SettingController : GUIController
 		ViewsManager.Instance.ShowLoadingSpiner(true, true);
 
 
-		Hashtable aux = new Hashtable();
-		aux ["avatar_type"] = type;
-		aux["access_token"] = string.Empty;
+		Hashtable avatarParams = new Hashtable();
+		avatarParams ["avatar_type"] = type;
+		avatarParams["access_token"] = string.Empty;
 		// Only the Facebook avatar sends a token; the monster avatar sends an empty string.
 		if (type == 1) {
-			aux["access_token"] = FacebookAndroid.getAccessToken();
+			avatarParams["access_token"] = FacebookAndroid.getAccessToken();
 		}
 		
-		string json = JsonWriter.Serialize(aux);
+		string json = JsonWriter.Serialize(avatarParams);
 		Dictionary<string, string> postData = new Dictionary<string, string>();
 		postData.Add("data", json);
 
