@@ -91,13 +91,13 @@ public class Scroller: GestureComponent
 								
                         // Smooths the touch halfway each frame; the movement is divided by
                         // cameraScale to give view units.
-                        Vector3 tmpPosition = mousePosition * (1 - MOUSE_POSITION_FILTER_COEFFICIENT) + Input.mousePosition * MOUSE_POSITION_FILTER_COEFFICIENT;
+                        Vector3 filteredPosition = mousePosition * (1 - MOUSE_POSITION_FILTER_COEFFICIENT) + Input.mousePosition * MOUSE_POSITION_FILTER_COEFFICIENT;
                         if (moveDir == Direction.Vertical)
                         {
-                            cameraMove = (mousePosition - tmpPosition).y / cameraScale;
+                            cameraMove = (mousePosition - filteredPosition).y / cameraScale;
                         } else
                         {
-                            cameraMove = (mousePosition - tmpPosition).x / cameraScale;
+                            cameraMove = (mousePosition - filteredPosition).x / cameraScale;
                         }
 
                         moveAverage += Mathf.Abs(cameraMove);
@@ -108,7 +108,7 @@ public class Scroller: GestureComponent
                             cameraForce += (cameraMove / Time.deltaTime - cameraSpeed) * mass / Time.deltaTime;
                         }
 
-                        mousePosition = tmpPosition;
+                        mousePosition = filteredPosition;
                     } else if (Input.GetMouseButtonUp(0))
                     {
 						// The target is fixed on release and clamped into range, so the spring
