@@ -271,7 +271,7 @@ public class SelectMonsterController : MonoBehaviour {
 	private void DisplayDetailPopup(int index)
 	{	
 		MonsterStats monsterData = mFilteredMonsters[index];
-		SkillPopup popupManager = ViewsManager.Instance.GetController<SkillPopup>(GUIController.GUIType.NONE);
+		SkillPopup skillPopup = ViewsManager.Instance.GetController<SkillPopup>(GUIController.GUIType.NONE);
 		
 		if (monsterData != null)
 		{
@@ -279,25 +279,25 @@ public class SelectMonsterController : MonoBehaviour {
 			Input.ResetInputAxes();
 			
 			// An already open popup wins; a second hold does not replace its contents.
-			if (popupManager.gameObject.activeSelf) {
+			if (skillPopup.gameObject.activeSelf) {
 				return;
 			}
-			popupManager.LockTouch(true);
+			skillPopup.LockTouch(true);
 			
-			Popup popup = popupManager.gameObject.GetComponent<Popup>();
+			Popup popup = skillPopup.gameObject.GetComponent<Popup>();
 			popup.OnHide += HideDetailPopup;
 			popup.readyCallback = delegate() 
 			{
 				// Touch stays locked until the popup reports it is ready.
-				popupManager.LockTouch(false);
+				skillPopup.LockTouch(false);
 			};
 	
-			popupManager.gameObject.SetActive(true);
+			skillPopup.gameObject.SetActive(true);
 			ViewsManager.Instance.ShowOverlayBackground(true, false);
-			popupManager.ShowPopup(monsterData, false);
+			skillPopup.ShowPopup(monsterData, false);
 		}
 		
-		popupManager.LockTouch(true);
+		skillPopup.LockTouch(true);
 			
 		if (DevelopmentSettings.USE_LOCAL_RESOURCE) {
 			ResourceManager.Load<Texture2D>(
@@ -307,16 +307,16 @@ public class SelectMonsterController : MonoBehaviour {
 				{
 					if (data != null)
 					{
-						popupManager.SetMonsterTexture(data as Texture2D);
+						skillPopup.SetMonsterTexture(data as Texture2D);
 					}	
 				}
 			);
 		} else {
-			GameObject monsterObject = popupManager.monsterImage.gameObject; 
+			GameObject monsterObject = skillPopup.monsterImage.gameObject; 
 			GUIHelper.SetTexture(monsterObject, "Monster", monsterData.ResourceId, SetTexture.MonsterPlaceHolder);
 		}
 		
-        popupManager.SetSkillTexture(
+        skillPopup.SetSkillTexture(
 		tableView.GetCellWithIndex(index).GetComponent<SelectMonsterCell>().skills);
 	}
 
