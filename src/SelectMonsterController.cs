@@ -156,8 +156,8 @@ public class SelectMonsterController : MonoBehaviour {
 		}
 		
 		if (DevelopmentSettings.IsDebug) {
-			foreach (MonsterStats i in mFilteredMonsters) {
-				Debug.Log("monster id " + i.monster_id + " upttime " + i.updttime + " strength " + i.strength);
+			foreach (MonsterStats monster in mFilteredMonsters) {
+				Debug.Log("monster id " + monster.monster_id + " upttime " + monster.updttime + " strength " + monster.strength);
 			}
 		}
 		
