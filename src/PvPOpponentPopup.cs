@@ -424,17 +424,17 @@ public class PvPOpponentPopup : GUIController
 	public void OnFight (GameObject go)
 	{
 		SoundManager.Instance.Play (SoundManager.Instance.ButtonTap, false, false);
-		bool isOutOfStep = true;
+		bool allDead = true;
 		// Fighting is refused when every monster is null or dead.
 		foreach (MonsterStats stat in PvPState.Instance.pvpData.deck) {
 			if ((stat != null) && (!stat.IsDead)) {
 
-				isOutOfStep = false;
+				allDead = false;
 				break;
 			}
 		}
 
-		if (isOutOfStep) {
+		if (allDead) {
 			string message = LocalizationText.GetText ("MAZE_ALL_MONSTER_DEAD");
 			MessageBox.Show ("Ouch!", message, "OK", null, true);
 			return;
