@@ -335,8 +335,8 @@ public class PvPOpponentPopup : GUIController
 				GUIHelper.SetUITexture (myTeamMonster, stat.Icon, Vector3.one * 85, true, stat.IsDead);
 			} else {
 				UITexture texture = myTeamMonster.GetComponentInChildren<UITexture> ();
-				SetTexture setText = GUIHelper.SetTexture (texture.gameObject, "Monster_HeadShot", stat.ResourceId, SetTexture.HeadShotPlaceHolder, stat.IsDead);
-				setText.SetSize (Vector3.one * 85);
+				SetTexture setTexture = GUIHelper.SetTexture (texture.gameObject, "Monster_HeadShot", stat.ResourceId, SetTexture.HeadShotPlaceHolder, stat.IsDead);
+				setTexture.SetSize (Vector3.one * 85);
 			}
 		}
 	}
