@@ -195,13 +195,13 @@ public class PvpMainPageController : GUIController
 				,
 				(success)=>{
 					ViewsManager.Instance.HideLoadingSpiner();
-					TutorialModel tmpModel = success as TutorialModel;
-					if (tmpModel != null && tmpModel.place.is_complete == false)
+					TutorialModel tutorialModel = success as TutorialModel;
+					if (tutorialModel != null && tutorialModel.place.is_complete == false)
 					{
 						StoryDialogController controller =  ViewsManager.Instance.GetController<StoryDialogController>(GUIType.POPUP);
 						controller.delegateFinishStory = PvPState.Instance.OnPlayGlobalStoryFinished;
 						// Only the first tutorial step's story is played here.
-						controller.ShowStory(tmpModel.place.steps[0].global_story, 0.5f, 0.5f, true);
+						controller.ShowStory(tutorialModel.place.steps[0].global_story, 0.5f, 0.5f, true);
 					}
 				}, 
 				RequestType.POST);
