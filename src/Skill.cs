@@ -201,33 +201,33 @@ public class Skill
     {
         get
         {
-            string skill = "Texture/Gesture/";
+            string hint = "Texture/Gesture/";
             switch (attribute)
             {
                 case 1:
-                    skill = skill + "fire";
+                    hint = hint + "fire";
                     break;
                 case 2:
-                    skill = skill + "water";
+                    hint = hint + "water";
                     break;
                 case 3:
-                    skill = skill + "earth";
+                    hint = hint + "earth";
                     break;
                 case 4:
-                    skill = skill + "air";
+                    hint = hint + "air";
                     break;
                 case 5:
-                    skill = skill + "light";
+                    hint = hint + "light";
                     break;
                 case 6:
-                    skill = skill + "dark";
+                    hint = hint + "dark";
                     break;
                 case 7:
-                    skill = skill + "extra";
+                    hint = hint + "extra";
                     break;
             }
-            skill = skill + skill_group;
-            return skill;
+            hint = hint + skill_group;
+            return hint;
         }
     }
 }
