@@ -246,7 +246,7 @@ public class SimpleApiCache
     /// Every bit starts set, so each rule reads as stale and GetCacheObject returns null for it
     /// until a SetCache on that rule clears its bits.
     /// </summary>
-    ulong Flags = (ulong)0xFFFFFFFFFFFFFFFF;
+    ulong Flags = 0xFFFFFFFFFFFFFFFF;
 
     public const ulong FLAG_ACTIVE = 0x40000000;
     public const ulong CAFE = 64;
