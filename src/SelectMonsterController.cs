@@ -126,9 +126,7 @@ public class SelectMonsterController : MonoBehaviour {
 	
     public float TableViewGetCellHeightAtIndex(UITableView2 tableView, int index)
     {
-        const float heightNormal   = CELL_HEIGHT_NORMAL;
-
-        return heightNormal;
+        return CELL_HEIGHT_NORMAL;
     }
 
     private void _Sort(GameObject go)
