@@ -30,8 +30,7 @@ public class SmallPopup : Popup {
         if (manager != null)
         {
             var prefab = Resources.Load ("prefabs/popup/SmallPopup") as GameObject;
-            SmallPopup precab = prefab.GetComponent<SmallPopup>();
-            popup = manager.CreatePopup<SmallPopup>(precab);
+            popup = manager.CreatePopup<SmallPopup>(prefab.GetComponent<SmallPopup>());
 
         }
         else
