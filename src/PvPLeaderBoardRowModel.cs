@@ -18,7 +18,6 @@ public class PvPLeaderBoardRowModel : Model {
 	}
 	
 	public string ResourceId(int monster_id) {
-		string resourceId = Utility.StringNumber(monster_id, 4);
-		return resourceId;
+		return Utility.StringNumber(monster_id, 4);
 	}
 }

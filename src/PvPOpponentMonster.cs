@@ -32,8 +32,7 @@ public class PvPOpponentMonster : Model
 
 	public string ResourceId {
 		get {
-			string resourceId = Utility.StringNumber(monster_id, 4);
-			return resourceId;
+			return Utility.StringNumber(monster_id, 4);
 		}
 	}
 

@@ -103,8 +103,7 @@ public class Skill
         get
         {
             string skillIconName = Utility.StringNumber(skill_id, 4);
-            string assetPath = DevelopmentSettings.sSkillIconPath + skillIconName;
-            return assetPath;
+            return DevelopmentSettings.sSkillIconPath + skillIconName;
         }
     }
 
