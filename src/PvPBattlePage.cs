@@ -63,9 +63,9 @@ public class PvPBattlePage : GUIController {
 		UIEventListener.Get(buttonBack).onClick += OnBack;
 		UIEventListener.Get(buttonRefresh).onClick += OnRefresh;
 
-		// The help button is shown disabled until tutorial step 4 is done, but its click handler
+		// The help button is shown disabled until the PvP tutorial is done, but its click handler
 		// is still attached.
-		if(!UserData.Instance.IsCompleteTutorial(4))
+		if(!UserData.Instance.IsCompleteTutorial((int)Place.PVP))
 		{
 			GUIHelper.EnableWidgetButton(btnHelp, false, false);
 		}
@@ -241,16 +241,16 @@ public class PvPBattlePage : GUIController {
 	{
 		switch(mPvPStatus)
 		{
-		case 1:
-			mPvPStatus = 2;
+		case (int)PvPData.PvPStatus.PREPARE:
+			mPvPStatus = (int)PvPData.PvPStatus.FIGHTING;
 			mTimeCountDown += 10800;
 			break;
-		case 2:
-			mPvPStatus = 3;
+		case (int)PvPData.PvPStatus.FIGHTING:
+			mPvPStatus = (int)PvPData.PvPStatus.LOCK;
 			mTimeCountDown += 172800;
 			break;
-		case 3:
-			mPvPStatus = 1;
+		case (int)PvPData.PvPStatus.LOCK:
+			mPvPStatus = (int)PvPData.PvPStatus.PREPARE;
 			mTimeCountDown += 421200;
 			// Wrapping back to status 1 closes the page and any open opponent popup.
 			if(onHideBattlePage != null)
