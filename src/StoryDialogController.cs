@@ -135,8 +135,8 @@ public class StoryDialogController : GUIController
 	{
 		this.gameObject.transform.localScale = new Vector3(scale, scale, this.transform.localScale.z);
 
-		Vector3 invert = new Vector3(this.storyBoard.transform.localScale.x, this.storyBoard.transform.localScale.y, this.storyBoard.transform.localScale.z);
-		this.scaleInCfg["scale"] = invert;
+		Vector3 boardScale = new Vector3(this.storyBoard.transform.localScale.x, this.storyBoard.transform.localScale.y, this.storyBoard.transform.localScale.z);
+		this.scaleInCfg["scale"] = boardScale;
 	}
 
 	bool enableSkipAnimation = false;
@@ -472,7 +472,7 @@ public class StoryDialogController : GUIController
 	 
 		this.textBox.text = string.Empty;
 		this.monsterName.text = string.Empty;
-		int characterSize = 0;
+		int characterCount = 0;
 		GlobalStoryScene scene = this.clip.Story.global_story[sceneIndex];
 
 		// Passes each narration through the label so stored narrations hold NGUI's processed text,
@@ -486,12 +486,12 @@ public class StoryDialogController : GUIController
 		textBox.text = backup;
 
 		if (this.clip.Story.global_story[sceneIndex].characters != null) {
-			characterSize = scene.characters.Length;
+			characterCount = scene.characters.Length;
 		} 
 
 		// Slot 0 uses the left avatar and slot 1 the right; a missing slot hides that avatar. When
 		// both characters are main, the name shown is the second one's.
-		if ( characterSize > 0 && scene.characters[0] != null)
+		if ( characterCount > 0 && scene.characters[0] != null)
 		{ 
 			StartCoroutine(ChangeCharacterAvatar(this.avatarCharacter1, this.clip.Story.global_story[sceneIndex].characters[0]));
  
@@ -515,7 +515,7 @@ public class StoryDialogController : GUIController
 			this.HideCharacter(this.avatarCharacter1);
 		}
 
-		if (characterSize > 1 && scene.characters[1] != null)
+		if (characterCount > 1 && scene.characters[1] != null)
 		{
 			StartCoroutine(ChangeCharacterAvatar(this.avatarCharacter2, this.clip.Story.global_story[sceneIndex].characters[1]));
  
