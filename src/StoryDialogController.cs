@@ -125,7 +125,7 @@ public class StoryDialogController : GUIController
 		this.skipStory.alpha = 0f;
 		this.skipStory.gameObject.SetActive(false);
 
-		UIRoot uiroot = (UIRoot)ViewsManager.Instance.popupUIRoot;
+		UIRoot uiroot = ViewsManager.Instance.popupUIRoot;
 		// Makes the text width the screen width in UI units minus the label's left inset on both
 		// sides, e.g. 720 units with an x of 40 gives 640.
 		this.textBox.lineWidth = (int)(Screen.width * uiroot.pixelSizeAdjustment - this.textBox.cachedTransform.localPosition.x * 2f);
