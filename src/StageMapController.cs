@@ -150,9 +150,9 @@ public class StageMapController : GUIController {
             bool result = false;
             if ((first.state == Node.State.opened) && (last.state == Node.State.opened)) {
                 if (((!first.Controller.Stage.IsActive(Stage.StateMask.ENTER))
-                     && (last.Controller.Stage.status == 15))
+                     && (last.Controller.Stage.status == (int)Stage.StateMask.ALL))
                     || ((!last.Controller.Stage.IsActive(Stage.StateMask.ENTER))
-                        && (first.Controller.Stage.status == 15)))
+                        && (first.Controller.Stage.status == (int)Stage.StateMask.ALL)))
                 {
                     result = true;
                 }
