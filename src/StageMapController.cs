@@ -1123,8 +1123,8 @@ public class StageMapController : GUIController {
                 // In case the player can't continue the tutorial, allow to pass
                 if (UserData.Instance.IsTutorial)
                 {
-                    if (UserData.Instance.User.tutorial_data.current_place_id == 2 &&
-                        UserData.Instance.User.tutorial_data.current_step_id < 19 && !UserData.Instance.IsCompleteTutorial(2))
+                    if (UserData.Instance.User.tutorial_data.current_place_id == (int)Place.ADVENTURE &&
+                        UserData.Instance.User.tutorial_data.current_step_id < 19 && !UserData.Instance.IsCompleteTutorial((int)Place.ADVENTURE))
                     {
                         _stageMap.global_story = UserData.Instance.User.tutorial_data.CurrentStep.global_story;
                         isTutorial = true;
@@ -1188,7 +1188,7 @@ public class StageMapController : GUIController {
     // 몬스터 조합 튜토리얼 플레이 체크 및 로딩
     private void LoadMonsterMixTutorial(UserData.OnFinishFetch resultHandler) {
         ApiTutorialMark apiData = new ApiTutorialMark();
-        apiData.place_id = 3;
+        apiData.place_id = (int)Place.MIX;
         ServerApi.Instance.ReadObject<ServerApiResponse<TutorialModel>, TutorialModel>(ApiTutorial.Place, apiData, (response) => {
             ViewsManager.Instance.ShowApiError(response as ApiError, () => {
                 LoadMonsterMixTutorial(resultHandler);
@@ -1471,7 +1471,7 @@ public class StageMapController : GUIController {
         // Moving to deeper than stage map are here
         if ((_dungeon != null) && (dungeonLevel != DungeonStatus.LOCKED)) {
             if (IsTutorial && UserData.Instance.User.tutorial_data.current_step_id < 19) {
-                UserData.Instance.MarkTutorialStep(2, UserData.Instance.User.tutorial_data.current_step_id, (success) => {
+                UserData.Instance.MarkTutorialStep((int)Place.ADVENTURE, UserData.Instance.User.tutorial_data.current_step_id, (success) => {
                     UserData.Instance.User.tutorial_data.current_step_id = 6;
                     ViewsManager.Instance.HideFinger();
                     SwitchToDungeonState((int)dungeonLevel);
@@ -1565,7 +1565,7 @@ public class StageMapController : GUIController {
         get { return isTutorial; }
     }
     private void MarkTutorialStep(int step) {
-        UserData.Instance.MarkTutorialStep(2, step, (success) => {
+        UserData.Instance.MarkTutorialStep((int)Place.ADVENTURE, step, (success) => {
             if (success) {
                 ViewsManager.Instance.ShowLoadingSpiner(true);
                 UserData.Instance.User.tutorial_data.current_step_id = step + 1;
@@ -1629,15 +1629,15 @@ public class StageMapController : GUIController {
                     popupController.deckPopupListArrow.SetActive(false);
                 }
 
-                if ((UserData.Instance.unlockedStatus.pumpkin > 0) && (!UserData.Instance.IsCompleteTutorial(8))) {
+                if ((UserData.Instance.unlockedStatus.pumpkin > 0) && (!UserData.Instance.IsCompleteTutorial((int)Place.PUMPKIN_PATCH))) {
                     isTutorial = true;
                     tutorialMode = 2;// Print pumpkin start tuoturial
                     LoadPumpkinPathTutorial(resultHandler);
-                } else if ((UserData.Instance.unlockedStatus.mix > 0) && (!UserData.Instance.IsCompleteTutorial(3))) {
+                } else if ((UserData.Instance.unlockedStatus.mix > 0) && (!UserData.Instance.IsCompleteTutorial((int)Place.MIX))) {
                     isTutorial = true;
                     tutorialMode = 4;// Mix Start tutorial
                     LoadMonsterMixTutorial(resultHandler);
-                } else if ((UserData.Instance.unlockedStatus.pvp > 0) && (!UserData.Instance.IsCompleteTutorial(4))) {
+                } else if ((UserData.Instance.unlockedStatus.pvp > 0) && (!UserData.Instance.IsCompleteTutorial((int)Place.PVP))) {
                     isTutorial = true;
                     tutorialMode = 3;// PvP
                     backToArea.SetActive(false);
@@ -1653,9 +1653,9 @@ public class StageMapController : GUIController {
     }
 
     private void LoadPumpkinPathTutorial(UserData.OnFinishFetch resultHandler) {
-        if (UserData.Instance.User.tutorial_data.current_place_id != 2 || UserData.Instance.User.tutorial_data.place == null) {
+        if (UserData.Instance.User.tutorial_data.current_place_id != (int)Place.ADVENTURE || UserData.Instance.User.tutorial_data.place == null) {
             ApiTutorialMark apiData = new ApiTutorialMark();
-            apiData.place_id = 2;
+            apiData.place_id = (int)Place.ADVENTURE;
             ServerApi.Instance.ReadObject<ServerApiResponse<TutorialModel>, TutorialModel>(ApiTutorial.Place, apiData, (response) => {
                 ViewsManager.Instance.ShowApiError(response as ApiError, () => {
                     LoadPumpkinPathTutorial(resultHandler);
@@ -1676,7 +1676,7 @@ public class StageMapController : GUIController {
     private void LoadPvPTutorial(UserData.OnFinishFetch resultHandler) {
         ViewsManager.Instance.ShowLoadingSpiner(true);
         ApiTutorialMark apiData = new ApiTutorialMark();
-        apiData.place_id = 4;
+        apiData.place_id = (int)Place.PVP;
         ServerApi.Instance.ReadObject<ServerApiResponse<TutorialModel>, TutorialModel>(ApiTutorial.Place, apiData, (response) => {
             ViewsManager.Instance.HideLoadingSpiner(false);
             ViewsManager.Instance.ShowApiError(response as ApiError, () => {
@@ -1724,7 +1724,7 @@ public class StageMapController : GUIController {
                 // 사냥터(area map) 연출은 따로 진행 하지 않고 캔디헌팅 튜토리얼 마지막 스탭을 완료 시킨다.
                 if (this.tutorialMode == 3) // Candy Hunting tutorial
                 {
-                    UserData.Instance.MarkTutorialStep(4, 4, (success) =>
+                    UserData.Instance.MarkTutorialStep((int)Place.PVP, 4, (success) =>
                     {
                         this.BackArea();
                     });
