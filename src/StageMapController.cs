@@ -415,21 +415,21 @@ public class StageMapController : GUIController {
             if (Input.GetMouseButtonDown(0)) {
                 mousePosition = Input.mousePosition;
             } else if (Input.GetMouseButton(0)) {
-                Vector3 pos2 = (mousePosition * MOUSE_POSITION_FILTER_COEFFICIENT) + (Input.mousePosition * MOUSE_POSITION_FILTER_COEFFICIENT);
-                float dist = (mousePosition - pos2).x / cameraScale;
+                Vector3 filteredMousePosition = (mousePosition * MOUSE_POSITION_FILTER_COEFFICIENT) + (Input.mousePosition * MOUSE_POSITION_FILTER_COEFFICIENT);
+                float dist = (mousePosition - filteredMousePosition).x / cameraScale;
 
                 if (Time.deltaTime > 0) {
                     cameraForce += (((dist / Time.deltaTime) - cameraSpeed) * CAMERA_MASS) / Time.deltaTime;
                 }
-                mousePosition = pos2;
+                mousePosition = filteredMousePosition;
             } else if (Input.GetMouseButtonUp(0)) {
-                float cameraSpeed2 = cameraSpeed * CAMERA_MASS;
-                if (cameraSpeed2 > screenWidth * uiRoot2D.pixelSizeAdjustment) {
+                float cameraMomentum = cameraSpeed * CAMERA_MASS;
+                if (cameraMomentum > screenWidth * uiRoot2D.pixelSizeAdjustment) {
                     cameraPageTarget++;
                     if (cameraPageTarget >= _stageMap.page) {
                         cameraPageTarget--;
                     }
-                } else if (cameraSpeed2 < -screenWidth * uiRoot2D.pixelSizeAdjustment) {
+                } else if (cameraMomentum < -screenWidth * uiRoot2D.pixelSizeAdjustment) {
                     cameraPageTarget--;
                 } else {
                     cameraPageTarget = Mathf.RoundToInt(cameraPosition / screenWidth / uiRoot2D.pixelSizeAdjustment);
