@@ -310,7 +310,7 @@ public class UIEllipseScroll : IgnoreTimeScale
 		Transform itemBg = transform.GetChild(index);
 		// Degrees to radians. Sin drives both depth and height, so items higher on the ellipse sit
 		// further back.
-		float angle = 0.017453292f * mItemAngles[index];
+		float angle = Mathf.Deg2Rad * mItemAngles[index];
 		float zVal = zRange * Mathf.Sin(angle);
 		float originZVal = itemBg.localPosition.z;
 
