@@ -516,11 +516,11 @@ public class ViewsManager : MonoBehaviour {
         // and up show the server's message. Outside production the code is appended.
         if(error.code < 200){
             if (DevelopmentSettings.mode == DevelopmentSettings.Mode.PRODUCTION) {
-                if (error.code == 1)
+                if (error.code == (int)ApiError.ErrorCode.TIMEOUT)
                 {
                     message = LocalizationText.GetText("CONNECTION_ERROR");
                 }
-                else if (error.code == 2)
+                else if (error.code == (int)ApiError.ErrorCode.CONNECTION)
                 {
                     message = LocalizationText.GetText("CONNECTION_ERROR");
                 }
@@ -530,7 +530,7 @@ public class ViewsManager : MonoBehaviour {
                 }
             }
             else {
-                if (error.code == 1 || error.code == 2){
+                if (error.code == (int)ApiError.ErrorCode.TIMEOUT || error.code == (int)ApiError.ErrorCode.CONNECTION){
                     message = LocalizationText.GetText("CONNECTION_ERROR") + "\nError Code: " + error.code; 
                 }
                 else{
