@@ -146,24 +146,24 @@ public class ViewsManager : MonoBehaviour {
     
     public void SetDefaultUIRootScale()
     {
-		Transform uiRootOld = _UIRoot.transform;
+		Transform uiRoot = _UIRoot.transform;
 		// Ratios of the actual screen to the 640x1136 design size.
 		_fScaleWidth = Screen.width / k_DesignScreenWidth;
         _fScaleHeight = Screen.height / k_DesignScreenHeight;
         
 		// Min, max and manual heights are all pinned to one value so NGUI keeps the same height on
 		// every device.
-		uiRootOld.GetComponent<UIRoot>().manualHeight = 1136;
-		uiRootOld.GetComponent<UIRoot>().maximumHeight = 1136;
-		uiRootOld.GetComponent<UIRoot>().minimumHeight = 1136;
+		uiRoot.GetComponent<UIRoot>().manualHeight = 1136;
+		uiRoot.GetComponent<UIRoot>().maximumHeight = 1136;
+		uiRoot.GetComponent<UIRoot>().minimumHeight = 1136;
     }
 	
 	public void SetUIRootScaleByHeight(int height)
 	{
-		Transform uiRootOld = _UIRoot.transform;
-		uiRootOld.GetComponent<UIRoot>().manualHeight = height;
-		uiRootOld.GetComponent<UIRoot>().maximumHeight = height;
-		uiRootOld.GetComponent<UIRoot>().minimumHeight = height;
+		Transform uiRoot = _UIRoot.transform;
+		uiRoot.GetComponent<UIRoot>().manualHeight = height;
+		uiRoot.GetComponent<UIRoot>().maximumHeight = height;
+		uiRoot.GetComponent<UIRoot>().minimumHeight = height;
 	 }
 
     private T _GetController<T>(GUIController.GUIType type) where T : GUIController {
@@ -197,19 +197,19 @@ public class ViewsManager : MonoBehaviour {
                 go.SetActive(false);
 
                 // NGUI and NONE types fall back to the UI root.
-                GameObject UIPanel = _UIRoot;
+                GameObject parentPanel = _UIRoot;
                 if (referenceController.guiType == GUIController.GUIType.DEFAULT) {
-                    UIPanel = _mainPanel;
+                    parentPanel = _mainPanel;
                 }
                 else if (referenceController.guiType == GUIController.GUIType.POPUP) {
-                    UIPanel = _popups;
+                    parentPanel = _popups;
                 }
                 else if (referenceController.guiType == GUIController.GUIType.POPUP_NORMAL) {
-                    UIPanel = _popupsNormal;
+                    parentPanel = _popupsNormal;
                 }
                 // Reparenting can shift the transform, so the prefab's local position, scale and
                 // rotation are copied back afterwards.
-                go.transform.parent = UIPanel.transform;
+                go.transform.parent = parentPanel.transform;
 
                 go.transform.localPosition = prefab.transform.localPosition;
                 go.transform.localScale = prefab.transform.localScale;
