@@ -249,14 +249,14 @@ public static class Utility {
                     byte[] _buffer = new byte[bufferSize];
                     System.IO.Stream _zipStream = _zf.GetInputStream(_zipEntry);
                     using (System.IO.FileStream _streamWriter = System.IO.File.Create(_fullZipToPath)) {
-                        bool read_complete = true;
-                        while (read_complete) {
+                        bool keep_reading = true;
+                        while (keep_reading) {
                             int read_bytes = _zipStream.Read(_buffer, 0, bufferSize);
                             if (read_bytes > 0) {
                                 _streamWriter.Write(_buffer, 0, read_bytes);
                             } else {
                                 _streamWriter.Flush();
-                                read_complete = false;
+                                keep_reading = false;
                             }
 
                             // Sleeps after every read, including the final empty one. An N-chunk
