@@ -71,8 +71,8 @@ public class TestUITableView : MonoBehaviour
         BoxCollider boxCollider = null;
         
         // Calculate cell scale, because each cell has a child cell that show monster information
-        float toNegative = (tableView.contentOffset.y - (CELL_HEIGHT_NORMAL * startingIndex)) / CELL_HEIGHT_NORMAL;
-        float zoom = Mathf.Abs(toNegative);
+        float cellScrollFraction = (tableView.contentOffset.y - (CELL_HEIGHT_NORMAL * startingIndex)) / CELL_HEIGHT_NORMAL;
+        float zoom = Mathf.Abs(cellScrollFraction);
         
         // Set the current cell
         if (startingIndex >= 0 && startingIndex < NUM_CELLS) {
