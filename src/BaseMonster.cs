@@ -11,7 +11,7 @@ public class BaseMonster : MonoBehaviour {
 	
 	public GameObject baseMonsterObject;
 	        
-	private FusionBaseMonster monsterTexture;
+	private FusionBaseMonster componentBaseMonster;
 	private MyUtil myUtil = new MyUtil();
 	
 	public Texture texSkillDefault;
@@ -19,13 +19,13 @@ public class BaseMonster : MonoBehaviour {
 	// Use this for initialization
 	void Start () 
 	{
-		monsterTexture = baseMonsterObject.GetComponent<FusionBaseMonster>();
+		componentBaseMonster = baseMonsterObject.GetComponent<FusionBaseMonster>();
 	}
 	
     public void DisplayBaseMonster(MonsterStats monster)
     {		
 		// Fetched again here because DisplayBaseMonster can run before Start.
-		monsterTexture = baseMonsterObject.GetComponent<FusionBaseMonster>();
+		componentBaseMonster = baseMonsterObject.GetComponent<FusionBaseMonster>();
 		
 		if (DevelopmentSettings.USE_LOCAL_RESOURCE)
 		{
@@ -34,13 +34,13 @@ public class BaseMonster : MonoBehaviour {
 		
 					if (data != null) 
 					{
-						monsterTexture.avatar.mainTexture = data as Texture2D;
+						componentBaseMonster.avatar.mainTexture = data as Texture2D;
 					}
 					
 				});
 			
 		} else {
-			GUIHelper.SetTexture(monsterTexture.avatar.gameObject, 
+			GUIHelper.SetTexture(componentBaseMonster.avatar.gameObject, 
 			                     "Monster_HeadShot", 
 			                     monster.ResourceId, 
 			                     SetTexture.HeadShotPlaceHolder);
@@ -58,14 +58,14 @@ public class BaseMonster : MonoBehaviour {
 						if (data != null) 
 						{
 							// The lambda reads a copy of the loop variable, so it fills its own slot.
-							monsterTexture.skills[index].enabled = true;
-							monsterTexture.skills[index].mainTexture = data as Texture2D;
+							componentBaseMonster.skills[index].enabled = true;
+							componentBaseMonster.skills[index].mainTexture = data as Texture2D;
 						}
 						
 					});
 			} else {
-				monsterTexture.skills[i].enabled = true;
-				GUIHelper.SetTexture(monsterTexture.skills[i].gameObject, 
+				componentBaseMonster.skills[i].enabled = true;
+				GUIHelper.SetTexture(componentBaseMonster.skills[i].gameObject, 
 			                     "SkillIcons", 
 			                     monster.skills[i].ResourceId, 
 			                     SetTexture.SkillIconPlaceHolder);
@@ -78,7 +78,7 @@ public class BaseMonster : MonoBehaviour {
 		// than five skills would index past them.
 		for (int i = max; i < 5; i++)
 		{
-			monsterTexture.skills[i].enabled = false;
+			componentBaseMonster.skills[i].enabled = false;
 		}		
     }
 	
@@ -96,11 +96,11 @@ public class BaseMonster : MonoBehaviour {
 				break;	 
 			}
 		}
-		// Labels are only written once monsterTexture has been fetched.
-		if(monsterTexture)
+		// Labels are only written once componentBaseMonster has been fetched.
+		if(componentBaseMonster)
 		{
-			monsterTexture.gainMaxlv.text = total_gain_lv.ToString();
-			monsterTexture.maxlv.text = monster.max_level.ToString();
+			componentBaseMonster.gainMaxlv.text = total_gain_lv.ToString();
+			componentBaseMonster.maxlv.text = monster.max_level.ToString();
 		}
 	}
 }	

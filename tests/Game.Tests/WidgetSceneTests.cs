@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The developer test scenes of the table view, the carousel and the gauge bar, each loaded as the Player's --scene loads it.</summary>
-public class SceneTests2
+public class WidgetSceneTests
 {
 	[Fact]
 	public void TheTableViewGrowsTheCellAtTheTop()
