@@ -196,11 +196,10 @@ public class DungeonController : GUIController
                     UpdateDungeonBoxDisplay(cell.box);
                 }
 
-                // The avatar goes next to the entrance when current_position is zero or below.
-                // Otherwise it goes on the box whose id equals current_position. If several cells
-                // match the entrance test, each one creates another avatar and playerGO keeps only
-                // the last.
-                if (((currentDungeon.current_position <= 0 && currentDungeon.IsNearEntranceCell(cell)) || (cell.box != null && currentDungeon.current_position == cell.box.box_id)))
+                // The avatar goes next to the entrance when current_position is zero or below, on
+                // the first such cell, where the entrance dot goes. Otherwise it goes on the box
+                // whose id equals current_position.
+                if (((currentDungeon.current_position <= 0 && currentDungeon.IsNearEntranceCell(cell) && !boxObjects.ContainsKey((int)DungeonCellType.ENTRANCE_DOOR)) || (cell.box != null && currentDungeon.current_position == cell.box.box_id)))
                 {
                     //create player
                     playerGO = NGUITools.AddChild(boxContainer, playerPrefab);
@@ -620,10 +619,14 @@ public class DungeonController : GUIController
     #region dungeon methods
 
     /// <summary>
-    /// Destroying boxObjects also removes the entrance dot. Road tiles are not destroyed here.
+    /// Destroying boxObjects also removes the entrance dot.
     /// </summary>
     private void Cleanup()
     {
+        foreach (Transform roadTransform in roadContainer.transform)
+        {
+            Destroy(roadTransform.gameObject);
+        }
         boxes.Clear();
         foreach (GameObject boxGO in boxObjects.Values)
         {

@@ -78,6 +78,24 @@ public class AdventureTests
 		}
 	}
 
+	/// <summary>An entrance with a road out on two sides still gets one avatar, on the cell with the entrance dot.</summary>
+	[Fact]
+	public void AnEntranceWithTwoRoadsOutShowsOneAvatar()
+	{
+		using (GameServer.GameServer server = GameServer.GameServer.Start())
+		{
+			JArray boxes = (JArray)server.State.Get("dungeons", "dungeon_id", 2011)["boxes"];
+			boxes.Add(JObject.Parse("{\"box_id\": 6, \"type\": 3, \"prev\": [1], \"row\": 1, \"col\": 0, \"road\": 2, \"pumpkin\": {\"pumpkin_type\": 1, \"seed\": 50}}"));
+			using (GamePlayer player = ToAreaMap(server))
+			{
+				player.Command("click AdvAreaMap(Clone)/areaContainerHolder/areaContainer/Area2/Button");
+				player.Command("wait 3");
+				EnterFirstDungeon(player, "201");
+				Assert.Single(Regex.Matches(player.Dump(), "boxContainer/Player\\s"));
+			}
+		}
+	}
+
 	[Fact]
 	public void TheDoorEndsTheRunAndLeadsBackToTheStageMap()
 	{
