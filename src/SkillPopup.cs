@@ -291,28 +291,34 @@ public class SkillPopup : GUIController {
   }
 
   /// <summary>
-  /// Each call swaps the two sprites' positions, so they alternate whenever the page is set.
+  /// The two sprites swap positions only when the sprite on top changes, so setting the same page
+  /// again keeps them where they are.
   /// </summary>
   public void SetPage(int currentPage) {
     PageScroller scroller = GetComponent<PageScroller>();
     GameObject listSprite = this.switchButton.transform.FindChild("List").gameObject;
     GameObject monsterSprite = this.switchButton.transform.FindChild("monster").gameObject;
+    bool swap = listSprite.GetComponent<UISprite>().depth != (currentPage == 0 ? 6 : 5);
     if (currentPage == 0) {
       // The higher depth draws on top: list on page 0, monster on page 1.
       listSprite.GetComponent<UISprite>().depth = 6;
       monsterSprite.GetComponent<UISprite>().depth = 5;
-      Vector3 tmp = listSprite.transform.localPosition;
-      listSprite.transform.localPosition = monsterSprite.transform.localPosition;
-      monsterSprite.transform.localPosition = tmp;
+      if (swap) {
+        Vector3 tmp = listSprite.transform.localPosition;
+        listSprite.transform.localPosition = monsterSprite.transform.localPosition;
+        monsterSprite.transform.localPosition = tmp;
+      }
       monsterSprite.GetComponent<UISprite>().color = Color.gray;
       listSprite.GetComponent<UISprite>().color = Color.white;
     }
     else {
       listSprite.GetComponent<UISprite>().depth = 5;
       monsterSprite.GetComponent<UISprite>().depth = 6;
-      Vector3 tmp = listSprite.transform.localPosition;
-      listSprite.transform.localPosition = monsterSprite.transform.localPosition;
-      monsterSprite.transform.localPosition = tmp;
+      if (swap) {
+        Vector3 tmp = listSprite.transform.localPosition;
+        listSprite.transform.localPosition = monsterSprite.transform.localPosition;
+        monsterSprite.transform.localPosition = tmp;
+      }
       listSprite.GetComponent<UISprite>().color = Color.gray;
       monsterSprite.GetComponent<UISprite>().color = Color.white;
     }
