@@ -1302,19 +1302,16 @@ public class FriendListModel : Model
         }
     }
 
-    /// <summary>
-    /// Adds to the friends list, not to request_incoming. request_incoming is left unchanged.
-    /// </summary>
     public void AddFriendIncomingRequest(FriendModel friend)
     {
-        if (friends == null)
+        if (request_incoming == null)
         {
-            friends = new List<FriendModel>();
+            request_incoming = new List<FriendModel>();
         }
 
         if (friend != null)
         {
-            friends.Insert(0, friend);
+            request_incoming.Insert(0, friend);
         }
     }
 
