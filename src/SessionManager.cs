@@ -252,7 +252,7 @@ public class SessionManager : MonoBehaviour {
             }, 1.0f);
         } else {
             // エラーの通知
-            Debug.Log("mobageLoginMsg: " + mobageLoginMsg + ", code: " + verifyTokenError.code);
+            Debug.Log("mobageLoginMsg: " + mobageLoginMsg + ", code: " + (verifyTokenError != null ? verifyTokenError.code.ToString() : "none"));
             FinishLogin(false, mobageLoginMsg);
         }
     }
