@@ -19,11 +19,10 @@ public class UITableViewController : MonoBehaviour {
 	private List<int> animatedIndex = new List<int>();
 
     /// <summary>
-    /// Keeps the caller's list itself, not a copy, so appending to it below also grows the caller's
-    /// list.
+    /// Keeps a copy of the caller's list, so appending to it below leaves the caller's list as it was.
     /// </summary>
     public void ShowMonsters(List<MonsterStats> _monsters) {
-        mMonsters = _monsters;
+        mMonsters = new List<MonsterStats>(_monsters);
 
         // Each AddRange doubles the list, so four calls make it 16 times its starting length, for
         // example 3 monsters become 48 rows.
