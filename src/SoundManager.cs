@@ -72,6 +72,8 @@ public class SoundManager : MonoBehaviour {
 			Resources.Load("Sounds/BGM/theme")	as AudioClip;
 		music_dungeon =
 			Resources.Load("Sounds/BGM/maze")	as AudioClip;
+		music_pumpkingarden =
+			Resources.Load("Sounds/BGM/pumpkin_garden")	as AudioClip;
 
 		music_battle =
 			Resources.Load("Sounds/BGM/battle")	as AudioClip;
